@@ -1,0 +1,40 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using multiplayer.data;
+using sydaro.physics;
+using sydaro.player;
+
+namespace sydaro.powerups
+{
+  public enum PowerUpID
+  {
+      Overdrive,
+      OilSlick,
+      Jammer,
+      Nitro,
+      Roadblock,
+      SpikeStrip,
+      EMP,
+      Count,
+  };
+}
+
+namespace sydaro.physics.CollisionType
+{
+  public enum CollisionType
+  {
+    Front,
+    Side,
+    Back
+  };
+}
+
+namespace sydaro.physics.CollisionEventState
+{
+  public enum CollisionEventState
+  {
+    Enter,
+    Stay,
+    Exit
+  };
+}

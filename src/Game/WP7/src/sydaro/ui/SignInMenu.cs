@@ -1,0 +1,71 @@
+using System.Runtime.CompilerServices;
+using Microsoft.Phone.Info;
+using Microsoft.Phone.Tasks;
+using microedition;
+using microedition.m3g;
+using microedition.io;
+using microedition.util;
+using Microsoft.VisualBasic;
+using Microsoft.Devices.Sensors;
+using Microsoft.Xna.Framework.Media;
+using Microsoft.Xna.Framework.Audio;
+using System.Windows;
+using System.Windows.Threading;
+using Microsoft.Phone.Controls;
+using Microsoft.Phone.Net.NetworkInformation;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Input.Touch;
+using Microsoft.Xna.Framework.Net;
+using Microsoft.Xna.Framework.Storage;
+using System.Windows.Controls;
+using System.Windows.Resources;
+using sydaro.controller;
+using cynovik.ui;
+using cynovik;
+using cynovik.debug;
+using im.command;
+using cynovik.serialization.text;
+using GameDirector = microedition.m3g.Director;
+using Color = System.Windows.Media.Color;
+using Rectangle = cynovik.layout.Rectangle;
+using Texture2D = microedition.m3g.Texture2D;
+using cynovik.layout;
+namespace sydaro.ui
+{
+      public class RadialMenuItem
+      {
+                  public RadialMenuItem(ImageRegion icon, string stringId, string soundId) : this(icon, stringId, soundId, true)
+        {
+        }
+        public RadialMenuItem(ImageRegion icon, string stringId, string soundId, bool enabled)
+        {
+            m_Icon = icon;
+            m_StringId = stringId;
+            m_SoundId = soundId;
+            m_Enabled = enabled;
+        }
+        public string GetStringID()
+        {
+            return m_StringId;
+        }
+        public string GetSoundID()
+        {
+            return m_SoundId;
+        }
+        public ImageRegion GetIcon()
+        {
+            return m_Icon;
+        }
+        public bool GetEnabled()
+        {
+            return m_Enabled;
+        }
+        bool m_Enabled;
+        string m_StringId;
+        string m_SoundId;
+        ImageRegion m_Icon;
+      }
+}

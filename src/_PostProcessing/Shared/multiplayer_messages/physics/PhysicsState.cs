@@ -1,0 +1,13 @@
+namespace sydaro.multiplayer
+{
+  public class PhysicsState
+  {
+    // Rigid body
+    public float angularDamping;
+    public float[] worldPosition = new float[3];
+    public float[] localRotation = new float[4];
+    public float[] linearVelocity = new float[3];
+    public float[] angularVelocity = new float[3];
+    public float[] linearFactor = new float[3];
+  };
+}

@@ -1,0 +1,10 @@
+using cynovik;
+using im.event_;
+
+namespace sydaro.driveractions
+{
+    public class DriverInAirEvent : BaseEvent
+    {
+        public DriverInAirEvent() : base(GameEvent.GameEvent.GAMEPLAYEVENT_DRIVERINAIR, "") { }
+    }
+}

@@ -1,0 +1,13 @@
+using cynovik; 
+
+using general.utilities;
+namespace sydaro.car
+{
+	public class ClutchReleaseEvent : BaseEvent
+	{
+		public ClutchReleaseEvent()
+			: base(1022, "")
+		{
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace cynovik
+{
+  public static class globalApplicationMembers
+  {
+    public static IApplication thisApp = null;
+  }
+}

@@ -1,0 +1,155 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Input.Touch;
+
+using cynovik;
+using im.fonts;
+using im.screens;
+
+using multiplayer.status;
+
+using sydaro.audio;
+using sydaro.Effects.AlphaEffects;
+using sydaro.Effects;
+using sydaro.frontend.CarSelection;
+using sydaro.frontend.ControlDisplays;
+using sydaro.frontend.StatsDisplay;
+using sydaro.frontend.EventSelect;
+using sydaro.frontend.PowerUps;
+using sydaro.frontend.ProfileButton;
+using sydaro.graphics_util;
+using sydaro.multiplayer;
+using sydaro.player.BountyCounter;
+using sydaro.player.Loadouts;
+using sydaro.powerups;
+using sydaro.race;
+using sydaro.ui.layout;
+
+namespace sydaro.ui
+{
+  public enum AlphaStates { DISABLED_ALPHA = 76, DISABLED_ALPHA_TEXT = 0x7f, ENABLED_ALPHA = 255 };
+
+  public enum TransitionType { TRANSITIONTYPE_NONE, FROM_LEFT, FROM_RIGHT, FROM_BOTTOM, FROM_TOP, TO_LEFT, TO_RIGHT, TO_BOTTOM, TO_TOP, TO_POSITION, };
+  public enum ScreenState { SCREENSTATE_NONE, SCREENSTATE_TRANSITIONIN, SCREENSTATE_DISPLAY, SCREENSTATE_TRANSITIONOUT, SCREENSTATE_FINISHED, SCREENSTATE_COUNT };
+  public enum ScreenTransition { SCREENTRANSITION_NONE, SCREENTRANSITION_TOSCREEN, SCREENTRANSITION_TODIALOG, SCREENTRANSITION_REMOVE, SCREENTRANSITION_COUNT, };
+  public enum TransitionFlags
+  {
+    TRANSITIONFLAG_NONE, ALPHA_ZERO = 0x00000001, ALPHA_ONE = 0x00000002,
+    ALPHA_FADEIN = 0x00000004, ALPHA_FADEOUT = 0x00000008,
+    ALPHA_ARROWS = 0x00000010, SCALE = 0x00000020, LOOPING = 0x00000040
+  };
+
+  public enum TransitionDirection { CCW, CW };
+
+  public enum Screen
+  {
+    SCREEN_NONE,
+    
+    SCREEN_FIRSTPLAYABLE_EA_LOGO,
+    SCREEN_FIRSTPLAYABLE_PSA_TEXT,
+    SCREEN_FIRSTPLAYABLE_COP_EVENT_SELECT,
+    SCREEN_FIRSTPLAYABLE_RACER_EVENT_SELECT,
+
+    SCREEN_TIER_SELECT,
+    SCREEN_EVENT_SELECT,
+    SCREEN_EVENT_INFO,
+
+    SCREEN_EVENT_SELECT_COP_TIER1,
+    SCREEN_EVENT_SELECT_COP_TIER2,
+    SCREEN_EVENT_SELECT_COP_TIER3,
+    SCREEN_EVENT_SELECT_COP_TIER4,
+
+    SCREEN_EVENT_SELECT_RACER_TIER1,
+    SCREEN_EVENT_SELECT_RACER_TIER2,
+    SCREEN_EVENT_SELECT_RACER_TIER3,
+    SCREEN_EVENT_SELECT_RACER_TIER4,
+
+    SCREEN_MAINMENU,
+
+    SCREEN_CAREER_SELECT,
+    SCREEN_CAREER_COP_SELECT,
+    SCREEN_CAREER_COP_LOBBY,
+    SCREEN_CAREER_RACER_LOBBY,
+    SCREEN_CAREER_STATS_COP,
+    SCREEN_CAREER_ACHIEVEMENTS_COP,
+    SCREEN_CAREER_STATS_RACER,
+    SCREEN_CAREER_ACHIEVEMENTS_RACER,
+    SCREEN_CAR_SELECT_COP,
+    SCREEN_CAR_SELECT_RACER,
+    SCREEN_CAR_SHOWROOM,
+
+    SCREEN_OPTIONS_PAGE1,        // Options Menu page 1
+    SCREEN_OPTIONS_PAGE2,        // Options Menu page 2
+
+    SCREEN_LEGAL,
+    SCREEN_ABOUT,
+    SCREEN_HELP,
+    SCREEN_STORE_HELP,
+    SCREEN_USAGESHARING,
+    SCREEN_QUICK_RACE,
+    SCREEN_FREELOOK,
+    SCREEN_CAR_COLOUR,
+
+    SCREEN_MULTI_HOSTJOIN,
+    SCREEN_MULTI_JOINLIST,
+    SCREEN_MULTI_LOBBY,
+    SCREEN_MULTI_RESULTS,
+    SCREEN_MULTI_PAUSE,
+
+    SCREEN_INGAME_PAUSE,
+    SCREEN_INGAME_RESULTS_CAREER,
+    SCREEN_INGAME_RESULTS_ACHIEVEMENTS,
+    SCREEN_INGAME_COPWIN,
+    SCREEN_INGAME_RACERWIN,
+
+    SCREEN_INGAME_OPTIONS_PAGE1,
+    SCREEN_INGAME_OPTIONS_PAGE2,
+    SCREEN_INGAME_HELP,
+
+    SCREEN_DIALOG_NOTIFICATION,
+    SCREEN_DIALOG_NOTIFICATION_WAIT,
+    SCREEN_DIALOG_CONFIRMATION,
+    SCREEN_DIALOG_NOTIFICATION_OK,
+    SCREEN_DIALOG_NOTIFICATION_CANCEL,
+
+    SCREEN_CREDITS,
+    SCREEN_CAREER_COMPLETE,
+
+    SCREEN_POPUP_TIP,
+
+    SCREEN_STORE_PAGE,
+
+    SCREEN_TRAILER,
+    SCREEN_UPSELL,
+
+    SCREEN_AUTOLOG_LOGIN,
+    SCREEN_AUTOLOG_LOGINPERSONA,
+    SCREEN_AUTOLOG_RECOMMENDS,
+    SCREEN_AUTOLOG_SPEEDWALL,
+    SCREEN_AUTOLOG_FRIENDS,
+    SCREEN_AUTOLOG_FRIENDS_ADD_PERSONA,
+    SCREEN_AUTOLOG_POSTRACE_SPEEDWALL,
+
+    SCREEN_LB_SELECT_COP_OR_RACER,
+    SCREEN_LB_COP_SELECT,
+    SCREEN_LB_RACER_SELECT,
+
+    SCREEN_LB_COP_MONEY,
+    SCREEN_LB_COP_STARS,
+    SCREEN_LB_RACER_MONEY,
+    SCREEN_LB_RACER_STARS,
+
+    SCREEN_LB_CAREER_ACHIEVEMENTS_COP,
+    SCREEN_LB_CAREER_ACHIEVEMENTS_RACER,
+
+    SCREEN_COUNT
+  };
+
+  public delegate bool ListItemCallback(int index);
+  public delegate void SliderCallback();
+  public delegate bool LayoutButtonTapCallback();
+  public delegate bool LayoutButtonTapCallbackWithIndex(int index);
+  public delegate void DialogCallback();
+  public delegate bool DialogUpdateCallback(Timestep ts);
+}
