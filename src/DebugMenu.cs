@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 
+using Rectangle = cynovik.layout.Rectangle;
 namespace cynovik.debug
 {
 	static class sorters
@@ -13,31 +14,79 @@ namespace cynovik.debug
 
 	public class DebugMenu
 	{
-		public static void Add(string name, bool booleanValue){}
+		public static void Add(string name, bool booleanValue)
+		{
+			bool value = booleanValue;
+			Add(name, new ValueAction<bool>(() => value, v => value = v));
+		}
 
-		public static void Add(string name, BoolGetterFunction getter, BoolSetterFunction setter){}
+		public static void Add(string name, BoolGetterFunction getter, BoolSetterFunction setter)
+		{
+			Add(name, new ValueAction<bool>(() => getter(), v => setter(v)));
+		}
 
-		public static void Add(string name, FloatGetterFunction getter, FloatSetterFunction setter, float min, float max){}
+		public static void Add(string name, FloatGetterFunction getter, FloatSetterFunction setter, float min, float max)
+		{
+			Add(name, new ValueAction<float>(() => getter(), v => setter(v), min, max));
+		}
 
-		public static void Add(string name, IntGetterFunction getter, IntSetterFunction setter, int min, int max){}
+		public static void Add(string name, IntGetterFunction getter, IntSetterFunction setter, int min, int max)
+		{
+			Add(name, new ValueAction<int>(() => getter(), v => setter(v), min, max));
+		}
 
-		public static void Add(string name, float floatValue, float min, float max){}
+		public static void Add(string name, float floatValue, float min, float max)
+		{
+			float value = floatValue;
+			Add(name, new ValueAction<float>(() => value, v => value = v, min, max));
+		}
 
-		public static void Add(string name, float floatValue){}
+		public static void Add(string name, float floatValue)
+		{
+			float value = floatValue;
+			Add(name, new ValueAction<float>(() => value, v => value = v));
+		}
 		
-		public static void Add(string name, int intValue, int min, int max){}
+		public static void Add(string name, int intValue, int min, int max)
+		{
+			int value = intValue;
+			Add(name, new ValueAction<int>(() => value, v => value = v, min, max));
+		}
 
-		public static void Add(string name, VoidCallerFunction function){}
+		public static void Add(string name, VoidCallerFunction function)
+		{
+			Add(name, new FunctionAction(function));
+		}
 
-		public static void AddEmpty(string name){}
+		public static void AddEmpty(string name)
+		{
+			Add(name, new NodeAction());
+		}
 
-		public static void Add(string name, AddFunction function, uint n){}
+		public static void Add(string name, AddFunction function, uint n)
+		{
+			Add(name, new FunctionAction(() => function(n)));
+		}
 
-		public static void Add(string name, CompleteEventFunction function, sydaro.event_.Rating.Rating e){}
+		public static void Add(string name, CompleteEventFunction function, sydaro.event_.Rating.Rating e)
+		{
+			Add(name, new FunctionAction(() => function(e)));
+		}
 
-		public static void Remove(string name){}
+		public static void Add(string name, IAction action)
+		{
+			ActionList.GetActionList().Add(name, action);
+		}
 
-		public static void Load(string node){}
+		public static void Remove(string name)
+		{
+			ActionList.GetActionList().Remove(name);
+		}
+
+		public static void Load(string node)
+		{
+			ActionList.GetActionList().Load(node);
+		}
 
 		public static void SetActivationRegion(Rectangle rect){}
 

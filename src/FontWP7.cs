@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 
 
+using Rectangle = cynovik.layout.Rectangle;
 namespace cynovik {
 	public class FontWP7Font : IFont
 	{

@@ -117,12 +117,12 @@ namespace cynovik.debug
         }
 
 
-        void Remove(string name)
+        public void Remove(string name)
         {
             Clear(name);
         }
 
-        IAction GetAction(string name)
+        public IAction GetAction(string name)
         {
             foreach (NamedAction namedAction in m_Actions)
             {
@@ -159,6 +159,8 @@ namespace cynovik.debug
 
         public static ActionList GetActionList()
         {
+            if (s_ActionList == null)
+                Init();
             return s_ActionList;
         }
 

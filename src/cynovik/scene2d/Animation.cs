@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using microedition.m3g;
 using Vectormath.Aos;
 
+using Rectangle = cynovik.layout.Rectangle;
 namespace cynovik.scene2d
 {
 	public class Animation

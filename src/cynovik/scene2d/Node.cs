@@ -1,6 +1,7 @@
 using System;
 using microedition.m3g;
 
+using Rectangle = cynovik.layout.Rectangle;
 namespace cynovik.scene2d
 {
 	abstract public class Node : IEventListener

@@ -1,5 +1,6 @@
 using microedition.m3g;
 
+using Rectangle = cynovik.layout.Rectangle;
 namespace cynovik.scene2d
 {
 	public class Rect : Primitive 

@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework;
 
+using Rectangle = cynovik.layout.Rectangle;
 namespace cynovik
 {
 	public class BoxAllocator

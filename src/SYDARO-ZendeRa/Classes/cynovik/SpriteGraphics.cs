@@ -20,6 +20,7 @@ using Texture2D = microedition.m3g.Texture2D;
 using IndexBuffer = microedition.m3g.IndexBuffer;
 using VertexBuffer = microedition.m3g.VertexBuffer;
 
+using Rectangle = cynovik.layout.Rectangle;
 namespace cynovik
 {
 	public class SpriteGraphics

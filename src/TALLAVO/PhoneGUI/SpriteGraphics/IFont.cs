@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 
 using microedition.m3g;
 
+using Rectangle = cynovik.layout.Rectangle;
 namespace cynovik
 {
 	public abstract class IFont

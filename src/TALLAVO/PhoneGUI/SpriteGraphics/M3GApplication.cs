@@ -78,7 +78,7 @@ namespace cynovik
 			return m_BufferedPlatformDelegate;
 		}
 
-        public override void OnCreate()
+        public virtual void OnCreate()
         {
 			created = true;
 
@@ -100,7 +100,7 @@ namespace cynovik
 			}
         }
 
-        public override void OnDestroy()
+        public virtual void OnDestroy()
         {
             m_LayerStack = null;
             m_Renderer = null;
@@ -110,7 +110,7 @@ namespace cynovik
             m_RunLoop = null;
         }
 
-        public override void OnDestroyThreadUnsafe()
+        public virtual void OnDestroyThreadUnsafe()
         {
             m_RenderEnableThreadLock.Lock();
             
@@ -134,17 +134,17 @@ namespace cynovik
             OnDestroy();
         }
 
-        public override void OnActivate()
+        public virtual void OnActivate()
         {
             GetLayerStack().OnEvent(new AppActivateEvent());
         }
 		
-		public override void OnActivateThreadUnsafe()
+		public virtual void OnActivateThreadUnsafe()
         {
             m_RenderEnableThreadLock.Unlock();
         }
 
-        public override void OnDeactivate()
+        public virtual void OnDeactivate()
         {
 			if (m_LayerStack != null)
 			{
@@ -152,14 +152,14 @@ namespace cynovik
             }
         }
 
-        public override void OnDeactivateThreadUnsafe()
+        public virtual void OnDeactivateThreadUnsafe()
         {
             GetRunLoop().OnDeactivateThreadUnsafe();
 
             m_RenderEnableThreadLock.Lock();
         }
 
-        public override void OnSuspend()
+        public virtual void OnSuspend()
         {
             if (m_LayerStack != null)
             {
@@ -167,26 +167,26 @@ namespace cynovik
             }
         }
 
-        public override void OnSuspendThreadUnsafe()
+        public virtual void OnSuspendThreadUnsafe()
         {
             m_ActivationStateMonitor.Wait(2, 3);
             OnSuspend();
         }
 
-        public override void OnResume()
+        public virtual void OnResume()
         {
             GetLayerStack().OnEvent(new AppResumeEvent());
         }
 
-        public override void OnResumeThreadUnsafe()
+        public virtual void OnResumeThreadUnsafe()
         {
         }
 
-        public override void OnMemoryWarning()
+        public virtual void OnMemoryWarning()
         {
         }
 
-        public override void OnOrientationChange()
+        public virtual void OnOrientationChange()
         {
             Orientation orientation = Platform.GetPlatform().GetOrientation();
 			
@@ -211,7 +211,7 @@ namespace cynovik
 			}
         }
 
-        public override void OnMusicPlayerStateChange()
+        public virtual void OnMusicPlayerStateChange()
         {
         }
 

@@ -6,6 +6,7 @@ using microedition.m3g;
 
 
 
+using Rectangle = cynovik.layout.Rectangle;
 namespace cynovik
 {
     /// <summary>

@@ -1,3 +1,4 @@
+using Rectangle = cynovik.layout.Rectangle;
 namespace cynovik
 {
     /// <summary>

@@ -1,3 +1,4 @@
+using Rectangle = cynovik.layout.Rectangle;
 namespace cynovik.scene2d {
     public abstract class AbstractKeyframeValue {
         public abstract void Apply(float f);

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using Rectangle = cynovik.layout.Rectangle;
+
 namespace cynovik.scene2d {
     public class Keyframe {
         public delegate void KeyframeFunctionCallback();

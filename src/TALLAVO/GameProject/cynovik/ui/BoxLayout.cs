@@ -1,5 +1,6 @@
 using cynovik.scene2d;
 
+using Rectangle = cynovik.layout.Rectangle;
 namespace cynovik.ui {
     public struct BoxLayout {
         // Widget being layed out.

@@ -1,5 +1,6 @@
 using System;
 
+using Rectangle = cynovik.layout.Rectangle;
 namespace cynovik {
 
 public struct FloatRectangle {

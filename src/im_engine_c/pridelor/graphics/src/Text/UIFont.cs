@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using tallavo;
 
+using Rectangle = cynovik.layout.Rectangle;
 namespace cynovik
 {
     public class FontUIFont : IFont

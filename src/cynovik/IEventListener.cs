@@ -1,0 +1,7 @@
+namespace cynovik
+{
+	public interface IEventListener
+	{
+		bool OnEvent(Event event_);
+	}
+}
