@@ -40,11 +40,7 @@ namespace cynovik
 		{
 			if (m_Started)
 			{
-				IViewGLES view = Platform.GetPlatform().GetView() as IViewGLES;
-				if (view != null)
-				{
-					view.PollInput();
-				}
+				IViewGLES.PollAllInput();
 				m_Delegate.OnRunLoopTick();
 			}
 		}

@@ -23,6 +23,8 @@ namespace cynovik
 	// in the coordinates of its orientation.
 	public class IViewGLES : IViewM3G
 	{
+		private static System.Collections.Generic.List<IViewGLES> s_Views = new System.Collections.Generic.List<IViewGLES>();
+
 		private IEventListener m_Listener;
 		private GLESConfig m_Config;
 		private Orientation m_Orientation;
@@ -32,6 +34,15 @@ namespace cynovik
 			m_Listener = listener;
 			m_Config = config;
 			TouchPanel.EnableMouseTouchPoint = true;
+			s_Views.Add(this);
+		}
+
+		public static void PollAllInput()
+		{
+			foreach (IViewGLES view in s_Views)
+			{
+				view.PollInput();
+			}
 		}
 
 		public static IViewM3G CreateViewGLES(IEventListener listener, GLESConfig config)

@@ -96,6 +96,26 @@ public void OpenURL(string url)
 		{
 		}
 		
+		public void LogEAServer(int eventType)
+		{
+			LogDalleNix(eventType);
+		}
+
+		public void LogEAServer(int eventType, int eventKeyType01, String eventValue01)
+		{
+			LogDalleNix(eventType, eventKeyType01, eventValue01);
+		}
+
+		public void LogEAServer(int eventType, int eventKeyType01, String eventValue01, int eventKeyType02, String eventValue02)
+		{
+			LogDalleNix(eventType, eventKeyType01, eventValue01, eventKeyType02, eventValue02);
+		}
+
+		public void QuaveBex(int eventType, int eventKeyType01, String eventValue01)
+		{
+			LogDalleNix(eventType, eventKeyType01, eventValue01);
+		}
+
 		public virtual void PostEventsData()
 		{
 		}

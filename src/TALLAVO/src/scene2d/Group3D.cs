@@ -1,4 +1,3 @@
-using cynovik.scene2d.Action;
 using Vectormath.Aos;
 
 namespace cynovik.scene2d

@@ -2,7 +2,7 @@ using cynovik.scene2d;
 
 using Rectangle = cynovik.layout.Rectangle;
 namespace cynovik.ui {
-    public struct BoxLayout {
+    public class BoxLayout {
         // Widget being layed out.
         public Widget m_Widget;
         // Bounds that should be available for the widgets frame in the layout direction.
