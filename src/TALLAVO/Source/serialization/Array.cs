@@ -3,6 +3,7 @@ using System.IO;
 using cynovik.serialization;
 using cynovik.serialization.binary;
 using cynovik.serialization.internal_;
+using cynovik.serialization.serialization;
 
 
 namespace cynovik.serialization

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Runtime.InteropServices;
 using System.IO;
+using cynovik.serialization.serialization;
 
 namespace cynovik.serialization.internal_
 {

@@ -1,5 +1,6 @@
 using System;
 using cynovik.math;
+using cynovik.serialization.serialization;
 
 namespace cynovik
 {
@@ -54,9 +55,10 @@ namespace cynovik
 						return m_FixedBegin[index];
 					} else {
 
-						m_Fixed.Init( m_Variable, ( index - m_FixedSize ) * m_size );
+						T element = new T();
+						element.Init( m_Variable, ( index - m_FixedSize ) * m_size );
 
-						return m_Fixed;
+						return element;
 
 					}
 
@@ -88,7 +90,7 @@ namespace cynovik
 
 				if( m_VariableSize != oldSize ) {
 
-					Array.Resize( ref m_Variable, m_VariableSize * m_size );
+					System.Array.Resize( ref m_Variable, m_VariableSize * m_size );
 
 					for( int i = oldSize * m_size; i < m_VariableSize * m_size; i++ ) {
 						m_Variable[i] = 0xCD;
@@ -116,7 +118,7 @@ namespace cynovik
 
 				if( index + size == Size() && index > m_FixedSize && math.math.align( index, alignment ) == index ) {
 
-					Array.Resize( ref m_Variable, ( m_VariableSize + newSize - size ) * m_size );
+					System.Array.Resize( ref m_Variable, ( m_VariableSize + newSize - size ) * m_size );
 					m_VariableSize += newSize - size;
 
 					return index;
@@ -145,6 +147,10 @@ namespace cynovik
 				return m_FixedBegin_byte;
 			}
 
+			public int GetFixedStart() {
+				return m_FixedBegin_byte_start;
+			}
+
 			public int GetFixedSize()
 			{
 				return m_FixedSize;
@@ -161,7 +167,7 @@ namespace cynovik
 
 			public void AlignVariableSize( int alignment ) {
 
-				Array.Resize( ref m_Variable, math.math.align( m_Variable.Length, alignment ) );
+				System.Array.Resize( ref m_Variable, math.math.align( m_Variable.Length, alignment ) );
 				m_VariableSize = m_Variable.Length;
 
 			}
@@ -265,7 +271,7 @@ namespace cynovik
 				if( m_VariableSize != oldSize ) {
 
 					if( m_Variable.Length < m_VariableSize ) {
-						Array.Resize( ref m_Variable, GetNextBufferSize( m_VariableSize ) );
+						System.Array.Resize( ref m_Variable, GetNextBufferSize( m_VariableSize ) );
 					}
 
 					for( int i = oldSize; i < m_VariableSize; i++ ) {
@@ -297,7 +303,7 @@ namespace cynovik
 					m_VariableSize += newSize - size;
 
 					if( m_Variable.Length < m_VariableSize ) {
-						Array.Resize( ref m_Variable, GetNextBufferSize( m_VariableSize ) );
+						System.Array.Resize( ref m_Variable, GetNextBufferSize( m_VariableSize ) );
 					}
 
 					return index;
@@ -325,6 +331,10 @@ namespace cynovik
 			public byte[] GetFixedBegin() {
 				return m_FixedBegin;
 			}
+
+			public int GetFixedStart() {
+				return m_FixedStart;
+			}
 			
 			public int GetFixedSize()
 			{
@@ -344,7 +354,7 @@ namespace cynovik
 				m_VariableSize = math.math.align( m_VariableSize, alignment );
 
 				if( m_Variable.Length < m_VariableSize ) {
-					Array.Resize( ref m_Variable, GetNextBufferSize( m_VariableSize ) );
+					System.Array.Resize( ref m_Variable, GetNextBufferSize( m_VariableSize ) );
 				}
 
 			}

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using cynovik.serialization.binary;
+using cynovik.serialization.serialization;
 namespace cynovik.serialization
 {
 	/// <summary>
@@ -794,7 +795,7 @@ namespace cynovik.serialization
 			}
 		}
 
-		private bool WriteSection(Stream stream, binary.FileIdentifier identifier, byte[] fixedBegin, int fixedSize, byte[] variableBegin, int variableSize)
+		private bool WriteSection(Stream stream, binary.FileIdentifier identifier, byte[] fixedBegin, int fixedStart, int fixedSize, byte[] variableBegin, int variableSize)
 		{
 			BinaryWriter writer = new BinaryWriter(stream);
 
@@ -806,14 +807,14 @@ namespace cynovik.serialization
 			writer.Write(sectionSize);
 			//write the checksum of this section
 			binary.Checksum checksum = new binary.Checksum();
-			checksum.Add(fixedBegin, 0, fixedSize);
+			checksum.Add(fixedBegin, fixedStart, fixedSize);
 			checksum.Add(variableBegin, 0, variableSize);
 			writer.Write(checksum.GetValue());
 
 			//write the fixed stuff
 			if (fixedSize != 0)
 			{
-				stream.Write(fixedBegin, 0, fixedSize);
+				stream.Write(fixedBegin, fixedStart, fixedSize);
 			}
 			//write the variable stuff
 			if (variableSize != 0)
@@ -837,13 +838,13 @@ namespace cynovik.serialization
 			byte[] fixedBegin = data.GetFixedBegin();
 			byte[] variableBegin = data.GetVariableBegin();
 			T temp = new T();
-			return WriteSection(stream, identifier, fixedBegin, data.GetFixedSize()*temp.GetBufferSize(), variableBegin, data.GetVariableSize()*temp.GetBufferSize());
+			return WriteSection(stream, identifier, fixedBegin, data.GetFixedStart(), data.GetFixedSize()*temp.GetBufferSize(), variableBegin, data.GetVariableSize()*temp.GetBufferSize());
 		}
 		private bool WriteSection(Stream stream, binary.FileIdentifier identifier, ExtendableByteArray data)
 		{
 			byte[] fixedBegin = data.GetFixedBegin();
 			byte[] variableBegin = data.GetVariableBegin();
-			return WriteSection(stream, identifier, fixedBegin, data.GetFixedSize(), variableBegin, data.GetVariableSize());
+			return WriteSection(stream, identifier, fixedBegin, data.GetFixedStart(), data.GetFixedSize(), variableBegin, data.GetVariableSize());
 		}
 
 		#endregion

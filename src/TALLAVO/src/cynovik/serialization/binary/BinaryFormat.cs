@@ -178,9 +178,9 @@ namespace cynovik {
 					m_Offset = offset;
 				}
 
-				private serialization.ObjectType m_Type {
+				private cynovik.serialization.ObjectType m_Type {
 					get {
-						return (serialization.ObjectType)( m_Buffer[m_Address] & 7 );
+						return (cynovik.serialization.ObjectType)( m_Buffer[m_Address] & 7 );
 					}
 					set {
 						m_Buffer[m_Address] &= 0xF8;
