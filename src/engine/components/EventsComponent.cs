@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using cynovik; 
-using general.events;
 
 namespace general
 {

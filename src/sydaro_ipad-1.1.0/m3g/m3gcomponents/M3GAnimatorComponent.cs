@@ -37,7 +37,7 @@ namespace cynovik.componentsold.m3g
 		/// Sets object properties based on data read from an object file.
 		/// </summary>
 		/// <param name="component"></param>
-		public new static void Deserialize(cynovik.Component component, cynovik.serialization.Object object_, cynovik.SceneDeserializer sceneDeserializer)
+		public new static void Deserialize(Component component, cynovik.serialization.Object object_, SceneDeserializer sceneDeserializer)
 		{
 			M3GAnimatorComponent m3GAnimator = (M3GAnimatorComponent)component;
 

@@ -171,7 +171,7 @@ namespace cynovik.serialization
 						{
 							int objectIndex = -1;
 							Object o = other.GetObject(name);
-							if (o.IsValid() && o.GetDatabase().ObjectIsArray(o))
+							if (fieldType.primitiveType == PrimitiveType.PrimitiveTypeArray || (o.IsValid() && o.GetDatabase().ObjectIsArray(o)))
 							{
 								objectIndex = m_Db.CloneObject(other.GetArray(name)).GetObjectIndex();
 							}

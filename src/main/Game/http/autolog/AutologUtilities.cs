@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using cynovik;
-using triggers;
-using game_logic;
-using audio;
 
 namespace general.http.autolog
 {
