@@ -50,7 +50,7 @@ namespace general.rendering
 				return;
 			}
 
-			Image2D image = Image2D.m3g_cast(cynovik.m3g.Loader.Load(filename)[0]);
+			Image2D image = Image2D.m3g_cast(new cynovik.m3g.Loader(new cynovik.m3g.ObjectCache()).Load(filename)[0]);
 			image.LoadTexture();
 			Texture2D texture = new Texture2D(image);
 			for (int i = 0; i < mesh.GetSubmeshCount(); i++)
