@@ -130,14 +130,14 @@ namespace Tests.Data
         }
 
         [Fact]
-        public void CloneCopiesObjectsAndStructsIntoAnotherDatabase()
+        public void LoadedSaveCopiedIntoAFreshDatabaseKeepsItsData()
         {
+            // As the save game loads: the file's root is cloned into a new database.
             Database source = SaveAndLoad(MakeDatabase());
             Database copy = new Database();
-            Object cloned = copy.CloneObject(source.GetRoot());
-            copy.GetRoot().Set<Object>("Copy", cloned);
+            copy.GetRoot().Clone(source.GetRoot());
 
-            Object root = SaveAndLoad(copy).GetRoot().GetObject("Copy");
+            Object root = SaveAndLoad(copy).GetRoot();
             Assert.Equal("sydaro", root.GetString("Name"));
             Assert.Equal(-2.0f, root.GetObject("Position").GetFloat("y"));
             Assert.Equal("Vector", root.GetObject("Position").GetStruct().GetName());
