@@ -1,0 +1,12 @@
+namespace general.math.FrustumPlane
+{
+	public enum FrustumPlane
+	{
+		Near = 0,
+		Far,
+		Left,
+		Right,
+		Bottom,
+		Top
+	}
+}
