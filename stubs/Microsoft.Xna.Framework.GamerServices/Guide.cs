@@ -1,0 +1,75 @@
+// Stand-in for XNA's Microsoft.Xna.Framework.GamerServices.Guide on the phone: the game is in trial mode (unpaid)
+// and only a test's own call (SetTrialMode, visible to the test assembly alone) may say otherwise; the
+// Marketplace never sells it here; message boxes call back at once with no button chosen.
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("Tests")]
+
+namespace Microsoft.Xna.Framework.GamerServices
+{
+    public enum MessageBoxIcon
+    {
+        None,
+        Error,
+        Warning,
+        Alert
+    }
+
+    public static class Guide
+    {
+        static bool s_TrialMode = true;
+
+        public static bool IsTrialMode
+        {
+            get { return s_TrialMode; }
+        }
+
+        internal static void SetTrialMode(bool trialMode)
+        {
+            s_TrialMode = trialMode;
+        }
+
+        public static bool IsVisible
+        {
+            get { return false; }
+        }
+
+        public static void ShowMarketplace(PlayerIndex player)
+        {
+        }
+
+        public static IAsyncResult BeginShowMessageBox(string title, string text, IEnumerable<string> buttons,
+            int focusButton, MessageBoxIcon icon, AsyncCallback callback, object state)
+        {
+            return CompletedAsyncResult.Complete(null, callback, state);
+        }
+
+        public static int? EndShowMessageBox(IAsyncResult result)
+        {
+            return (int?)((CompletedAsyncResult)result).Result;
+        }
+    }
+
+    class CompletedAsyncResult : IAsyncResult
+    {
+        public object AsyncState { get; private set; }
+        public System.Threading.WaitHandle AsyncWaitHandle { get { return new System.Threading.ManualResetEvent(true); } }
+        public bool CompletedSynchronously { get { return true; } }
+        public bool IsCompleted { get { return true; } }
+        public object Result { get; private set; }
+
+        public static IAsyncResult Complete(object result, AsyncCallback callback, object state)
+        {
+            CompletedAsyncResult r = new CompletedAsyncResult();
+            r.Result = result;
+            r.AsyncState = state;
+            if (callback != null)
+            {
+                callback(r);
+            }
+            return r;
+        }
+    }
+}
