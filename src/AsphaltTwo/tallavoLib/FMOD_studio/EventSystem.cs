@@ -98,7 +98,9 @@ namespace FMOD
 
         public FMOD_RESULT load(string name_or_data, bool preload, out EventProject project)
         {
-            XDocument doc = XDocument.Load(name_or_data);
+            XDocument doc;
+            using (System.IO.Stream stream = Microsoft.Xna.Framework.TitleContainer.OpenStream(name_or_data))
+                doc = XDocument.Load(stream);
             XElement proj = doc.Element("project");
 
             masterCategory.load(null, proj);

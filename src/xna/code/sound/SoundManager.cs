@@ -243,10 +243,10 @@ public enum FadeSpeed {
 		return false;
 	}
 
-	public Event GetEvent(string name) {
+	public FMOD.Event GetEvent(string name) {
 		if (m_EventSystem != null) {
 			string eventPath = name;
-			Event fe = null;
+			FMOD.Event fe = null;
 			if (name.Length > 0) {
 				FMOD_RESULT result = m_EventSystem.getEvent(eventPath, EVENT_MODE.EVENT_DEFAULT, out fe);
 				if (result != FMOD_RESULT.FMOD_ERR_EVENT_MISMATCH)

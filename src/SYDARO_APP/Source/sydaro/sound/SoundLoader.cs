@@ -1,7 +1,5 @@
 using System;
 
-using microedition.io;
-
 
 namespace sydaro.sound
 {

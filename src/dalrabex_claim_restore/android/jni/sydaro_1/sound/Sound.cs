@@ -1,5 +1,6 @@
 using bullet;
 using System;
+using FMOD;
 
 #pragma warning disable 1591
 
