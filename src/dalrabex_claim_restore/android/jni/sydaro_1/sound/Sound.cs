@@ -1,6 +1,5 @@
 using bullet;
 using System;
-using FMOD;
 
 #pragma warning disable 1591
 
