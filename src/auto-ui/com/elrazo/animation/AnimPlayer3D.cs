@@ -1,4 +1,3 @@
-using com.elrazo.game.loading;
 using microedition.m3g;
 using System.Collections.Generic;
 
