@@ -1,11 +1,9 @@
 using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework;
-using multiplayer.connect;
 using multiplayer.data;
 using sydaro.multiplayer.NFSState;
 using sydaro.multiplayer.ReadyState;
 using sydaro.track;
-using sydaro.player;
 using sydaro.physics;
 
 namespace sydaro.multiplayer

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using cynovik.componentsold;
-using im.unlockables;
 
 using sydaro.car;
 using sydaro.queries;

@@ -1,7 +1,6 @@
 using System;
 
 using cynovik.componentsold;
-using im.unlockables;
 using sydaro.event_;
 
 namespace sydaro.driveractions

@@ -1,11 +1,8 @@
 using System.Linq;
 using System.Text;
-using calvetra.blast.realtime;
 using cynovik;
 using cynovik.app;
-using im.events.input;
 using multiplayer;
-using sydaro.core;
 using sydaro.ui;
 
 namespace sydaro.multiplayer

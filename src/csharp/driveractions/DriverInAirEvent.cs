@@ -1,5 +1,4 @@
 using cynovik;
-using im.event_;
 
 namespace sydaro.driveractions
 {

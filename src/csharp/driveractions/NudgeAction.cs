@@ -1,17 +1,12 @@
 using System;
 using System.Collections.Generic;
 using cynovik;
-using im.animation;
 using cynovik.componentsold;
-using im.event_;
-using im.log;
-using sydaro.animation;
 using Vectormath.Aos;
 using sydaro.car;
 using sydaro.GameEvent;
 using sydaro.physics;
 using sydaro.queries;
-using sydaro.scoring;
 using sydaro.layers;
 
 using general.components;

@@ -8,10 +8,8 @@ using cynovik.componentsold;
 using cynovik.componentsold.cameras;
 using cynovik.ipsp;
 using cynovik.m3g;
-using im.sound;
 
 using sydaro.car;
-using sydaro.career.popup;
 using sydaro.cameras;
 using sydaro.driveractions;
 using sydaro.gamedata;

@@ -5,10 +5,8 @@ using cynovik.app;
 using cynovik.ipsp;
 
 using sydaro;
-using sydaro.difficulty_;
 using sydaro.event_;
 using sydaro.layers;
-using sydaro.physics_;
 
 
 namespace sydaro.gamedata

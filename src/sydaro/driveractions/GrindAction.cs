@@ -1,11 +1,9 @@
 using cynovik;
 using System;
 using System.Collections.Generic;
-using general.gameevent;
 using sydaro.layers;
 using general.components;
 using cynovik.componentsold;
-using im.components;
 using sydaro.physics;
 using sydaro.GameEvent;
 using sydaro.debug;

@@ -1,6 +1,5 @@
 using System;
 using sydaro.track;
-using im.componentsserialized;
 using cynovik.componentsold;
 using sydaro.car;
 using general.components;

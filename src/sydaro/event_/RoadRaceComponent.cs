@@ -8,14 +8,11 @@ namespace sydaro.event_ {
     using sydaro.debug;
     using sydaro.driveractions;
     using sydaro.event_.description;
-    using sydaro.event_.hud;
     using sydaro.event_.state;
     using sydaro.gamedata;
-    using sydaro.harness;
     using sydaro.multiplayer;
     using sydaro.powerups;
     using sydaro.track;
-    using sydaro.eventphysics;
     using System;
     using System.Collections.Generic;
     using Object = cynovik.serialization.Object;

@@ -2,21 +2,12 @@ using System;
 using System.Collections.Generic;
 
 using cynovik.app;
-using im.common;
-using im.event_;
-using im.event_.description;
-using im.event_.Rating;
 using cynovik.serialization;
-using im.sys;
-using im.services.profile;
-using im.gamedata;
 using cynovik.ipsp;
 
 using sydaro;
 using tallavo;
 using sydaro.event_.description;
-using sydaro.gamedata.powerup;
-using sydaro.gamedata.progression;
 using sydaro.gamedata.CareerType;
 using sydaro.gamedata;
 using sydaro.gamedata.ProgressionType;

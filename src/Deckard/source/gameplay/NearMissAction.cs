@@ -5,7 +5,6 @@ using general.components;
 using cynovik;
 using cynovik.componentsold;
 using cynovik.componentsold.transforms;
-using sydaro.ai;
 using sydaro.car;
 using sydaro.debug;
 using sydaro.layers;

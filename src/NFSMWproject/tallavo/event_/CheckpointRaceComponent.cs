@@ -1,55 +1,27 @@
 using System;
 using System.Collections.Generic;
 
-using cynovik.app.caches;
 
 using cynovik.componentsold;
-using cynovik.componentsold.cullers;
-using cynovik.componentsold.transform;
-using cynovik.componentsold.meshes;
-using cynovik.componentsold.meshes.coordinatesystems;
-using cynovik.componentsold.ai;
-using cynovik.componentsold.paths.graph;
-using cynovik.componentsold.cars;
-using cynovik.componentsold.controllers;
-using cynovik.componentsold.debug.components;
-using cynovik.componentsold.physics;
-using cynovik.componentsold.environment;
 
-using im.unlockables;
 
-using cynovik.componentsold.materials.shader;
-using cynovik.componentsold.materials;
-using cynovik.componentsold.coordinatesystems;
-using cynovik.componentsold.animations;
 using cynovik.debug;
 using cynovik.app;
 
-using im.collections.circular;
-using cynovik.componentsold.paths;
 
 using sydaro.car;
 using sydaro.gamedata.CareerType;
 using sydaro.event_.description;
 using sydaro.event_.state;
-using sydaro.event_.description.goals;
-using sydaro.event_.recovery;
 using sydaro.event_.Rating;
 
 using sydaro.powerups;
 using sydaro.multiplayer;
 using sydaro.GameEvent;
 using sydaro.track;
-using sydaro.paths;
-using sydaro.paths.legacy;
 using sydaro.layers;
-using sydaro.progression;
-using sydaro.controller;
-using sydaro.settings;
 using sydaro.queries;
 using sydaro.ui;
-using sydaro.ui.ingame;
-using sydaro.input.gestures;
 using sydaro.debug;
 
 

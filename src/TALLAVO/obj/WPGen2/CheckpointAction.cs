@@ -1,5 +1,4 @@
 using cynovik;
-using im.time;
 using sydaro.layers;
 using general.components;
 

@@ -4,15 +4,12 @@ using cynovik;
 using cynovik.componentsold;
 using cynovik.componentsold.transforms;
 using cynovik.debug;
-using im.system;
 using Vectormath.Aos;
 using general.components;
-using general.context;
 using sydaro.GameEvent;
 using sydaro.layers;
 using sydaro.car;
 using sydaro.physics;
-using sydaro.util;
 using sydaro.driveractions;
 
 namespace sydaro.driveractions

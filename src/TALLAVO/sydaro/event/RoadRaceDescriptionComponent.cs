@@ -1,13 +1,8 @@
 using System;
 
 using cynovik.componentsold;
-using im.graphics;
 using cynovik.serialization;
-using im.system;
 using Vectormath.Aos;
-using sydaro.context;
-using sydaro.escape;
-using sydaro.graphics;
 using sydaro.layers;
 using sydaro.physics;
 using sydaro.track;

@@ -3,9 +3,7 @@ using System.Runtime.CompilerServices;
 using cynovik;
 using cynovik.componentsold;
 using sydaro.layers;
-using sydaro.math_;
 using cynovik.app;
-using sydaro.state_;
 
 namespace sydaro.event_
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using sydaro.cameras;
 using sydaro.car;
-using cynovik.serialization.xml.component;
 using cynovik.componentsold;
 using cynovik.componentsold.transforms;
 using Vectormath.Aos;

@@ -5,7 +5,6 @@ using cynovik;
 using sydaro.powerups;
 using sydaro.GameEvent;
 using sydaro.gamedata.AchievementID;
-using sydaro.navigation;
 using sydaro.gamedata.CareerType;
 
 namespace sydaro.gamedata.achievements

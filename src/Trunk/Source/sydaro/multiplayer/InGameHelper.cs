@@ -1,11 +1,8 @@
 namespace sydaro.multiplayer
 {
-	using general.network;
-	using general.network.sessiondata;
 	using cynovik;
 	using cynovik.app;
 	using sydaro;
-	using sydaro.CrossPlatformSupportWin;
 
 	public class InGameHelper
 	{

@@ -2,7 +2,6 @@ namespace sydaro.event_.objectives
 {
   using cynovik.componentsold;
   using cynovik.serialization;
-  using sydaro.time;
   using sydaro.event_.Rating;
 
   public class EventObjectivesComponent : Component

@@ -1,24 +1,18 @@
 namespace sydaro.event_
 {
 	using bullet;
-	using collision;
 	using driveractions;
 	using event_.state;
 	using event_.description;
 	using gamedata.CareerType;
-	using gamenet;
 	using general.components;
 	using cynovik;
 	using cynovik.app;
 	using cynovik.componentsold;
 	using cynovik.m3g;
 	using cynovik.serialization;
-	using m3g;
-	using math;
 	using multiplayer;
 	using sydaro.sound;
-	using race;
-	using sandbox;
 	using track;
 	using Vectormath.Aos;
 	using car;

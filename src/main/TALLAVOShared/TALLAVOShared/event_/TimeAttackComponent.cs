@@ -3,20 +3,17 @@ using System.Collections.Generic;
 
 using cynovik;
 using cynovik.app;
-using im.status;
 using cynovik.serialization;
 using cynovik.serialization.serialization;
 
 using cynovik.componentsold;
 using cynovik.debug;
 
-using im_bounce;
 
 using general.components;
 
 using sydaro.car;
 using sydaro.track;
-using sydaro.camera;
 using sydaro.sound;
 using sydaro.debug;
 

@@ -2,12 +2,10 @@ using System;
 
 using cynovik;
 using cynovik.componentsold;
-using im.components;
 using cynovik.serialization;
 
 
 using bullet;
-using general.componentsold;
 using general.components;
 
 using sydaro.car;

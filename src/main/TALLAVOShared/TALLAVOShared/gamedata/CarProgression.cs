@@ -6,7 +6,6 @@ using cynovik.debug;
 using cynovik.app;
 using cynovik.serialization;
 using cynovik.serialization.serialization;
-using im.status;
 
 using sydaro.car;
 using sydaro.gamedata;

@@ -6,8 +6,6 @@ using cynovik.componentsold;
 using cynovik.serialization;
 using general.components;
 using cynovik.app;
-using im.gml;
-using im.gms;
 using cynovik.m3g;
 using bullet;
 
@@ -15,7 +13,6 @@ using Vectormath.Aos;
 
 using sydaro.gamedata;
 using sydaro.car;
-using sydaro.player;
 using sydaro.event_.description;
 using sydaro.event_.state;
 using sydaro.layers;
@@ -23,13 +20,8 @@ using sydaro.track;
 using sydaro.sound;
 using sydaro.powerups;
 using sydaro.driveractions;
-using sydaro.character;
-using sydaro.gameplay.appevents;
-using sydaro.speedtrap;
 
-using sydaro.gamestates;
 using sydaro.event_.Rating;
-using sydaro.event_.Condition;
 using sydaro.multiplayer;
 using Microsoft.Xna.Framework.GamerServices;
 

@@ -1,7 +1,6 @@
 using sydaro.event_;
 using cynovik.componentsold;
 using cynovik.componentsold.transforms;
-using im.drawable;
 using cynovik.serialization;
 using System.Collections.Generic;
 

@@ -1,6 +1,6 @@
 namespace sydaro.gamedata.achievements
 {
-	public class ActionAchievement : sydaro.gamedata.achievements.AchievementLogic
+	public class ActionAchievement : sydaro.gamedata.AchievementLogic
 	{
 		protected int m_ActionID;
 
@@ -10,7 +10,7 @@ namespace sydaro.gamedata.achievements
 
 		protected readonly int[] m_Requirements;
 
-		public ActionAchievement(int ActionID, int[] requirements, int[] reward, sydaro.gamedata.achievements.Achievements owner, sydaro.gamedata.CareerType.CareerType career, sydaro.gamedata.AchievementID.AchievementID id, string idstring, int[] wp7_APoints) : base(owner, career, id, idstring, reward, wp7_APoints)
+		public ActionAchievement(int ActionID, int[] requirements, int[] reward, sydaro.gamedata.Achievements owner, sydaro.gamedata.CareerType.CareerType career, sydaro.gamedata.AchievementID.AchievementID id, string idstring, int[] wp7_APoints) : base(owner, career, id, idstring, reward, wp7_APoints)
 		{
 			m_ActionID = ActionID;
 			m_Requirements = requirements;

@@ -6,7 +6,6 @@ using cynovik;
 using cynovik.app;
 using cynovik.componentsold;
 using cynovik.debug;
-using im.gamecomponents;
 using cynovik.m3g;
 using cynovik.serialization;
 using sydaro.car;
@@ -20,7 +19,6 @@ using sydaro.multiplayer;
 using sydaro.powerups;
 using sydaro.sound;
 using sydaro.track;
-using sydaro.user;
 using Vectormath.Aos;
 namespace sydaro.event_{
 	public class CrackdownComponent : InterceptorBaseComponent

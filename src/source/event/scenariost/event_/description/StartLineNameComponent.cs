@@ -1,5 +1,4 @@
 using cynovik.componentsold;
-using cynovik.componentsold.rendering;
 using cynovik.componentsold.transforms;
 using cynovik.serialization;
 

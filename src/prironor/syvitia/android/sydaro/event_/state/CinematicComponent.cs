@@ -2,8 +2,6 @@ using System;
 using cynovik;
 using cynovik.componentsold;
 using cynovik.serialization;
-using sydaro.tv;
-using sydaro.util;
 
 namespace sydaro.event_.state
 {

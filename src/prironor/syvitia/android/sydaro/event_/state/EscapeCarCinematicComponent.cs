@@ -8,13 +8,11 @@ using sydaro.debug;
 using sydaro.layers;
 using sydaro.sound;
 using sydaro.track;
-using sydaro.world;
 using sydaro.cameras;
 using App = cynovik.app.Application;
 using Math = System.Math;
 using Vector3 = Vectormath.Aos.Vector3;
 using Vectormath.Aos;
-using sydaro.general.math;
 
 namespace sydaro.event_.state
 {

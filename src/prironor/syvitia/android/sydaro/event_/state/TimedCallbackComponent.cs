@@ -3,7 +3,6 @@ using cynovik;
 using cynovik.componentsold;
 using cynovik.serialization;
 using sydaro.event_.state;
-using sydaro.tv;
 using App = cynovik.app.Application;
 namespace sydaro.event_.state
 {
