@@ -122,6 +122,21 @@ namespace sydaro.multiplayer
     public PowerupManagerUpdate powerupState;
   };
 
+  public struct ClutchState
+  {
+    public int clutchAction;
+    public float value;
+    public float holdTime;
+    public float actionTime;
+  };
+
+  public struct EngineState
+  {
+    public ClutchState clutch;
+    public int currentGear;
+    public int targetGear;
+  };
+
   public struct InputState
   {
     public float steeringAngle;

@@ -53,3 +53,14 @@ namespace sydaro.gamedata.AchievementID
         DISTANCE
     };
 }
+
+namespace sydaro.gamedata
+{
+    // phases of a HUD message: fades in, shows for its time, fades out
+    public enum HUDMessageState
+    {
+        TransitioningIn,
+        Active,
+        TransitioningOut
+    };
+}

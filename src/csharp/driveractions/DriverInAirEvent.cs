@@ -4,6 +4,6 @@ namespace sydaro.driveractions
 {
     public class DriverInAirEvent : BaseEvent
     {
-        public DriverInAirEvent() : base(GameEvent.GameEvent.GAMEPLAYEVENT_DRIVERINAIR, "") { }
+        public DriverInAirEvent() : base((int)GameEvent.GameEvent.GAMEPLAYEVENT_DRIVERINAIR, "") { }
     }
 }

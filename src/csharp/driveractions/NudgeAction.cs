@@ -139,7 +139,7 @@ namespace sydaro.driveractions
                 if (nudgeInfo.GetPendingTime() > 0.0f)
                 {
                     OnActionTrigger();
-                    GetScene().GetPlayer().PostEvent(new BaseEvent(GameEvent.GameEvent.GAMEPLAYEVENT_NEARMISS));
+                    GetScene().GetPlayer().PostEvent(new BaseEvent((int)GameEvent.GameEvent.GAMEPLAYEVENT_NEARMISS));
                     nudgeInfo.SetNudgeState(NudgeInfo.NudgeState.NudgeState_Nudged);
                     nudgeInfo.StartCooldownTime();
                 }

@@ -231,7 +231,7 @@ namespace sydaro.event_
                         if (m_RaceDescription.GetParentTier() != null)
                         {
                             bool isCopCareer = m_RaceDescription.GetParentTier().GetParentCareer().IsCopCareer();
-                            sydaro.gamedata.CareerType.CareerType type = isCopCareer ? sydaro.gamedata.CareerType.CareerType.CAREER_COP : sydaro.gamedata.CareerType.CareerType.CAREER_RACER;
+                            sydaro.gamedata.CareerType.CareerType type = isCopCareer ? sydaro.gamedata.CareerType.CareerType.CareerType_Cop : sydaro.gamedata.CareerType.CareerType.CareerType_Racer;
                             Application.GetApplication().GetProgressionManager().SetLastCareerRaced(type);
                         }
 
@@ -432,7 +432,7 @@ namespace sydaro.event_
             if (m_NfsScene.GetEnvironmentVariant() != null)
             {
                 if (m_NfsScene.GetEnvironmentVariant().GetEnvironmentMap(isCop) != null &&
-                    Application.GetApplication().GetTier() != Tier.TIER_NEXT)
+                    Application.GetApplication().GetTier() != Application.Tier.TIER_VERYHIGH)
                 {
                     CarLoader.AddHemisphereMap(actorOfPrefab, m_NfsScene.GetEnvironmentVariant().GetEnvironmentMap(isCop), m_NfsScene.GetCameraControllerManager());
                 }

@@ -416,7 +416,7 @@ namespace sydaro.event_
 
         protected virtual void OnTutorialComplete()
         {
-            m_NfsScene.GetPlayer().PostEvent(new cynovik.BaseEvent(cynovik.EventEnum.HOT_PURSUIT_TUTORIAL_COMPLETE));
+            m_NfsScene.GetPlayer().PostEvent(new cynovik.BaseEvent((int)sydaro.GameEvent.GameEvent.HOT_PURSUIT_TUTORIAL_COMPLETE));
             cynovik.app.Application.GetApplication().GetAchievements().Commit();
             CompleteRace();
         }
@@ -577,13 +577,13 @@ namespace sydaro.event_
                 if (!m_PlayedCriticalHealthVO && m_RacerHealth.GetHealthPercent() <= 25)
                 {
                     GetLocalDriver().GetSounds().PlayVOCareer("racer_health/critical", sydaro.car.CarSoundComponent.VOPriority.Notification);
-                    GetLocalDriver().PostEvent(new cynovik.BaseEvent(cynovik.EventEnum.INTERCEPTOR_VO_RACER_HEALTH_CRITICAL));
+                    GetLocalDriver().PostEvent(new cynovik.BaseEvent((int)sydaro.GameEvent.GameEvent.INTERCEPTOR_VO_RACER_HEALTH_CRITICAL));
                     m_PlayedCriticalHealthVO = true;
                 }
                 else if (!m_PlayedLowHealthVO && m_RacerHealth.GetHealthPercent() <= 50)
                 {
                     GetLocalDriver().GetSounds().PlayVOCareer("racer_health/low", sydaro.car.CarSoundComponent.VOPriority.Notification);
-                    GetLocalDriver().PostEvent(new cynovik.BaseEvent(cynovik.EventEnum.INTERCEPTOR_VO_RACER_HEALTH_LOW));
+                    GetLocalDriver().PostEvent(new cynovik.BaseEvent((int)sydaro.GameEvent.GameEvent.INTERCEPTOR_VO_RACER_HEALTH_LOW));
                     m_PlayedLowHealthVO = true;
                 }
             }
@@ -646,11 +646,11 @@ namespace sydaro.event_
             {
                 if (previousTime > 60.0f && GetRaceTimer().GetSeconds() <= 60.0f)
                 {
-                    GetLocalDriver().PostEvent(new cynovik.BaseEvent(cynovik.EventEnum.HOT_PURSUIT_TIME_REMAINING_60S));
+                    GetLocalDriver().PostEvent(new cynovik.BaseEvent((int)sydaro.GameEvent.GameEvent.HOT_PURSUIT_TIME_REMAINING_60S));
                 }
                 else if (previousTime > 30.0f && GetRaceTimer().GetSeconds() <= 30.0f)
                 {
-                    GetLocalDriver().PostEvent(new cynovik.BaseEvent(cynovik.EventEnum.HOT_PURSUIT_TIME_REMAINING_30S));
+                    GetLocalDriver().PostEvent(new cynovik.BaseEvent((int)sydaro.GameEvent.GameEvent.HOT_PURSUIT_TIME_REMAINING_30S));
                 }
             }
 

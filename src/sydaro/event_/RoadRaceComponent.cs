@@ -16,6 +16,7 @@ namespace sydaro.event_ {
     using System;
     using System.Collections.Generic;
     using Object = cynovik.serialization.Object;
+    using Array = System.Array;
 
     public class RoadRaceComponent : RaceComponent {
         public struct RacerInformation {
@@ -653,7 +654,7 @@ namespace sydaro.event_ {
                     && m_RemainingDistance > m_TargetDistance
                     && currentDistance <= m_TargetDistance) {
                 GetLocalDriver().PostEvent(new BaseEvent(
-                        EventID.EventID.HUD_DISPLAY_1KM_MESSAGE.Id()));
+                        (int)sydaro.GameEvent.GameEvent.HUD_DISPLAY_1KM_MESSAGE));
             }
 
             m_RemainingDistance = currentDistance;

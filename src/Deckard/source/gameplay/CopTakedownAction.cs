@@ -57,7 +57,7 @@ namespace sydaro.driveractions
         public bool OnCopTakedownEvent(Event e)
         {
             OnActionTrigger();
-            GetScene().GetPlayer().PostEvent(new BaseEvent((uint)GameEvent.GameEvent.DRIVERACTION_CopTakedown));
+            GetScene().GetPlayer().PostEvent(new BaseEvent((int)GameEvent.GameEvent.DRIVERACTION_CopTakedown));
             return true;
         }
 

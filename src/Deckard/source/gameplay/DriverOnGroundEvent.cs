@@ -8,7 +8,7 @@ namespace sydaro.driveractions
 	public class DriverOnGroundEvent : BaseEvent
 	{
 		public DriverOnGroundEvent()
-			: base((uint)GameEvent.GameEvent.DRIVERACTION_OnGround, "")
+			: base((int)GameEvent.GameEvent.DRIVERACTION_OnGround, "")
 		{
 
 		}

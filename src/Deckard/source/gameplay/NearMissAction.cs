@@ -192,7 +192,7 @@ namespace sydaro.driveractions
 
                     if (nearMissed)
                     {
-                        GetScene().GetPlayer().PostEvent(new BaseEvent((uint)GameEvent.GameEvent.DRIVERACTION_Success));
+                        GetScene().GetPlayer().PostEvent(new BaseEvent((int)GameEvent.GameEvent.DRIVERACTION_Success));
                         OnActionTrigger();
                         continue;
                     }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using sydaro.event_;
 using sydaro.event_.Rating;
+using EventResultType = sydaro.event_.EventResultType;
 
 namespace sydaro.gamedata
 {

@@ -106,15 +106,15 @@ namespace sydaro.event_.state
 
       if (raceComponent.IsMultiplayer())
       {
-        m_ResultLayer = LayoutLayerFactory.GetInstance().CreateLayoutLayer( LayoutType.LAYOUT_MULTI_COOP35_RESULT );
+        m_ResultLayer = LayoutLayerFactory.GetInstance().CreateLayoutLayer( (int)Screen.SCREEN_MULTI_RESULTS );
       }
       else if (raceComponent.GetLocalDriver().IsCop())
       {
-        m_ResultLayer = LayoutLayerFactory.GetInstance().CreateLayoutLayer( LayoutType.LAYOUT_SINGLE_COP_RESULT );
+        m_ResultLayer = LayoutLayerFactory.GetInstance().CreateLayoutLayer( (int)Screen.SCREEN_INGAME_COPWIN );
       }
       else
       {
-        m_ResultLayer = LayoutLayerFactory.GetInstance().CreateLayoutLayer( LayoutType.LAYOUT_SINGLE_RACER_RESULT );
+        m_ResultLayer = LayoutLayerFactory.GetInstance().CreateLayoutLayer( (int)Screen.SCREEN_INGAME_RACERWIN );
       }
 
       cynovik.app.Application.GetApplication().GetLayerStack().Push(m_ResultLayer);

@@ -9,10 +9,15 @@ namespace sydaro.event_
         private RaceStateComponent m_CurrentState;
 
         public RaceStateChangedEvent(RaceStateComponent previousState, RaceStateComponent currentState)
-            : base((int)Type.RACE_STATE_CHANGED, "_RaceStateChanged")
+            : base(Type(), "_RaceStateChanged")
         {
             m_PreviousState = previousState;
             m_CurrentState = currentState;
+        }
+
+        public static int Type()
+        {
+            return (int)sydaro.GameEvent.GameEvent.RACE_STATE_CHANGED;
         }
 
         public RaceStateComponent GetPreviousState()

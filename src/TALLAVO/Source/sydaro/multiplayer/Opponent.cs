@@ -5,6 +5,8 @@ using multiplayer.data;
 using sydaro.gamedata;
 using sydaro.car;
 using sydaro.event_;
+using CareerType = sydaro.gamedata.CareerType;
+using EventResultType = sydaro.event_.EventResultType;
 using Vectormath.Aos;
 
 namespace sydaro.multiplayer

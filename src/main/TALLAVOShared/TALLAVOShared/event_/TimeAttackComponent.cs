@@ -490,12 +490,12 @@ namespace sydaro.event_
 					// Check if warning messages need to be posted
 					if (prevSeconds > m_Post3RemainingTime && timeAttackInfo.GetTimer().GetSeconds() <= m_Post3RemainingTime)
 					{
-						GetLocalDriver().PostEvent(new BaseEvent(GameEvent.GameEvent.TIMEATTACK_3_CHECKPOINTS));
+						GetLocalDriver().PostEvent(new BaseEvent((int)GameEvent.GameEvent.TIMEATTACK_3_CHECKPOINTS));
 						m_Post3RemainingTime = -1;
 					}
 					if (prevSeconds > m_Post1RemainingTime && timeAttackInfo.GetTimer().GetSeconds() <= m_Post1RemainingTime)
 					{
-						GetLocalDriver().PostEvent(new BaseEvent(GameEvent.GameEvent.TIMEATTACK_1_CHECKPOINT));
+						GetLocalDriver().PostEvent(new BaseEvent((int)GameEvent.GameEvent.TIMEATTACK_1_CHECKPOINT));
 						m_Post1RemainingTime = -1;
 					}
 				}

@@ -130,7 +130,7 @@ namespace sydaro.gamedata
 		public int GetNumberOfEventsCompletedInTier(string tierID, sydaro.event_.Rating.Rating ratingRequired)
 		{
 			int nComplete = 0;
-			sydaro.event_.description.TierDescriptionComponent tierDesc = cynovik.app.Application.GetApplication().GetGameDescription().GetTierDescription(tierID);
+			sydaro.gamedata.TierDescriptionComponent tierDesc = cynovik.app.Application.GetApplication().GetGameDescription().GetTierDescription(tierID);
 			foreach (sydaro.event_.description.RaceDescriptionComponent raceDescription in tierDesc.GetRaceDescriptions())
 			{
                 if (cynovik.app.Application.GetApplication().GetProgressionManager().GetEventRating(raceDescription.GetRaceID()) <= ratingRequired)
@@ -146,7 +146,7 @@ namespace sydaro.gamedata
 			int nUnlock = 0;
 			if (IsTierUnlocked(tierID))
 			{
-				sydaro.event_.description.TierDescriptionComponent tierDesc = cynovik.app.Application.GetApplication().GetGameDescription().GetTierDescription(tierID);
+				sydaro.gamedata.TierDescriptionComponent tierDesc = cynovik.app.Application.GetApplication().GetGameDescription().GetTierDescription(tierID);
 				foreach (sydaro.event_.description.RaceDescriptionComponent raceDescription in tierDesc.GetRaceDescriptions())
 				{
                     if (cynovik.app.Application.GetApplication().GetProgressionManager().IsEventUnlocked(raceDescription.GetRaceID()))

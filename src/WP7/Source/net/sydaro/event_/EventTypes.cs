@@ -24,3 +24,12 @@ namespace sydaro.event_.EventResultType
         EventResultType_Win = SUCCESS
     };
 }
+
+namespace sydaro.event_
+{
+    public enum RaceEventType
+    {
+        RaceEventType_CrossedStartLine = sydaro.GameEvent.GameEvent.TRACK_CROSSED_START_LINE,
+        RaceEventType_CrossedFinishLine = sydaro.GameEvent.GameEvent.TRACK_CROSSED_FINISH_LINE
+    }
+}

@@ -31,7 +31,7 @@ using sydaro.event_.state;
             public CinematicStateComponent(): base() {
             }
             
-            private static cynovik.componentsold.ComponentType result = new cynovik.componentsold.ComponentType("CinematicStateComponent", sydaro.event_.state.RaceStateComponent.Type(), new cynovik.componentsold.ComponentType.CreateCallback(Create), new cynovik.componentsold.ComponentType.DeserializeCallback(Deserialize));
+            private static cynovik.componentsold.ComponentType result = new cynovik.componentsold.ComponentType("CinematicStateComponent", sydaro.event_.RaceStateComponent.Type(), new cynovik.componentsold.ComponentType.CreateCallback(Create), new cynovik.componentsold.ComponentType.DeserializeCallback(Deserialize));
             
             protected sydaro.car.RaycastDriver m_Racer;
             

@@ -5,6 +5,8 @@ using cynovik.serialization;
 
 namespace sydaro.event_.state
 {
+    public delegate void CompleteCallback();
+
     public class CinematicComponent : Component
     {
         private CinematicStateComponent m_Owner;
