@@ -50,7 +50,7 @@ namespace sydaro.event_.state
 			switch ((DriverState)object_.GetInt("PlayerState"))
 			{
 				case DriverState.DRIVER_STATE_MOVING:
-					m_PlayerDriverState = (int)RaceComponent.DriverStateMod.DRIVER_STATE_CUTSCENE_MOVING;
+					m_PlayerDriverState = (int)RaceComponent.DriverStateMod.DRIVER_STATE_CUTSCENE_ROLLING;
 					break;
 				case DriverState.DRIVER_STATE_STATIONARY:
 					m_PlayerDriverState = (int)RaceComponent.DriverStateMod.DRIVER_STATE_CUTSCENE_STATIONARY;
@@ -59,14 +59,14 @@ namespace sydaro.event_.state
 					m_PlayerDriverState = 0;
 					break;
 				case DriverState.DRIVER_STATE_DISABLE:
-					m_PlayerDriverState = (int)RaceComponent.DriverStateMod.DRIVER_STATE_CUTSCENE;
+					m_PlayerDriverState = (int)RaceComponent.DriverStateMod.DRIVER_STATE_CUTSCENE_ANIMATED;
 					break;
 			}
 
 			switch ((DriverState)object_.GetInt("NPCState"))
 			{
 				case DriverState.DRIVER_STATE_MOVING:
-					m_NpcDriverState = (int)RaceComponent.DriverStateMod.DRIVER_STATE_CUTSCENE_MOVING;
+					m_NpcDriverState = (int)RaceComponent.DriverStateMod.DRIVER_STATE_CUTSCENE_ROLLING;
 					break;
 				case DriverState.DRIVER_STATE_STATIONARY:
 					m_NpcDriverState = (int)RaceComponent.DriverStateMod.DRIVER_STATE_CUTSCENE_STATIONARY;
@@ -75,7 +75,7 @@ namespace sydaro.event_.state
 					m_NpcDriverState = 0;
 					break;
 				case DriverState.DRIVER_STATE_DISABLE:
-					m_NpcDriverState = (int)RaceComponent.DriverStateMod.DRIVER_STATE_CUTSCENE;
+					m_NpcDriverState = (int)RaceComponent.DriverStateMod.DRIVER_STATE_CUTSCENE_ANIMATED;
 					break;
 			}
 
@@ -83,7 +83,7 @@ namespace sydaro.event_.state
 			m_CopCarLocatorId = object_.GetString("CopLocator");
 			m_AnimationName = object_.GetString("AnimationName");
 			m_SplineOriginSnap = object_.GetBoolean("SplineOriginSnap");
-			m_SplineOriginSpeed = sydaro.general.math.MathUtilities.KMHtoMS(object_.GetFloat("SplineSpeed"));
+			m_SplineOriginSpeed = general.math.MathUtilities.KMHtoMS(object_.GetFloat("SplineSpeed"));
 			m_NextCameraFade = object_.GetBoolean("NextCameraFade");
 			m_NextCameraFadeTimeSecs = object_.GetFloat("NextCameraFadeTimeSecs");
 			m_CutscenePlayer = CutscenePlayer.CreateCutscenePlayer
@@ -138,8 +138,8 @@ namespace sydaro.event_.state
       m_AnimationFilename = "/published/models/cameras/camera_events.bin";
       m_LookAtLocatorId = "Look_at";
       m_LookFromLocatorId = "Look_from";
-      m_PlayerDriverState = (int)RaceComponent.DriverStateMod.DRIVER_STATE_CUTSCENE_MOVING;
-      m_NpcDriverState = (int)RaceComponent.DriverStateMod.DRIVER_STATE_CUTSCENE_MOVING;
+      m_PlayerDriverState = (int)RaceComponent.DriverStateMod.DRIVER_STATE_CUTSCENE_ROLLING;
+      m_NpcDriverState = (int)RaceComponent.DriverStateMod.DRIVER_STATE_CUTSCENE_ROLLING;
       m_RacerCarLocatorId = "";
       m_CopCarLocatorId = "";
       m_AnimationName = "CAMERA_EVENTINTRO_INTERCEPTOR_COP";

@@ -38,7 +38,7 @@ namespace sydaro.event_.state
 		public override void LoadData(ISceneLookup sceneDeserializer, Object object_)
 		{
 			base.LoadData(sceneDeserializer, object_);
-			m_ExitSpeed = sydaro.general.math.MathUtilities.KMHtoMS(object_.GetFloat("ExitSpeed"));
+			m_ExitSpeed = general.math.MathUtilities.KMHtoMS(object_.GetFloat("ExitSpeed"));
 		}
 
 		public static new void Deserialize(Component component, Object object_, SceneDeserializer sceneDeserializer)

@@ -394,7 +394,7 @@ namespace sydaro.multiplayer
         {
             if (m_State == NFSState.NFSState.PREGAME || m_State == NFSState.NFSState.INGAME)
             {
-                Application.GetApplication().GetLayerStack().Push(LayoutLayerFactory.GetInstance().CreateLayoutLayer(LayoutScreenID.LAYOUT_MULTIPLAYERPAUSE));
+                Application.GetApplication().GetLayerStack().Push(LayoutLayerFactory.GetInstance().CreateLayoutLayer((int)Screen.SCREEN_MULTI_PAUSE));
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using cynovik;
 using cynovik.serialization;
 using sydaro.GameEvent;
 using sydaro.gamedata.CareerType;

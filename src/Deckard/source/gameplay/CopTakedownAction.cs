@@ -3,7 +3,7 @@ using general.components;
 using cynovik;
 using sydaro.debug;
 using sydaro.layers;
-using Event = im.Event;
+using Event = cynovik.Event;
 
 namespace sydaro.driveractions
 {

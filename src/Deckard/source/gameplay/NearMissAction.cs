@@ -12,7 +12,7 @@ using sydaro.physics;
 using sydaro.queries;
 using sydaro.traffic;
 using Vectormath.Aos;
-using Event = im.Event;
+using Event = cynovik.Event;
 
 namespace sydaro.driveractions
 {

@@ -7,8 +7,6 @@ using sydaro.layers;
 
 namespace sydaro.multiplayer
 {
-    public delegate void SynchroniseCallback();
-
     public class SynchroniseHelper : IEventListener
     {
         private SynchroniseCallback m_OnSuccess;

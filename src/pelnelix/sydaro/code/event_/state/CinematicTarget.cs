@@ -10,3 +10,15 @@ namespace sydaro.event_.state
         TARGET_FINISH
     }
 }
+
+namespace sydaro.event_.state
+{
+    // what a cutscene does with a driver; read as an int ("PlayerState", "NPCState") from the scene data
+    public enum DriverState
+    {
+        DRIVER_STATE_MOVING,
+        DRIVER_STATE_STATIONARY,
+        DRIVER_STATE_LEAVE_ALONE,
+        DRIVER_STATE_DISABLE
+    }
+}
