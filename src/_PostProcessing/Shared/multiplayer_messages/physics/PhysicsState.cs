@@ -2,6 +2,9 @@ namespace sydaro.multiplayer
 {
   public class PhysicsState
   {
+    // index of a component in the vector and quaternion arrays
+    public enum Element { X, Y, Z, W };
+
     // Rigid body
     public float angularDamping;
     public float[] worldPosition = new float[3];
