@@ -1,0 +1,12 @@
+namespace sydaro.track
+{
+	public static class TrackCarDirection
+	{
+		public enum CarDirection
+		{
+			DIRECTION_NONE,
+			DIRECTION_FORWARD,
+			DIRECTION_BACKWARD
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace sydaro.minimap
+{
+	public enum MinimapIconType
+	{
+		PlayerDriverIcon,
+		OpponentDriverIcon,
+		CopRadiusIcon,
+		RoadBlockRadiusIcon,
+		CheckLineIcon,
+		PowerUpIcon
+	}
+}
