@@ -4,7 +4,6 @@ using sydaro.cameras;
 using sydaro.car;
 using sydaro.debug;
 using Vectormath.Aos;
-using im.particles;
 
 namespace sydaro.powerups
 {

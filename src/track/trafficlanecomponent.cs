@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using cynovik.componentsold.transforms;
 using Vectormath.Aos;
 using sydaro.debug;
-using sydaro.general.external;
 
 namespace sydaro.track
 {

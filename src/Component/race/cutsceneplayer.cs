@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using cynovik;
 using cynovik.componentsold;
-using im.general.external;
 using sydaro.track;
 
 using microedition.m3g;

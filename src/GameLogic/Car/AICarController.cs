@@ -5,11 +5,9 @@ namespace sydaro.car
     using general.components;
     using general.math;
     using general.state;
-    using GameEvent;
     using cynovik;
     using cynovik.app;
     using cynovik.componentsold;
-    using im.eventval;
     using cynovik.math;
     using sydaro.debug;
     using sydaro.event_;

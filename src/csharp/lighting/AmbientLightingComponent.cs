@@ -4,7 +4,6 @@ using microedition.m3g;
 
 using cynovik;
 using cynovik.componentsold;
-using im.log;
 using cynovik.serialization;
 
 using general.components;

@@ -7,7 +7,6 @@ using cynovik.app;
 using cynovik.componentsold;
 using cynovik.componentsold.transforms;
 using cynovik.math;
-using im.rendering;
 using sydaro.cameras;
 using sydaro.debug;
 using sydaro.GameEvent;

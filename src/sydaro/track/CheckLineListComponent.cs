@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using im.core;
 using cynovik.componentsold;
-using im.actors;
 using cynovik.componentsold.transforms;
 using cynovik.serialization;
 using general.math;

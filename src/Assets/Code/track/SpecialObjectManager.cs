@@ -6,14 +6,11 @@ using cynovik.componentsold;
 using cynovik.componentsold.transforms;
 using Vectormath.Aos;
 using sydaro.debug;
-using sydaro.game;
 using sydaro.physics;
 using sydaro.track;
-using nfs.general;
 using sydaro.powerups;
 using sydaro.car;
 using sydaro.traffic;
-using sydaro.actorfactory;
 using sydaro.layers;
 using sydaro.GameEvent;
 

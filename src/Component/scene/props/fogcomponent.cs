@@ -1,8 +1,6 @@
 using cynovik.componentsold;
 using cynovik.componentsold.transforms;
-using im.general.external;
 using cynovik.serialization;
-using im.io;
 using microedition.m3g;
 
 namespace sydaro.track

@@ -6,27 +6,15 @@ using cynovik.math;
 using sydaro.track;
 using Vectormath.Aos;
 using Matrix4 = Vectormath.Aos.Matrix4;
-using sydaro.helpers.car;
-using sydaro.app;
-using sydaro.drama;
 using general.math;
-using sydaro.singleplayer;
-using im.inputs.java;
-using sydaro.helpers.cars;
-using im.fx;
-using sydaro.app.gallery;
 using sydaro.physics;
 using cynovik.componentsold.prerequisites;
 using general.factories;
 using sydaro.car;
 using cynovik.componentsold.m3g;
 using sydaro.queries;
-using sydaro.actions.conditions;
 using sydaro.layers;
-using sydaro.actions;
 using sydaro.traffic;
-using sydaro.loading;
-using sydaro.achievements;
 
 namespace sydaro.cameras
 {

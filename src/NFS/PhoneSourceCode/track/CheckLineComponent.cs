@@ -2,7 +2,6 @@ using System;
 using Vectormath.Aos;
 
 using cynovik;
-using im.tools;
 using cynovik.componentsold;
 using cynovik.serialization;
 using sydaro.track;

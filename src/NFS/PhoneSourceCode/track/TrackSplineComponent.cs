@@ -4,7 +4,6 @@ using System.Linq;
 using Vectormath.Aos;
 
 using cynovik;
-using im.tools;
 using cynovik.componentsold;
 using cynovik.serialization;
 using sydaro.track;

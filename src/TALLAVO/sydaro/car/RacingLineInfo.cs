@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using sydaro.car;
 using sydaro.track;
-using sydaro.escape;
 
 namespace sydaro.car
 {

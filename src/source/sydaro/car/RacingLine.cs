@@ -1,6 +1,5 @@
 using Vectormath.Aos;
 using cynovik;
-using im.fileio;
 using cynovik.serialization;
 using cynovik.componentsold;
 using sydaro.track;

@@ -1,7 +1,6 @@
 using System;
 using cynovik;
 using cynovik.componentsold;
-using im.fileio;
 using cynovik.debug;
 using cynovik.math;
 using general.math;

@@ -1,4 +1,3 @@
-using sydaro.audio;
 using sydaro.car;
 using Vectormath.Aos;
 using sydaro.multiplayer;

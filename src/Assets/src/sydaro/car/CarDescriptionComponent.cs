@@ -2,7 +2,6 @@ using System;
 using Vectormath.Aos;
 using cynovik;
 using cynovik.componentsold;
-using sydaro.player;
 using sydaro.gamedata;
 using cynovik.serialization;
 

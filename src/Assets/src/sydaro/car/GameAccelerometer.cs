@@ -3,10 +3,7 @@ using Vectormath.Aos;
 using cynovik;
 using cynovik.app;
 using general.components;
-using sydaro.app;
-using sydaro.states;
 using sydaro.debug;
-using sydaro.replays;
 
 namespace sydaro.car
 {

@@ -1,6 +1,5 @@
 using System;
 using microedition.m3g;
-using im.graphics;
 
 namespace sydaro.car
 {

@@ -6,7 +6,6 @@ using cynovik.componentsold;
 using cynovik.serialization;
 using sydaro.cameras;
 using sydaro.rendering;
-using sydaro.app;
 using cynovik.app;
 
 namespace sydaro.car

@@ -10,20 +10,9 @@ using general.math;
 using general.utilities;
 
 using sydaro.car;
-using sydaro.app;
 using sydaro.debug;
-using sydaro.city;
 using sydaro.physics;
-using sydaro.input;
-using sydaro.region;
-using sydaro.singleton;
-using sydaro.description;
-using sydaro.career;
-using sydaro.postrace;
-using sydaro.races;
-using sydaro.online;
 using sydaro.traffic;
-using sydaro.replaysystem;
 using sydaro.powerups;
 using sydaro.track;
 

@@ -10,9 +10,7 @@ using cynovik.math;
 using cynovik.serialization;
 using sydaro.debug;
 using sydaro.driveractions;
-using sydaro.gen;
 using sydaro.physics;
-using sydaro.tweak;
 using Vectormath.Aos;
 
 namespace sydaro.car

@@ -8,11 +8,8 @@ using cynovik.componentsold;
 using cynovik.componentsold.components;
 using cynovik.componentsold.m3g;
 using cynovik.serialization;
-using im.xml;
 using cynovik.math;
 using cynovik.math.matrixhelpers;
-using im.animation;
-using im.camera;
 
 using general;
 using general.components;

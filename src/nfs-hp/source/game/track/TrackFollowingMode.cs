@@ -5,7 +5,6 @@ using cynovik.componentsold.transforms;
 using cynovik.debug;
 using Vectormath.Aos;
 using sydaro.physics;
-using sydaro.game;
 
 namespace sydaro.track
 {

@@ -1,7 +1,6 @@
 using cynovik;
 using cynovik.componentsold.transforms;
 using sydaro.car;
-using sydaro.general.math;
 using Vectormath.Aos;
 
 namespace sydaro.minimap

@@ -2,7 +2,6 @@ using cynovik.serialization;
 using cynovik.componentsold;
 using Vectormath.Aos;
 using cynovik;
-using im.animation;
 using cynovik.physics;
 using cynovik.app;
 

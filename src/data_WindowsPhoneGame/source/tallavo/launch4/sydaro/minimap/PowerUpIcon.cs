@@ -1,16 +1,10 @@
 using System;
 using System.Collections.Generic;
 using cynovik;
-using im.minimap;
 using cynovik.app;
 using cynovik.debug;
-using im.input;
-using im.manifold;
 using cynovik.physics;
-using im.rendering;
-using im.soundsystem;
 using cynovik.m3g;
-using im.track;
 
 using general.math;
 
@@ -18,8 +12,6 @@ using microedition.m3g;
 
 using Vectormath.Aos;
 
-using sydaro.main;
-using sydaro.race;
 using sydaro.minimap;
 using sydaro.powerups;
 using sydaro.track;

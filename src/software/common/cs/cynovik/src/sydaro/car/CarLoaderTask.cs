@@ -7,8 +7,6 @@ using microedition.m3g;
 using cynovik.m3g.animation;
 using cynovik.debug;
 using sydaro.car.telemetry.signal;
-using sydaro.gamecode;
-using im.videodata;
 using cynovik.m3g;
 using sydaro.cameras;
 

@@ -1,7 +1,6 @@
 using cynovik.componentsold;
 using cynovik.componentsold.transforms;
 using sydaro.debug;
-using sydaro.geometry;
 using sydaro.traffic;
 using sydaro.track;
 using Vectormath.Aos;
