@@ -169,7 +169,7 @@ namespace sydaro.cameras
 		//returns true if consumed
 		public override bool OnEvent(Event event_)
 		{		
-			if(event_.GetType() == (int)Event.EventType.EVENT_PRESS)
+			if(event_.GetType() == (int)cynovik.Event.CoreEventType.POINTER_PRESS)
 			{
 				PointerPressEvent pressEvent = event_ as PointerPressEvent;
 				if(pressEvent != null)
@@ -193,7 +193,7 @@ namespace sydaro.cameras
 						m_Pointer1PosY = pressEvent.GetY();
 					}
 				}
-			} else if(event_.GetType() == (int)Event.EventType.EVENT_MOVE)
+			} else if(event_.GetType() == (int)cynovik.Event.CoreEventType.POINTER_MOVE)
 			{
 				PointerMoveEvent moveEvent = event_ as PointerMoveEvent;
 				if(moveEvent != null)
@@ -208,7 +208,7 @@ namespace sydaro.cameras
 						m_Pointer1PosY = moveEvent.GetY();					
 					}
 				}
-			} else if(event_.GetType() == (int)Event.EventType.EVENT_RELEASE){
+			} else if(event_.GetType() == (int)cynovik.Event.CoreEventType.POINTER_RELEASE){
 				
 				PointerReleaseEvent releaseEvent = event_ as PointerReleaseEvent;
 				if(releaseEvent != null)
@@ -648,7 +648,7 @@ namespace sydaro.cameras
 		public override bool OnEvent(Event event_)
 		{
 			base.OnEvent(event_);
-            if (event_.GetType()==(int)Event.EventType.EVENT_PRESS || event_.GetType()==(int)Event.EventType.EVENT_MOVE) {
+            if (event_.GetType()==(int)cynovik.Event.CoreEventType.POINTER_PRESS || event_.GetType()==(int)cynovik.Event.CoreEventType.POINTER_MOVE) {
                 m_Timer = 3.0f;   
                 TransitionToState(State.PlayerControl, true);
             }

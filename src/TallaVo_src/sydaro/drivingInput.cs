@@ -247,6 +247,10 @@ namespace sydaro.car
             : base(GameEvent.GameEvent.DRIVINGINPUT_Steering, "_SteeringEvent", value)
         {
         }
+        public static int Type()
+        {
+            return (int)GameEvent.GameEvent.DRIVINGINPUT_Steering;
+        }
     };
 
 }

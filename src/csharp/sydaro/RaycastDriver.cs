@@ -296,7 +296,7 @@ namespace sydaro.car
                 {
                     if (IsPlayer())
                     {
-                        new Sound("effects/collisions/cone", default(bullet.btVector3), loop: true);
+                        new Sound("effects/collisions/cone", default(bullet.btVector3), true);
                     }
                 }
                 else
@@ -459,19 +459,19 @@ namespace sydaro.car
         {
             Matrix4 worldTransform = m_VehicleActor.GetTransformComponent().GetWorldTransform();
             Matrix4 mat = Matrix4.inverse(worldTransform);
-            EffectInstance effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/deathsparks.bin", loop: true);
+            EffectInstance effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/deathsparks.bin", true);
             Quat quat = GetCarRotation() * Quat.rotation((float)Math.PI / 2f, new Vector3(1f, 0f, 0f));
             Matrix4 m = new Matrix4(quat, worldTransform.getTranslation());
             m = mat * m;
             effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), m);
-            effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/deathsmoke.bin", loop: true);
+            effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/deathsmoke.bin", true);
             effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), m);
             m_DeathSparkState = 4;
             m_DeathSparkTimer = 0.3f;
             m_Crashed = true;
             for (int i = 0; i < 5; i++)
             {
-                EffectInstance effectInstance2 = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/deathsparks2.bin", loop: true);
+                EffectInstance effectInstance2 = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/deathsparks2.bin", true);
                 Vector3 translation = worldTransform.getTranslation();
                 translation.mX += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 3f;
                 translation.mY += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 1.2f;
@@ -482,12 +482,12 @@ namespace sydaro.car
                 m2 = mat * m2;
                 effectInstance2.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), m2);
             }
-            effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/deathsparks3.bin", loop: true);
+            effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/deathsparks3.bin", true);
             Vector3 translation2 = worldTransform.getTranslation();
             m = new Matrix4(new Quat(0f, 0f, 0f, 1f), translation2);
             m = mat * m;
             effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), m);
-            effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/deathsparks4.bin", loop: true);
+            effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/deathsparks4.bin", true);
             effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), m);
         }
 
@@ -501,7 +501,7 @@ namespace sydaro.car
             m_Crashed = false;
             m_EnableSFX = true;
             m_AdjustedGripScale.SetConstantValue(1f);
-            m_RaycastCarComponent.GetEngineComponent().SetEMPActive(enabled: false);
+            m_RaycastCarComponent.GetEngineComponent().SetEMPActive(false);
             for (int i = 0; i < 7; i++)
             {
                 m_HitByPowerUp[i].m_WasHit = false;
@@ -628,7 +628,7 @@ namespace sydaro.car
                 m_HitByPowerUp[(int)powerUpID].m_Duration = Tweaks.GetEMPEffectDuration();
                 m_HitByPowerUp[(int)powerUpID].m_Severity = Tweaks.GetEMPEffectSeverity();
                 m_HitByPowerUp[(int)powerUpID].m_Frequency = Tweaks.GetEMPEffectFrequency();
-                GetRaycastCarComponent().GetEngineComponent().SetEMPActive(enabled: true);
+                GetRaycastCarComponent().GetEngineComponent().SetEMPActive(true);
             }
             else if (powerUpID == PowerUpID.OilSlick)
             {
@@ -667,7 +667,7 @@ namespace sydaro.car
                 else if (powerUpID == PowerUpID.EMP)
                 {
                     GetSounds().StopEMPHitSound();
-                    GetRaycastCarComponent().GetEngineComponent().SetEMPActive(enabled: false);
+                    GetRaycastCarComponent().GetEngineComponent().SetEMPActive(false);
                 }
             }
             if (powerUpID == PowerUpID.Nitro)
@@ -784,7 +784,7 @@ namespace sydaro.car
                 {
                     Matrix4 worldTransform = m_VehicleActor.GetTransformComponent().GetWorldTransform();
                     Matrix4 mat = Matrix4.inverse(worldTransform);
-                    EffectInstance effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/deathsparks3.bin", loop: true);
+                    EffectInstance effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/deathsparks3.bin", true);
                     Vector3 translation = worldTransform.getTranslation();
                     translation.mX += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.8f;
                     translation.mY += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
@@ -912,11 +912,11 @@ namespace sydaro.car
                         {
                             if (Application.GetApplication().GetTier() == Application.Tier.TIER_LOW)
                             {
-                                effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/impact_sparks_low.bin", loop: true);
+                                effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/impact_sparks_low.bin", true);
                             }
                             else
                             {
-                                effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/impact_sparks_low_hightier.bin", loop: true);
+                                effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/impact_sparks_low_hightier.bin", true);
                             }
                             v = FudgeContact(info.GetRawContacts()[i], worldTransform);
                             v.mX += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.1f;
@@ -929,7 +929,7 @@ namespace sydaro.car
                             effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), m2);
                             if ((initialCarImpact || m_ScreechTimer < 0f) && IsPlayer() && Math.Abs(Vector3.dot(info.GetRawNormals()[i], GetCarVelocity())) < 0.1f)
                             {
-                                new Sound("effects/collisions/scrape", default(bullet.btVector3), loop: true);
+                                new Sound("effects/collisions/scrape", default(bullet.btVector3), true);
                                 m_ScreechTimer = 0.8f + (float)Application.GetRandomFast().NextDouble() * 0.5f;
                             }
                         }
@@ -1023,11 +1023,11 @@ namespace sydaro.car
                     {
                         if (Application.GetApplication().GetTier() == Application.Tier.TIER_LOW)
                         {
-                            effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/impact_sparks_low.bin", loop: true);
+                            effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/impact_sparks_low.bin", true);
                         }
                         else
                         {
-                            effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/impact_sparks_low_hightier.bin", loop: true);
+                            effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/impact_sparks_low_hightier.bin", true);
                         }
                         v2 = FudgeContact(info.GetRawContacts()[j], worldTransform);
                         v2.mX += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.1f;
@@ -1145,7 +1145,7 @@ namespace sydaro.car
                         {
                             if (IsPlayer())
                             {
-                                PostEvent(new PowerUpDisablePowerUpsEvent(PowerUpID.Jammer, disable: false));
+                                PostEvent(new PowerUpDisablePowerUpsEvent(PowerUpID.Jammer, false));
                             }
                             GetSounds().PlayVOCareer("jammer/started", CarSoundComponent.VOPriority.Critical);
                             GetPowerUpManager().DisablePowerUps(Tweaks.GetJammerDisableTime());
@@ -1180,7 +1180,7 @@ namespace sydaro.car
                     GetSounds().StopEMPHitSound();
                     GetSounds().PlayVOCareer("emp/ended", CarSoundComponent.VOPriority.Notification);
                     PostEvent(new StoppedBeingPowerUpTargetEvent((PowerUpID)i, IsPlayer()));
-                    GetRaycastCarComponent().GetEngineComponent().SetEMPActive(enabled: false);
+                    GetRaycastCarComponent().GetEngineComponent().SetEMPActive(false);
                 }
                 else if (i == 2)
                 {

@@ -43,7 +43,7 @@ namespace sydaro.powerups
 
         protected bool IsPowerUpCoolingDown(bool ignoreNitro, PowerUpManager manager)
         {
-            for (int i = 0; i < (int)PowerUpID.NUM_POWERUP_IDS; ++i)
+            for (int i = 0; i < (int)PowerUpID.Count; ++i)
             {
                 if (ignoreNitro && i == (int)PowerUpID.Nitro)
                 {

@@ -7,6 +7,7 @@ namespace sydaro.car
   using global::multiplayer.event_;
   using sydaro.multiplayer;
   using sydaro.GameEvent;
+  using Settings = sydaro.multiplayer.Settings;
 
   public class MultiplayerCarController : Controller, IEventListener
   {

@@ -456,7 +456,7 @@ namespace sydaro.powerups
         {
             for (int i = 0; i < Count; ++i)
             {
-                if (i != (int)PowerUpID.RoadBlock)
+                if (i != (int)PowerUpID.Roadblock)
                 {
                     if (m_PowerUps[i] != null)
                     {

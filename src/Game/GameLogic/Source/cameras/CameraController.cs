@@ -56,8 +56,10 @@ namespace sydaro.cameras
             m_Rotation = rotation;
         }
 
+        // transform is a view matrix (Matrix4.lookAt): the camera frame is its inverse
         protected void SetTransform( Matrix4 transform )
         {
+            transform = Matrix4.orthoInverse( transform );
             SetPosition( transform.getTranslation() );
             SetRotation( new Quat( transform.getUpper3x3() ) );
         }
