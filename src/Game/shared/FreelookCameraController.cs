@@ -2,7 +2,6 @@ using System;
 using cynovik;
 using cynovik.componentsold;
 using cynovik.componentsold.transforms;
-using cynovik.componentsold.rendering;
 using cynovik.math;
 using general.math;
 using sydaro;

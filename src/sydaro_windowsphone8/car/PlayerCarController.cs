@@ -6,7 +6,6 @@ using cynovik;
 using cynovik.math;
 using cynovik.componentsold;
 using sydaro.track;
-using cynovik.componentsold.Movable;
 using sydaro.ui;
 using Vectormath.Aos;
 using sydaro.powerups;

@@ -4,8 +4,6 @@ using cynovik.serialization;
 using cynovik;
 using cynovik.math;
 using cynovik.componentsold;
-using cynovik.componentsold.Collision;
-using cynovik.componentsold.Movable;
 using general.math;
 using Vectormath.Aos;
 

@@ -8,8 +8,6 @@ using Vectormath.Aos;
 using Matrix4 = Vectormath.Aos.Matrix4;
 using general.math;
 using sydaro.physics;
-using cynovik.componentsold.prerequisites;
-using general.factories;
 using sydaro.car;
 using cynovik.componentsold.m3g;
 using sydaro.queries;

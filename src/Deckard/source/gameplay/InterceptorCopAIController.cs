@@ -26,7 +26,7 @@ using general.factories;
 using sydaro.queries;
 using general.animation;
 using general.multiplayer;
-using Event = im.Event;
+using Event = cynovik.Event;
 using Quaternion = Vectormath.Aos.Quaternion;
 using Vector3 = Vectormath.Aos.Vector3;
 using Vector4 = Vectormath.Aos.Vector4;

@@ -13,14 +13,11 @@ using sydaro.debug;
 using general.components;
 using cynovik;
 using general.math;
-using cynovik.componentsold.input;
 using sydaro.cameras;
 using sydaro.driveractions;
 using cynovik.componentsold.transforms;
-using cynovik.componentsold.distortion;
 using sydaro.layers;
-using general.multiplayer;
-using Event = im.Event;
+using Event = cynovik.Event;
 using Object = cynovik.serialization.Object;
 using Array = cynovik.serialization.Array;
 

@@ -1,7 +1,6 @@
 using System;
 using cynovik.componentsold;
 using bullet;
-using sydaro.car.ai;
 using Vectormath.Aos;
 using sydaro.car;
 using sydaro.physics;

@@ -18,7 +18,6 @@ using cynovik.math;
 using sydaro.layers;
 using sydaro.physics;
 using sydaro.debug;
-using general.context;
 using cynovik;
 
 namespace sydaro.car

@@ -1,6 +1,5 @@
 using cynovik; 
 
-using general.utilities;
 namespace sydaro.car
 {
 	public class ClutchReleaseEvent : BaseEvent

@@ -1,7 +1,6 @@
 using System;
 using cynovik;
 using cynovik.componentsold;
-using cynovik.componentsold.shape;
 using cynovik.componentsold.transforms;
 using cynovik.serialization;
 using Vectormath.Aos;

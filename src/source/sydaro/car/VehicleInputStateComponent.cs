@@ -2,7 +2,6 @@ using System;
 using cynovik;
 using cynovik.componentsold;
 using cynovik.serialization;
-using general.xml;
 using Vectormath.Aos;
 using sydaro.debug;
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using cynovik;
 using cynovik.componentsold;
-using cynovik.componentsold.physics.queries;
-using cynovik.componentsold.messaging;
 using cynovik.componentsold.transforms;
 
 namespace sydaro

@@ -1,6 +1,5 @@
 using cynovik.componentsold;
 using cynovik.componentsold.transforms;
-using cynovik.componentsold.messaging;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using particles;

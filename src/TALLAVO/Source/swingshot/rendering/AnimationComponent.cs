@@ -5,11 +5,9 @@ using microedition.m3g;
 
 using cynovik;
 using cynovik.componentsold;
-using cynovik.componentsold.components;
 using cynovik.componentsold.m3g;
 using cynovik.serialization;
 using cynovik.math;
-using cynovik.math.matrixhelpers;
 
 using general;
 using general.components;

@@ -5,7 +5,6 @@ using cynovik.componentsold.transforms;
 using sydaro.layers;
 using cynovik;
 using sydaro.debug;
-using general.utilities;
 using System;
 using microedition.m3g;
 using sydaro.event_;

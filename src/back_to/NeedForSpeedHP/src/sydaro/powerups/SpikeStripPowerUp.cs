@@ -5,8 +5,6 @@ using cynovik;
 using cynovik.app;
 using cynovik.componentsold.transforms;
 using cynovik.physics;
-using general.xml;
-using general.debug;
 using general.math;
 using sydaro.car;
 using sydaro.layers;
@@ -14,9 +12,6 @@ using sydaro.multiplayer;
 using sydaro.physics;
 using sydaro.track;
 using sydaro.debug;
-using sydaro.physics.car;
-using sydaro.physics.components;
-using sydaro.powerups.debug;
 
 namespace sydaro.powerups
 {

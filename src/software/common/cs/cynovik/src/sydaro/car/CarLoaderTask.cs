@@ -4,9 +4,7 @@ using cynovik.componentsold.m3g;
 using cynovik.componentsold.transforms;
 using cynovik.app;
 using microedition.m3g;
-using cynovik.m3g.animation;
 using cynovik.debug;
-using sydaro.car.telemetry.signal;
 using cynovik.m3g;
 using sydaro.cameras;
 

@@ -4,7 +4,6 @@ using sydaro.debug;
 using sydaro.traffic;
 using sydaro.track;
 using Vectormath.Aos;
-using cynovik.physics.tmp;
 using sydaro.physics;
 using sydaro.multiplayer;
 using cynovik.debug;
