@@ -4,6 +4,7 @@ using cynovik;
 using cynovik.componentsold;
 using sydaro.gamedata;
 using cynovik.serialization;
+using Serialization = cynovik.serialization;
 
 namespace sydaro.car
 {

@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework;
 using general.components;
 using cynovik.componentsold;
 using cynovik.serialization;
+using Serialization = cynovik.serialization;
 using sydaro.cameras;
 using sydaro.rendering;
 using cynovik.app;

@@ -1,5 +1,6 @@
 using cynovik;
 using cynovik.componentsold.transforms;
+using general.math;
 using sydaro.car;
 using Vectormath.Aos;
 
