@@ -3,22 +3,15 @@ using System.Collections.Generic;
 using Vectormath.Aos;
 using cynovik;
 using cynovik.app;
-using im.assets;
 using cynovik.componentsold.transforms;
 using cynovik.physics;
-using general.xml;
-using general.debug;
 using general.math;
-using sydaro.app;
 using sydaro.car;
 using sydaro.layers;
 using sydaro.multiplayer;
 using sydaro.physics;
 using sydaro.track;
 using sydaro.debug;
-using sydaro.physics.car;
-using sydaro.physics.components;
-using sydaro.powerups.debug;
 
 namespace sydaro.powerups
 {

@@ -1,11 +1,9 @@
 using cynovik.componentsold;
 using cynovik.componentsold.transforms;
 using sydaro.debug;
-using sydaro.geometry;
 using sydaro.traffic;
 using sydaro.track;
 using Vectormath.Aos;
-using cynovik.physics.tmp;
 using sydaro.physics;
 using sydaro.multiplayer;
 using cynovik.debug;
