@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace sydaro.debug {
     // game variables that can be tweaked in realtime, via code or the debug menu.
-    public class Tweaks {
+    public partial class Tweaks {
         internal static Tweaks s_TweaksInstance = new Tweaks();
 
         // camera near background properties

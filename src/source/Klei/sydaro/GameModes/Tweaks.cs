@@ -91,35 +91,6 @@ namespace sydaro.debug
 
         // Camera tweakables
         private float m_TrackCullingDistance;
-        private float m_CameraNearClipDistance;
-        private float m_CameraFarClipDistance;
-        private float m_StartReverseCamSpeed;
-        private float m_StartReverseCamDelay;
-        private float m_EndReverseCamSpeed;
-        private float m_CameraHeightAboveTrack;
-        private float m_ChaseCameraYawSpeed;
-        private float m_CameraFovDefault;
-        private float m_CameraFovMax;
-        private float m_CameraFovMin;
-        private float m_AccelerationCameraZoomDefault;
-        private float m_AccelerationCameraZoomMax;
-        private float m_AccelerationCameraZoomRiseTime;
-        private float m_NitroCameraFOVRiseTime;
-        private float m_CameraFovMaxNitro;
-        private float m_CameraFovMinNitro;
-        private float m_CameraFovClutchPush;
-        private float m_CameraFovClutchRelease;
-        private float m_CameraShakeMinSpeedKPH;
-        private float m_CameraShakeMinCarCollisionSpeedKPH;
-        private float m_CameraShakeMaxCarCollisionSpeedKPH;
-        private float m_CameraShakeMinWallCollisionSpeedKPH;
-        private float m_CameraShakeMaxWallCollisionSpeedKPH;
-        private float m_CameraShakeCollisionStrength;
-        private float m_CameraShakeLength;
-        private float m_CameraShakeNitroStrength;
-        private float m_CameraShakeNitroLength;
-        private float m_CameraShakeOverdriveStrength;
-        private float m_CameraShakeOverdriveLength;
 
         // AI tweakables
         private float m_AiSteeringScale;
@@ -364,8 +335,6 @@ namespace sydaro.debug
         private float m_JammerMiniMapDisableTime;
         private float m_JammerCooldownTime;
         private float m_JammerChargeupTime;
-        private float m_JammerMultiplayerCoolDownTime;
-        private float m_JammerMultiplayerChargeUpTime;
         private float m_JammerRadius;
         private float m_JammerRadiusSq;
         private float m_JammerMiniMapRadius;
@@ -375,8 +344,6 @@ namespace sydaro.debug
         private float m_EMPDisableTime;
         private float m_EMPCooldownTime;
         private float m_EMPChargeupTime;
-        private float m_EMPMultiplayerCoolDownTime;
-        private float m_EMPMultiplayerChargeUpTime;
         private float m_EMPAILockOnRange;
         private float m_EMPLockOnRange;
         private float m_EMPLockOnFOV;
@@ -405,8 +372,6 @@ namespace sydaro.debug
         // Roadblock tweaks
         private float m_RoadblockCooldownTime;
         private float m_RoadblockChargeUpTime;
-        private float m_RoadblockMultiplayerCoolDownTime;
-        private float m_RoadblockMultiplayerChargeUpTime;
         private float m_RoadblockRadius;
         private float m_RoadblockMinSpawnDistance;
         private float m_RoadblockMinDespawnDistance;
@@ -418,8 +383,6 @@ namespace sydaro.debug
         // Spike strip tweaks
         private float m_SpikeStripCooldownTime;
         private float m_SpikeStripChargeUpTime;
-        private float m_SpikeStripMultiplayerCoolDownTime;
-        private float m_SpikeStripMultiplayerChargeUpTime;
         private int   m_SpikeStripDeployDelay;
         private int   m_SpikeStripAIDeploymentDelay;
         private float m_SpikeStripGripLossScale;
@@ -440,18 +403,14 @@ namespace sydaro.debug
         private float m_SpikeStripDamageInterval;
         private float m_SpikeStripDamageAmount;
         private float m_SpikeStripAIDamageAmount;
-        private float m_NitroBrakingMinSpeedKPH;
         private uint  m_SpikeStripFadeOutTime;
 
         // Overdrive tweaks
         private float m_OverdriveCoolDownTime;
         private float m_OverdriveChargeUpTime;
-        private float m_OverdriveMultiplayerCoolDownTime;
-        private float m_OverdriveMultiplayerChargeUpTime;
         private float m_OverdriveDelay;
         private float m_OverdriveDuration;
         private float m_OverdriveMinSpeedKPH;
-        private float m_OverdriveBrakingMinSpeedKPH;
         private float m_OverdriveSpeedScale;
         private float m_OverdriveAccelerationScale;
         private float m_OverdriveUserVelocityScale;
@@ -472,8 +431,6 @@ namespace sydaro.debug
         // Oil Slick/Damage Trail Tweaks
         private float m_OilSlickCoolDownTime;
         private float m_OilSlickChargeUpTime;
-        private float m_OilSlickMultiplayerCoolDownTime;
-        private float m_OilSlickMultiplayerChargeUpTime;
         private float m_OilSlickMinDespawnDistance;
         private float m_OilSlickMinEvasionDistance;
         private float m_OilSlickHitDistance;
@@ -497,14 +454,6 @@ namespace sydaro.debug
         private float m_CrackdownRacerHealth;
 
         // Interceptor tweakables
-        private float m_InterceptorDistance;
-        private float m_InterceptorWinTimer;
-        private float m_InterceptorCopHealth;
-        private float m_InterceptorRacerHealth;
-        private float m_InterceptorCatchRacerDistanceThreshold;
-        private float m_InterceptorCatchRacerSpeedThreshold;
-        private float m_InterceptorCatchRacerCatchTimeSeconds;
-        private float m_InterceptorCrashSpeedupTimer;
 
         // Free roam corrections
         private float m_WallCollisionCorrectionDamping;
@@ -524,50 +473,18 @@ namespace sydaro.debug
         private float m_CameraBumperOffsetZ;
 
         // Debugging
-        private bool m_RenderCollisionDebugInfo;
 
         // Wall collisions
-        private bool  m_UseAngularWallCollisionResponse;
-        private float m_AngularWallCollisionResponseDamping;
 
         // AI collision helpers
-        private float m_AiCollisionGripLossScale;
-        private float m_AiCollisionGripLossTime;
 
         // Racer collisions
-        private float m_TrackCollidableMinLaunchSpeed;
-        private float m_TrackCollidableMaxLaunchSpeed;
-        private float m_TrackCollidableMaxCollisionStrength;
-        private float m_TrackCollidableRestitution;
-        private float m_TrackCollidableMaxYawSpeed;
-        private float m_TrackCollidableMaxRollPitchSpeed;
-        private float m_TrafficCollisionMinEnergyLoss;
-        private float m_TrafficCollisionMinEnergyLossSpeed;
-        private float m_TrafficCollisionMaxEnergyLoss;
-        private float m_TrafficCollisionMaxEnergyLossSpeed;
 
         // Nitro Tweaks
-        private float m_NitroChargeTimeCop;
-        private float m_NitroChargeTimeRacer;
-        private float m_NitroDischargeTimeCop;
-        private float m_NitroDischargeTimeRacer;
-        private float m_NitroInitialSpeedScaleCop;
-        private float m_NitroInitialSpeedScaleRacer;
-        private float m_NitroInitialAccelerationScaleCop;
-        private float m_NitroInitialAccelerationScaleRacer;
-        private float m_NitroFinalSpeedScaleCop;
-        private float m_NitroFinalSpeedScaleRacer;
-        private float m_NitroFinalAccelerationScaleCop;
-        private float m_NitroFinalAccelerationScaleRacer;
         private float m_NitroActivationThresholdCop;
         private float m_NitroActivationThresholdRacer;
-        private float m_NitroPitchDamping;
 
         // MainMenu Tweakables
-        private float m_MainMenuRoadSpeed;
-        private float m_MainMenuAnimationSpeedScale;
-        private float m_PopupTipScreenDimAlpha;
-        private float m_PopupTipDisplayTime;
 
         private float m_CarNoiseSizeXInMainMenu;
         private float m_CarNoiseSizeZInMainMenu;
@@ -577,14 +494,8 @@ namespace sydaro.debug
         private float m_CarNoiseSizeZInCarSelect;
         private float m_CarNoiseSpeedInCarSelect;
 
-        private float m_LocalPlayerCarMinDriftSpeedFactor;
-        private float m_LocalPlayerCarMaxDriftSpeedFactor;
 
         //Tweaks for car shadow
-        private bool  m_ShadowShowLines;
-        private float m_ShadowLinearSearchDepth;
-        private float m_ShadowLinearSearchIterations;
-        private float m_ShadowBinarySearchIterations;
 
         //Tweaks for car pointer
         private float m_CarMarkerHeight;
@@ -617,7 +528,6 @@ namespace sydaro.debug
         private float m_OutroStopBannerDisplayTime;
         
         private float m_TimeInAirToFlipped;
-        private float m_FlippedDamagePercentPerSecond;
         private float m_AiInControlSpeed;
 
         private float m_AiCollisionDamageTime;
@@ -661,25 +571,12 @@ namespace sydaro.debug
         private float m_BonnetHorizonTiltScale;
         private float m_BumperHorizonTiltScale;
 
-        private int   m_MultiplayerWinBounty;
 
-        private float m_MultiplayerCopHealth;
-        private float m_MultiplayerRacerHealth;
 
         // Interceptor tweakables
-        private float m_MultiplayerDistance;
-        private float m_MultiplayerWinTimer;
-        private float m_MultiplayerCatchRacerDistanceThreshold;
-        private float m_MultiplayerCatchRacerSpeedThreshold;
-        private float m_MultiplayerCatchRacerCatchTimeSeconds;
 
         // Interceptor cops tweakables
-        private float m_MultiplayerCopAccelerationScale;
-        private float m_MultiplayerCopSpeedScale;
 
-        private int   m_QuickRaceWinBounty1st;
-        private int   m_QuickRaceWinBounty2nd;
-        private int   m_QuickRaceWinBounty3rd;
 
         private float m_TutorialMinSteeringAngleDegrees;
         private string m_RacerTutorialPlayerCarID;
@@ -687,9 +584,6 @@ namespace sydaro.debug
         private string m_CopTutorialPlayerCarID;
         private string m_CopTutorialOpponentCarID;
 
-        private float m_RatingBountyCountSpeed;
-        private float m_ActionBountyCountSpeed;
-        private float m_AchievementBountyCountSpeed;
         private float m_CopTakedownBountyValue;
         private float m_RespawnCopDistance;
         private float m_MinimumHandbrakeSpeedTutorial;
@@ -705,7 +599,6 @@ namespace sydaro.debug
         public int    dropSpikeStripAfterGreenTimeMS;
         public int    dropSpikeStripAfterGreenMinTimeMS;
 
-        internal static Tweaks s_TweaksInstance;
 
         // ===========================================
         // Static interface: Get the Tweaks instance
