@@ -1,7 +1,6 @@
 using cynovik;
 using cynovik.app;
 using sydaro.car;
-using sydaro.game.mode.career;
 
 namespace sydaro.debug
 {

@@ -13,7 +13,6 @@ using Vectormath.Aos;
 using sydaro.car;
 using general.math;
 using sydaro.debug;
-using sydaro.handling;
 using general;
 
 namespace sydaro.layers

@@ -4,27 +4,10 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 
 using cynovik;
-using im.fonts;
-using im.screens;
 
-using multiplayer.status;
 
-using sydaro.audio;
-using sydaro.Effects.AlphaEffects;
-using sydaro.Effects;
-using sydaro.frontend.CarSelection;
-using sydaro.frontend.ControlDisplays;
-using sydaro.frontend.StatsDisplay;
-using sydaro.frontend.EventSelect;
-using sydaro.frontend.PowerUps;
-using sydaro.frontend.ProfileButton;
-using sydaro.graphics_util;
 using sydaro.multiplayer;
-using sydaro.player.BountyCounter;
-using sydaro.player.Loadouts;
 using sydaro.powerups;
-using sydaro.race;
-using sydaro.ui.layout;
 
 namespace sydaro.ui
 {

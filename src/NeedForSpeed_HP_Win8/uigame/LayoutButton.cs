@@ -7,7 +7,6 @@ using cynovik;
 using cynovik.app;
 using sydaro;
 using sydaro.gamedata;
-using sydaro.io;
 using sydaro.sound;
 using Vectormath.Aos;
 

@@ -2,7 +2,6 @@ using Vectormath.Aos;
 using cynovik;
 using cynovik.ui;
 using microedition.m3g;
-using im.log;
 
 namespace sydaro.layers
 {

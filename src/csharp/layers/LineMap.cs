@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
 using cynovik;
-using im.controllers;
 using cynovik.layout;
 using cynovik.math;
-using sydaro.controllers;
 using microedition.m3g;
 using Vectormath.Aos;
 using sydaro.event_;
-using sydaro.material;
-using sydaro.routines;
 using sydaro.debug;
 
 namespace sydaro.layers

@@ -1,6 +1,5 @@
 using System;
 using cynovik;
-using im.system;
 using cynovik.math;
 using cynovik.layout;
 using cynovik.app;

@@ -3,11 +3,8 @@ using Microsoft.Xna.Framework.Input.Touch;
 using cynovik;
 using cynovik.layout;
 
-using soundsystem;
 using sydaro.sound;
 
-using sydaro.game;
-using sydaro.game.Gameplay;
 
 using general.http.blaze;
 

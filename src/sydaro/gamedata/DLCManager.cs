@@ -1,4 +1,3 @@
-using sydaro.utility;
 using cynovik.app;
 using sydaro.gamedata;
 

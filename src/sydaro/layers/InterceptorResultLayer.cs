@@ -1,4 +1,3 @@
-using mkdev.andbeyond.snore;
 using cynovik;
 using cynovik.app;
 

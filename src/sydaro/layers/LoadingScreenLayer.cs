@@ -1,21 +1,12 @@
 using System;
 using System.Collections.Generic;
-using mkdev.andbeyond.snore;
-using microedition.lcdui.game;
-using microedition.io;
-using microedition.lcdui;
-using microedition.rms;
 using microedition.m3g;
-using microedition.m3g.overwrite;
 using bullet;
-using bulletsoundsystem;
-using org.critterai.nmgen;
 using Microsoft.Xna.Framework.Graphics;
 using System.Linq;
 using Microsoft.Xna.Framework.Content;
 using cynovik;
 using cynovik.app;
-using im.event_;
 using cynovik.layout;
 
 namespace sydaro.layers

@@ -12,8 +12,6 @@ using sydaro.gamedata.CareerType;
 using sydaro.gamedata.constants.numbers;
 using sydaro.gamedata.description;
 using sydaro.sound;
-using sydaro.world.car.templateStructure;
-using sydaro.world.text;
 using tallavo;
 namespace sydaro.ui
 {

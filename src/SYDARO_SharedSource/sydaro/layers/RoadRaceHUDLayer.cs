@@ -3,29 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using cynovik;
-using im.pss;
-using im.data;
 using cynovik.app;
-using im.audio;
-using cynovik.ui.font;
-using im.graphics;
-using im.menu;
 using cynovik.layout;
-using cynovik.layout.ui;
-using im.input;
 using cynovik.serialization;
-using im.text;
 
 using sydaro;
-using sydaro.vinyls;
 using sydaro.powerups;
 using sydaro.event_;
 using sydaro.event_.state;
-using sydaro.cars;
-using sydaro.ai;
 using sydaro.gamedata;
 
-using math = sydaro.math;
 
 namespace sydaro.layers
 {

@@ -1,12 +1,7 @@
 using System;
 using cynovik.debug;
 using general;
-using events;
 using Microsoft.Xna.Framework;
-using drawing;
-using physics;
-using physics.motion;
-using middleware;
 
 namespace sydaro.debug
 {

@@ -6,9 +6,7 @@ using cynovik.componentsold.cameras;
 using cynovik.layout;
 using sydaro.car;
 using cynovik.app;
-using cynovik.componentsold.camerastates;
 using cynovik.componentsold;
-using im.audio.sound;
 using sydaro.layers;
 
 namespace sydaro.carmarkers {

@@ -2,9 +2,7 @@
 using System;
 using cynovik;
 using cynovik.app;
-using im.gx;
 using cynovik.layout;
-using im.util;
 using System.Collections.Generic;
 using sydaro.gamedata;
 

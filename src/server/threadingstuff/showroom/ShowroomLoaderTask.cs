@@ -1,7 +1,6 @@
 #region
 
 using System.Collections.Generic;
-using Microsoft.Phone.Info;
 using microedition.m3g;
 using sydaro.car;
 using sydaro.cameras;

@@ -1,12 +1,10 @@
 using System.Text;
 
 using cynovik;
-using im.data.types;
 using cynovik.app;
 using cynovik.layout;
 using cynovik.math;
 using sydaro.gamedata;
-using im.data;
 
 namespace sydaro.ui
 {

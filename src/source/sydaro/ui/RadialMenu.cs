@@ -13,9 +13,7 @@ using bullet;
 
 using general.math;
 
-using sydaro.misc;
 using sydaro.debug;
-using sydaro.fb;
 using sydaro.ui;
 
 namespace sydaro.ui

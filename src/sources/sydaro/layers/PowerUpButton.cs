@@ -1,13 +1,9 @@
 using cynovik;
 using cynovik.app;
-using im.file;
-using im.gfx;
-using im.gfx.texture;
 using cynovik.layout;
 
 using sydaro.powerups;
 using sydaro.layers;
-using sydaro.math_;
 using sydaro.ui;
 
 namespace sydaro.layers

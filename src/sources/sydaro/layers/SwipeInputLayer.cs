@@ -2,13 +2,7 @@ using System;
 using System.Collections.Generic;
 using cynovik;
 using cynovik.app;
-using im.gfx;
-using im.file;
-using im.util;
-using sydaro.render;
-using sydaro.layout;
 using sydaro.ui;
-using sydaro.math_;
 
 namespace sydaro.layers
 {

@@ -1,17 +1,7 @@
 using System.Linq;
-using app.singletons;
-using nisl.debug;
 using cynovik.debug;
-using game.camera;
 using general;
-using Microsoft.Phone;
-using car;
-using game.input;
-using track;
-using game.player;
-using app.game;
 using Microsoft.Xna.Framework.Graphics;
-using app.simulation;
 
 namespace sydaro.debug
 {

@@ -14,7 +14,6 @@ using sydaro.layers;
 using sydaro.mainmenu;
 using sydaro.sound;
 using sydaro.tips;
-using Color = im.Color;
 
 namespace sydaro.ui
 {

@@ -10,8 +10,6 @@ using sydaro.gamedata.CareerType;
 using sydaro.mainmenu;
 using sydaro.sound;
 using sydaro.tips;
-using sydaro.ui.costs;
-using sydaro.upgrade;
 using tallavo;
 
 namespace sydaro.ui

@@ -2,42 +2,14 @@ using System.IO.IsolatedStorage;
 using System.IO;
 
 using microedition.m3g;
-using microedition.io;
-using microedition.util;
-using microedition.crypto;
-using microedition.pim;
 
 using cynovik;
-using fs;
-using im.factories;
 using cynovik.componentsold.m3g;
-using im.messages;
 using cynovik.serialization;
-using im.input;
-using im.components;
-using im.container;
 using cynovik.componentsold;
-using cynovik.componentsold.components;
-using cynovik.componentsold.prefab;
-using cynovik.componentsold.model;
 using cynovik.debug;
-using im.collision;
-using im.material;
-using cynovik.m3g.overrender;
 using cynovik.math;
-using cynovik.math.matrixhelpers;
-using im.animation;
-using im.model;
-using im.camera;
-using im.lights;
-using im.time;
-using im.destruction;
-using im.xml;
-using im.props;
-using im.touch;
-using im.binarychunknode;
 using cynovik.app;
-using im.xni;
 
 namespace sydaro.save
 {

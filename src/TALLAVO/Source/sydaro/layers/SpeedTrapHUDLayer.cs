@@ -7,7 +7,6 @@ using cynovik.componentsold.cameras;
 using cynovik.componentsold.transforms;
 using cynovik.layout;
 using cynovik.math;
-using sydaro.camera;
 using sydaro.car;
 using sydaro.carmarkers;
 using sydaro.debug;

@@ -6,7 +6,6 @@ using cynovik.app;
 using cynovik.ipsp;
 using cynovik.layout;
 using cynovik.ui;
-using sydaro.loc;
 using sydaro.sound;
 using tallavo;
 

@@ -6,10 +6,8 @@ using tallavo;
 
 using cynovik;
 using cynovik.layout;
-using im.input;
 using cynovik.app;
 using cynovik.ipsp;
-using im.saveload;
 
 namespace sydaro.ui
 {

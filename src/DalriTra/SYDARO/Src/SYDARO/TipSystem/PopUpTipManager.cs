@@ -3,9 +3,7 @@ namespace sydaro.tips
     using System;
     using System.Collections.Generic;
     using Microsoft.Xna.Framework.Content;
-    using im.events;
     using cynovik.app;
-    using sydaro.fe.dialogs;
     using sydaro.ui;
     using tallavo;
 

@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using sydaro.ui;
-using sydaro.main;
 using cynovik;
 using cynovik.app;
 using cynovik.layout;
-using cynovik.componentsold.raycast;
 using sydaro.track;
 using sydaro.gamedata;
-using sydaro.data;
 using sydaro.carmarkers;
 using sydaro.layers;
 using sydaro.sound;
@@ -17,12 +14,9 @@ using sydaro.car;
 using sydaro.debug;
 using sydaro.event_;
 using sydaro.event_.state;
-using sydaro.level;
-using sydaro.general.math;
 using cynovik.math;
 using Microsoft.Xna.Framework.Graphics;
 using Vectormath.Aos;
-using sydaro.ui.menus;
 
 namespace sydaro.layers
 {

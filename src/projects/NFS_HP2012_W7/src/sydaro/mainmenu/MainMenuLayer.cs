@@ -11,7 +11,6 @@ using cynovik.componentsold.cameras;
 
 using general.components;
 using general.math;
-using general.parsers.bundle;
 
 using microedition.m3g;
 

@@ -1,12 +1,10 @@
 using cynovik;
 using cynovik.app;
 using cynovik.layout;
-using im.renderer;
 using microedition.m3g;
 using sydaro.event_;
 using sydaro.event_.state;
 using sydaro.layers;
-using sydaro.replays;
 using sydaro.sound;
 using sydaro.debug;
 using sydaro.ui;
