@@ -31,7 +31,7 @@ namespace sydaro.ui
 		
 		public void OnEvent(cynovik.Event event_)
 		{
-			if (event_.GetType() == sydaro.base_.EventType.POINTER_RELEASE)
+			if (event_.GetType() == (int)cynovik.Event.CoreEventType.POINTER_RELEASE)
 			{
 				cynovik.PointerReleaseEvent pointerReleaseEvent = event_ as cynovik.PointerReleaseEvent;
 				
@@ -43,7 +43,7 @@ namespace sydaro.ui
 					}
 				}
 			}
-			else if (event_.GetType() == sydaro.base_.EventType.POINTER_PRESS)
+			else if (event_.GetType() == (int)cynovik.Event.CoreEventType.POINTER_PRESS)
 			{
 				cynovik.PointerPressEvent pointerPressEvent = event_ as cynovik.PointerPressEvent;
 				
