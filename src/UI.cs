@@ -153,7 +153,7 @@ namespace sydaro.ui
 			// The position in that is returned in the onEvent is in screen units
 			// We need to get the normalised position from being between the min and max
 			float normalised = (screenPosition - m_Min) / (m_Max - m_Min); // Normalise it
-			normalised = cynovik.general.math.MathUtilities.Clamp(normalised, 0.0f, 1.0f); // Clamp it
+			normalised = general.math.MathUtilities.Clamp(normalised, 0.0f, 1.0f); // Clamp it
 
 			SetNormalisedPosition(normalised); // Set it
 		}
@@ -243,7 +243,7 @@ namespace sydaro.ui
 		{
 			// We receive the normalised values 0.0f to 1.0f between the min and max coords
 			// We need to calculate the actual coord
-			float normalisedInExtents = cynovik.general.math.MathUtilities.Lerp(m_CurrentNormalisedPosition, m_Min, m_Max);
+			float normalisedInExtents = general.math.MathUtilities.Lerp(m_CurrentNormalisedPosition, m_Min, m_Max);
 
 			m_SliderButtonEntity.SetAnchorOffset(0.0f, 0.0f);
 			if (m_SliderType == SliderType.SLIDERTYPE_HORIZONTAL)

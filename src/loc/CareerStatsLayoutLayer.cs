@@ -1240,7 +1240,7 @@ namespace sydaro.ui
 
                 if (Application.GetApplication().GetNFSMultiplayer() != null)
                 {
-                    Application.GetApplication().GetNFSMultiplayer().SetState(NFSState.NFSState.LOADOUT);
+                    Application.GetApplication().GetNFSMultiplayer().SetState(sydaro.multiplayer.NFSState.NFSState.LOADOUT);
                 }
 
                 MainMenuLoaderTask loaderTask = new MainMenuLoaderTask(screen);
@@ -1469,7 +1469,7 @@ namespace sydaro.ui
         {
             if (Application.GetApplication().GetNFSMultiplayer() != null)
             {
-                Application.GetApplication().GetNFSMultiplayer().SetState(NFSState.NFSState.RESTART);
+                Application.GetApplication().GetNFSMultiplayer().SetState(sydaro.multiplayer.NFSState.NFSState.RESTART);
             }
 
             if (Application.GetApplication().GetRaceLayer() != null)

@@ -89,7 +89,7 @@ namespace sydaro.ui
 				Entity swipe = m_Layout.GetEntity("BTN_SWIPE");
 				if (swipe != null)
 				{
-					if (event_.GetType() == EType.LEFT_SWIPE_EVENT)
+					if (event_.GetType() == (int)sydaro.GameEvent.GameEvent.SWIPE_LEFT_STARTED)
 					{
 						SwipeLeftStartedEvent swipeLeftEvent = event_ as SwipeLeftStartedEvent;
 						if (swipeLeftEvent != null &&
@@ -98,7 +98,7 @@ namespace sydaro.ui
 							IncrementIndex();
 						}
 					}
-					else if (event_.GetType() == EType.RIGHT_SWIPE_EVENT)
+					else if (event_.GetType() == (int)sydaro.GameEvent.GameEvent.SWIPE_RIGHT_STARTED)
 					{
 						SwipeRightStartedEvent swipeRightEvent = event_ as SwipeRightStartedEvent;
 						if (swipeRightEvent != null &&

@@ -8,6 +8,24 @@ using sydaro.gamedata;
 
 namespace sydaro.ui {
     public class LayoutLayerFactory {
+        // the names the screens use for these screens
+        public const int PAUSE = (int)Screen.SCREEN_INGAME_PAUSE;
+        public const int HELP = (int)Screen.SCREEN_INGAME_HELP;
+        public const int OPTIONS = (int)Screen.SCREEN_INGAME_OPTIONS_PAGE1;
+        public const int MM_5_MAIN_MENU_SCREEN = (int)Screen.SCREEN_MAINMENU;
+        public const int MM_1_CAREER_MENU_SCREEN = (int)Screen.SCREEN_CAREER_SELECT;
+        public const int TIER_SELECT_SCREEN = (int)Screen.SCREEN_TIER_SELECT;
+        public const int TIER_SELECT_20_COP_CAREER_SCREEN = (int)Screen.SCREEN_CAREER_COP_SELECT;
+        public const int EVENT_SELECT_20_INFO_SCREEN = (int)Screen.SCREEN_EVENT_INFO;
+        public const int EVENT_SELECT_1_ROADRACE_EASY_SCREEN = (int)Screen.SCREEN_EVENT_SELECT_COP_TIER1;
+        public const int EVENT_SELECT_1_ROADRACE_MEDIUM_SCREEN = (int)Screen.SCREEN_EVENT_SELECT_COP_TIER2;
+        public const int EVENT_SELECT_1_ROADRACE_HARD_SCREEN = (int)Screen.SCREEN_EVENT_SELECT_COP_TIER3;
+        public const int EVENT_SELECT_1_ROADRACE_EXPERT_SCREEN = (int)Screen.SCREEN_EVENT_SELECT_COP_TIER4;
+        public const int EVENT_SELECT_2_INTERACEPTOR_GR_EASY_SCREEN = (int)Screen.SCREEN_EVENT_SELECT_RACER_TIER1;
+        public const int EVENT_SELECT_2_INTERACEPTOR_GR_MEDIUM_SCREEN = (int)Screen.SCREEN_EVENT_SELECT_RACER_TIER2;
+        public const int EVENT_SELECT_2_INTERACEPTOR_GR_HARD_SCREEN = (int)Screen.SCREEN_EVENT_SELECT_RACER_TIER3;
+        public const int EVENT_SELECT_2_INTERACEPTOR_GR_EXPERT_SCREEN = (int)Screen.SCREEN_EVENT_SELECT_RACER_TIER4;
+
         public LayoutLayerFactory() {
             m_TexturePacks = new Dictionary<string, TexturePack>();
             m_ScreenStack = new List<int>();
@@ -204,6 +222,10 @@ namespace sydaro.ui {
             }
             
             return layoutLayer;
+        }
+        
+        public LayoutLayer CreateLayoutLayer(Screen initialScreen) {
+            return CreateLayoutLayer((int)initialScreen);
         }
         
         public LayoutLayer CreateDialog(DialogOptions options) {

@@ -22,19 +22,19 @@ namespace sydaro.ui
 			if (m_BackingLayout != null)
 			{				
 				// Rotate outter backing
-				m_BackingLayout.SetImageRotation("DISC_BG", m_AnimationTimeSecs * -MathUtil.HALF_PI * 0.1f);
+				m_BackingLayout.SetImageRotation("DISC_BG", m_AnimationTimeSecs * -Microsoft.Xna.Framework.MathHelper.PiOver2 * 0.1f);
 				m_BackingLayout.SetImageRotation("DISC_LOGO", m_AnimationTimeSecs * 0.0f);
 				
 				// Rotate highlight
 				if (m_HighlightLayout != null)
 				{
 					// Highlight HUD
-					m_BackingLayout.SetEntityRotation("DISC_STARS_HUD", m_AnimationTimeSecs * -MathUtil.PI * 0.2f);
+					m_BackingLayout.SetEntityRotation("DISC_STARS_HUD", m_AnimationTimeSecs * -Microsoft.Xna.Framework.MathHelper.Pi * 0.2f);
 				}
 				else
 				{
 					// Racer HUD
-					m_BackingLayout.SetEntityRotation("DISC_NUMBERS", m_AnimationTimeSecs * -MathUtil.PI * 0.2f, 0.5f, 0.568f);
+					m_BackingLayout.SetEntityRotation("DISC_NUMBERS", m_AnimationTimeSecs * -Microsoft.Xna.Framework.MathHelper.Pi * 0.2f, 0.5f, 0.568f);
 				}
 			}	
 		}

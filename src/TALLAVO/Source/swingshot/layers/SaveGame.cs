@@ -10,6 +10,7 @@ using cynovik.componentsold;
 using cynovik.debug;
 using cynovik.math;
 using cynovik.app;
+using sydaro.gamedata;
 
 namespace sydaro.save
 {

@@ -1163,9 +1163,9 @@ namespace sydaro.ui
 
         protected bool IsDialogScreen( int screen )
         {
-            if ( screen == (int)ScreenFlowHookup.Screen.SCREEN_DIALOG_QUIT || screen == (int)ScreenFlowHookup.Screen.SCREEN_DIALOG_RESUMESESSION || 
-                                                           screen == (int)ScreenFlowHookup.Screen.SCREEN_DIALOG_NEWSESSION || screen == (int)ScreenFlowHookup.Screen.SCREEN_DIALOG_TOUSEPROFILE || 
-                                                           screen == (int)ScreenFlowHookup.Screen.SCREEN_DIALOG_TOUSEDEFAULTERROR )
+            if ( screen == (int)Screen.SCREEN_DIALOG_NOTIFICATION || screen == (int)Screen.SCREEN_DIALOG_NOTIFICATION_WAIT || 
+                                                           screen == (int)Screen.SCREEN_DIALOG_CONFIRMATION || screen == (int)Screen.SCREEN_DIALOG_NOTIFICATION_OK || 
+                                                           screen == (int)Screen.SCREEN_DIALOG_NOTIFICATION_CANCEL )
             {
                 return true;
             }

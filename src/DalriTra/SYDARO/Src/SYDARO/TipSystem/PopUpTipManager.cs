@@ -405,7 +405,7 @@ namespace sydaro.tips
                 this.m_DisplayingTips = true;
 
                 // Push the dialog layer onto the layer stack.
-                Application.GetApplication().GetLayerStack().Push(LayoutLayerFactory.GetInstance().CreateLayoutLayer(UILayer.LayerID.PopUpTipLayer));
+                Application.GetApplication().GetLayerStack().Push(LayoutLayerFactory.GetInstance().CreateLayoutLayer((int)Screen.SCREEN_POPUP_TIP));
             }
         }
         #endregion "Nfsshp-Specific Methods"

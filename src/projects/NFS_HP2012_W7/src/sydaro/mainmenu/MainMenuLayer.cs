@@ -51,6 +51,21 @@ namespace sydaro.mainmenu
 			SCREEN_LEADERBOARD
 		};
 
+		// the screens the loader task opens the main menu on
+		public const TransitionToScreen ShowEventSelect = TransitionToScreen.SCREEN_EVENT;
+		public const TransitionToScreen ShowMultiplayerEvents = TransitionToScreen.SCREEN_AUTOLOG;
+		public const TransitionToScreen ShowCareer = TransitionToScreen.SCREEN_CAREER;
+		public const TransitionToScreen ShowTrialMode = TransitionToScreen.SCREEN_CAREER;
+		public const int EVENTSELECT = (int)TransitionToScreen.SCREEN_EVENT;
+		public const int CAREERMODESELECT = (int)TransitionToScreen.SCREEN_CAREER;
+		public const int AUTOLOG = (int)TransitionToScreen.SCREEN_AUTOLOG;
+		public const int TOURNAMENTS = (int)TransitionToScreen.SCREEN_AUTOLOG;
+
+		// the screens of the way back from the showroom
+		public const int MENUROOT = (int)Screen.SCREEN_MAINMENU;
+		public const int TIERSELECT = (int)Screen.SCREEN_CAREER_SELECT;
+		public const int EVENTLIST = (int)Screen.SCREEN_EVENT_INFO;
+
 		CareerType m_SelectedCarType;
 		Node m_CopNode;
 		Node m_RacerNode;

@@ -1,0 +1,27 @@
+namespace sydaro.ui
+{
+  // the names the help and legal screen uses for its screens
+  public static class ScreenID
+  {
+    public const int HELPLEGAL = (int)Screen.SCREEN_LEGAL;
+    public const int HL_ABOUT = (int)Screen.SCREEN_ABOUT;
+    public const int HL_HELP = (int)Screen.SCREEN_HELP;
+    public const int HL_HELP_IPAD = (int)Screen.SCREEN_STORE_HELP;
+    public const int HL_USAGE_ENABLE = (int)Screen.SCREEN_USAGESHARING;
+    public const int LEADERBOARD = (int)Screen.SCREEN_INGAME_HELP;
+    public const int MENU_MAIN = (int)Screen.SCREEN_MAINMENU;
+  }
+
+  // the names the race states use for the result and pause screens
+  public static class LayoutType
+  {
+    public const int LAYOUT_SINGLE_COP_RESULT = (int)Screen.SCREEN_INGAME_COPWIN;
+    public const int LAYOUT_SINGLE_RACER_RESULT = (int)Screen.SCREEN_INGAME_RACERWIN;
+    public const int LAYOUT_MULTI_COOP35_RESULT = (int)Screen.SCREEN_MULTI_RESULTS;
+  }
+
+  public static class LayoutScreenID
+  {
+    public const int LAYOUT_MULTIPLAYERPAUSE = (int)Screen.SCREEN_MULTI_PAUSE;
+  }
+}
