@@ -1,11 +1,8 @@
 using System.Linq;
 using System.Text;
-using calvetra.blast.realtime;
 using cynovik;
 using cynovik.app;
-using im.events.input;
 using multiplayer;
-using sydaro.core;
 using sydaro.ui;
 
 namespace sydaro.multiplayer
@@ -397,7 +394,7 @@ namespace sydaro.multiplayer
         {
             if (m_State == NFSState.NFSState.PREGAME || m_State == NFSState.NFSState.INGAME)
             {
-                Application.GetApplication().GetLayerStack().Push(LayoutLayerFactory.GetInstance().CreateLayoutLayer(LayoutScreenID.LAYOUT_MULTIPLAYERPAUSE));
+                Application.GetApplication().GetLayerStack().Push(LayoutLayerFactory.GetInstance().CreateLayoutLayer((int)Screen.SCREEN_MULTI_PAUSE));
             }
         }
 

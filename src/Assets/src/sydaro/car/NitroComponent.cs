@@ -4,9 +4,9 @@ using Microsoft.Xna.Framework;
 using general.components;
 using cynovik.componentsold;
 using cynovik.serialization;
+using Serialization = cynovik.serialization;
 using sydaro.cameras;
 using sydaro.rendering;
-using sydaro.app;
 using cynovik.app;
 
 namespace sydaro.car
