@@ -5,9 +5,7 @@ using cynovik.componentsold;
 using cynovik.componentsold.cameras;
 using cynovik.componentsold.m3g;
 using cynovik.componentsold.transforms;
-using im.fx;
 using cynovik.m3g;
-using im.management;
 using microedition.m3g;
 using Vectormath.Aos;
 
