@@ -1,17 +1,12 @@
 using System;
 using System.Collections.Generic;
 using cynovik;
-using im.animation;
 using cynovik.componentsold;
-using im.event_;
-using im.log;
-using sydaro.animation;
 using Vectormath.Aos;
 using sydaro.car;
 using sydaro.GameEvent;
 using sydaro.physics;
 using sydaro.queries;
-using sydaro.scoring;
 using sydaro.layers;
 
 using general.components;
@@ -144,7 +139,7 @@ namespace sydaro.driveractions
                 if (nudgeInfo.GetPendingTime() > 0.0f)
                 {
                     OnActionTrigger();
-                    GetScene().GetPlayer().PostEvent(new BaseEvent(GameEvent.GameEvent.GAMEPLAYEVENT_NEARMISS));
+                    GetScene().GetPlayer().PostEvent(new BaseEvent((int)GameEvent.GameEvent.GAMEPLAYEVENT_NEARMISS));
                     nudgeInfo.SetNudgeState(NudgeInfo.NudgeState.NudgeState_Nudged);
                     nudgeInfo.StartCooldownTime();
                 }

@@ -2,9 +2,9 @@ using System;
 using Vectormath.Aos;
 using cynovik;
 using cynovik.componentsold;
-using sydaro.player;
 using sydaro.gamedata;
 using cynovik.serialization;
+using Serialization = cynovik.serialization;
 
 namespace sydaro.car
 {
