@@ -142,68 +142,6 @@ namespace cynovik
 		}
 	}
 
-	// A value that follows its target at a limited rate of change per second.
-	public class Interpolated
-	{
-		private float m_Value;
-		private float m_Target;
-		private float m_RateOfChange;
-		private float m_InitialValue;
-
-		public Interpolated(float value)
-		{
-			m_InitialValue = value;
-			m_Value = value;
-			m_Target = value;
-			m_RateOfChange = 1.0f;
-		}
-
-		public void Reset()
-		{
-			m_Value = m_InitialValue;
-			m_Target = m_InitialValue;
-		}
-
-		public void SetValue(float value)
-		{
-			m_Value = value;
-			m_Target = value;
-		}
-
-		public void SetTarget(float target)
-		{
-			m_Target = target;
-		}
-
-		public float GetTarget()
-		{
-			return m_Target;
-		}
-
-		public void SetRateOfChange(float unitsPerSecond)
-		{
-			m_RateOfChange = unitsPerSecond;
-		}
-
-		public float GetCurrentValue()
-		{
-			return m_Value;
-		}
-
-		public void Update(Timestep timestep)
-		{
-			float step = m_RateOfChange * timestep.GetSeconds();
-			if (Math.Abs(m_Target - m_Value) <= step)
-			{
-				m_Value = m_Target;
-			}
-			else
-			{
-				m_Value += m_Target > m_Value ? step : -step;
-			}
-		}
-	}
-
 	// Smooths a signal: the filtered value follows the target with the given rise time in milliseconds,
 	// as a first order low pass (type 0) or as a straight ramp (type 1).
 	public class SignalFilter

@@ -1,32 +1,15 @@
 using System.Runtime.CompilerServices;
-using Microsoft.Phone.Info;
-using microedition;
 using microedition.m3g;
-using microedition.io;
-using microedition.util;
-using Microsoft.VisualBasic;
-using Microsoft.Devices.Sensors;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Audio;
-using System.Windows;
-using System.Windows.Threading;
-using Microsoft.Phone.Controls;
-using Microsoft.Phone.Net.NetworkInformation;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
-using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
-using System.Windows.Controls;
-using System.Windows.Resources;
-using Color = System.Windows.Media.Color;
 using Rectangle = cynovik.layout.Rectangle;
 using Vector2 = Microsoft.Xna.Framework.Vector2;
-using Keys = microedition.m3g.Keys;
 using Texture2D = microedition.m3g.Texture2D;
-using Point = System.Windows.Point;
 namespace cynovik.layout
 {
       public class ImageRegion : AbstractImageEntity

@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 using System.Collections.Generic;
-using microedition.util;
 using microedition.m3g;
 
 public class M3GVisitorDefaultColorSolids : M3GVisitor

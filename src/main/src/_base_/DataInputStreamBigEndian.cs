@@ -57,7 +57,7 @@ namespace cynovik
 
     public virtual void SetPosition(int position, SeekOffset offset)
     {
-      m_Stream.Seek(position, offset);
+      m_Stream.Seek(position, (System.IO.SeekOrigin)offset);
     }
 
 		public Boolean Read(out UInt32 v)

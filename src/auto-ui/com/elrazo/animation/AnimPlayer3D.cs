@@ -1,3 +1,4 @@
+using cynovik;
 using microedition.m3g;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 using cynovik;
-using cynovik.time;
 
 namespace cynovik.layout {
 	class FillRect: AbstractColoredEntity {
