@@ -15,7 +15,7 @@ namespace cynovik
 	{
 		private static WP7_Accelerometer s_Accelerometer;
 
-		private Accelerometer m_Sensor;
+		private Microsoft.Devices.Sensors.Accelerometer m_Sensor;
 		private Orientation m_Orientation;
 		private float m_Frequency = 30.0f;
 		private AccelerationSample[] m_Buffer = new AccelerationSample[1];
@@ -33,7 +33,7 @@ namespace cynovik
 
 		private WP7_Accelerometer()
 		{
-			m_Sensor = new Accelerometer();
+			m_Sensor = new Microsoft.Devices.Sensors.Accelerometer();
 			m_Sensor.ReadingChanged += OnReadingChanged;
 			m_Sensor.Start();
 		}

@@ -7,6 +7,7 @@ using cynovik.app;
 using tallavo;
 using sydaro.gamedata.CareerType;
 using sydaro.gamedata;
+using Color = Microsoft.Xna.Framework.Color;
 
 namespace cynovik.app
 {

@@ -73,7 +73,7 @@ namespace particles
 			float yscaling = yinput;
 			float xscaling = xinput;
 
-			if (GetParticleMode().GetVelocityScalingMode () != ParticleMode.VelocityScalingMode.OFF)
+			if (GetParticleMode().GetVelocityScalingMode () != ParticleMode.VelocityScalingMode.NONE)
 			{
 				float scale = 1.0f;
 				if (velocitymagn < GetParticleMode().GetVelocityScalingFactor()) {
