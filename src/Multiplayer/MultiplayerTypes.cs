@@ -1,11 +1,9 @@
 using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework;
-using multiplayer.connect;
 using multiplayer.data;
 using sydaro.multiplayer.NFSState;
 using sydaro.multiplayer.ReadyState;
 using sydaro.track;
-using sydaro.player;
 using sydaro.physics;
 
 namespace sydaro.multiplayer
@@ -122,6 +120,21 @@ namespace sydaro.multiplayer
     public EngineState engineState;
     public ScoringState scoringState;
     public PowerupManagerUpdate powerupState;
+  };
+
+  public struct ClutchState
+  {
+    public int clutchAction;
+    public float value;
+    public float holdTime;
+    public float actionTime;
+  };
+
+  public struct EngineState
+  {
+    public ClutchState clutch;
+    public int currentGear;
+    public int targetGear;
   };
 
   public struct InputState

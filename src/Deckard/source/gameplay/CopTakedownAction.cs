@@ -3,7 +3,7 @@ using general.components;
 using cynovik;
 using sydaro.debug;
 using sydaro.layers;
-using Event = im.Event;
+using Event = cynovik.Event;
 
 namespace sydaro.driveractions
 {
@@ -57,7 +57,7 @@ namespace sydaro.driveractions
         public bool OnCopTakedownEvent(Event e)
         {
             OnActionTrigger();
-            GetScene().GetPlayer().PostEvent(new BaseEvent((uint)GameEvent.GameEvent.DRIVERACTION_CopTakedown));
+            GetScene().GetPlayer().PostEvent(new BaseEvent((int)GameEvent.GameEvent.DRIVERACTION_CopTakedown));
             return true;
         }
 

@@ -2,11 +2,11 @@ using System;
 using cynovik;
 using cynovik.componentsold;
 using cynovik.serialization;
-using sydaro.tv;
-using sydaro.util;
 
 namespace sydaro.event_.state
 {
+    public delegate void CompleteCallback();
+
     public class CinematicComponent : Component
     {
         private CinematicStateComponent m_Owner;
