@@ -12,6 +12,19 @@ namespace sydaro.ui
     public const int MENU_MAIN = (int)Screen.SCREEN_MAINMENU;
   }
 
+  // the names the leaderboard and store screens use for their screens
+  public enum Screens
+  {
+    SCREEN_NFS_COP_LEADERBOARD = Screen.SCREEN_LB_COP_SELECT,
+    SCREEN_NFS_RACER_LEADERBOARD = Screen.SCREEN_LB_RACER_SELECT,
+    SCREEN_NFS_COP_MONEY_LEADERBOARD = Screen.SCREEN_LB_COP_MONEY,
+    SCREEN_NFS_COP_STARS_LEADERBOARD = Screen.SCREEN_LB_COP_STARS,
+    SCREEN_NFS_RACER_MONEY_LEADERBOARD = Screen.SCREEN_LB_RACER_MONEY,
+    SCREEN_NFS_RACER_STARS_LEADERBOARD = Screen.SCREEN_LB_RACER_STARS,
+    SCREEN_STORE = Screen.SCREEN_STORE_PAGE,
+    SCREEN_HELP_SCREEN_MAIN = Screen.SCREEN_STORE_HELP
+  }
+
   // the names the race states use for the result and pause screens
   public static class LayoutType
   {

@@ -481,7 +481,7 @@ namespace sydaro.layers
         {
             LayoutLayerFactory factory = LayoutLayerFactory.GetInstance();
             factory.ClearScreenStack();
-            factory.ChangedToScreen((int)LayoutLayerFactory.Screen.SCREEN_MAINMENU);
+            factory.ChangedToScreen((int)Screen.SCREEN_MAINMENU);
             sydaro.mainmenu.MainMenuLayer.TransitionToScreen screenType = sydaro.mainmenu.MainMenuLayer.TransitionToScreen.SCREEN_MAINMENU;
             if (tallavo.SYDARO.TrialMode)
             {

@@ -26,6 +26,10 @@ namespace sydaro.ui {
         public const int EVENT_SELECT_2_INTERACEPTOR_GR_HARD_SCREEN = (int)Screen.SCREEN_EVENT_SELECT_RACER_TIER3;
         public const int EVENT_SELECT_2_INTERACEPTOR_GR_EXPERT_SCREEN = (int)Screen.SCREEN_EVENT_SELECT_RACER_TIER4;
 
+        public enum PopLayersTo {
+            POP_TO_EVENT_RESULTS = Screen.SCREEN_INGAME_RESULTS_CAREER
+        };
+
         public LayoutLayerFactory() {
             m_TexturePacks = new Dictionary<string, TexturePack>();
             m_ScreenStack = new List<int>();

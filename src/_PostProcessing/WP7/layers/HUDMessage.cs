@@ -79,6 +79,13 @@ namespace sydaro.layers
     private bool m_Localised;
   }
 
+  public enum HUDMessageState
+  {
+    TransitioningIn,
+    Active,
+    TransitioningOut
+  }
+
   public class HUDMessage
   {
     // HUDMessage constructors

@@ -235,8 +235,8 @@ namespace sydaro.layers
 
         private bool ProcessIntensityEvent(Event event_)
         {
-            if (event_.GetType() >= EventType.EventType_Intensity_1_Minute &&
-                event_.GetType() <= EventType.EventType_Intensity_1_Lap
+            if (event_.GetType() >= EventType.EventType_Intensity_1_Distance &&
+                event_.GetType() <= EventType.EventType_Intensity_1_Control
             ) {
                 RaceComponent raceComponent = cynovik.app.Application.GetApplication().GetRaceLayer().GetRaceComponent();
 
@@ -299,6 +299,9 @@ namespace sydaro.layers
                     case EventType.EventType_Intensity_1_Lap: {
                             descriptionStringId = "UI_INTENSITY_1_LAP";
                             break;
+                        }
+                    default: {
+                            return false;
                         }
                 }
 

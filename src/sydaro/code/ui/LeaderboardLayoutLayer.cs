@@ -120,7 +120,7 @@ namespace sydaro.ui
                         m_Layouts[GetCurrentScreen()].GetAnimatedEntity(GetCurrentLayout().GetEntity("POPUP_MSG")).
                         SetTargetPosition(0, 0, 1, 0, InterpolationType.INTERP_Smooth);
                         AnimateEntity(GetCurrentLayout().GetEntity("POPUP_MSG"),
-                                cynovik.layout.TransitionType.TO_POSITION, cynovik.layout.TransitionFlags.TRANSITIONFLAG_NONE,
+                                TransitionType.TO_POSITION, TransitionFlags.TRANSITIONFLAG_NONE,
                                     0.0f);
                         m_WaitingMessageState = MS_STATE.FinishShow;
                     }
@@ -132,7 +132,7 @@ namespace sydaro.ui
                         m_Layouts[GetCurrentScreen()].GetAnimatedEntity(GetCurrentLayout().GetEntity("POPUP_MSG")).
                         SetTargetPosition(-1, 0, 0, 0, InterpolationType.INTERP_Smooth);
                         AnimateEntity(GetCurrentLayout().GetEntity("POPUP_MSG"),
-                                cynovik.layout.TransitionType.TO_POSITION, cynovik.layout.TransitionFlags.TRANSITIONFLAG_NONE,
+                                TransitionType.TO_POSITION, TransitionFlags.TRANSITIONFLAG_NONE,
                                     0.0f);
 
                         m_ErrorMessageState = MS_STATE.BeginShow;
@@ -157,7 +157,7 @@ namespace sydaro.ui
                             m_Layouts[GetCurrentScreen()].GetAnimatedEntity(GetCurrentLayout().GetEntity("POPUP_MSG")).
                             SetTargetPosition(0, 0, 1, 0, InterpolationType.INTERP_Smooth);
                             AnimateEntity(GetCurrentLayout().GetEntity("POPUP_MSG"),
-                                    cynovik.layout.TransitionType.TO_POSITION, cynovik.layout.TransitionFlags.TRANSITIONFLAG_NONE,
+                                    TransitionType.TO_POSITION, TransitionFlags.TRANSITIONFLAG_NONE,
                                         0.0f);
                             m_WaitingMessageState = MS_STATE.FinishShow;
                             m_ButtonRight.SetDisabled(true);
@@ -179,13 +179,13 @@ namespace sydaro.ui
                             m_Layouts[GetCurrentScreen()].GetAnimatedEntity(GetCurrentLayout().GetEntity("POPUP_MSG_BG")).
                             SetTargetPosition(0, 0, 1, 0, InterpolationType.INTERP_Smooth);
                             AnimateEntity(GetCurrentLayout().GetEntity("POPUP_MSG_BG"),
-                                    cynovik.layout.TransitionType.TO_POSITION, cynovik.layout.TransitionFlags.TRANSITIONFLAG_NONE,
+                                    TransitionType.TO_POSITION, TransitionFlags.TRANSITIONFLAG_NONE,
                                         0.0f);
 
                             m_Layouts[GetCurrentScreen()].GetAnimatedEntity(GetCurrentLayout().GetEntity("POPUP_MSG")).
                             SetTargetPosition(0, 0, 1, 0, InterpolationType.INTERP_Smooth);
                             AnimateEntity(GetCurrentLayout().GetEntity("POPUP_MSG"),
-                                    cynovik.layout.TransitionType.TO_POSITION, cynovik.layout.TransitionFlags.TRANSITIONFLAG_NONE,
+                                    TransitionType.TO_POSITION, TransitionFlags.TRANSITIONFLAG_NONE,
                                         0.0f);
                             m_WaitingMessageState = MS_STATE.FinishShow;
                             m_ButtonRight.SetDisabled(!LiveProcessor.leaderboardReader.CanPageDown);
@@ -269,7 +269,7 @@ namespace sydaro.ui
                         m_Layouts[GetCurrentScreen()].GetAnimatedEntity(GetCurrentLayout().GetEntity("POPUP_MSG")).
                         SetTargetPosition(-1, 0, 0, 0, InterpolationType.INTERP_Smooth);
                         AnimateEntity(GetCurrentLayout().GetEntity("POPUP_MSG"),
-                                cynovik.layout.TransitionType.TO_POSITION, cynovik.layout.TransitionFlags.TRANSITIONFLAG_NONE,
+                                TransitionType.TO_POSITION, TransitionFlags.TRANSITIONFLAG_NONE,
                                     0.0f);
 
                         m_EmptyMessageState = MS_STATE.BeginShow;
@@ -384,13 +384,13 @@ namespace sydaro.ui
             m_Layouts[GetCurrentScreen()].GetAnimatedEntity(GetCurrentLayout().GetEntity("POPUP_MSG_BG")).
             SetTargetPosition(-1, 0, 0, 0, InterpolationType.INTERP_Smooth);
             AnimateEntity(GetCurrentLayout().GetEntity("POPUP_MSG_BG"),
-                    cynovik.layout.TransitionType.TO_POSITION, cynovik.layout.TransitionFlags.TRANSITIONFLAG_NONE,
+                    TransitionType.TO_POSITION, TransitionFlags.TRANSITIONFLAG_NONE,
                         0.0f);
 
             m_Layouts[GetCurrentScreen()].GetAnimatedEntity(GetCurrentLayout().GetEntity("POPUP_MSG")).
             SetTargetPosition(-1, 0, 0, 0, InterpolationType.INTERP_Smooth);
             AnimateEntity(GetCurrentLayout().GetEntity("POPUP_MSG"),
-                    cynovik.layout.TransitionType.TO_POSITION, cynovik.layout.TransitionFlags.TRANSITIONFLAG_NONE,
+                    TransitionType.TO_POSITION, TransitionFlags.TRANSITIONFLAG_NONE,
                         0.0f);
             m_ButtonLeft.SetDisabled(true);
             m_ButtonRight.SetDisabled(true);
