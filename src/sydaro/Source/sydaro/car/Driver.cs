@@ -18,7 +18,7 @@ namespace sydaro.car
         protected Controller m_CutsceneController;
     	protected Controller m_Controller;
         protected Texture2D m_HemisphereMap;
-    	protected RigidBodyComponent bn;	// rigid body in vehicle's actor
+    	protected RigidBodyComponent m_RigidBodyComponent;	// rigid body in vehicle's actor
         protected PowerUpManager		m_PowerUpManager;
         protected float					m_Speed;
 
@@ -55,7 +55,7 @@ namespace sydaro.car
             m_VehicleActor		=  null;
             m_TrackPositionComponent 	=  null;
 
-            if  (bn != null) { bn.Destructor(); }   bn	=  null;
+            if  (m_RigidBodyComponent != null) { m_RigidBodyComponent.Destructor(); }   m_RigidBodyComponent	=  null;
         }
 
         protected abstract void OnUpdate(Timestep timestep);
@@ -204,7 +204,7 @@ namespace sydaro.car
         public void SetVehicleActor(Actor vehicleActor)
         {
             m_VehicleActor = vehicleActor;
-		        bn = m_VehicleActor.GetComponent<RigidBodyComponent>(RigidBodyComponent.Type());
+		        m_RigidBodyComponent = m_VehicleActor.GetComponent<RigidBodyComponent>(RigidBodyComponent.Type());
             if(m_VehicleActor != null)
             {
                 if(m_Controller != null)
@@ -251,7 +251,7 @@ namespace sydaro.car
 
         public RigidBodyComponent GetRigidBodyComponent()
         {
-            return bn;
+            return m_RigidBodyComponent;
         }
 
         public void SetTrackPositionComponent(TrackPositionComponent trackPositionComponent)
