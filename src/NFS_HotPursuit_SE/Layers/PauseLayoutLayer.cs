@@ -45,7 +45,7 @@ namespace sydaro.ui
                         {
                             if (!m_RadialMenu.OnEvent(event_))
                             {
-                                if (event_.GetType() == Event.POINTER_RELEASE)
+                                if (event_.GetType() == (int)Event.CoreEventType.POINTER_RELEASE)
                                 {
                                     OnResumePressed();
                                 }
@@ -507,7 +507,7 @@ namespace sydaro.ui
             factory.ChangedToScreen(sydaro.mainmenu.MainMenuLayer.EVENTLIST);
 
             // switch screen stack to show the showroom
-            sydaro.showroom.ShowroomLoaderTask task = new sydaro.showroom.ShowroomLoaderTask(sydaro.showroom.ShowroomLayoutLayer.ROOT);
+            sydaro.showroom.ShowroomLoaderTask task = new sydaro.showroom.ShowroomLoaderTask(0);
             sydaro.layers.LoadingScreenLayer loadingLayer = new sydaro.layers.LoadingScreenLayer(task, true);
 
             sydaro.layers.FadeLayer fadeLayer = new sydaro.layers.FadeLayer();

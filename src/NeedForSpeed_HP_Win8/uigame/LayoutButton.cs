@@ -403,7 +403,7 @@ namespace sydaro.ui
             {
                 float viewWidth = Application.GetApplication().GetM3GView().GetWidth();
                 float viewHeight = Application.GetApplication().GetM3GView().GetHeight();
-                if (event_.GetType() == Event.EVENT_PRESS)
+                if (event_.GetType() == (int)Event.CoreEventType.POINTER_PRESS)
                 {
                     PointerPressEvent pressEvent = event_ as PointerPressEvent;
                     if (pressEvent != null)
@@ -417,7 +417,7 @@ namespace sydaro.ui
                         }
                     }
                 }
-                else if (event_.GetType() == Event.EVENT_MOVE)
+                else if (event_.GetType() == (int)Event.CoreEventType.POINTER_MOVE)
                 {
                     PointerMoveEvent moveEvent = event_ as PointerMoveEvent;
                     if (moveEvent != null)
@@ -445,7 +445,7 @@ namespace sydaro.ui
                         }                        
                     }
                 }
-                else if (event_.GetType() == Event.EVENT_RELEASE)
+                else if (event_.GetType() == (int)Event.CoreEventType.POINTER_RELEASE)
                 {
                     PointerReleaseEvent releaseEvent = event_ as PointerReleaseEvent;
                     if (releaseEvent != null)
@@ -470,7 +470,7 @@ namespace sydaro.ui
                         }
                     }
                 }
-                else if (event_.GetType() == Event.EVENT_CANCEL)
+                else if (event_.GetType() == (int)Event.CoreEventType.POINTER_CANCEL)
                 {
                     TransitionButtonState(ButtonState.BUTTONSTATE_CANCELLED);
                 }

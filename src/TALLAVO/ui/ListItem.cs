@@ -123,7 +123,7 @@ public class SpeedwallListItem : ListItem
 
     public override void OnEvent(Event event_)
     {
-        if (event_.GetType() == Event.Type.POINTER_RELEASE)
+        if (event_.GetType() == (int)Event.CoreEventType.POINTER_RELEASE)
         {
             PointerReleaseEvent releaseEvent = event_ as PointerReleaseEvent;
 

@@ -195,7 +195,7 @@ namespace sydaro.ui
 		
 			if(m_SubLayout!=null)
 			{
-				if(event_.GetType()==Event.TYPE_POINTER_SELECT)
+				if(event_.GetType()==(int)Event.CoreEventType.POINTER_PRESS)
 				{
 					PointerPressEvent pointerSelect=event_ as PointerPressEvent;
 					
@@ -207,7 +207,7 @@ namespace sydaro.ui
 						}
 					}
 				}
-				else if(event_.GetType()==Event.TYPE_POINTER_MOVE)
+				else if(event_.GetType()==(int)Event.CoreEventType.POINTER_MOVE)
 				{
 					PointerMoveEvent pointerMove=event_ as PointerMoveEvent;
 					if(pointerMove!=null)
@@ -224,7 +224,7 @@ namespace sydaro.ui
 						}
 					}
 				}
-				else if(event_.GetType()==Event.TYPE_POINTER_RELEASE)
+				else if(event_.GetType()==(int)Event.CoreEventType.POINTER_RELEASE)
 				{
 					PointerReleaseEvent pointerRelease=event_ as PointerReleaseEvent;
 					if(pointerRelease!=null)
@@ -252,7 +252,7 @@ namespace sydaro.ui
 						TransitionButtonState(ButtonState.BUTTONSTATE_RELEASED);
 					}
 				}
-				else if(event_.GetType()==Event.TYPE_POINTER_CANCEL)
+				else if(event_.GetType()==(int)Event.CoreEventType.POINTER_CANCEL)
 				{
 					TransitionButtonState(ButtonState.BUTTONSTATE_CANCELLED);
 				}

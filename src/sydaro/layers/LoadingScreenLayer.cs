@@ -309,7 +309,7 @@ namespace sydaro.layers
 		{
 			if (!IsLoadingFinished())
 			{
-				if (m_LoadingState == (int)LoadingState.LOADING_NONE && event_.GetType() == Event.POINTER_RELEASED)
+				if (m_LoadingState == (int)LoadingState.LOADING_NONE && event_.GetType() == (int)Event.CoreEventType.POINTER_RELEASE)
 				{
 					if (m_ReturnToMenu)
 					{
@@ -320,7 +320,7 @@ namespace sydaro.layers
 				return true;
 			}
 
-			if (event_.GetType() == Event.KEY_RELEASED)
+			if (event_.GetType() == (int)Event.CoreEventType.KEY_RELEASE)
 			{
 				LayerStack layerStack = GetLayerStack();
 			}

@@ -28,6 +28,12 @@ namespace sydaro.ui
 		private Button m_BuyGameButton;
 		private bool m_TickerRequested;
 		public static int m_TutorialCalledFromWhere;
+		public enum AutoLogEvents
+		{
+			CALLEDFROMEVENT,
+			CALLEDFROMAUTOLOGLIST,
+			CALLEDFROMTOURNAMENTLIST
+		}
 		public MainMenuLayoutLayer(int initialScreen) : base(initialScreen)
 		{
 			this.m_RadialMenu = new RadialMenu();

@@ -71,7 +71,7 @@ public void OnEvent(Event event_)
 
     switch(event_.GetType())
     {
-		case Event.TYPE_POINTER_PRESS:
+		case (int)Event.CoreEventType.POINTER_PRESS:
 			{
 				PointerPressEvent ppe = event_ as PointerPressEvent;
 
@@ -83,7 +83,7 @@ public void OnEvent(Event event_)
 			}
       break;
 
-		case Event.TYPE_POINTER_MOVE:
+		case (int)Event.CoreEventType.POINTER_MOVE:
 			{
 				PointerMoveEvent pme = event_ as PointerMoveEvent;
 
@@ -95,7 +95,7 @@ public void OnEvent(Event event_)
 			}
 		break;
 
-		case Event.TYPE_POINTER_RELEASE:
+		case (int)Event.CoreEventType.POINTER_RELEASE:
 			{
 				PointerReleaseEvent pre = event_ as PointerReleaseEvent;
 
@@ -111,7 +111,7 @@ public void OnEvent(Event event_)
 			}
 		break;
 
-		case Event.TYPE_POINTER_CANCEL:
+		case (int)Event.CoreEventType.POINTER_CANCEL:
 				m_WasPressed = false;
 			break;
 		}

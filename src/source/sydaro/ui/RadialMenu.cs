@@ -311,7 +311,7 @@ namespace sydaro.ui
 			float viewW = Application.GetApplication().GetM3GView().GetWidth();
 			float viewH = Application.GetApplication().GetM3GView().GetHeight();
 
-			if(event_.GetType() == cynovik.Event.POINTER_PRESS)
+			if(event_.GetType() == (int)Event.CoreEventType.POINTER_PRESS)
 			{
 				cynovik.PointerPressEvent pressEvent = event_ as cynovik.PointerPressEvent;
 				
@@ -351,7 +351,7 @@ namespace sydaro.ui
 					}
 				}
 			}
-			else if(event_.GetType() == cynovik.Event.POINTER_MOVE)
+			else if(event_.GetType() == (int)Event.CoreEventType.POINTER_MOVE)
 			{
 				cynovik.PointerMoveEvent moveEvent = event_ as cynovik.PointerMoveEvent;
 				if(moveEvent != null)
@@ -467,7 +467,7 @@ namespace sydaro.ui
 					}
 				}
 			}
-			else if(event_.GetType() == cynovik.Event.POINTER_RELEASE)
+			else if(event_.GetType() == (int)Event.CoreEventType.POINTER_RELEASE)
 			{
 				cynovik.PointerReleaseEvent releaseEvent = event_ as cynovik.PointerReleaseEvent;
 				if(releaseEvent != null)
@@ -555,7 +555,7 @@ namespace sydaro.ui
 					
 				}
 			}
-			else if(event_.GetType() == cynovik.Event.POINTER_CANCEL)
+			else if(event_.GetType() == (int)Event.CoreEventType.POINTER_CANCEL)
 			{
 				TransitionButtonState(ButtonState.BUTTONSTATE_CANCELLED);
 

@@ -35,7 +35,7 @@ namespace sydaro.ui {
 			}
 		}
 		public bool OnEvent(Event event_) {
-			if (event_.GetType() == (int)Event.Id.TAP) {
+			if (event_.GetType() == (int)Event.CoreEventType.POINTER_RELEASE) {
 				m_Tapped = true;
 				System.GC.Collect();
 				System.GC.WaitForPendingFinalizers();

@@ -151,7 +151,7 @@ namespace sydaro.ui
 
                 LayoutLayerFactory.GetInstance().OnEvent( event_ );
             
-                if ( event_.GetType() == (int)Event.EventID.EVENT_POINTER_PRESS ) 
+                if ( event_.GetType() == (int)Event.CoreEventType.POINTER_PRESS ) 
                 {
                     PointerPressEvent pressEvent = event_ as PointerPressEvent;
                     if ( pressEvent != null )
@@ -159,7 +159,7 @@ namespace sydaro.ui
                         OnPointerPress( pressEvent );
                     }
                 }
-                else if ( event_.GetType() == (int)Event.EventID.EVENT_POINTER_MOVE ) 
+                else if ( event_.GetType() == (int)Event.CoreEventType.POINTER_MOVE ) 
                 {
                     PointerMoveEvent moveEvent = event_ as PointerMoveEvent;
                     if ( moveEvent != null )
@@ -167,7 +167,7 @@ namespace sydaro.ui
                         OnPointerMove( moveEvent );
                     }
                 }
-                else if ( event_.GetType() == (int)Event.EventID.EVENT_POINTER_RELEASE ) 
+                else if ( event_.GetType() == (int)Event.CoreEventType.POINTER_RELEASE ) 
                 {
                     PointerReleaseEvent releaseEvent = event_ as PointerReleaseEvent;
                     if ( releaseEvent != null )
@@ -180,7 +180,7 @@ namespace sydaro.ui
             }
 
 
-            if( event_.GetType() == (int)Event.EventID.EVENT_DIALOG_OK && GetLayerStack() != null ) 
+            if( event_.GetType() == (int)sydaro.GameEvent.GameEvent.UI_DIALOG_CLOSED && GetLayerStack() != null ) 
             {
                 ReturnFromDialog();            
 		    }              
@@ -1114,6 +1114,11 @@ namespace sydaro.ui
             }                    
         }
         
+        
+        protected void AnimateEntity( Entity entity )
+        {
+            AnimateEntity( entity, TransitionType.TRANSITIONTYPE_NONE, TransitionFlags.SCALE, 0.0f );
+        }
         
         protected void AnimateEntity( Entity entity, TransitionType transitionType, TransitionFlags transitionFlags, float initialDelay )
         {

@@ -59,7 +59,7 @@ namespace sydaro.mainmenu
 		public const int EVENTSELECT = (int)TransitionToScreen.SCREEN_EVENT;
 		public const int CAREERMODESELECT = (int)TransitionToScreen.SCREEN_CAREER;
 		public const int AUTOLOG = (int)TransitionToScreen.SCREEN_AUTOLOG;
-		public const int TOURNAMENTS = (int)TransitionToScreen.SCREEN_AUTOLOG;
+		public const int TOURNAMENTS = (int)TransitionToScreen.SCREEN_QUICKRACE;
 
 		// the screens of the way back from the showroom
 		public const int MENUROOT = (int)Screen.SCREEN_MAINMENU;
