@@ -1,10 +1,9 @@
 using cynovik;
-using im.event_;
 
 namespace sydaro.driveractions
 {
     public class DriverInAirEvent : BaseEvent
     {
-        public DriverInAirEvent() : base(GameEvent.GameEvent.GAMEPLAYEVENT_DRIVERINAIR, "") { }
+        public DriverInAirEvent() : base((int)GameEvent.GameEvent.GAMEPLAYEVENT_DRIVERINAIR, "") { }
     }
 }

@@ -8,17 +8,15 @@ namespace sydaro.event_ {
     using sydaro.debug;
     using sydaro.driveractions;
     using sydaro.event_.description;
-    using sydaro.event_.hud;
     using sydaro.event_.state;
     using sydaro.gamedata;
-    using sydaro.harness;
     using sydaro.multiplayer;
     using sydaro.powerups;
     using sydaro.track;
-    using sydaro.eventphysics;
     using System;
     using System.Collections.Generic;
     using Object = cynovik.serialization.Object;
+    using Array = System.Array;
 
     public class RoadRaceComponent : RaceComponent {
         public struct RacerInformation {
@@ -656,7 +654,7 @@ namespace sydaro.event_ {
                     && m_RemainingDistance > m_TargetDistance
                     && currentDistance <= m_TargetDistance) {
                 GetLocalDriver().PostEvent(new BaseEvent(
-                        EventID.EventID.HUD_DISPLAY_1KM_MESSAGE.Id()));
+                        (int)sydaro.GameEvent.GameEvent.HUD_DISPLAY_1KM_MESSAGE));
             }
 
             m_RemainingDistance = currentDistance;

@@ -5,7 +5,6 @@ using general.components;
 using cynovik;
 using cynovik.componentsold;
 using cynovik.componentsold.transforms;
-using sydaro.ai;
 using sydaro.car;
 using sydaro.debug;
 using sydaro.layers;
@@ -13,7 +12,7 @@ using sydaro.physics;
 using sydaro.queries;
 using sydaro.traffic;
 using Vectormath.Aos;
-using Event = im.Event;
+using Event = cynovik.Event;
 
 namespace sydaro.driveractions
 {
@@ -193,7 +192,7 @@ namespace sydaro.driveractions
 
                     if (nearMissed)
                     {
-                        GetScene().GetPlayer().PostEvent(new BaseEvent((uint)GameEvent.GameEvent.DRIVERACTION_Success));
+                        GetScene().GetPlayer().PostEvent(new BaseEvent((int)GameEvent.GameEvent.DRIVERACTION_Success));
                         OnActionTrigger();
                         continue;
                     }

@@ -1,7 +1,7 @@
 using cynovik;
 using cynovik.componentsold.transforms;
+using general.math;
 using sydaro.car;
-using sydaro.general.math;
 using Vectormath.Aos;
 
 namespace sydaro.minimap
