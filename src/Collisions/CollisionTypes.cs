@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using multiplayer.data;
 using sydaro.physics;
-using sydaro.player;
 
 namespace sydaro.powerups
 {

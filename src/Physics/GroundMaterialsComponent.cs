@@ -1,13 +1,9 @@
 using System.Collections.Generic;
 using cynovik;
 using cynovik.app;
-using im.file;
-using im.sound;
 using sydaro.sound;
-using im.timeline;
 using cynovik.componentsold;
 
-using sydaro.task;
 
 namespace sydaro.physics
 {

@@ -1,8 +1,6 @@
 using cynovik;
 using cynovik.physics;
 using Vectormath.Aos;
-using im.entitysystem;
-using im.transforms;
 using System.Collections.Generic;
 
 namespace sydaro.physics

@@ -7,7 +7,6 @@ using bullet;
 using cynovik.physics;
 using general.components;
 using general.math;
-using cynovik.componentsold.animation;
 using Vectormath.Aos;
 using cynovik;
 
@@ -16,6 +15,13 @@ namespace sydaro.physics
 	public class RigidBodyComponent : Component
 	{
 		static ComponentType result = new ComponentType( "RigidBodyComponent", Component.Type(), Create,Deserialize );
+
+		// collision groups by role (2: cars)
+		public enum CollisionGroup
+		{
+			CLSN_GRP_NONE = 0,
+			CLSN_GRP_RACE_OPPONENT = 2
+		}
 
 		private PhysicsWorld		m_PhysicsWorld;
 		private btCompoundShape		m_CompoundShape;

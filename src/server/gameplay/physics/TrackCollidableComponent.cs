@@ -5,13 +5,11 @@ using System.Collections.Generic;
 using sydaro.debug;
 using cynovik;
 using sydaro.gamedata.CareerType;
-using general.debug;
 using general.math;
 using sydaro.GameEvent;
 using sydaro.track;
 using Vectormath.Aos;
 using general.components;
-using general.profile;
 using cynovik.componentsold;
 using cynovik.serialization;
 using Array = cynovik.serialization.Array;
@@ -131,7 +129,7 @@ namespace sydaro.physics
                 m_ActiveTimer += timestep.GetSeconds();
                 if(m_ActiveTimer > ResetTime)
                 {
-                    m_RigidBody.SetCollisionGroup((uint)CollisionMaskConstants.CollisionLayer.CollisionLayer_NoCollision);
+                    m_RigidBody.SetCollisionGroup((short)CollisionMaskConstants.CollisionLayer.CollisionLayer_NoCollision);
                     GetActorUnsafe().SetEnabled(false);
                 }
             }
@@ -197,7 +195,7 @@ namespace sydaro.physics
         {
             m_RigidBody.SetCollisionMask(46);
 
-            m_RigidBody.SetCollisionGroup((uint) CollisionMaskConstants.CollisionLayer.CollisionLayer_Car);
+            m_RigidBody.SetCollisionGroup((short) CollisionMaskConstants.CollisionLayer.CollisionLayer_Car);
 
             m_RigidBody.EnableKinematic();
         }

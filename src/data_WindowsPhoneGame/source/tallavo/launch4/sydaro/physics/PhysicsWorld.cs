@@ -8,29 +8,18 @@ using bullet;
 
 using cynovik;
 using cynovik.app;
-using im.player;
-using im.input;
-using im.rendering;
 using cynovik.physics;
 using cynovik.debug;
 using cynovik.componentsold;
-using cynovik.componentsold.graphics;
 using cynovik.componentsold.transforms;
 using cynovik.m3g;
-using im.manifold;
-using im.scene;
-using im.audio;
 
 using general;
 using general.math;
 using microedition.m3g;
-using microedition.m3g.util;
 
 using sydaro.debug;
-using sydaro.gui;
-using sydaro.haptics;
 using sydaro.car;
-using sydaro.scorehud;
 
 namespace sydaro.physics {
     public class PhysicsWorld
