@@ -33,53 +33,9 @@ namespace Vectormath.Aos
 			this.mCol2 = new Vector3( ( qxqz2 + qyqw2 ), ( qyqz2 - qxqw2 ), ( ( 1.0f - qxqx2 ) - qyqy2 ) );
 		}
 
-		public Matrix3( float scalar )
-		{
-			this.mCol0 = new Vector3( scalar );
-			this.mCol1 = new Vector3( scalar );
-			this.mCol2 = new Vector3( scalar );
-		}
-
-		public Vector3 getCol( int col )
-		{
-			switch ( col )
-			{
-				case 0: return mCol0;
-				case 1: return mCol1;
-				case 2: return mCol2;
-			}
-			return new Vector3( 0f );
-		}
-
 		public Vector3 getRow( int row )
 		{
 			return new Vector3( mCol0.getElem( row ), mCol1.getElem( row ), mCol2.getElem( row ) );
-		}
-
-		// Unary and binary operators
-		public static Matrix3 operator +( Matrix3 first, Matrix3 mat )
-		{
-			return new Matrix3( first.mCol0 + mat.mCol0, first.mCol1 + mat.mCol1, first.mCol2 + mat.mCol2 );
-		}
-
-		public static Matrix3 operator -( Matrix3 first, Matrix3 mat )
-		{
-			return new Matrix3( first.mCol0 - mat.mCol0, first.mCol1 - mat.mCol1, first.mCol2 - mat.mCol2 );
-		}
-
-		public static Matrix3 operator -( Matrix3 first )
-		{
-			return new Matrix3( -first.mCol0, -first.mCol1, -first.mCol2 );
-		}
-
-		public static Matrix3 operator *( Matrix3 first, float scalar )
-		{
-			return new Matrix3( first.mCol0 * scalar, first.mCol1 * scalar, first.mCol2 * scalar );
-		}
-
-		public static Matrix3 operator *( float scalar, Matrix3 mat )
-		{
-			return mat * scalar;
 		}
 
 		public static Vector3 operator *( Matrix3 first, Vector3 vec )
@@ -132,12 +88,6 @@ namespace Vectormath.Aos
 				new Vector3( ( ( ( x * x ) * oneMinusC ) + c ), ( ( xy * oneMinusC ) + ( z * s ) ), ( ( zx * oneMinusC ) - ( y * s ) ) ),
 				new Vector3( ( ( xy * oneMinusC ) - ( z * s ) ), ( ( ( y * y ) * oneMinusC ) + c ), ( ( yz * oneMinusC ) + ( x * s ) ) ),
 				new Vector3( ( ( zx * oneMinusC ) + ( y * s ) ), ( ( yz * oneMinusC ) - ( x * s ) ), ( ( ( z * z ) * oneMinusC ) + c ) ) );
-		}
-
-		// Construct a rotation matrix from a unit-length quaternion
-		public static Matrix3 rotation( Quat unitQuat )
-		{
-			return new Matrix3( unitQuat );
 		}
 
 		// Construct a 3x3 matrix to perform scaling

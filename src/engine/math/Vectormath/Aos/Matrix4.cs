@@ -46,22 +46,6 @@ namespace Vectormath.Aos
 		{
 		}
 
-		public Matrix4( float scalar )
-		{
-			this.mCol0 = new Vector4( scalar );
-			this.mCol1 = new Vector4( scalar );
-			this.mCol2 = new Vector4( scalar );
-			this.mCol3 = new Vector4( scalar );
-		}
-
-		public Matrix4 setUpper3x3( Matrix3 mat3 )
-		{
-			mCol0.setXYZ( mat3.mCol0 );
-			mCol1.setXYZ( mat3.mCol1 );
-			mCol2.setXYZ( mat3.mCol2 );
-			return this;
-		}
-
 		public Matrix3 getUpper3x3()
 		{
 			return new Matrix3( mCol0.getXYZ(), mCol1.getXYZ(), mCol2.getXYZ() );
@@ -78,18 +62,6 @@ namespace Vectormath.Aos
 			return mCol3.getXYZ();
 		}
 
-		public Vector4 getCol( int col )
-		{
-			switch ( col )
-			{
-				case 0: return mCol0;
-				case 1: return mCol1;
-				case 2: return mCol2;
-				case 3: return mCol3;
-			}
-			return new Vector4( 0f );
-		}
-
 		public Vector4 getRow( int row )
 		{
 			return new Vector4( mCol0.getElem( row ), mCol1.getElem( row ), mCol2.getElem( row ), mCol3.getElem( row ) );
@@ -99,32 +71,6 @@ namespace Vectormath.Aos
 		public void transform( ref Vector4 vec )
 		{
 			vec = this * vec;
-		}
-
-		// Unary and binary operators
-		public static Matrix4 operator +( Matrix4 first, Matrix4 mat )
-		{
-			return new Matrix4( first.mCol0 + mat.mCol0, first.mCol1 + mat.mCol1, first.mCol2 + mat.mCol2, first.mCol3 + mat.mCol3 );
-		}
-
-		public static Matrix4 operator -( Matrix4 first, Matrix4 mat )
-		{
-			return new Matrix4( first.mCol0 - mat.mCol0, first.mCol1 - mat.mCol1, first.mCol2 - mat.mCol2, first.mCol3 - mat.mCol3 );
-		}
-
-		public static Matrix4 operator -( Matrix4 first )
-		{
-			return new Matrix4( -first.mCol0, -first.mCol1, -first.mCol2, -first.mCol3 );
-		}
-
-		public static Matrix4 operator *( Matrix4 first, float scalar )
-		{
-			return new Matrix4( first.mCol0 * scalar, first.mCol1 * scalar, first.mCol2 * scalar, first.mCol3 * scalar );
-		}
-
-		public static Matrix4 operator *( float scalar, Matrix4 mat )
-		{
-			return mat * scalar;
 		}
 
 		// Multiply a 4x4 matrix by a 4-D vector
@@ -155,12 +101,6 @@ namespace Vectormath.Aos
 			return new Matrix4( first * mat.mCol0, first * mat.mCol1, first * mat.mCol2, first * mat.mCol3 );
 		}
 
-		// Multiply a 4x4 matrix by a 3x4 transformation matrix
-		public static Matrix4 operator *( Matrix4 first, Transform3 tfrm )
-		{
-			return first * new Matrix4( tfrm );
-		}
-
 		public static Matrix4 identity()
 		{
 			return new Matrix4( new Vector4( 1f, 0f, 0f, 0f ), new Vector4( 0f, 1f, 0f, 0f ), new Vector4( 0f, 0f, 1f, 0f ), new Vector4( 0f, 0f, 0f, 1f ) );
@@ -186,18 +126,6 @@ namespace Vectormath.Aos
 			return new Matrix4( mat.mCol0 * scaleVec.mX, mat.mCol1 * scaleVec.mY, mat.mCol2 * scaleVec.mZ, mat.mCol3 );
 		}
 
-		// Construct a 4x4 matrix to rotate around the x axis
-		public static Matrix4 rotationX( float radians )
-		{
-			return new Matrix4( Matrix3.rotationX( radians ), new Vector3( 0f ) );
-		}
-
-		// Construct a 4x4 matrix to rotate around the y axis
-		public static Matrix4 rotationY( float radians )
-		{
-			return new Matrix4( Matrix3.rotationY( radians ), new Vector3( 0f ) );
-		}
-
 		// Construct a 4x4 matrix to rotate around the z axis
 		public static Matrix4 rotationZ( float radians )
 		{
@@ -214,12 +142,6 @@ namespace Vectormath.Aos
 		public static Matrix4 rotation( Quat unitQuat )
 		{
 			return new Matrix4( unitQuat, new Vector3( 0f ) );
-		}
-
-		// Transpose of a 4x4 matrix
-		public static Matrix4 transpose( Matrix4 mat )
-		{
-			return new Matrix4( mat.getRow( 0 ), mat.getRow( 1 ), mat.getRow( 2 ), mat.getRow( 3 ) );
 		}
 
 		// Compute the inverse of a 4x4 matrix

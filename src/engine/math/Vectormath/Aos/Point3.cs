@@ -27,13 +27,6 @@ namespace Vectormath.Aos
 			this.mZ = vec.mZ;
 		}
 
-		public Point3( float scalar )
-		{
-			this.mX = scalar;
-			this.mY = scalar;
-			this.mZ = scalar;
-		}
-
 		// Subtract a 3-D point from another 3-D point
 		public static Vector3 operator -( Point3 first, Point3 pnt )
 		{
@@ -70,26 +63,6 @@ namespace Vectormath.Aos
 		public override int GetHashCode()
 		{
 			return base.GetHashCode();
-		}
-
-		// Compute the square of the distance between two 3-D points
-		public static float distSqr( Point3 pnt0, Point3 pnt1 )
-		{
-			return Vector3.lengthSqr( pnt1 - pnt0 );
-		}
-
-		// Compute the distance between two 3-D points
-		public static float dist( Point3 pnt0, Point3 pnt1 )
-		{
-			return Vector3.length( pnt1 - pnt0 );
-		}
-
-		// Linear interpolation between two 3-D points
-		// NOTE:
-		// Does not clamp t between 0 and 1.
-		public static Point3 lerp( float t, Point3 pnt0, Point3 pnt1 )
-		{
-			return ( pnt0 + ( ( pnt1 - pnt0 ) * t ) );
 		}
 
 		public float mX;

@@ -29,14 +29,6 @@ namespace Vectormath.Aos
 			this.mW = _w;
 		}
 
-		public Quat( Vector4 vec )
-		{
-			this.mX = vec.mX;
-			this.mY = vec.mY;
-			this.mZ = vec.mZ;
-			this.mW = vec.mW;
-		}
-
 		// Convert a rotation matrix to a unit-length quaternion
 		public Quat( Matrix3 tfrm )
 		{
@@ -76,11 +68,6 @@ namespace Vectormath.Aos
 				mY = ( yz + zy ) / s;
 				mZ = 0.25f * s;
 			}
-		}
-
-		public Vector3 getXYZ()
-		{
-			return new Vector3( mX, mY, mZ );
 		}
 
 		// Unary and binary operators
@@ -145,27 +132,6 @@ namespace Vectormath.Aos
 		public static float dot( Quat quat0, Quat quat1 )
 		{
 			return ( quat0.mX * quat1.mX ) + ( quat0.mY * quat1.mY ) + ( quat0.mZ * quat1.mZ ) + ( quat0.mW * quat1.mW );
-		}
-
-		// Compute the norm of a quaternion
-		public static float norm( Quat quat )
-		{
-			return dot( quat, quat );
-		}
-
-		// Compute the length of a quaternion
-		public static float length( Quat quat )
-		{
-			return (float)Math.Sqrt( norm( quat ) );
-		}
-
-		// Normalize a quaternion
-		// NOTE:
-		// The result is unpredictable when all elements of quat are at or near zero.
-		public static Quat normalize( Quat quat )
-		{
-			float lenInv = 1.0f / length( quat );
-			return quat * lenInv;
 		}
 
 		// Construct a quaternion to rotate between two unit-length 3-D vectors

@@ -32,24 +32,8 @@ namespace Vectormath.Aos
 			this.mY = scalar;
 			this.mZ = scalar;
 		}
-
-		public Vector3 setX( float _x ) { mX = _x; return this; }
 		public Vector3 setY( float _y ) { mY = _y; return this; }
-		public Vector3 setZ( float _z ) { mZ = _z; return this; }
-		public float getX() { return mX; }
 		public float getY() { return mY; }
-		public float getZ() { return mZ; }
-
-		public Vector3 setElem( int idx, float value )
-		{
-			switch ( idx )
-			{
-				case 0:	mX = value;	break;
-				case 1:	mY = value;	break;
-				case 2:	mZ = value;	break;
-			}
-			return this;
-		}
 
 		public float getElem( int idx )
 		{
@@ -113,11 +97,6 @@ namespace Vectormath.Aos
 			return base.GetHashCode();
 		}
 
-		public override string ToString()
-		{
-			return "( " + mX + " " + mY + " " + mZ + " )";
-		}
-
 		public static Vector3 xAxis () { return new Vector3( 1f, 0f, 0f ); }
 
 		public static Vector3 yAxis () { return new Vector3( 0f, 1f, 0f ); }
@@ -130,24 +109,6 @@ namespace Vectormath.Aos
 			return vec * scalar;
 		}
 
-		// Multiply two 3-D vectors per element
-		public static Vector3 mulPerElem( Vector3 vec0, Vector3 vec1 )
-		{
-			return new Vector3( vec0.mX * vec1.mX, vec0.mY * vec1.mY, vec0.mZ * vec1.mZ );
-		}
-
-		// Divide two 3-D vectors per element
-		public static Vector3 divPerElem( Vector3 vec0, Vector3 vec1 )
-		{
-			return new Vector3( vec0.mX / vec1.mX, vec0.mY / vec1.mY, vec0.mZ / vec1.mZ );
-		}
-
-		// Compute the absolute value of a 3-D vector per element
-		public static Vector3 absPerElem( Vector3 vec )
-		{
-			return new Vector3( Math.Abs( vec.mX ), Math.Abs( vec.mY ), Math.Abs( vec.mZ ) );
-		}
-
 		// Maximum of two 3-D vectors per element
 		public static Vector3 maxPerElem( Vector3 vec0, Vector3 vec1 )
 		{
@@ -158,26 +119,6 @@ namespace Vectormath.Aos
 		public static Vector3 minPerElem( Vector3 vec0, Vector3 vec1 )
 		{
 			return new Vector3( vec0.mX < vec1.mX ? vec0.mX : vec1.mX, vec0.mY < vec1.mY ? vec0.mY : vec1.mY, vec0.mZ < vec1.mZ ? vec0.mZ : vec1.mZ );
-		}
-
-		// Maximum element of a 3-D vector
-		public static float maxElem( Vector3 vec )
-		{
-			float result = vec.mX > vec.mY ? vec.mX : vec.mY;
-			return vec.mZ > result ? vec.mZ : result;
-		}
-
-		// Minimum element of a 3-D vector
-		public static float minElem( Vector3 vec )
-		{
-			float result = vec.mX < vec.mY ? vec.mX : vec.mY;
-			return vec.mZ < result ? vec.mZ : result;
-		}
-
-		// Compute the sum of all elements of a 3-D vector
-		public static float sum( Vector3 vec )
-		{
-			return vec.mX + vec.mY + vec.mZ;
 		}
 
 		// Compute the dot product of two 3-D vectors
@@ -217,46 +158,12 @@ namespace Vectormath.Aos
 				( vec0.mX * vec1.mY ) - ( vec0.mY * vec1.mX ) );
 		}
 
-		// Outer product of two 3-D vectors
-		public static Matrix3 outer( Vector3 tfrm0, Vector3 tfrm1 )
-		{
-			return new Matrix3( tfrm0 * tfrm1.mX, tfrm0 * tfrm1.mY, tfrm0 * tfrm1.mZ );
-		}
-
 		// Linear interpolation between two 3-D vectors
 		// NOTE:
 		// Does not clamp t between 0 and 1.
 		public static Vector3 lerp( float t, Vector3 vec0, Vector3 vec1 )
 		{
 			return ( vec0 + ( vec1 - vec0 ) * t );
-		}
-
-		// Spherical linear interpolation between two 3-D unit vectors
-		// NOTE:
-		// Does not clamp t between 0 and 1.
-		public static Vector3 slerp( float t, Vector3 unitVec0, Vector3 unitVec1 )
-		{
-			float scale0, scale1;
-			float cosAngle = dot( unitVec0, unitVec1 );
-			if ( cosAngle < 0.999f )
-			{
-				float angle = (float)Math.Acos( cosAngle );
-				float recipSinAngle = 1f / (float)Math.Sin( angle );
-				scale0 = (float)Math.Sin( ( 1 - t ) * angle ) * recipSinAngle;
-				scale1 = (float)Math.Sin( t * angle ) * recipSinAngle;
-			}
-			else
-			{
-				scale0 = 1f - t;
-				scale1 = t;
-			}
-			return ( unitVec0 * scale0 ) + ( unitVec1 * scale1 );
-		}
-
-		// Conditionally select between two 3-D vectors
-		public static Vector3 select( Vector3 vec0, Vector3 vec1, bool select1 )
-		{
-			return select1 ? vec1 : vec0;
 		}
 
 		public float mX;

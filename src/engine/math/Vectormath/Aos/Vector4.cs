@@ -76,18 +76,6 @@ namespace Vectormath.Aos
 			return new Vector3( mX, mY, mZ );
 		}
 
-		public Vector4 setElem( int idx, float value )
-		{
-			switch ( idx )
-			{
-				case 0:	mX = value;	break;
-				case 1:	mY = value;	break;
-				case 2:	mZ = value;	break;
-				case 3:	mW = value;	break;
-			}
-			return this;
-		}
-
 		public float getElem( int idx )
 		{
 			switch ( idx )
@@ -152,12 +140,6 @@ namespace Vectormath.Aos
 			return vec * scalar;
 		}
 
-		// Multiply two 4-D vectors per element
-		public static Vector4 mulPerElem( Vector4 vec0, Vector4 vec1 )
-		{
-			return new Vector4( vec0.mX * vec1.mX, vec0.mY * vec1.mY, vec0.mZ * vec1.mZ, vec0.mW * vec1.mW );
-		}
-
 		// Compute the dot product of two 4-D vectors
 		public static float dot( Vector4 vec0, Vector4 vec1 )
 		{
@@ -170,12 +152,6 @@ namespace Vectormath.Aos
 			return dot( vec, vec );
 		}
 
-		// Compute the length of a 4-D vector
-		public static float length( Vector4 vec )
-		{
-			return (float)Math.Sqrt( lengthSqr( vec ) );
-		}
-
 		// Normalize a 4-D vector
 		// NOTE:
 		// The result is unpredictable when all elements of vec are at or near zero.
@@ -183,14 +159,6 @@ namespace Vectormath.Aos
 		{
 			float lenInv = 1.0f / (float)Math.Sqrt( lengthSqr( vec ) );
 			return vec * lenInv;
-		}
-
-		// Linear interpolation between two 4-D vectors
-		// NOTE:
-		// Does not clamp t between 0 and 1.
-		public static Vector4 lerp( float t, Vector4 vec0, Vector4 vec1 )
-		{
-			return ( vec0 + ( vec1 - vec0 ) * t );
 		}
 
 		public float mX;
