@@ -109,9 +109,9 @@ namespace bullet
 					btNarrowphase.Collide(manifold);
 					if (manifold.getNumContacts() > 0)
 					{
-						// a body that is touched by a moving one wakes up
-						if (a.isActive()) b.activate();
-						if (b.isActive()) a.activate();
+						// a sleeping body that is touched by an awake one wakes up
+						if (!a.isStaticObject() && a.isActive() && b.getActivationState() == (int)btCollisionObject.btCollisionObjectTypes.ISLAND_SLEEPING) b.activate();
+						if (!b.isStaticObject() && b.isActive() && a.getActivationState() == (int)btCollisionObject.btCollisionObjectTypes.ISLAND_SLEEPING) a.activate();
 					}
 				}
 			}
