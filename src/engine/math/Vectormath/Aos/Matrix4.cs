@@ -62,6 +62,18 @@ namespace Vectormath.Aos
 			return mCol3.getXYZ();
 		}
 
+		public Vector4 getCol( int col )
+		{
+			switch ( col )
+			{
+				case 0: return mCol0;
+				case 1: return mCol1;
+				case 2: return mCol2;
+				case 3: return mCol3;
+			}
+			return new Vector4( 0f );
+		}
+
 		public Vector4 getRow( int row )
 		{
 			return new Vector4( mCol0.getElem( row ), mCol1.getElem( row ), mCol2.getElem( row ), mCol3.getElem( row ) );
@@ -142,6 +154,12 @@ namespace Vectormath.Aos
 		public static Matrix4 rotation( Quat unitQuat )
 		{
 			return new Matrix4( unitQuat, new Vector3( 0f ) );
+		}
+
+		// Transpose of a 4x4 matrix
+		public static Matrix4 transpose( Matrix4 mat )
+		{
+			return new Matrix4( mat.getRow( 0 ), mat.getRow( 1 ), mat.getRow( 2 ), mat.getRow( 3 ) );
 		}
 
 		// Compute the inverse of a 4x4 matrix

@@ -134,6 +134,15 @@ namespace Vectormath.Aos
 			return ( quat0.mX * quat1.mX ) + ( quat0.mY * quat1.mY ) + ( quat0.mZ * quat1.mZ ) + ( quat0.mW * quat1.mW );
 		}
 
+		// Normalize a quaternion
+		// NOTE:
+		// The result is unpredictable when all elements of quat are at or near zero.
+		public static Quat normalize( Quat quat )
+		{
+			float lenInv = 1.0f / (float)Math.Sqrt( dot( quat, quat ) );
+			return quat * lenInv;
+		}
+
 		// Construct a quaternion to rotate between two unit-length 3-D vectors
 		// NOTE:
 		// The result is unpredictable if unitVec0 and unitVec1 point in opposite directions.
