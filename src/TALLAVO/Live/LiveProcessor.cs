@@ -7,10 +7,11 @@ using cynovik.app;
 using tallavo;
 using sydaro.gamedata.CareerType;
 using sydaro.gamedata;
-using Color = Microsoft.Xna.Framework.Color;
 
 namespace cynovik.app
 {
+	using Color = Microsoft.Xna.Framework.Color;
+
 	public class LiveProcessor
 	{
 		public enum GameState {

@@ -10,6 +10,14 @@ namespace cynovik.layout
 {
     public abstract class Entity
     {
+        // The M3G blendings that the layout data names.
+        public enum BlendMode
+        {
+            eBlendMode_Transparency = 64,
+            eBlendMode_Transparency_Additive = 65,
+            eBlendMode_Additive = 69
+        }
+
         public abstract Entity Duplicate();
 
         protected List<Vertex> m_Vertices = new List<Vertex>();

@@ -67,6 +67,8 @@ namespace cynovik.ui
             return m_Skin.Panel(layout, name);
         }
         
+        private Skin m_Skin;
+
         // Predicate under test:
         internal string predicateName;
     }
