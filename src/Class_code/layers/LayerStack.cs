@@ -282,7 +282,7 @@ namespace cynovik
                 int opaqueI = 0;
                 if (opaque != null)
                 {
-                    m_Layers.IndexOf(opaque);
+                    opaqueI = m_Layers.IndexOf(opaque);
                     if (opaqueI > 0)
                     {
                         opaqueI--;

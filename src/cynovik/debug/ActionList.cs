@@ -8,7 +8,7 @@ namespace cynovik.debug
         static ThreadLock someThreadLock = new ThreadLock();
         private bool m_DebugMenuNeedsRefresh = true;
 
-        static ActionList s_ActionList = null;
+        static ActionList s_ActionList = new ActionList();
 
         private static ThreadLock GetThreadLock()
         {
@@ -124,12 +124,15 @@ namespace cynovik.debug
 
         public IAction GetAction(string name)
         {
-            foreach (NamedAction namedAction in m_Actions)
+            lock (GetThreadLock())
             {
-                if (namedAction.name == name)
-                    return namedAction.action;
+                foreach (NamedAction namedAction in m_Actions)
+                {
+                    if (namedAction.name == name)
+                        return namedAction.action;
+                }
+                return null;
             }
-            return null;
         }
 
         public void Load(string name)
@@ -159,45 +162,46 @@ namespace cynovik.debug
 
         public static ActionList GetActionList()
         {
-            if (s_ActionList == null)
-                Init();
             return s_ActionList;
         }
 
         public List<NamedAction> GetActions(string name)
         {
-            m_ActionCache.Clear();
-            if (name.Length == 0)
+            lock (GetThreadLock())
             {
-                foreach (NamedAction actionEntry in m_Actions)
+                m_ActionCache.Clear();
+                if (name.Length == 0)
                 {
-                    if (actionEntry.name.IndexOf('/') == -1 && DebugMenu.IsWhitelisted(actionEntry.name))
+                    foreach (NamedAction actionEntry in m_Actions)
                     {
-                        m_ActionCache.Add(actionEntry);
+                        if (actionEntry.name.IndexOf('/') == -1 && DebugMenu.IsWhitelisted(actionEntry.name))
+                        {
+                            m_ActionCache.Add(actionEntry);
+                        }
                     }
                 }
-            }
-            else
-            {
-                foreach (NamedAction actionEntry in m_Actions)
+                else
                 {
-                    if (actionEntry.name.IndexOf(name) == 0 &&
-                        actionEntry.name.LastIndexOf('/') == name.Length &&
-                        DebugMenu.IsWhitelisted(actionEntry.name))
+                    foreach (NamedAction actionEntry in m_Actions)
                     {
-                        NamedAction shortenedAction;
-                        shortenedAction.name = actionEntry.name.Substring(name.Length + 1);
-                        shortenedAction.action = actionEntry.action;
-                        m_ActionCache.Add(shortenedAction);
+                        if (actionEntry.name.IndexOf(name) == 0 &&
+                            actionEntry.name.LastIndexOf('/') == name.Length &&
+                            DebugMenu.IsWhitelisted(actionEntry.name))
+                        {
+                            NamedAction shortenedAction;
+                            shortenedAction.name = actionEntry.name.Substring(name.Length + 1);
+                            shortenedAction.action = actionEntry.action;
+                            m_ActionCache.Add(shortenedAction);
+                        }
                     }
                 }
+                Sorter sorter = GetSorter(name);
+                if (sorter != null)
+                {
+                    sorter(m_ActionCache);
+                }
+                return m_ActionCache;
             }
-            Sorter sorter = GetSorter(name);
-            if (sorter != null)
-            {
-                sorter(m_ActionCache);
-            }
-            return m_ActionCache;
         }
 
         public void Lock()
