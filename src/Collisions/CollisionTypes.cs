@@ -15,6 +15,12 @@ namespace sydaro.powerups
       SpikeStrip,
       EMP,
       Count,
+      SpringyShield,
+      MachineGun,
+      SpookinatorShield,
+      OverdriveCop = Roadblock,
+      JammerSpiked = EMP,
+      OilSlickSpiked = SpikeStrip,
   };
 }
 
