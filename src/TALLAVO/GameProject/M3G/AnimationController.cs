@@ -23,16 +23,6 @@ namespace microedition.m3g
             m_ActiveIntervalEnd = end;
         }
 
-        public int GetActiveIntervalStart()
-        {
-            return m_ActiveIntervalStart;
-        }
-
-        public int GetActiveIntervalEnd()
-        {
-            return m_ActiveIntervalEnd;
-        }
-
         public bool IsActive( int worldTime )
         {
             if( m_ActiveIntervalStart == m_ActiveIntervalEnd )
@@ -62,11 +52,6 @@ namespace microedition.m3g
         public float GetSpeed()
         {
             return m_Speed;
-        }
-
-        public int GetRefWorldTime()
-        {
-            return m_ReferenceWorldTime;
         }
 
         public float GetWeight()

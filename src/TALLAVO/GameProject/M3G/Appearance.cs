@@ -87,11 +87,6 @@ namespace microedition.m3g
             return m_AlphaGain;
         }
 
-        public void SetAlphaGain( float alphaGain )
-        {
-            m_AlphaGain = alphaGain;
-        }
-
         protected override void DuplicateTo( ref Object3D ret )
         {
             base.DuplicateTo( ref ret );

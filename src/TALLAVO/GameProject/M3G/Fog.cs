@@ -47,11 +47,6 @@ namespace microedition.m3g
             return m_Far;
         }
 
-        public float GetDensity()
-        {
-            return m_Density;
-        }
-
         public void SetDensity( float density )
         {
             m_Density = density;

@@ -44,11 +44,6 @@ namespace microedition.m3g
             m_ValidLast = keyframeCount - 1;
         }
 
-        public int GetKeyframeCount()
-        {
-            return m_Times.Length;
-        }
-
         public int GetComponentCount()
         {
             return m_ComponentCount;
@@ -62,11 +57,6 @@ namespace microedition.m3g
         public void SetInterpolation( int interpolation )
         {
             m_Interpolation = interpolation;
-        }
-
-        public int GetRepeatMode()
-        {
-            return m_RepeatMode;
         }
 
         public void SetRepeatMode( int mode )
@@ -116,7 +106,7 @@ namespace microedition.m3g
                 m_Values[ index * m_ComponentCount + j ] = value[ j ] * m_Scale[ j ] + m_Bias[ j ];
         }
 
-        public int GetKeyframe( int index, float[] value )
+        private int GetKeyframe( int index, float[] value )
         {
             if( value != null )
                 Array.Copy( m_Values, index * m_ComponentCount, value, 0, m_ComponentCount );

@@ -39,11 +39,6 @@ namespace microedition.m3g
             m_RenderingEnabled = enable;
         }
 
-        public bool IsPickingEnabled()
-        {
-            return m_PickingEnabled;
-        }
-
         public void SetPickingEnable( bool enable )
         {
             m_PickingEnabled = enable;

@@ -67,11 +67,6 @@ namespace microedition.m3g
             m_Image = image;
         }
 
-        public int GetBlendColor()
-        {
-            return m_BlendColor;
-        }
-
         public void SetBlendColor( int rgb )
         {
             m_BlendColor = rgb & 0x00FFFFFF;

@@ -77,11 +77,6 @@ namespace microedition.m3g
             m_Matrix = m_Matrix * transform.m_Matrix;
         }
 
-        public void PostTranslate( float tx, float ty, float tz )
-        {
-            m_Matrix = m_Matrix * Matrix4.translation( new Vector3( tx, ty, tz ) );
-        }
-
         public void PostScale( float sx, float sy, float sz )
         {
             m_Matrix = m_Matrix * Matrix4.scale( new Vector3( sx, sy, sz ) );

@@ -66,11 +66,6 @@ namespace microedition.m3g
             m_Orientation = m_Orientation * AngleAxis( angle, ax, ay, az );
         }
 
-        public void PreRotate( float angle, float ax, float ay, float az )
-        {
-            m_Orientation = AngleAxis( angle, ax, ay, az ) * m_Orientation;
-        }
-
         public void SetOrientationQuat( float qx, float qy, float qz, float qw )
         {
             m_Orientation = new Quat( qx, qy, qz, qw );
