@@ -1,21 +1,12 @@
 using System;
 using System.Collections.Generic;
-using mkdev.andbeyond.snore;
-using microedition.lcdui.game;
-using microedition.io;
-using microedition.lcdui;
-using microedition.rms;
 using microedition.m3g;
-using microedition.m3g.overwrite;
 using bullet;
-using bulletsoundsystem;
-using org.critterai.nmgen;
 using Microsoft.Xna.Framework.Graphics;
 using System.Linq;
 using Microsoft.Xna.Framework.Content;
 using cynovik;
 using cynovik.app;
-using im.event_;
 using cynovik.layout;
 
 namespace sydaro.layers
@@ -318,7 +309,7 @@ namespace sydaro.layers
 		{
 			if (!IsLoadingFinished())
 			{
-				if (m_LoadingState == (int)LoadingState.LOADING_NONE && event_.GetType() == Event.POINTER_RELEASED)
+				if (m_LoadingState == (int)LoadingState.LOADING_NONE && event_.GetType() == (int)Event.CoreEventType.POINTER_RELEASE)
 				{
 					if (m_ReturnToMenu)
 					{
@@ -329,7 +320,7 @@ namespace sydaro.layers
 				return true;
 			}
 
-			if (event_.GetType() == Event.KEY_RELEASED)
+			if (event_.GetType() == (int)Event.CoreEventType.KEY_RELEASE)
 			{
 				LayerStack layerStack = GetLayerStack();
 			}

@@ -12,8 +12,6 @@ using sydaro.gamedata.CareerType;
 using sydaro.gamedata.constants.numbers;
 using sydaro.gamedata.description;
 using sydaro.sound;
-using sydaro.world.car.templateStructure;
-using sydaro.world.text;
 using tallavo;
 namespace sydaro.ui
 {
@@ -30,6 +28,12 @@ namespace sydaro.ui
 		private Button m_BuyGameButton;
 		private bool m_TickerRequested;
 		public static int m_TutorialCalledFromWhere;
+		public enum AutoLogEvents
+		{
+			CALLEDFROMEVENT,
+			CALLEDFROMAUTOLOGLIST,
+			CALLEDFROMTOURNAMENTLIST
+		}
 		public MainMenuLayoutLayer(int initialScreen) : base(initialScreen)
 		{
 			this.m_RadialMenu = new RadialMenu();

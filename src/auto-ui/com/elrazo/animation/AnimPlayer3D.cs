@@ -1,4 +1,4 @@
-using com.elrazo.game.loading;
+using cynovik;
 using microedition.m3g;
 using System.Collections.Generic;
 

@@ -6,10 +6,8 @@ using tallavo;
 
 using cynovik;
 using cynovik.layout;
-using im.input;
 using cynovik.app;
 using cynovik.ipsp;
-using im.saveload;
 
 namespace sydaro.ui
 {
@@ -153,7 +151,7 @@ namespace sydaro.ui
 
                 LayoutLayerFactory.GetInstance().OnEvent( event_ );
             
-                if ( event_.GetType() == (int)Event.EventID.EVENT_POINTER_PRESS ) 
+                if ( event_.GetType() == (int)Event.CoreEventType.POINTER_PRESS ) 
                 {
                     PointerPressEvent pressEvent = event_ as PointerPressEvent;
                     if ( pressEvent != null )
@@ -161,7 +159,7 @@ namespace sydaro.ui
                         OnPointerPress( pressEvent );
                     }
                 }
-                else if ( event_.GetType() == (int)Event.EventID.EVENT_POINTER_MOVE ) 
+                else if ( event_.GetType() == (int)Event.CoreEventType.POINTER_MOVE ) 
                 {
                     PointerMoveEvent moveEvent = event_ as PointerMoveEvent;
                     if ( moveEvent != null )
@@ -169,7 +167,7 @@ namespace sydaro.ui
                         OnPointerMove( moveEvent );
                     }
                 }
-                else if ( event_.GetType() == (int)Event.EventID.EVENT_POINTER_RELEASE ) 
+                else if ( event_.GetType() == (int)Event.CoreEventType.POINTER_RELEASE ) 
                 {
                     PointerReleaseEvent releaseEvent = event_ as PointerReleaseEvent;
                     if ( releaseEvent != null )
@@ -182,7 +180,7 @@ namespace sydaro.ui
             }
 
 
-            if( event_.GetType() == (int)Event.EventID.EVENT_DIALOG_OK && GetLayerStack() != null ) 
+            if( event_.GetType() == (int)sydaro.GameEvent.GameEvent.UI_DIALOG_CLOSED && GetLayerStack() != null ) 
             {
                 ReturnFromDialog();            
 		    }              
@@ -1117,6 +1115,11 @@ namespace sydaro.ui
         }
         
         
+        protected void AnimateEntity( Entity entity )
+        {
+            AnimateEntity( entity, TransitionType.TRANSITIONTYPE_NONE, TransitionFlags.SCALE, 0.0f );
+        }
+        
         protected void AnimateEntity( Entity entity, TransitionType transitionType, TransitionFlags transitionFlags, float initialDelay )
         {
             AnimateEntity( entity, transitionType, transitionFlags, initialDelay, 0 );
@@ -1165,9 +1168,9 @@ namespace sydaro.ui
 
         protected bool IsDialogScreen( int screen )
         {
-            if ( screen == (int)ScreenFlowHookup.Screen.SCREEN_DIALOG_QUIT || screen == (int)ScreenFlowHookup.Screen.SCREEN_DIALOG_RESUMESESSION || 
-                                                           screen == (int)ScreenFlowHookup.Screen.SCREEN_DIALOG_NEWSESSION || screen == (int)ScreenFlowHookup.Screen.SCREEN_DIALOG_TOUSEPROFILE || 
-                                                           screen == (int)ScreenFlowHookup.Screen.SCREEN_DIALOG_TOUSEDEFAULTERROR )
+            if ( screen == (int)Screen.SCREEN_DIALOG_NOTIFICATION || screen == (int)Screen.SCREEN_DIALOG_NOTIFICATION_WAIT || 
+                                                           screen == (int)Screen.SCREEN_DIALOG_CONFIRMATION || screen == (int)Screen.SCREEN_DIALOG_NOTIFICATION_OK || 
+                                                           screen == (int)Screen.SCREEN_DIALOG_NOTIFICATION_CANCEL )
             {
                 return true;
             }
