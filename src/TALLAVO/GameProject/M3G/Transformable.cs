@@ -101,6 +101,12 @@ namespace microedition.m3g
 
         public void SetTransform( ref Transform transform )
         {
+            SetTransform( transform );
+        }
+
+        // A copy of transform becomes the generic matrix M; null makes M the identity.
+        public void SetTransform( Transform transform )
+        {
             if( transform == null )
                 m_Transform.SetIdentity();
             else
