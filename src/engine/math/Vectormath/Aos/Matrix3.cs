@@ -33,9 +33,19 @@ namespace Vectormath.Aos
 			this.mCol2 = new Vector3( ( qxqz2 + qyqw2 ), ( qyqz2 - qxqw2 ), ( ( 1.0f - qxqx2 ) - qyqy2 ) );
 		}
 
+		public Vector3 getCol2()
+		{
+			return mCol2;
+		}
+
 		public Vector3 getRow( int row )
 		{
 			return new Vector3( mCol0.getElem( row ), mCol1.getElem( row ), mCol2.getElem( row ) );
+		}
+
+		public static Matrix3 operator +( Matrix3 first, Matrix3 mat )
+		{
+			return new Matrix3( first.mCol0 + mat.mCol0, first.mCol1 + mat.mCol1, first.mCol2 + mat.mCol2 );
 		}
 
 		public static Vector3 operator *( Matrix3 first, Vector3 vec )

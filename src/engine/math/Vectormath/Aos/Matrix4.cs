@@ -74,6 +74,16 @@ namespace Vectormath.Aos
 			return new Vector4( 0f );
 		}
 
+		public Vector4 getCol2()
+		{
+			return mCol2;
+		}
+
+		public Vector4 this[ int col ]
+		{
+			get { return getCol( col ); }
+		}
+
 		public Vector4 getRow( int row )
 		{
 			return new Vector4( mCol0.getElem( row ), mCol1.getElem( row ), mCol2.getElem( row ), mCol3.getElem( row ) );
@@ -83,6 +93,25 @@ namespace Vectormath.Aos
 		public void transform( ref Vector4 vec )
 		{
 			vec = this * vec;
+		}
+
+		// Transform a 3-D point in place by this matrix
+		public void transform( ref Vector3 pnt )
+		{
+			pnt = ( this * new Point3( pnt ) ).getXYZ();
+		}
+
+		// Transform the x and y of a 4-D vector in place by this matrix, as a point of the z = 0 plane
+		public void transform2d( ref Vector4 vec )
+		{
+			Vector4 result = this * new Vector4( vec.mX, vec.mY, 0.0f, 1.0f );
+			vec.mX = result.mX;
+			vec.mY = result.mY;
+		}
+
+		public static Matrix4 operator *( Matrix4 first, float scalar )
+		{
+			return new Matrix4( first.mCol0 * scalar, first.mCol1 * scalar, first.mCol2 * scalar, first.mCol3 * scalar );
 		}
 
 		// Multiply a 4x4 matrix by a 4-D vector

@@ -46,6 +46,11 @@ namespace Vectormath.Aos
 			return 0f;
 		}
 
+		public float this[ int idx ]
+		{
+			get { return getElem( idx ); }
+		}
+
 		// Unary and binary operators
 		public static Vector3 operator +( Vector3 first, Vector3 vec )
 		{

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Vectormath.Aos;
 
 namespace general.math
@@ -26,6 +27,21 @@ namespace general.math
 		public Vector3 GetHalfExtents()
 		{
 			return this.m_HalfExtents;
+		}
+
+		// the eight corners transformed: one face in order around it, then the opposite face in the same order
+		public void GetCornerPositions(Matrix4 transform, List<Vector3> corners)
+		{
+			Vector3 min = GetMin();
+			Vector3 max = GetMax();
+			for (int i = 0; i < 8; ++i)
+			{
+				int around = i % 4;
+				Point3 corner = new Point3((around == 1 || around == 2) ? max.mX : min.mX,
+										   i < 4 ? min.mY : max.mY,
+										   around >= 2 ? max.mZ : min.mZ);
+				corners.Add((transform * corner).getXYZ());
+			}
 		}
 
 		public Vector3 GetMin()
