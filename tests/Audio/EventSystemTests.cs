@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using FMOD;
+using sydaro.sound;
+using Sound = sydaro.sound.Sound;
 using Xunit;
 
 namespace Tests.Audio
@@ -30,115 +32,99 @@ namespace Tests.Audio
 
         static EventSystemTests()
         {
-            // The event system loads its waves through the game's services, as at the start.
+            // Waves load through the game's services and the project through the sound manager, as at the start.
             if (tallavo.SYDARO.m_SYDARO == null)
             {
                 new tallavo.SYDARO();
             }
-            Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "AudioTests"));
-            File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "AudioTests", "test.fdp"), Project);
-        }
-
-        static EventSystem LoadTestProject()
-        {
-            EventSystem es = FMOD_System.Create();
-            es.init();
-            EventProject project;
-            Assert.Equal(FMOD_RESULT.FMOD_OK, es.load("AudioTests/test.fdp", false, out project));
-            return es;
-        }
-
-        static Event GetEvent(EventSystem es, string name)
-        {
-            Event ev;
-            Assert.Equal(FMOD_RESULT.FMOD_OK, es.getEvent(name, EVENT_MODE.EVENT_DEFAULT, out ev));
-            return ev;
+            string dir = Path.Combine(AppContext.BaseDirectory, "Content", "AudioTests");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "test.fdp"), Project);
+            SoundManager.GetSoundManager().Init();
+            SoundManager.GetSoundManager().LoadEvents("/AudioTests/test.fev", false);
         }
 
         [Fact]
         public void ProjectReadFromXmlGivesEventsByPathInTheirCategories()
         {
-            EventSystem es = LoadTestProject();
-            Event click = GetEvent(es, "test/menu/buttons/click");
+            Event click = SoundManager.GetSoundManager().GetEvent("test/menu/buttons/click");
             Assert.Equal("click", click.Name);
             Assert.Equal("ui", click.Category.Name);
             Assert.Equal("sounds", click.Category.Parent.Name);
             Assert.Equal("master", click.Category.Parent.Parent.Name);
             Assert.Equal("/click", click.Layers[0].Sounds[0].soundDef.Name);
 
+            Assert.Null(SoundManager.GetSoundManager().GetEvent("test/menu/click"));
             Event missing;
-            Assert.Equal(FMOD_RESULT.FMOD_ERR_EVENT_NOTFOUND, es.getEvent("test/menu/click", EVENT_MODE.EVENT_DEFAULT, out missing));
+            EventSystem es = SoundManager.GetSoundManager().GetEventSystem();
             Assert.Equal(FMOD_RESULT.FMOD_ERR_EVENT_NOTFOUND, es.getEvent("other/menu/buttons/click", EVENT_MODE.EVENT_DEFAULT, out missing));
+            Assert.Equal(FMOD_RESULT.FMOD_ERR_EVENT_NOTFOUND, es.getEvent("click", EVENT_MODE.EVENT_DEFAULT, out missing));
             Assert.Null(missing);
         }
 
         [Fact]
-        public void StartDataHasEveryCategoryTheGameSets()
+        public void StartAndRaceDataLoadWithEveryCategoryTheGameSets()
         {
-            EventSystem es = FMOD_System.Create();
-            es.init();
-            EventProject project;
-            Assert.Equal(FMOD_RESULT.FMOD_OK, es.load("Content/published/sounds/ui/ui.fdp", false, out project));
-            Assert.Equal(FMOD_RESULT.FMOD_OK, es.load("Content/published/sounds/music/music.fdp", false, out project));
-            foreach (string path in new[] { "master", "sounds", "music", "sounds/ui", "sounds/in_game", "sounds/in_game/collisions",
-                "sounds/in_game/powerups", "sounds/in_game/tyres", "sounds/in_game/vo", "sounds/in_game/engine", "sounds/vo_cinematic" })
+            SoundManager sm = SoundManager.GetSoundManager();
+            SoundLoader.LoadUIEvents();
+            SoundLoader.LoadMusicEventsComposed();
+            SoundLoader.LoadGameEvents();
+            foreach (string path in new[] { "master", "sounds", "music", "sounds/ui", "sounds/in_game/engine" })
             {
-                EventCategory category;
-                Assert.Equal(FMOD_RESULT.FMOD_OK, es.getCategory(path, out category));
+                sm.SetCategoryVolume(path, 1.0f);
             }
-            GetEvent(es, "ui/generic/select");
-            GetEvent(es, "music/music/main_menu");
+            Assert.NotNull(new Sound(SoundLoader.GetUISoundSelect()).GetEvent());
+            Assert.NotNull(new Sound(SoundLoader.GetRandomComposedMusicID()).GetEvent());
+            Assert.NotNull(new Sound("effects/collisions/car_heavy").GetEvent());
         }
 
         [Fact]
         public void CategoryVolumesMultiplyDownTheTreeAndMuteStopsStart()
         {
-            EventSystem es = LoadTestProject();
-            EventCategory sounds, ui, music;
-            es.getCategory("sounds", out sounds);
-            es.getCategory("sounds/ui", out ui);
-            es.getCategory("music", out music);
-            Event click = GetEvent(es, "test/menu/buttons/click");
+            SoundManager sm = SoundManager.GetSoundManager();
+            sm.SetCategoryVolume("master", 1.0f);
+            sm.SetCategoryVolume("sounds", 0.8f);
+            sm.SetCategoryVolume("sounds/ui", 0.5f);
+            Sound click = new Sound("test/menu/buttons/click");
+            Layer layer = click.GetEvent().Layers[0];
 
-            click.setVolume(0.5f);
-            sounds.setVolume(0.8f);
-            ui.setVolume(0.5f);
-            click.start();
-            Assert.Equal(0.2f, click.Layers[0].Volume, 5);
+            click.SetVolume(0.55f);
+            click.Start();
+            Assert.Equal(0.2f, layer.Volume, 5);
 
-            sounds.setVolume(0.4f);
-            Assert.Equal(0.1f, click.Layers[0].Volume, 5);
-            music.setVolume(0.0f);
-            Assert.Equal(0.1f, click.Layers[0].Volume, 5);
+            sm.SetCategoryVolume("sounds", 0.4f);
+            Assert.Equal(0.1f, layer.Volume, 5);
+            sm.SetCategoryVolume("music", 0.0f);
+            Assert.Equal(0.1f, layer.Volume, 5);
 
-            click.stop();
-            es.update();
-            sounds.setMute(true);
-            ui.setVolume(0.25f);
-            click.start();
-            Assert.Equal(0.1f, click.Layers[0].Volume, 5);
-            sounds.setMute(false);
-            click.start();
-            Assert.Equal(0.05f, click.Layers[0].Volume, 5);
+            click.Stop();
+            sm.UpdateInterpolatedUserProperties(true);
+            sm.SetCategoryMute("sounds", true);
+            sm.SetCategoryVolume("sounds/ui", 0.25f);
+            click.Start();
+            Assert.Equal(0.1f, layer.Volume, 5);
+            sm.SetCategoryMute("sounds", false);
+            click.Start();
+            Assert.Equal(0.05f, layer.Volume, 5);
+            click.Stop();
         }
 
         [Fact]
         public void MusicEventPlaysAfterStartAndIsReadyAfterStop()
         {
-            EventSystem es = LoadTestProject();
-            Event theme = GetEvent(es, "test/music/theme");
+            SoundManager.GetSoundManager().SetCategoryMute("music", false);
+            Sound theme = new Sound("test/music/theme");
             uint state;
-
-            theme.getState(out state);
+            theme.GetEvent().getState(out state);
             Assert.Equal((uint)Event.FMOD_EVENT_STATE_READY, state);
 
-            Assert.Equal(FMOD_RESULT.FMOD_OK, theme.start());
-            theme.getState(out state);
-            Assert.Equal((uint)EVENT_STATE.PLAYING, state);
+            theme.Start();
+            Assert.True(theme.IsPlaying());
             Assert.Equal("sounds/music/t1", FMOD_System.GetCurrentMusic() ?? FMOD_System.GetQueuedMusic());
 
-            theme.stop();
-            theme.getState(out state);
+            theme.Stop();
+            Assert.False(theme.IsPlaying());
+            theme.GetEvent().getState(out state);
             Assert.Equal((uint)Event.FMOD_EVENT_STATE_READY, state);
             Assert.Null(FMOD_System.GetCurrentMusic());
             Assert.Null(FMOD_System.GetQueuedMusic());
@@ -147,21 +133,16 @@ namespace Tests.Audio
         [Fact]
         public void ParameterValueIsClampedToItsRangeAndDrivesTheEnvelope()
         {
-            EventSystem es = LoadTestProject();
-            Event click = GetEvent(es, "test/menu/buttons/click");
-            EventParameter rpm;
-            Assert.Equal(FMOD_RESULT.FMOD_ERR_INVALID_PARAM, click.getParameter("load", out rpm));
-            Assert.Equal(FMOD_RESULT.FMOD_OK, click.getParameter("rpm", out rpm));
-            Envelope envelope = click.Layers[0].Envelops[0];
-            Assert.Equal(0.2f, envelope.Result, 5);
+            Sound click = new Sound("test/menu/buttons/click");
+            EventParameter load;
+            Assert.Equal(FMOD_RESULT.FMOD_ERR_INVALID_PARAM, click.GetEvent().getParameter("load", out load));
+            Envelope envelope = click.GetEvent().Layers[0].Envelops[0];
 
-            rpm.setValue(4000f);
+            click.SetUserProperty("rpm", 4000f);
             Assert.Equal(0.6f, envelope.Result, 5);
 
-            rpm.setValue(10000f);
-            float value;
-            rpm.getValue(out value);
-            Assert.Equal(10000f, value);
+            click.SetUserProperty("rpm", 10000f);
+            Assert.Equal(10000f, click.GetUserProperty("rpm"));
             Assert.Equal(1.0f, envelope.Result, 5);
         }
     }

@@ -332,7 +332,7 @@ public enum FadeSpeed {
 
 	public void KillOrResumeMusicIfUserMusic() {
 		if (m_EventSystem != null) {
-			if (cynovik.Platform.GetPlatform().GetMusicPlayerState() == cynovik.Platform.PlatformMusicPlayerState.PLATFORM_MUSICPLAYER_MUSICPLAYER_STATE_SONGS_PLAYING) {
+			if (cynovik.Platform.GetPlatform().GetMusicPlayerState() == cynovik.MusicPlayerState.MusicPlayerStatePlaying) {
 				KillMusic();
 			}
 			else {
