@@ -57,7 +57,7 @@ namespace sydaro.debug
             m_TrafficMaxTyreImpulseSlipAngle = 10f;
             m_TrafficMaxTyreImpulse = 290f;
             Application application = Application.GetApplication();
-            if (application.GetTier() == App_Tier.Low)
+            if (application.GetTier() == Application.Tier.TIER_LOW)
             {
                 m_TrackCullingDistance = 350f;
             }

@@ -47,7 +47,7 @@ namespace sydaro.layers
         //! Draw
         public override void OnDraw(SpriteGraphics sg)
         {
-            sg.SetBlending(SpriteGraphics.BlendType.BT_TRANSPARENT);
+            sg.SetBlending(microedition.m3g.CompositingMode.ALPHA);
 
             // min max
             if (m_FadeAlpha > m_MaxAlpha)

@@ -455,7 +455,7 @@ namespace sydaro.layers
 
         void CreateRenderToImage(microedition.m3g.Renderer renderer)
         {
-            if ((int)Application.GetApplication().GetTier() >= (int)cynovik.Tier._1 && !DebugOptions.DisableAntialiasing())
+            if ((int)Application.GetApplication().GetTier() >= (int)Application.Tier.TIER_HIGH && !DebugOptions.DisableAntialiasing())
             {
                 if (Platform.GetPlatform().GetDeviceType() == DevicePlatform.iPhone3GS || Platform.GetPlatform().GetDeviceType() == DevicePlatform.iPodGen3)
                 {

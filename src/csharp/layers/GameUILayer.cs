@@ -26,7 +26,7 @@ namespace sydaro.layers
             if (m_Visible)
             {
                 sg.PushAppearance();
-                sg.SetBlending(Blending.Filter);
+                sg.SetBlending(microedition.m3g.CompositingMode.ALPHA);
 
                 sg.PopAppearance();
                 sg.Flush();

@@ -49,22 +49,22 @@ namespace sydaro.ui
 			{
 				if(m_OnDeclined != null)
 				{
-					return (int)cynovik.ui2.TOGGLE_LAYOUT_SCREEN.SCREEN_TOGGLE;
+					return (int)Screen.SCREEN_DIALOG_CONFIRMATION;
 				}
 				if(m_ShowTickForNotification)
 				{
-					return (int)cynovik.ui2.TOGGLE_LAYOUT_SCREEN.SCREEN_NOTIFICATION;
+					return (int)Screen.SCREEN_DIALOG_NOTIFICATION_OK;
 				}
 				
-				return (int)cynovik.ui2.TOGGLE_LAYOUT_SCREEN.SCREEN_CONFIRM;
+				return (int)Screen.SCREEN_DIALOG_NOTIFICATION;
 			}
 			if(m_OnDeclined != null)
 			{
-				return (int)cynovik.ui2.TOGGLE_LAYOUT_SCREEN.SCREEN_CANCEL;				
+				return (int)Screen.SCREEN_DIALOG_NOTIFICATION_CANCEL;				
 			}
 			if( m_OnUpdate != null )
 			{
-				return (int)cynovik.ui2.TOGGLE_LAYOUT_SCREEN.SCREEN_MOUSE;
+				return (int)Screen.SCREEN_DIALOG_NOTIFICATION_WAIT;
 			}
 			return -1;
 		}

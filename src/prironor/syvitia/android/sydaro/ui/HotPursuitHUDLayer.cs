@@ -15,6 +15,7 @@ using sydaro.debug;
 using sydaro.event_;
 using sydaro.event_.state;
 using cynovik.math;
+using general.math;
 using Microsoft.Xna.Framework.Graphics;
 using Vectormath.Aos;
 

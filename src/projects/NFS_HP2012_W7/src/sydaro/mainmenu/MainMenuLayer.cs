@@ -48,7 +48,11 @@ namespace sydaro.mainmenu
 			SCREEN_QUICKRACE,
 			SCREEN_AUTOLOG,
 			SCREEN_UPSELL,
-			SCREEN_LEADERBOARD
+			SCREEN_LEADERBOARD,
+
+			// the trial start opens the upsell screen
+			Purchase = SCREEN_UPSELL,
+			Promo = SCREEN_UPSELL
 		};
 
 		// the screens the loader task opens the main menu on
@@ -585,12 +589,12 @@ namespace sydaro.mainmenu
 		{
 			if(m_ContinueGameDialogShowing || !m_RenderScene)
 			{
-				if (event_.GetType() == (int)cynovik.FrontEndGraphics.GestureRecogniser.SELECTED)
+				if (event_.GetType() == (int)GameEvent.UI_DIALOG_CLOSED)
 				{
 					m_ContinueGameDialogShowing = false;
 				}
 
-				if (event_.GetType() == (int)cynovik.ui.components.ScreenStateTransition.END_TRANSITION)
+				if (event_.GetType() == (int)GameEvent.UI_SCREEN_STATE_TRANSITIONED)
 				{
 					ScreenStateTransitionEvent screenStateTransitionEvent = event_ as ScreenStateTransitionEvent;
 
@@ -608,14 +612,14 @@ namespace sydaro.mainmenu
 
 			m_CameraControllerManager.OnEvent(event_);
 			
-			if(event_.GetType() == (int)common.StreamEvent.STREAM_OPENED)
+			if(event_.GetType() == (int)Event.CoreEventType.LAYER_INSERT)
 			{
 				GetLayerStack().Push(m_FadeLayer);
 				m_FadeLayer.FadeIn();
 				SoundManager.GetSoundManager().StartMusic("music/music/main_menu");
 			}
 
-			if(event_.GetType() == (int)cynovik.FrontEndGraphics.GestureRecogniser.TAP)
+			if(event_.GetType() == (int)Event.CoreEventType.POINTER_RELEASE)
 			{
 				if(m_TimeSinceLastTap < 350)
 				{
