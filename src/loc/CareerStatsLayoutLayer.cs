@@ -1665,7 +1665,7 @@ namespace sydaro.ui
                     nameText.SetFontDescriptionId(fontName);
                     float widthAvailable = textBox.Width;
 
-                    if (Application.GetApplication().GetOptions().locale.GetValue() == (int)universalloc_.Locale.LOCALE_LOCALIZATION)
+                    if (Application.GetApplication().GetOptions().locale.GetValue() == (int)LocaleUtilities.Locale.LOCALE_LOCALIZATION)
                     {
                         widthAvailable -= 10.0f;
                     }

@@ -170,7 +170,7 @@ namespace sydaro.layers
             }
 
             Application application = Application.GetApplication();
-            Timestep newTimestep = new Timestep(timestep);
+            Timestep newTimestep = new Timestep(timestep.GetMilliseconds());
             sydaro.multiplayer.NFSMultiplayer multiplayer = application.GetNFSMultiplayer();
             if (multiplayer != null && multiplayer.GetState() == NFSState.RESTART && m_RaceComponent.IsInIntro())
             {
@@ -210,7 +210,7 @@ namespace sydaro.layers
         public void OnFixedUpdate(Timestep timestep)
         {
             Application application = Application.GetApplication();
-            Timestep newTimestep = new Timestep(timestep);
+            Timestep newTimestep = new Timestep(timestep.GetMilliseconds());
             if (application.GetNFSMultiplayer() == null)
             {
                 newTimestep = DebugOptions.ApplyInEventSlowMotionScale(timestep);

@@ -19,7 +19,11 @@ namespace sydaro.ui
 
             LOCALE_JAPANESE = LOCALE_COUNT,
             LOCALE_CHINESE = 7,
-            LOCALE_KOREAN = 8
+            LOCALE_KOREAN = 8,
+
+            // locales of other builds of the game, which no option of this one takes
+            LOCALE_SN = -1,
+            LOCALE_LOCALIZATION = -1
         }
 
         private static int s_BountyValue = -1;

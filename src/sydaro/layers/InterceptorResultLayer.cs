@@ -12,7 +12,7 @@ namespace sydaro.layers
 			m_Result = null;
 			m_Win = win;
 
-			TexturePack texturePack = TexturePack.Load("/published/texturepacks_ui/end_screens.m3g");
+			TexturePack texturePack = TexturePack.Load("/published/texturepacks_ui/end_screens.m3g", Application.GetApplication().GetM3GCache());
 
 			// COP and WON = BUSTED!
 			// COP and LOST = ESCAPED

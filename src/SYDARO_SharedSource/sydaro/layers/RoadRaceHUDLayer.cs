@@ -52,7 +52,7 @@ namespace sydaro.layers
 		public override void OnInsert()
 		{
 			NFSScene nfsScene = Application.GetApplication().GetRaceLayer().GetNFSScene();
-			RaycastCarActor playerVehicle = nfsScene.GetPlayer().GetVehicleActor();
+			cynovik.componentsold.Actor playerVehicle = nfsScene.GetPlayer().GetVehicleActor();
 			m_RoadRaceComponent = Application.GetApplication().GetRaceLayer().GetRaceComponent() as RoadRaceComponent;
 			m_EliminatorComponent = Application.GetApplication().GetRaceLayer().GetRaceComponent() as EliminatorComponent;
 			

@@ -1185,7 +1185,7 @@ namespace sydaro.layers
                 bool flashVisible = m_PlayerHealthBarState.IsFlashing() && m_PlayerHealthBarState.GetDamageFlashValue() > 0.5f;
                 float red = cynovik.math.math.clamp((1 - m_PlayerHealthBarState.GetCurrentHealthFraction()) * 2, 0, 1);
                 float green = cynovik.math.math.clamp(m_PlayerHealthBarState.GetCurrentHealthFraction() * 2, 0, 1);
-                m_HealthBarColor = new Color((byte)(255 * alpha), (byte)(red * 255), (byte)(green * 255), 0);
+                m_HealthBarColor = new Color((byte)(255 * alpha), (byte)(red * 255), (byte)(green * 255), (byte)0);
 
                 GetHealthBarClip(m_HealthBarClipRegion as ClipPolygon, 0, (float)(0.01 * healthPercent));
                 layout.SetColoredEntityAlpha("HEALTH_BAR_FLASH", (byte)(255 * alpha));
@@ -1294,7 +1294,7 @@ namespace sydaro.layers
             float damageFraction = flashVisible ? healthBarState.GetBeforeDamageHealthFraction() - healthFraction : 0;
             float red = cynovik.math.math.clamp((1 - healthFraction) * 2, 0, 1);
             float green = cynovik.math.math.clamp(healthFraction * 2, 0, 1);
-            Color barColor = new Color((byte)(alphaFactor * 255), (byte)(red * 255), (byte)(green * 255), 0);
+            Color barColor = new Color((byte)(alphaFactor * 255), (byte)(red * 255), (byte)(green * 255), (byte)0);
 
             sg.Push();
             sg.SetColor(barColor);
@@ -1340,7 +1340,7 @@ namespace sydaro.layers
 
             if (flashVisible) {
                 sg.PushAppearance();
-                sg.SetColor(new Color(barColor.GetAlpha(), 255, 255, 255));
+                sg.SetColor(new Color(barColor.GetAlpha(), (byte)255, (byte)255, (byte)255));
                 FloatRectangle damageRect = new FloatRectangle(barRect);
                 damageRect.Width *= damageFraction;
                 damageRect.Left = healthRect.Right();
