@@ -1,4 +1,5 @@
 using cynovik;
+using cynovik.layout;
 using sydaro;
 using sydaro.car;
 using sydaro.layers;

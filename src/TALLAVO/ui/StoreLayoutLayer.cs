@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using cynovik;
 using sydaro.sound;
 
 namespace sydaro.ui {

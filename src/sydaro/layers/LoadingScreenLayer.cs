@@ -118,7 +118,7 @@ namespace sydaro.layers
 					{
 						raceDesc = Application.GetApplication().GetQuickRaceEventsDescription().GetSelectedRace();
 						careerType = progManager.GetSelectedCareer();
-						sydaro.gamedata.SelectedCarInfo selectedCar = progManager.GetSelectedCar(careerType);
+						string selectedCar = progManager.GetSelectedCar(careerType);
 					}
 					else
 					{
@@ -132,7 +132,7 @@ namespace sydaro.layers
 						{
 							careerType = sydaro.gamedata.CareerType.CareerType.CareerType_Racer;
 						}
-						sydaro.gamedata.SelectedCarInfo selectedCar = progManager.GetSelectedCar(careerType);
+						string selectedCar = progManager.GetSelectedCar(careerType);
 					}
 				}
 

@@ -1,5 +1,6 @@
 using general.ui;
 using cynovik;
+using cynovik.layout;
 using sydaro.car;
 using sydaro.debug;
 
