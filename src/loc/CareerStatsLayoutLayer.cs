@@ -10,6 +10,11 @@ using sydaro;
 using sydaro.event_;
 using sydaro.event_.description;
 using sydaro.gamedata;
+using CareerType = sydaro.gamedata.CareerType;
+using AchievementID = sydaro.gamedata.AchievementID;
+using ProgressionType = sydaro.gamedata.ProgressionType;
+using EventResultType = sydaro.event_.EventResultType;
+using Rating = sydaro.event_.Rating;
 using sydaro.gamedata.achievements;
 using sydaro.multiplayer;
 using sydaro.layers;
@@ -174,7 +179,7 @@ namespace sydaro.ui
 
         List<AchievementID.AchievementID> m_AchievementsAwarded;
 
-        KeyframeTrack m_WhiteBountyBarAlphaTrack = new KeyframeTrack();
+        KeyframeTrack m_WhiteBountyBarAlphaTrack = new KeyframeTrack(0.0f);
 
         int m_CurrentSelectedAchievementIndexInIconRange;
 

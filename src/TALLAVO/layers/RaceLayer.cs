@@ -12,7 +12,6 @@ using sydaro.physics;
 using sydaro.sound;
 using sydaro.track;
 using sydaro.ui;
-using SYDAROAchievementLogic = sydaro.gamedata.achievements.AchievementLogic;
 using Vector3 = Vectormath.Aos.Vector3;
 
 namespace sydaro.layers

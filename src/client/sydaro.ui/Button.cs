@@ -124,11 +124,11 @@ namespace sydaro.ui
 			{
 				if(visible)
 				{
-					m_SubLayout.GetLayout().SetColoredEntityColors(m_FillUIEntityColour);
+					m_SubLayout.GetLayout().SetColoredEntityColors(m_FillUIEntityColour, 1);
 				}
 				else
 				{
-					m_SubLayout.GetLayout().SetColoredEntityColors(Color.BLACK);
+					m_SubLayout.GetLayout().SetColoredEntityColors(Color.BLACK, 1);
 				}
 			}
 
@@ -327,7 +327,7 @@ namespace sydaro.ui
 			
 			if(forceColorForUpState)
 			{
-				m_SubLayout.GetLayout().SetColoredEntityColors(m_UpUIEntityColour);
+				m_SubLayout.GetLayout().SetColoredEntityColors(m_UpUIEntityColour, 1);
 			}
 			
 			if(m_DownEntity!=null)

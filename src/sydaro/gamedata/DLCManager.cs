@@ -1,5 +1,6 @@
 using cynovik.app;
 using sydaro.gamedata;
+using CareerType = sydaro.gamedata.CareerType;
 
 namespace sydaro.ui
 {

@@ -6,6 +6,7 @@ using cynovik.app;
 using cynovik.layout;
 using sydaro.car;
 using sydaro.gamedata;
+using CareerType = sydaro.gamedata.CareerType;
 using sydaro.event_.description;
 using sydaro.tips;
 

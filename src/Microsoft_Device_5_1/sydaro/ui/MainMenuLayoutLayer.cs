@@ -9,8 +9,6 @@ using cynovik.layout;
 using microedition.m3g;
 using sydaro.event_.description;
 using sydaro.gamedata.CareerType;
-using sydaro.gamedata.constants.numbers;
-using sydaro.gamedata.description;
 using sydaro.sound;
 using tallavo;
 namespace sydaro.ui
@@ -573,7 +571,7 @@ namespace sydaro.ui
 		}
 		private bool OnLeaderboardPressed()
 		{
-			if (LiveProcessor.gamestate == LiveProcessor.LIVESTATE.LIVESTATE_UPDATE)
+			if (LiveProcessor.gamestate == LiveProcessor.GameState.UpdateNeeded)
 			{
 				DisplayUpdateMessage();
 			}
@@ -585,7 +583,7 @@ namespace sydaro.ui
 		}
 		private bool OnAchievementsPressed()
 		{
-			if (LiveProcessor.gamestate == LiveProcessor.LIVESTATE.LIVESTATE_UPDATE)
+			if (LiveProcessor.gamestate == LiveProcessor.GameState.UpdateNeeded)
 			{
 				DisplayUpdateMessage();
 			}

@@ -7,6 +7,7 @@ using microedition.m3g;
 using cynovik.ipsp;
 using sydaro.layers;
 using sydaro.gamedata;
+using CareerType = sydaro.gamedata.CareerType;
 using sydaro.ui;
 using sydaro.mainmenu;
 using tallavo;

@@ -5,6 +5,7 @@ using microedition.m3g;
 using sydaro.car;
 using sydaro.cameras;
 using sydaro.gamedata;
+using CareerType = sydaro.gamedata.CareerType;
 using sydaro.layers;
 using sydaro.track;
 using cynovik.componentsold;

@@ -5,6 +5,8 @@ using cynovik.app;
 using cynovik.layout;
 using cynovik.math;
 using sydaro.gamedata;
+using CareerType = sydaro.gamedata.CareerType;
+using ProgressionType = sydaro.gamedata.ProgressionType;
 
 namespace sydaro.ui
 {

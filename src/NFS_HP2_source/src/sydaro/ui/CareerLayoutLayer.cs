@@ -24,7 +24,7 @@ namespace sydaro.ui
         private InterpolatorFloat m_RacerRankBarValue;
         private RadialMenu m_RadialMenu = new RadialMenu();
 
-        private KeyframeTrack m_AlphaFlashTrack = new KeyframeTrack();
+        private KeyframeTrack m_AlphaFlashTrack = new KeyframeTrack(0.0f);
 
         public CareerLayoutLayer(int initialScreen)
             : base(initialScreen)

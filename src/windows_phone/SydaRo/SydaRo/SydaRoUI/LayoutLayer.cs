@@ -692,7 +692,7 @@ namespace sydaro.ui
 
         protected void UpdateCurrentLayoutEntityColour()
         {
-            GetCurrentLayout().SetColoredEntityColors(GetCurrentLayoutEntityColour(), (int)Layout.ColouredEntityType.COLOURED_ENTITIES_NORMAL);
+            GetCurrentLayout().SetColoredEntityColors(GetCurrentLayoutEntityColour(), 1);
             foreach (LayoutButton button in m_LayoutButtons)
             {
                 button.SetIconColour(GetCurrentLayoutEntityColour());

@@ -386,7 +386,7 @@ namespace sydaro.mainmenu
 			{
 				m_UiCreated = true;
 
-				string deviceToken = cynovik.Platform.GetPlatform().GetDeviceToken();
+				byte[] deviceToken = cynovik.Platform.GetPlatform().GetDeviceToken();
 				if (deviceToken != null)
 				{
 					LocaleUtilities.Locale locale = (LocaleUtilities.Locale) Application.GetApplication().GetOptions().locale.GetValue();
