@@ -25,7 +25,7 @@ namespace sydaro.ui
 
 		public override void OnDraw(SpriteGraphics sg)
 		{
-			sg.SetColor(new Color((byte)Tweaks.GetPopupTipScreenDimAlpha(),0,0,0));
+			sg.SetColor(new Color((byte)Tweaks.GetPopupTipScreenDimAlpha(),(byte)0,(byte)0,(byte)0));
 			sg.FillRect(0,0,GetWidth(),GetHeight());
 
 			base.OnDraw(sg);
