@@ -37,4 +37,10 @@ namespace sydaro.ui
   {
     public const int LAYOUT_MULTIPLAYERPAUSE = (int)Screen.SCREEN_MULTI_PAUSE;
   }
+
+  // the server log ids of the help screens
+  public static class GameplayEvents
+  {
+    public const int EA_HELP_USAGEPOLICY = 50014;
+  }
 }
