@@ -12,7 +12,6 @@ using sydaro.physics;
 using sydaro.sound;
 using sydaro.track;
 using sydaro.ui;
-using SYDAROAchievementLogic = sydaro.gamedata.achievements.AchievementLogic;
 using Vector3 = Vectormath.Aos.Vector3;
 
 namespace sydaro.layers
@@ -170,7 +169,7 @@ namespace sydaro.layers
             }
 
             Application application = Application.GetApplication();
-            Timestep newTimestep = new Timestep(timestep);
+            Timestep newTimestep = new Timestep(timestep.GetMilliseconds());
             sydaro.multiplayer.NFSMultiplayer multiplayer = application.GetNFSMultiplayer();
             if (multiplayer != null && multiplayer.GetState() == NFSState.RESTART && m_RaceComponent.IsInIntro())
             {
@@ -210,7 +209,7 @@ namespace sydaro.layers
         public void OnFixedUpdate(Timestep timestep)
         {
             Application application = Application.GetApplication();
-            Timestep newTimestep = new Timestep(timestep);
+            Timestep newTimestep = new Timestep(timestep.GetMilliseconds());
             if (application.GetNFSMultiplayer() == null)
             {
                 newTimestep = DebugOptions.ApplyInEventSlowMotionScale(timestep);
@@ -455,7 +454,7 @@ namespace sydaro.layers
 
         void CreateRenderToImage(microedition.m3g.Renderer renderer)
         {
-            if ((int)Application.GetApplication().GetTier() >= (int)cynovik.Tier._1 && !DebugOptions.DisableAntialiasing())
+            if ((int)Application.GetApplication().GetTier() >= (int)Application.Tier.TIER_HIGH && !DebugOptions.DisableAntialiasing())
             {
                 if (Platform.GetPlatform().GetDeviceType() == DevicePlatform.iPhone3GS || Platform.GetPlatform().GetDeviceType() == DevicePlatform.iPodGen3)
                 {

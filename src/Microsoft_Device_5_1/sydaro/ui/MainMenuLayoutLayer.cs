@@ -9,8 +9,6 @@ using cynovik.layout;
 using microedition.m3g;
 using sydaro.event_.description;
 using sydaro.gamedata.CareerType;
-using sydaro.gamedata.constants.numbers;
-using sydaro.gamedata.description;
 using sydaro.sound;
 using tallavo;
 namespace sydaro.ui
@@ -28,6 +26,12 @@ namespace sydaro.ui
 		private Button m_BuyGameButton;
 		private bool m_TickerRequested;
 		public static int m_TutorialCalledFromWhere;
+		public enum AutoLogEvents
+		{
+			CALLEDFROMEVENT,
+			CALLEDFROMAUTOLOGLIST,
+			CALLEDFROMTOURNAMENTLIST
+		}
 		public MainMenuLayoutLayer(int initialScreen) : base(initialScreen)
 		{
 			this.m_RadialMenu = new RadialMenu();
@@ -567,7 +571,7 @@ namespace sydaro.ui
 		}
 		private bool OnLeaderboardPressed()
 		{
-			if (LiveProcessor.gamestate == LiveProcessor.LIVESTATE.LIVESTATE_UPDATE)
+			if (LiveProcessor.gamestate == LiveProcessor.GameState.UpdateNeeded)
 			{
 				DisplayUpdateMessage();
 			}
@@ -579,7 +583,7 @@ namespace sydaro.ui
 		}
 		private bool OnAchievementsPressed()
 		{
-			if (LiveProcessor.gamestate == LiveProcessor.LIVESTATE.LIVESTATE_UPDATE)
+			if (LiveProcessor.gamestate == LiveProcessor.GameState.UpdateNeeded)
 			{
 				DisplayUpdateMessage();
 			}
