@@ -1254,14 +1254,14 @@ namespace sydaro.event_ {
             racer.m_CarDescription.SetIsCop(isCop);
             if (racer.m_CarDescription.IsCop()) {
                 racer.m_RaycastDriver = LoadRaycastDriver(loader, opponent.m_Name,
-                    racer.m_CarDescription, CreateAIController(loader, opponent, m_Reversed ? SteeringAssistController.TrackDirection.TRACKDIR_BACKWARDS : SteeringAssistController.TrackDirection.TRACKDIR_FORWARDS, false, true), false, true, Color.WHITE);
+                    racer.m_CarDescription, CreateAIController(loader, opponent, m_Reversed ? SteeringAssistController.TrackDirection.TRACKDIRECTION_Backwards : SteeringAssistController.TrackDirection.TRACKDIRECTION_Forwards, false, true), false, true, Color.WHITE);
             }
             else {
                 racer.m_RaycastDriver = LoadRaycastDriver(
                         loader,
                         opponent.m_Name,
                         racer.m_CarDescription,
-                        CreateAIController(loader, opponent, m_Reversed ? SteeringAssistController.TrackDirection.TRACKDIR_BACKWARDS : SteeringAssistController.TrackDirection.TRACKDIR_FORWARDS, false, true),
+                        CreateAIController(loader, opponent, m_Reversed ? SteeringAssistController.TrackDirection.TRACKDIRECTION_Backwards : SteeringAssistController.TrackDirection.TRACKDIRECTION_Forwards, false, true),
                         false, false, opponent.m_Color);
             }
 

@@ -358,7 +358,7 @@ namespace sydaro.gamedata
         {
             Object obj = GetEventObject( eventID );
 
-            float result = obj.GetF( DATABASE_EVENT_RESULT_ID );
+            float result = obj.GetFloat( DATABASE_EVENT_RESULT_ID );
           
             if ( showDebug )
                 Log.LogMessage( "Event '" + eventID + "' result = " + result );

@@ -740,7 +740,7 @@ namespace sydaro.event_
         private Dictionary<CheckLineComponent, Actor> m_CheckLineMeshMap = new Dictionary<CheckLineComponent, Actor>();
         private static ComponentType result = new ComponentType("CheckpointRaceComponent", RaceComponent.Type(), Create, Deserialize);
 
-        private TrackSplinePointInfo m_StartPointInfo = null;
+        private TrackSplinePointInfo m_StartPointInfo;
 
         CinematicStateComponent m_WinOutroState = null;
         CinematicStateComponent m_LoseOutroState = null;

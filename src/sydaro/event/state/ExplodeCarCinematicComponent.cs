@@ -128,7 +128,7 @@ namespace sydaro.event_.state {
 
             // crash the car
             m_CarCrashManager.Initialize(explodeCar, CarCrashManager.CarCrashType.Roll);
-            explodeCar.DisableFlipFlags((uint)DriverBase.DriverFlipping.FLIP_RESPAWN);
+            explodeCar.DisableFlipFlags(4);
 
             // x: how far forward or backward compared to the car - positive number is forward movement
             Vector3 carTangent = explodeCar.GetTrackPositionComponent().GetSplinePointInfo().GetTangent();

@@ -838,7 +838,7 @@ namespace sydaro.event_
             car_desc.SetIsCop(true);
 
 		    m_Cop = LoadRaycastDriver(loader, "Cop", car_desc, cop_controller, false, true, Color.WHITE);
-		    m_Cop.SetFlipFlags((int)Driver.FlipFlags.FLIP_FLAG_L);
+		    m_Cop.SetFlipFlags(1);
 
 			m_CopHealth = m_Cop.GetVehicleActor().GetComponent<HealthComponent>(HealthComponent.Type());
 			m_Cop.SetHealthComponent(m_CopHealth);
@@ -851,10 +851,10 @@ namespace sydaro.event_
 
         private Controller CreateCopAIController(EventLoaderTask loader, OpponentsComponent.OpponentDescription opponentDesc)
         {
-            SteeringAssistController.TrackDirection dir = SteeringAssistController.TrackDirection.FORWARD;
+            SteeringAssistController.TrackDirection dir = SteeringAssistController.TrackDirection.TRACKDIRECTION_Forwards;
             if(IsReversed() == true)
             {
-                dir = SteeringAssistController.TrackDirection.REVERSE;
+                dir = SteeringAssistController.TrackDirection.TRACKDIRECTION_Backwards;
             }
 
             AICarController AI_cop_controller = new InterceptorCopAIController(loader.GetNFSScene().GetTrafficManager(), dir);

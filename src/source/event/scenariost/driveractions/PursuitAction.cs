@@ -27,7 +27,7 @@ namespace sydaro.driveractions
             this.m_Pursuing = true;
             this.m_VoStartDelay = VOStartDelay;
 
-            this.GetScene().GetPlayer().GetVehicleActor().GetComponent<sydaro.general.components.EventsComponent>(sydaro.general.components.EventsComponent.Type()).RegisterEvent(this);
+            this.GetScene().GetPlayer().GetVehicleActor().GetComponent<general.components.EventsComponent>(general.components.EventsComponent.Type()).RegisterEvent(this);
         }
 
         protected override void OnUpdate(Timestep timestep)

@@ -73,7 +73,7 @@ namespace sydaro.event_
                 byte R = (byte)colorData.GetUnsignedChar("Red");
                 byte G = (byte)colorData.GetUnsignedChar("Green");
                 byte B = (byte)colorData.GetUnsignedChar("Blue");
-                m_Color = new cynovik.Color(255, R, G, B);
+                m_Color = new cynovik.Color((byte)255, R, G, B);
 
                 m_Health = node.Get<float>("Health", 50.0f);
                 if (m_Health <= 0.0f)

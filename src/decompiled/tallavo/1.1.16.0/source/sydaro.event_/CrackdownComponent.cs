@@ -379,7 +379,7 @@ namespace sydaro.event_{
 					CrackdownComponent.CrackdownOpponent current = enumerator.Current;
 					if (current.m_Racer == this.m_ActiveOpponent)
 					{
-						current.m_Racer.DisableFlipFlags(RaycastDriver.DriverFlipBits.DRIVER_FLIP_RIGHTINGCAR);
+						current.m_Racer.DisableFlipFlags(4);
 						current.m_Racer.GetController().SetActive(false);
 						current.m_Enabled = false;
 						this.m_DefeatedActiveOpponentList.Add(current.m_Racer);
