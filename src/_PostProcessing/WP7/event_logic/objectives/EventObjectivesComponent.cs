@@ -26,7 +26,7 @@ namespace sydaro.event_.objectives
       return Type();
     }
 
-    private static ComponentType result = new ComponentType("EventObjectivesComponent", Type(), Create, Deserialize);
+    private static ComponentType result = new ComponentType("EventObjectivesComponent", Component.Type(), Create, Deserialize);
 
     //
     // Scene object template descriptor.
