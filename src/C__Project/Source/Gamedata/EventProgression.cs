@@ -647,7 +647,7 @@ namespace sydaro.gamedata
                     if ( !IsEventRatingAchieved( eventInfo.GetEventID(), rating ) )
                     {
                         if ( showDebug )
-                            Log.Log( false );
+                            Log.LogMessage( false );
 
                         return false;
                     }
@@ -655,7 +655,7 @@ namespace sydaro.gamedata
             }
             
             if ( showDebug )
-                Log.Log( true );
+                Log.LogMessage( true );
 
             return true;
         }
