@@ -66,11 +66,6 @@ namespace microedition.m3g
             m_Orientation = m_Orientation * AngleAxis( angle, ax, ay, az );
         }
 
-        public void PreRotate( float angle, float ax, float ay, float az )
-        {
-            m_Orientation = AngleAxis( angle, ax, ay, az ) * m_Orientation;
-        }
-
         public void SetOrientationQuat( float qx, float qy, float qz, float qw )
         {
             m_Orientation = new Quat( qx, qy, qz, qw );
@@ -105,6 +100,12 @@ namespace microedition.m3g
         }
 
         public void SetTransform( ref Transform transform )
+        {
+            SetTransform( transform );
+        }
+
+        // A copy of transform becomes the generic matrix M; null makes M the identity.
+        public void SetTransform( Transform transform )
         {
             if( transform == null )
                 m_Transform.SetIdentity();
