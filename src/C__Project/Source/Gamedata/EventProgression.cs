@@ -358,7 +358,7 @@ namespace sydaro.gamedata
         {
             Object obj = GetEventObject( eventID );
 
-            float result = obj.GetF( DATABASE_EVENT_RESULT_ID );
+            float result = obj.GetFloat( DATABASE_EVENT_RESULT_ID );
           
             if ( showDebug )
                 Log.LogMessage( "Event '" + eventID + "' result = " + result );
@@ -647,7 +647,7 @@ namespace sydaro.gamedata
                     if ( !IsEventRatingAchieved( eventInfo.GetEventID(), rating ) )
                     {
                         if ( showDebug )
-                            Log.Log( false );
+                            Log.LogMessage( false );
 
                         return false;
                     }
@@ -655,7 +655,7 @@ namespace sydaro.gamedata
             }
             
             if ( showDebug )
-                Log.Log( true );
+                Log.LogMessage( true );
 
             return true;
         }
