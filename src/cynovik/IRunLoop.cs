@@ -31,9 +31,15 @@ namespace cynovik
 			return false;
 		}
 
+		// XNA runs the game as soon as it starts, so the platform's activation comes with the start.
 		public override void Start()
 		{
 			m_Started = true;
+			IApplication application = m_Delegate as IApplication;
+			if (application != null)
+			{
+				application.GetPlatformDelegate().OnActivateThreadUnsafe();
+			}
 		}
 
 		public void Tick()
