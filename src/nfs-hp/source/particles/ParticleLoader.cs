@@ -220,7 +220,7 @@ class ParticleLoader
 			}
 			else
 			{
-				image = Image2D.m3g_cast(Loader.Load(
+				image = Image2D.m3g_cast(microedition.m3g.Loader.Load(
 					"/published/ParticleBaseTextures/"+textureFile)
 					[0]);
 			}
@@ -249,7 +249,7 @@ class ParticleLoader
 			}
 			else
 			{
-				image = (Image2D)Loader.Load(
+				image = (Image2D)microedition.m3g.Loader.Load(
 					"/published/ParticleBaseTextures/"+maskFile)
 					[0];
 			}

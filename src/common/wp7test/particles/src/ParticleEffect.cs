@@ -98,8 +98,14 @@ namespace particles {
 				SetAppearanceBase(i, appearance);
 			}
 		}
-		public override void PostAnimate(int time) {
+		public void PostAnimate(int time) {
 			m_WorldTimeMillis = time;
+		}
+		// Animate(time) reaches the effect here; the effect keeps the time for its next render.
+		protected override int AnimateReferences(int time) {
+			int validity = base.AnimateReferences(time);
+			PostAnimate(time);
+			return validity;
 		}
 		public override void PreRender(Transform cameraTransform, Transform inverseCameraTransform) {
 			int emitterCount = GetEmitterCount();
