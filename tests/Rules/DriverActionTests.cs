@@ -10,6 +10,7 @@ using Xunit;
 
 namespace Tests.Rules
 {
+    [Collection("Application")]
     public class DriverActionTests
     {
         [Fact]
