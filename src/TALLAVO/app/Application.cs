@@ -34,6 +34,7 @@ using System.Collections.Generic;
 using general.http.autolog;
 using sydaro.gamedata.CareerType;
 using tallavo;
+using Rectangle = cynovik.layout.Rectangle;
 namespace cynovik.app
 {
     public class Application : M3GApplication, IEventListener
@@ -104,7 +105,7 @@ namespace cynovik.app
 
         public Application() : base()
         {
-            Application.globalApplicationMembers.thisApp = this;
+            globalApplicationMembers.thisApp = this;
         }
 
         public static void CreateMainApplication()
@@ -129,7 +130,7 @@ namespace cynovik.app
 
         public static Application GetApplication()
         {
-            return (Application)Application.globalApplicationMembers.thisApp;
+            return (Application)globalApplicationMembers.thisApp;
         }
 
         public static System.Random GetRandomFast()
@@ -874,7 +875,7 @@ namespace cynovik.app
             this.m_QuickRaceEventsDescription = eventsDescriptionActor.GetComponent<QuickRaceEventsDescriptionComponent>(QuickRaceEventsDescriptionComponent.Type());
         }
 
-        protected IViewM3G CreateM3GView()
+        protected override IViewM3G CreateM3GView()
         {
             GLESConfig cfg = default(GLESConfig);
 
