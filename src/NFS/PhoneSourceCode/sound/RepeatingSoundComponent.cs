@@ -19,6 +19,7 @@ namespace sydaro.sound
 		private float m_MinInterval;
 		private float m_MaxInterval;
 		private float m_TimeToNext;
+		private static Random s_Random = new Random ();
 		
 		TransformComponent m_Transform;
 		
@@ -74,7 +75,7 @@ namespace sydaro.sound
 		
 		private float NextInterval ()
 		{
-			return m_MinInterval + (float)cynovik.app.Application.GetRandomFast ().NextDouble () * (m_MaxInterval - m_MinInterval);
+			return m_MinInterval + (float)s_Random.NextDouble () * (m_MaxInterval - m_MinInterval);
 		}
 	}
 }
