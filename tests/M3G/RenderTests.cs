@@ -10,35 +10,36 @@ using VertexBuffer = microedition.m3g.VertexBuffer;
 
 namespace Tests.M3G
 {
-    // A MonoGame device without a window on screen (SDL falls back to its offscreen driver).
-    class DeviceGame : Game
-    {
-        static DeviceGame s_Game;
-
-        DeviceGame()
-        {
-            new GraphicsDeviceManager(this);
-        }
-
-        public static GraphicsDevice GetDevice()
-        {
-            if (s_Game == null)
-            {
-                s_Game = new DeviceGame();
-                ((IGraphicsDeviceManager)s_Game.Services.GetService(typeof(IGraphicsDeviceManager))).CreateDevice();
-                tallavo.SYDARO.graphicsDevice = s_Game.GraphicsDevice;
-            }
-            return s_Game.GraphicsDevice;
-        }
-    }
-
     public class RenderTests
     {
+        // A MonoGame device without a window on screen (SDL falls back to its offscreen driver).
+        class DeviceGame : Game
+        {
+            public DeviceGame()
+            {
+                new GraphicsDeviceManager(this);
+                ((IGraphicsDeviceManager)Services.GetService(typeof(IGraphicsDeviceManager))).CreateDevice();
+            }
+        }
+
         [Fact]
         public void TreeRendersIntoTheDevice()
         {
-            RendererXNA renderer = new RendererXNA(DeviceGame.GetDevice());
+            using DeviceGame game = new DeviceGame();
+            GraphicsDevice previous = tallavo.SYDARO.graphicsDevice;
+            tallavo.SYDARO.graphicsDevice = game.GraphicsDevice;
+            try
+            {
+                Render(new RendererXNA(game.GraphicsDevice));
+            }
+            finally
+            {
+                tallavo.SYDARO.graphicsDevice = previous;
+            }
+        }
 
+        static void Render(RendererXNA renderer)
+        {
             // a red quad from (-1,-1) to (1,1), counter-clockwise towards the camera, 5 units ahead of it
             VertexArray positions = new VertexArray(4, 3, 2);
             positions.Set(0, 4, new short[] { -1, -1, 0, 1, -1, 0, -1, 1, 0, 1, 1, 0 });
