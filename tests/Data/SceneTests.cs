@@ -8,6 +8,9 @@ using cynovik.serialization;
 using cynovik.serialization.serialization;
 using general.components;
 using Xunit;
+using Array = cynovik.serialization.Array;
+using Object = cynovik.serialization.Object;
+using Path = System.IO.Path;
 
 namespace Tests.Data
 {
@@ -132,10 +135,13 @@ namespace Tests.Data
             Actor root = new Actor("Root");
             Actor child = new Actor("Child");
             root.AddChild(child);
-            foreach (string layer in new string[] { "ShadowComponent", "Elsewhere", "ChopperComponent" })
+            root.AddComponent(new CountingComponent("ShadowComponent") { log = log, name = "ShadowComponent" });
+            // An actor holds one component of a type: the others go on actors of their own.
+            foreach (string layer in new string[] { "Elsewhere", "ChopperComponent" })
             {
-                CountingComponent c = new CountingComponent(layer) { log = log, name = layer };
-                root.AddComponent(c);
+                Actor holder = new Actor(layer);
+                holder.AddComponent(new CountingComponent(layer) { log = log, name = layer });
+                root.AddChild(holder);
             }
             CountingComponent animation = new CountingComponent("AnimationComponent") { log = log, name = "AnimationComponent" };
             child.AddComponent(animation);

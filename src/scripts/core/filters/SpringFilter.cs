@@ -3,6 +3,7 @@ using cynovik.math;
 
 namespace general.filters
 {
+	using math = cynovik.math.math;
 
 	/// <summary>
 	/// A simple spring filter with a target
