@@ -35,6 +35,8 @@ public abstract class Component {
      */
     protected Component() {
     }
+    protected Component(ComponentType type) : this() {
+    }
 
 
     /**

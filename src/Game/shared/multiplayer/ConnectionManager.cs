@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using cynovik;
+using multiplayer.data;
 using multiplayer.event_;
 
 namespace multiplayer
@@ -29,6 +30,8 @@ namespace multiplayer
         }
 
         private const int SYNC_FAILED_EVENT = 1062;
+        private const int PROCEED_EVENT = 1063;
+        private const int PROCEED_CANCELLED_EVENT = 1064;
 
         private static ConnectionManager s_Instance;
 
@@ -40,6 +43,9 @@ namespace multiplayer
         private List<KeyValuePair<IEventListener, string>> m_Listeners = new List<KeyValuePair<IEventListener, string>>();
         private List<Event> m_IncomingEvents = new List<Event>();
         private bool m_Synchronised;
+        private Proceed m_ProceedData = new Proceed(0);
+        private Proceed m_PendingProceed;
+        private int m_PendingProceedDelay;
 
         public static ConnectionManager GetConnectionManager()
         {
@@ -141,6 +147,7 @@ namespace multiplayer
             if (m_Peers.Count == 0)
             {
                 m_Synchronised = true;
+                m_IncomingEvents.Add(new SyncNowEvent(raceTime));
             }
         }
 
@@ -155,11 +162,79 @@ namespace multiplayer
             m_IncomingEvents.Add(new CloneableBaseEvent(SYNC_FAILED_EVENT, "multiplayer::SyncFailedEvent"));
         }
 
+        public void Ready()
+        {
+            m_LocalPeer.GetStatus().SetReady(true);
+        }
+
         /// <summary>
-        /// Hands the events that arrived to the listeners.
+        /// The local player is no longer ready: a proceed that waited for everyone is cancelled.
+        /// </summary>
+        public void Unready()
+        {
+            m_LocalPeer.GetStatus().SetReady(false);
+            if (m_PendingProceed != null)
+            {
+                m_PendingProceed = null;
+                m_IncomingEvents.Add(new CloneableBaseEvent(PROCEED_CANCELLED_EVENT, "multiplayer::ProceedCancelledEvent"));
+            }
+        }
+
+        public void SetProceedWhenReady(Proceed data)
+        {
+            SetProceedWhenReady(data, 0);
+        }
+
+        /// <summary>
+        /// Signals proceed with the data once every peer is ready and delayMillis more have passed.
+        /// </summary>
+        public void SetProceedWhenReady(Proceed data, int delayMillis)
+        {
+            m_PendingProceed = data;
+            m_PendingProceedDelay = delayMillis;
+        }
+
+        public void Proceed(Proceed data)
+        {
+            m_PendingProceed = null;
+            m_ProceedData = data;
+            m_IncomingEvents.Add(new CloneableBaseEvent(PROCEED_EVENT, "multiplayer::ProceedEvent"));
+        }
+
+        public Proceed GetProceedData()
+        {
+            return m_ProceedData;
+        }
+
+        private bool AllReady()
+        {
+            if (!m_LocalPeer.GetStatus().IsReady())
+            {
+                return false;
+            }
+            foreach (Peer peer in m_Peers)
+            {
+                if (!peer.GetStatus().IsReady())
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Signals a waiting proceed when its time has come, then hands the events that arrived to the listeners.
         /// </summary>
         public void OnUpdate(Timestep timestep)
         {
+            if (m_PendingProceed != null && AllReady())
+            {
+                m_PendingProceedDelay -= timestep.GetMilliseconds();
+                if (m_PendingProceedDelay <= 0)
+                {
+                    Proceed(m_PendingProceed);
+                }
+            }
             List<Event> events = m_IncomingEvents;
             m_IncomingEvents = new List<Event>();
             foreach (Event event_ in events)
@@ -197,6 +272,7 @@ namespace multiplayer
             m_State = ManagerState.IDLE;
             m_ConnectionType = ConnectionType.CONNECT_NONE;
             m_Synchronised = false;
+            m_PendingProceed = null;
         }
     }
 }

@@ -4,6 +4,12 @@ namespace multiplayer.data
     {
         public const int MAX_PACKET_SIZE = 1024;
 
+        // The session's own packet types, below the game's (1001 and up).
+        public static class Type
+        {
+            public const uint PACKET_TYPE_STATE_RETURN_TO_LOBBY = 1;
+        }
+
         public Packet(Header header)
         {
             m_Header = header;

@@ -22,6 +22,7 @@ namespace multiplayer.event_
         }
         public enum ErrorType
         {
+            NO_ERROR,
             ERROR_TYPE_RECOVERABLE,
             ERROR_TYPE_RESTART,
             ERROR_TYPE_FATAL

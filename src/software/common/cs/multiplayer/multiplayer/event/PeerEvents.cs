@@ -30,7 +30,7 @@ namespace multiplayer.event_
     {
         private Packet m_Packet;
 
-        public PeerDataEvent(Peer peer, Packet packet) : base(1046, "multiplayer::PeerDataEvent", peer)
+        public PeerDataEvent(Peer peer, Packet packet) : base(1052, "multiplayer::PeerDataEvent", peer)
         {
             m_Packet = packet;
         }
