@@ -4,7 +4,6 @@ namespace sydaro.car
     using System.Collections.Generic;
     using general.components;
     using general.math;
-    using general.state;
     using cynovik;
     using cynovik.app;
     using cynovik.componentsold;

@@ -10,7 +10,6 @@ using sydaro.track;
 using sydaro.traffic;
 using general;
 using sydaro.debug;
-using cynovik.componentsold.input;
 using Vectormath.Aos;
 using general.math;
 using cynovik;
@@ -18,19 +17,11 @@ using general.components;
 using sydaro.cameras;
 using cynovik.math;
 using sydaro.powerups;
-using cynovik.componentsold.distortion;
-using cynovik.componentsold.prerequisites;
 using sydaro.driveractions;
-using cynovik.componentsold.Motion;
-using general.factories;
 using sydaro.queries;
-using general.animation;
-using general.multiplayer;
 using Event = cynovik.Event;
-using Quaternion = Vectormath.Aos.Quaternion;
 using Vector3 = Vectormath.Aos.Vector3;
 using Vector4 = Vectormath.Aos.Vector4;
-using AABB = Havok.AABB;
 
 using Matrix4 = Vectormath.Aos.Matrix4;
 

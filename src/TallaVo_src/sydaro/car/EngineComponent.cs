@@ -58,7 +58,7 @@ namespace sydaro.car
         }
 
         public EngineComponent(int minRpm, int maxRpm, float clutchTimeIn, float clutchTimeOut) :
-            base(result)
+            base()
         {
             m_Gears = new List<Gear>();
             m_MaxSpeed = 0.0f;
@@ -86,7 +86,7 @@ namespace sydaro.car
         }
 
         public EngineComponent() :
-            base(result)
+            base()
         {
             m_Gears = new List<Gear>();
             m_MaxSpeed = 0.0f;

@@ -16,11 +16,11 @@ namespace sydaro.car
         static public ComponentType Type(){return result;}
         
         public HemisphereMapComponent()
-            :base(result) 
+            :base() 
         {
         }
         public HemisphereMapComponent(List<microedition.m3g.Mesh> meshes, microedition.m3g.Texture2D environmentMap, sydaro.cameras.CameraControllerManager cameraControllerManager)
-            : base(result) 
+            : base() 
         {
             m_CameraControllerManager = cameraControllerManager;
             m_UseWorldTransform = true;

@@ -1,4 +1,3 @@
-using general.utilities;
 using microedition.m3g;
 using Vectormath.Aos;
 using cynovik;

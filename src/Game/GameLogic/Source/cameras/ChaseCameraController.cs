@@ -7,7 +7,6 @@ using cynovik.componentsold;
 using cynovik.componentsold.transforms;
 using general.filters;
 using general.math;
-using general.utilities;
 
 using sydaro.car;
 using sydaro.debug;
