@@ -12,6 +12,7 @@ namespace sydaro.car
     using sydaro.event_;
     using sydaro.event_.description;
     using sydaro.gamedata;
+    using CareerType = sydaro.gamedata.CareerType;
     using sydaro.physics;
     using sydaro.powerups;
     using sydaro.traffic;

@@ -67,7 +67,7 @@ namespace sydaro.car
         public class DriverDestroyedScenery : BaseEvent
         {
             public DriverDestroyedScenery()
-                : base(GameEvent.GameEvent.RACEWORLD_DRIVERDESTROYEDSCENERY)
+                : base((int)GameEvent.GameEvent.RACEWORLD_DRIVERDESTROYEDSCENERY)
             {
             }
         }

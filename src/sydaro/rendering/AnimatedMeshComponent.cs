@@ -80,8 +80,7 @@ namespace sydaro.rendering
 
             if (m_AnimationFile != null && m_AnimationFile.Length > 0)
             {
-                AnimData3D animationData = new AnimData3D();
-                animationData.Load(m_AnimationFile);
+                AnimData3D animationData = AnimData3D.GetAnimData3D(m_AnimationFile);
                 m_AnimationPlayer.SetNode(meshCopy, animationData);
             }
         }

@@ -275,7 +275,7 @@ namespace sydaro.powerups
         {
             this.GetDriver().GetSounds().PlayVOCareer("roadblock/" + vo, priority);
             RaceLayer raceLayer = Application.GetApplication().GetRaceLayer();
-            Driver player = raceLayer.GetRaceComponent().GetLocalDriver();
+            RaycastDriver player = raceLayer.GetRaceComponent().GetLocalDriver();
             if (this.GetDriver() != player && vo != "charged")
             {
                 player.GetSounds().PlayVOCareer("roadblock/" + vo, priority);

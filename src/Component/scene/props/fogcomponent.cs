@@ -43,7 +43,7 @@ namespace sydaro.track
                 int R = object_.GetUnsignedChar("Red");
                 int G = object_.GetUnsignedChar("Green");
                 int B = object_.GetUnsignedChar("Blue");
-                cynovik.Color colour = new cynovik.Color(0xff, (byte)R, (byte)G, (byte)B);
+                cynovik.Color colour = new cynovik.Color((byte)0xff, (byte)R, (byte)G, (byte)B);
                 this.m_Fog.SetColor(colour.GetARGB());
             }
             else
@@ -52,7 +52,7 @@ namespace sydaro.track
                 int red = colourObject.GetUnsignedChar("Red");
                 int green = colourObject.GetUnsignedChar("Green");
                 int blue = colourObject.GetUnsignedChar("Blue");
-                cynovik.Color colour = new cynovik.Color(0xff, (byte)red, (byte)green, (byte)blue);
+                cynovik.Color colour = new cynovik.Color((byte)0xff, (byte)red, (byte)green, (byte)blue);
                 this.m_Fog.SetColor(colour.GetARGB());
             }
         }

@@ -313,7 +313,7 @@ namespace sydaro.car
         {
             CameraControllerManager cameraControllerManager;
             TransformComponent cameraTransformComponent;
-            cynovik.math.AffineTransform cameraTransform;
+            Matrix4 cameraTransform;
             Vector3 cameraPosition;
             Vector4 cameraForward;
             Vector3 targetForward;

@@ -56,7 +56,7 @@ namespace sydaro.track
 		{
 			for (int i = 0; i < 6; ++i)
 			{
-				Plane plane = frustum.GetPlane((FrustumPlane.FrustumPlane)i);
+				Plane plane = frustum.GetPlane((general.math.FrustumPlane.FrustumPlane)i);
 				Vector3 normal = plane.GetNormal();
 				Vector3 p = new Vector3(normal.mX >= 0 ? max.mX : min.mX,
 				                        normal.mY >= 0 ? max.mY : min.mY,

@@ -33,7 +33,7 @@ namespace sydaro.lighting
             byte red = (byte)colour.GetUnsignedChar("Red");
             byte green = (byte)colour.GetUnsignedChar("Green");
             byte blue = (byte)colour.GetUnsignedChar("Blue");
-            m_Colour = new Color(255, red, green, blue);
+            m_Colour = new Color((byte)255, red, green, blue);
 
             m_NoEnvironmentTint = object_.GetBoolean("NoEnvironmentTint");
             m_EnvironmentVariantFilename = object_.GetString("EnvironmentVariantFilename");

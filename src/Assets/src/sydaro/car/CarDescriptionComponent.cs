@@ -81,7 +81,7 @@ public class CarDescriptionComponent : Component
             byte r = (byte)object_.GetUnsignedChar("Red");
             byte g = (byte)object_.GetUnsignedChar("Green");
             byte b = (byte)object_.GetUnsignedChar("Blue");
-            defaultColor = new Color(255, r, g, b);
+            defaultColor = new Color((byte)255, r, g, b);
         }
         else if (object_.HasField("DefaultCarColor"))
         {
@@ -89,7 +89,7 @@ public class CarDescriptionComponent : Component
             byte r = (byte)colorObj.GetUnsignedChar("Red");
             byte g = (byte)colorObj.GetUnsignedChar("Green");
             byte b = (byte)colorObj.GetUnsignedChar("Blue");
-            defaultColor = new Color(255, r, g, b);
+            defaultColor = new Color((byte)255, r, g, b);
         }
         carDescriptionComponent.m_DefaultColor = defaultColor;
     }

@@ -46,7 +46,7 @@ public class GameAccelerometer : Accelerometer
             return;
         }
 
-        if (Application.GetApplication().GetTier() == app.Tier.Tier1)
+        if (Application.GetApplication().GetTier() == Application.Tier.TIER_LOW)
         {
             IAccelerometer.GetAccelerometer().SetFrequency(15.0f);
         }

@@ -115,12 +115,12 @@ public class NitroComponent : UpdateComponent, AnimPlayer3D.TriggerListener
         for (int i = 0; i < m_NitroEmitters.Count; ++i)
         {
             AnimatedMeshComponent emitter = m_NitroEmitters[i];
-            emitter.GetAnimPlayer().SetAnim("ACTIVATE", AnimPlayer3D.RepeatMode.NoRepeat);
+            emitter.GetAnimPlayer().SetAnim("ACTIVATE", AnimPlayer3D.ANIMFLAG_NONE);
         }
 
         if (m_CameraSpaceEffect != null)
         {
-            m_CameraSpaceEffect.GetModel().GetAnimPlayer3D().SetAnim("ACTIVATE", AnimPlayer3D.RepeatMode.NoRepeat);
+            m_CameraSpaceEffect.GetModel().GetAnimPlayer3D().SetAnim("ACTIVATE", AnimPlayer3D.ANIMFLAG_NONE);
         }
     }
 
@@ -165,18 +165,18 @@ public class NitroComponent : UpdateComponent, AnimPlayer3D.TriggerListener
         {
             if(m_RequestedState == true)
             {
-                source.SetAnim("ACTIVE", AnimPlayer3D.RepeatMode.NoRepeat);
+                source.SetAnim("ACTIVE", AnimPlayer3D.ANIMFLAG_NONE);
             }
             else
             {
-                source.SetAnim("DEACTIVATE", AnimPlayer3D.RepeatMode.NoRepeat);
+                source.SetAnim("DEACTIVATE", AnimPlayer3D.ANIMFLAG_NONE);
             }
         }
         else if (triggerId == "EndLoop")
         {
             if (m_RequestedState == false)
             {
-                source.SetAnim("DEACTIVATE", AnimPlayer3D.RepeatMode.NoRepeat);
+                source.SetAnim("DEACTIVATE", AnimPlayer3D.ANIMFLAG_NONE);
             }
         }
         else if (triggerId == "EndDeactivate")
@@ -187,7 +187,7 @@ public class NitroComponent : UpdateComponent, AnimPlayer3D.TriggerListener
             }
             else
             {
-                source.SetAnim("ACTIVATE", AnimPlayer3D.RepeatMode.NoRepeat);
+                source.SetAnim("ACTIVATE", AnimPlayer3D.ANIMFLAG_NONE);
             }
         }
     }

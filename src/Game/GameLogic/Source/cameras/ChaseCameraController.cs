@@ -380,7 +380,7 @@ namespace sydaro.cameras
                 Vector3 pivotOffset = pivot + rotatedOffset;
 				Vector3 rotatedLookAtOffset = m_TargetTransformComponent.TransformPoint( actualLookAtOffset );
 
-                if ( cynovik.app.Application.GetApplication().GetTier() == cynovik.app.Application.Tier.Low )
+                if ( cynovik.app.Application.GetApplication().GetTier() == cynovik.app.Application.Tier.TIER_LOW )
                 {
                     position = new Point3( noiseOffset + pivotOffset );
                     lookat = new Point3( rotatedLookAtOffset );

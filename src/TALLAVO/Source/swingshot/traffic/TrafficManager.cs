@@ -179,7 +179,7 @@ namespace sydaro.traffic
                 {
                     m_CurrentPathComponent = driver.GetTrackPositionComponent().GetPath();
                     float playerTreeDistance = driver.GetTrackPositionComponent().GetMainPathDistance();
-                    microedition.m3g.Vector3 playerPosition = driver.GetCarPosition();
+                    Vectormath.Aos.Vector3 playerPosition = driver.GetCarPosition();
                     sydaro.track.TrackCarDirection.CarDirection playerDirection = driver.GetTrackPositionComponent().GetDirection();
 
 

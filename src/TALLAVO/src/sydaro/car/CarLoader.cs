@@ -60,7 +60,7 @@ namespace sydaro.car
 		public Actor LoadPrefab(string prefabFilename, ObjectCache cache, Color color)
 		{
 			Actor carActor;
-			if (Application.GetApplication().GetTier() == SystemTier.TIER_FASTEST)
+			if (Application.GetApplication().GetTier() == Application.Tier.TIER_LOW)
 			{
 				carActor = SceneDeserializer.DeserializePrefab(prefabFilename, "root", cache, AssetFilter);
 			}
@@ -95,7 +95,7 @@ namespace sydaro.car
 			Color scaledColour = ScaleCarColour(color);
 			DebugOptions.LogCarColour();
 			
-			if(performDirtyMerge && Application.GetApplication().GetTier() != SystemTier.TIER_FASTEST)
+			if(performDirtyMerge && Application.GetApplication().GetTier() != Application.Tier.TIER_LOW)
 			{
 				for(int index = 0; index < colorableMeshes.Count; index++)
 				{
@@ -129,7 +129,7 @@ namespace sydaro.car
 			
 			int[] rgb = new int[3];
 			MathUtilities.ConvertHSVtoRGB(rgb, hsv[0], hsv[1], hsv[2]);
-			return new Color(255, (byte) rgb[0], (byte) rgb[1], (byte) rgb[2]);
+			return new Color((byte)255, (byte) rgb[0], (byte) rgb[1], (byte) rgb[2]);
 		}
 		
 		public static void AddHemisphereMap(Actor carActor, Texture2D hemisphereMap, CameraControllerManager cameraControllerManager)
@@ -207,7 +207,7 @@ namespace sydaro.car
 					plastic.GetActorUnsafe().RemoveComponent(plastic);
 				}
 
-				if (Application.GetApplication().GetTier() == SystemTier.TIER_FASTEST)
+				if (Application.GetApplication().GetTier() == Application.Tier.TIER_LOW)
 				{
 					MeshComponent badges = GetMeshComponent(carActor, "Chassis/MESH_badging/mesh");
 					if (badges != null)
@@ -241,7 +241,7 @@ namespace sydaro.car
 			MergeLights(carActor);
 			Mesh paintMesh = GetMesh(carActor, "Chassis/MESH_metal/mesh");
 			if (performDirtyMerge &&
-			    Application.GetApplication().GetTier() == SystemTier.TIER_FASTEST &&
+			    Application.GetApplication().GetTier() == Application.Tier.TIER_LOW &&
 			    metalMesh != null && paintMesh != null)
 			{
 				ColourMesh(metalMesh, Color.WHITE);

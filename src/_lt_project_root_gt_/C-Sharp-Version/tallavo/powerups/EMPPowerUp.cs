@@ -13,7 +13,7 @@ namespace sydaro.powerups
 {
   public class EMPPowerUp : PowerUp, AnimPlayer3D.TriggerListener
   {
-    public EMPPowerUp(): base(PowerUp.PowerUpID.EMP)
+    public EMPPowerUp(): base(PowerUpID.EMP)
     {
       m_LockOnRange    = Tweaks.GetEMPLockOnRange();
       m_EmpAddedToScene = false;
@@ -104,7 +104,7 @@ namespace sydaro.powerups
     {
       if (triggerId == "EndActivate")
       {
-        source.SetAnim("ACTIVE", (int)AnimPlayer3D.FLAG_LOOP);
+        source.SetAnim("ACTIVE", AnimPlayer3D.ANIMFLAG_LOOP);
       }
       else if (triggerId == "EndDeactivate")
       {
@@ -323,7 +323,7 @@ namespace sydaro.powerups
               PlayVO("succeeded", CarSoundComponent.VOPriority.Critical);
               m_Target.OnHitByPowerUp(GetType());
 
-              m_EmpMesh.GetAnimPlayer3D().SetAnim("ACTIVATE", (int)AnimPlayer3D.FLAG_NO_LOOP);
+              m_EmpMesh.GetAnimPlayer3D().SetAnim("ACTIVATE", AnimPlayer3D.ANIMFLAG_NONE);
               m_EmpMesh.GetGroup().SetRenderingEnable(true);
               m_EmpMeshLoopTimer = 0.0f;
             }
@@ -355,7 +355,7 @@ namespace sydaro.powerups
 
           if (m_EmpMeshLoopTimer > Tweaks.GetEMPTargetMeshLoopDuration())
           {
-            m_EmpMesh.GetAnimPlayer3D().SetAnim("DEACTIVATE", (int)AnimPlayer3D.FLAG_LOOP);
+            m_EmpMesh.GetAnimPlayer3D().SetAnim("DEACTIVATE", AnimPlayer3D.ANIMFLAG_LOOP);
             GetDriver().GetSounds().StopEMPHitSound();
           }
         }

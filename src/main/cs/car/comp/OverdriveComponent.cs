@@ -90,7 +90,7 @@ namespace sydaro.car {
             for (int i = 0; i < 4; ++i) {
 			    if (m_Models[i].GetAnimPlayer3D() == source) {
 				    if (triggerId == "EndActivate") {
-					    m_Models[i].GetAnimPlayer3D().SetAnim("ACTIVE", (int)Model.LoopingMode.LOOPING_REPEAT);
+					    m_Models[i].GetAnimPlayer3D().SetAnim("ACTIVE", AnimPlayer3D.ANIMFLAG_LOOP);
 					    return;
 				    }
 				    if (triggerId == "EndDeactivate") {
@@ -104,7 +104,7 @@ namespace sydaro.car {
 	    public void EnableOverdrive() {
             for (int i = 0; i < 4; ++i) {
 			    if (m_Models[i] != null) {
-				    m_Models[i].GetAnimPlayer3D().SetAnim("ACTIVATE", (int)Model.LoopingMode.LOOPING_NONE);
+				    m_Models[i].GetAnimPlayer3D().SetAnim("ACTIVATE", AnimPlayer3D.ANIMFLAG_NONE);
 				    m_Models[i].GetGroup().SetRenderingEnable(true);
 			    }
 		    }
@@ -115,7 +115,7 @@ namespace sydaro.car {
 	    public void DisableOverdrive() {
             for (int i = 0; i < 4; ++i) {
 			    if (m_Models[i] != null) {
-				    m_Models[i].GetAnimPlayer3D().SetAnim("DEACTIVATE", (int)Model.LoopingMode.LOOPING_NONE);
+				    m_Models[i].GetAnimPlayer3D().SetAnim("DEACTIVATE", AnimPlayer3D.ANIMFLAG_NONE);
 			    }
 		    }
 		

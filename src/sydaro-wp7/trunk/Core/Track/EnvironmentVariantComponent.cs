@@ -89,7 +89,7 @@ public class EnvironmentVariantComponent : cynovik.componentsold.Component
         byte r = (byte)ambientLightColour.GetUnsignedChar("Red");
         byte g = (byte)ambientLightColour.GetUnsignedChar("Green");
         byte b = (byte)ambientLightColour.GetUnsignedChar("Blue");
-        m_AmbientLightColour = new cynovik.Color(255, r, g, b);
+        m_AmbientLightColour = new cynovik.Color((byte)255, r, g, b);
     }
     
     public static microedition.m3g.Texture2D LoadEnvironmentMap(cynovik.componentsold.ISceneLookup lookup, string filename)

@@ -43,7 +43,7 @@ namespace sydaro.car
             m_RigidBodyComponent.ApplyGravity();
 
             // Split the timestep up into minor discrete timesteps.
-            Timestep timeRemaining = new Timestep(timestep);
+            Timestep timeRemaining = new Timestep(timestep.GetMilliseconds());
             while (timeRemaining.GetMilliseconds() != 0)
             {
                 Timestep currentTimestep = NextTimestep(ref timeRemaining);
@@ -115,7 +115,7 @@ namespace sydaro.car
             if (m_LowTier)
             {
                 // Provide ~22fps update rate on Tier1 devices (instead of the usual 100fps) to improve overall game performance.
-                Timestep timetoTick = new Timestep(timeRemaining);
+                Timestep timetoTick = new Timestep(timeRemaining.GetMilliseconds());
                 timeRemaining = new Timestep(0);
                 return timetoTick;
             }
