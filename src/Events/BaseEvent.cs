@@ -9,6 +9,11 @@ namespace cynovik
         {
         }
 
+        public BaseEvent(sydaro.GameEvent.GameEvent EventType_)
+            : this((int)EventType_, null)
+        {
+        }
+
         public BaseEvent(int EventType_, string EventName_)
             : base(EventType_)
         {

@@ -22,17 +22,12 @@ namespace cynovik
 		public static readonly Color DARK_RED = new Color(255, 128, 0, 0);
 		public static readonly Color DARK_GREEN = new Color(255, 0, 128, 0);
 
-		public Color(byte a, byte r, byte g, byte b)
-		{
-			m_A = a;
-			m_R = r;
-			m_G = g;
-			m_B = b;
-		}
-
 		public Color(int a, int r, int g, int b)
-			: this((byte)a, (byte)r, (byte)g, (byte)b)
 		{
+			m_A = (byte)a;
+			m_R = (byte)r;
+			m_G = (byte)g;
+			m_B = (byte)b;
 		}
 
 		public Color(uint argb)

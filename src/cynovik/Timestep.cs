@@ -10,6 +10,11 @@ namespace cynovik
 			m_Milliseconds = milliseconds;
 		}
 
+		public Timestep(Timestep other)
+		{
+			m_Milliseconds = other.m_Milliseconds;
+		}
+
 		public int GetMilliseconds()
 		{
 			return m_Milliseconds;

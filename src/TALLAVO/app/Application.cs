@@ -44,7 +44,9 @@ namespace cynovik.app
             TIER_LOW,
             TIER_HIGH,
             TIER_IPAD,
-            TIER_VERYHIGH
+            TIER_VERYHIGH,
+            Low = TIER_LOW,
+            Tier1 = TIER_LOW
         }
 
         private static Application myApp = null;
@@ -142,7 +144,7 @@ namespace cynovik.app
         {
             base.OnCreate();
             GameAccelerometer.GetGameAccelerometer();
-            Loader.SetDefaultObjectCache(this.m_M3gCache);
+            microedition.m3g.Loader.SetDefaultObjectCache(this.m_M3gCache);
             this.GetLayerStack().Push(new SYDAROBackgroundLayer(Color.BLACK));
         }
 
@@ -393,7 +395,7 @@ namespace cynovik.app
             System.GC.WaitForPendingFinalizers();
             ObjectCache newM3gCache = new ObjectCache();
             this.m_M3gCache = newM3gCache;
-            Loader.SetDefaultObjectCache(this.m_M3gCache);
+            microedition.m3g.Loader.SetDefaultObjectCache(this.m_M3gCache);
         }
 
         public void ClearGameLayers()

@@ -21,6 +21,7 @@ namespace particles
 		private float m_PendingEmission;
 		private int m_BurstTimer;
 		private bool m_BurstDone;
+		private bool m_Enabled = true;
 
 		private static Transform s_Emitter = new Transform();
 		private static Transform s_ToVertexSpace = new Transform();
@@ -78,6 +79,12 @@ namespace particles
 			m_Parent = parent;
 		}
 
+		// A disabled emitter gives out no new particles; those it gave out live on.
+		public void SetEnabled(bool enabled)
+		{
+			m_Enabled = enabled;
+		}
+
 		// The world transform of the effect the emitter belongs to.
 		public Transform GetWorldTransform()
 		{
@@ -87,6 +94,10 @@ namespace particles
 		// Still giving out particles: a steady emitter always, a burst until it has burst (or forever with a delay).
 		public bool IsEmitting()
 		{
+			if (!m_Enabled)
+			{
+				return false;
+			}
 			if (m_EmissionMode.GetBurst())
 			{
 				return !m_BurstDone || m_EmissionMode.GetBurstDelay() > 0;
@@ -139,6 +150,10 @@ namespace particles
 
 		private void Emit(int delta)
 		{
+			if (!m_Enabled)
+			{
+				return;
+			}
 			int count = 0;
 			if (m_EmissionMode.GetBurst())
 			{

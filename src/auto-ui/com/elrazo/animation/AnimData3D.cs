@@ -68,6 +68,18 @@ public class AnimData3D
 		return data;
 	}
 
+	// Takes the anim data of the file into this one.
+	public void Load(string filename)
+	{
+		AnimData3D data = GetAnimData3D(filename);
+		if (data != null)
+		{
+			m_Blended = data.m_Blended;
+			m_Excludes = data.m_Excludes;
+			m_Channels = data.m_Channels;
+		}
+	}
+
 	private static AnimData3D Load(XElement root)
 	{
 		AnimData3D data = new AnimData3D();
