@@ -125,6 +125,7 @@ namespace sydaro.GameEvent
 
         DRIVERACTION_REWARD = 1155,
         DRIVERACTION_CleanRun = 1156,
-        RACER_TUTORIAL_COMPLETE = 1157
+        RACER_TUTORIAL_COMPLETE = 1157,
+        DRIVER_OVERDRIVE_ROADBLOCK = 1158
     };
 }

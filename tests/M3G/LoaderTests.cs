@@ -3,6 +3,7 @@ using System.IO;
 using System.Text;
 using cynovik.m3g;
 using microedition.m3g;
+using World = microedition.m3g.World;
 using Xunit;
 
 namespace Tests.M3G

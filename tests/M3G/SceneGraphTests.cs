@@ -1,5 +1,6 @@
 using cynovik.m3g;
 using microedition.m3g;
+using World = microedition.m3g.World;
 using Vectormath.Aos;
 using Xunit;
 

@@ -37,6 +37,7 @@ namespace sydaro.layers
         public const int EventType_Intensity_1_Target = (int)GameEvent.GameEvent.CRACKDOWN_ONE_ENEMY_LEFT;
         public const int EventType_Intensity_3_Controls = (int)GameEvent.GameEvent.TIMEATTACK_3_CHECKPOINTS;
         public const int EventType_Intensity_1_Control = (int)GameEvent.GameEvent.TIMEATTACK_1_CHECKPOINT;
+        public const int DRIVER_OVERDRIVE_ROADBLOCK = (int)GameEvent.GameEvent.DRIVER_OVERDRIVE_ROADBLOCK;
         public const int EventType_Intensity_1_Lap = -1; // no race of this game counts laps
     }
 }
