@@ -1,10 +1,16 @@
+using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
+using cynovik;
 
 namespace tallavo
 {
-    // The XNA game that the phone started: a 480x800 portrait window that drives the engine each frame.
+    // The XNA game that the phone started: an 800x480 landscape window (the views draw the platform's 533x320
+    // landscape at 1.5 scale) that hands each frame, the back button, activation and exit to the application.
     public class SYDARO : Game
     {
         public static SYDARO m_SYDARO;
@@ -17,20 +23,82 @@ namespace tallavo
         public static bool externalMusic;
         public static bool m_ReturnFromTombstone;
 
+        private bool m_BackPressed;
+
         public SYDARO()
         {
             m_SYDARO = this;
             graphics = new GraphicsDeviceManager(this);
-            graphics.PreferredBackBufferWidth = 480;
-            graphics.PreferredBackBufferHeight = 800;
+            graphics.PreferredBackBufferWidth = 800;
+            graphics.PreferredBackBufferHeight = 480;
+            graphics.SupportedOrientations = DisplayOrientation.LandscapeLeft | DisplayOrientation.LandscapeRight;
             Content.RootDirectory = "Content";
             content = Content;
+            TargetElapsedTime = TimeSpan.FromTicks(333333);
+        }
+
+        protected override void Initialize()
+        {
+            Platform.m_Game = this;
+            base.Initialize();
         }
 
         protected override void LoadContent()
         {
             graphicsDevice = GraphicsDevice;
             spriteBatch = new SpriteBatch(GraphicsDevice);
+            TrialMode = Guide.IsTrialMode;
+            externalMusic = !MediaPlayer.GameHasControl;
+            active = true;
+            cynovik.app.Application.CreateMainApplication();
+        }
+
+        protected override void Update(GameTime gameTime)
+        {
+            bool backPressed = GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed
+                || Keyboard.GetState().IsKeyDown(Keys.Escape);
+            if (backPressed && !m_BackPressed)
+            {
+                cynovik.app.Application.GetApplication().OnHardBackKeyEvent();
+            }
+            m_BackPressed = backPressed;
+
+            ((XnaRunLoop)cynovik.app.Application.GetApplication().GetRunLoop()).Tick();
+            base.Update(gameTime);
+        }
+
+        protected override void Draw(GameTime gameTime)
+        {
+            ((XnaRunLoop)cynovik.app.Application.GetApplication().GetRunLoop()).Draw();
+            base.Draw(gameTime);
+        }
+
+        // The single-threaded run loop takes the platform's calls directly: the thread-unsafe ones would wait for
+        // a run loop thread that isn't there.
+        protected override void OnActivated(object sender, EventArgs args)
+        {
+            if (!active && cynovik.app.Application.GetApplication() != null)
+            {
+                active = true;
+                cynovik.app.Application.GetApplication().GetPlatformDelegate().OnActivate();
+            }
+            base.OnActivated(sender, args);
+        }
+
+        protected override void OnDeactivated(object sender, EventArgs args)
+        {
+            if (active && cynovik.app.Application.GetApplication() != null)
+            {
+                active = false;
+                cynovik.app.Application.GetApplication().GetPlatformDelegate().OnDeactivate();
+            }
+            base.OnDeactivated(sender, args);
+        }
+
+        protected override void OnExiting(object sender, ExitingEventArgs args)
+        {
+            cynovik.app.Application.GetApplication().GetPlatformDelegate().OnDestroy();
+            base.OnExiting(sender, args);
         }
 
         public static void Main(string[] args)
