@@ -24,6 +24,7 @@ namespace tallavo
         public static bool m_ReturnFromTombstone;
 
         private bool m_BackPressed;
+        private ButtonState m_MouseButton = ButtonState.Released;
 
         public SYDARO()
         {
@@ -62,6 +63,7 @@ namespace tallavo
                 cynovik.app.Application.GetApplication().OnHardBackKeyEvent();
             }
             m_BackPressed = backPressed;
+            OnMouse(Mouse.GetState());
 
             ((XnaRunLoop)cynovik.app.Application.GetApplication().GetRunLoop()).Tick();
             base.Update(gameTime);
@@ -71,6 +73,32 @@ namespace tallavo
         {
             ((XnaRunLoop)cynovik.app.Application.GetApplication().GetRunLoop()).Draw();
             base.Draw(gameTime);
+        }
+
+        // On the desktop the mouse stands in for the phone's touch screen: its left button is one finger, in the
+        // view's coordinates as the view maps touches.
+        private void OnMouse(MouseState mouse)
+        {
+            IViewM3G view = cynovik.app.Application.GetApplication().GetM3GView();
+            if (view != null && (mouse.LeftButton == ButtonState.Pressed || m_MouseButton == ButtonState.Pressed))
+            {
+                PresentationParameters pp = GraphicsDevice.PresentationParameters;
+                int x = (int)(mouse.X * (float)view.GetOrientation().GetWidth() / pp.BackBufferWidth);
+                int y = (int)(mouse.Y * (float)view.GetOrientation().GetHeight() / pp.BackBufferHeight);
+                if (m_MouseButton == ButtonState.Released)
+                {
+                    view.GetListener().OnEvent(new PointerPressEvent(x, y, 0));
+                }
+                else if (mouse.LeftButton == ButtonState.Pressed)
+                {
+                    view.GetListener().OnEvent(new PointerMoveEvent(x, y, 0));
+                }
+                else
+                {
+                    view.GetListener().OnEvent(new PointerReleaseEvent(x, y, 0));
+                }
+            }
+            m_MouseButton = mouse.LeftButton;
         }
 
         // The single-threaded run loop takes the platform's calls directly: the thread-unsafe ones would wait for
