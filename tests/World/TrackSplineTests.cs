@@ -1,11 +1,12 @@
 using cynovik.serialization;
+using cynovik.serialization.serialization;
 using sydaro.track;
 using Vectormath.Aos;
 using Xunit;
 using Array = cynovik.serialization.Array;
 using Object = cynovik.serialization.Object;
 
-namespace Tests.World
+namespace Tests.GameWorld
 {
     public class TrackSplineTests
     {
