@@ -52,5 +52,26 @@ namespace Tests.Physics
             // the actor follows its body
             Assert.Equal(0.5f, box.GetActorUnsafe().GetTransformComponent().GetWorldPosition().mY, 2);
         }
+
+        [Fact]
+        public void FastCarsStopWhereTheirBoxesMeetInsteadOfPassingThrough()
+        {
+            PhysicsWorld world = new PhysicsWorld();
+            RigidBodyComponent a = Body("CarA", 1000.0f, new Vector3(-3.0f, 0.0f, 0.0f), new BoxColliderComponent(new Vector3(1.0f)));
+            RigidBodyComponent b = Body("CarB", 1000.0f, new Vector3(3.0f, 0.0f, 0.0f), new BoxColliderComponent(new Vector3(1.0f)));
+            world.AddRigidBody(a);
+            world.AddRigidBody(b);
+            // cars are swept against each other
+            a.SetCollisionGroup(2);
+            b.SetCollisionGroup(2);
+            a.SetLinearVelocity(new Vector3(100.0f, 0.0f, 0.0f));
+            b.SetLinearVelocity(new Vector3(-100.0f, 0.0f, 0.0f));
+
+            world.StepSimulation(0.033f);
+
+            // 3.3 m each in a step; their swept boxes (half size 1 less 0.05) meet after (6 - 1.9) / 6.6 of it
+            Assert.Equal(-0.95f, a.GetPosition().mX, 3);
+            Assert.Equal(0.95f, b.GetPosition().mX, 3);
+        }
     }
 }
