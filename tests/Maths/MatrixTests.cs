@@ -62,5 +62,15 @@ namespace Tests.Maths
             Near(new Vector4(1f, 2f, 3f, 1f), Matrix4.inverse(t) * p);
             Near(new Vector4(1f, 2f, 3f, 1f), Matrix4.orthoInverse(t) * p);
         }
+
+        [Fact]
+        public void LookAtViewPutsTheEyeAtTheOriginLookingDownMinusZ()
+        {
+            // eye 5 m up the z axis and 1 m to the right, looking at (1, 0, 0)
+            Matrix4 view = Matrix4.lookAt(new Point3(1f, 0f, 5f), new Point3(1f, 0f, 0f), new Vector3(0f, 1f, 0f));
+            Near(new Vector4(0f, 0f, 0f, 1f), view * new Point3(1f, 0f, 5f));
+            Near(new Vector4(0f, 0f, -5f, 1f), view * new Point3(1f, 0f, 0f));
+            Near(new Vector4(0f, 2f, -5f, 1f), view * new Point3(1f, 2f, 0f));
+        }
     }
 }
