@@ -2,7 +2,7 @@ using cynovik;
 
 namespace sydaro.layers
 {
-    // the event ids under the names the HUD and race layers read them
+    // the event ids under the names the HUD, race layer and power-ups read them
     public static class EventType
     {
         public const int EventType_Insert = (int)Event.CoreEventType.LAYER_INSERT;
@@ -38,5 +38,7 @@ namespace sydaro.layers
         public const int EventType_Intensity_3_Controls = (int)GameEvent.GameEvent.TIMEATTACK_3_CHECKPOINTS;
         public const int EventType_Intensity_1_Control = (int)GameEvent.GameEvent.TIMEATTACK_1_CHECKPOINT;
         public const int EventType_Intensity_1_Lap = -1; // no race of this game counts laps
+
+        public const int DRIVER_OVERDRIVE_ROADBLOCK = 2001; // an id of its own: no other event takes it
     }
 }
