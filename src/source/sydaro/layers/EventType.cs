@@ -39,7 +39,5 @@ namespace sydaro.layers
         public const int EventType_Intensity_1_Control = (int)GameEvent.GameEvent.TIMEATTACK_1_CHECKPOINT;
         public const int DRIVER_OVERDRIVE_ROADBLOCK = (int)GameEvent.GameEvent.DRIVER_OVERDRIVE_ROADBLOCK;
         public const int EventType_Intensity_1_Lap = -1; // no race of this game counts laps
-
-        public const int DRIVER_OVERDRIVE_ROADBLOCK = 2001; // an id of its own: no other event takes it
     }
 }
