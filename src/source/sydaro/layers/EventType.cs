@@ -2,7 +2,7 @@ using cynovik;
 
 namespace sydaro.layers
 {
-    // the event ids under the names the HUD and race layers read them
+    // the event ids under the names the HUD, race layer and power-ups read them
     public static class EventType
     {
         public const int EventType_Insert = (int)Event.CoreEventType.LAYER_INSERT;
