@@ -9,14 +9,16 @@ using Path = System.IO.Path;
 
 namespace Tests.GameWorld
 {
-    // A track scene as the level tools write it: one straight flat piece along +Z with its spline, the main
-    // path over it, the start line at 0 and check lines as root actors at the distances given.
+    // Scene and prefab files as the level tools write them: actors holding components, each component an object
+    // of the struct named as its type.
     public class TrackScene
     {
         public const float Length = 300.0f;
 
         private Database m_Db = new Database();
 
+        // One straight flat piece along +Z with its spline, the main path over it, the start line at 0 and
+        // check lines as root actors at the distances given.
         public static string Write(string name, params float[] checkLineDistances)
         {
             TrackScene s = new TrackScene();
@@ -44,15 +46,54 @@ namespace Tests.GameWorld
             data.Set<Array>("actors", s.List(roots));
             Object asset = s.m_Db.CreateObject(assetType);
             asset.Set<Object>("data", data);
-            s.m_Db.GetRoot().Set<Object>("asset", asset);
+            return s.Save(asset, "tracks/" + name + ".scene.sb");
+        }
 
-            string path = Path.Combine(AppContext.BaseDirectory, "published", "tracks", name + ".scene.sb");
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            using (Stream file = File.Create(path))
-            {
-                Assert.True(s.m_Db.Save(file));
-            }
-            return "/published/tracks/" + name + ".scene.sb";
+        // A 1200 kg car facing +Z: a box body, four wheels of 0.35 m on 0.4 m springs, rear wheel drive, and an
+        // engine of three forward gears up to 50 m/s.
+        public static string WriteCar(string name)
+        {
+            TrackScene s = new TrackScene();
+            Object root = s.Actor("Root", new[] {
+                s.Transform(0.0f, 0.0f, 0.0f, 180.0f),
+                s.Component("RigidBodyComponent", "Mass", 1200.0f, "CollisionGroup", 2),
+                s.Component("BoxColliderComponent", "HalfExtents", s.Vec("X", 0.9f, 0.5f, 2.2f)),
+                s.Component("RaycastCarComponent", "GlobalGripFactor", 1.0f, "DriftModeMaxTurningTorque", 4400.0f,
+                    "ChassisRollDamping", 0.6f, "DownForceCoefficient", 0.15f, "ChassisRestHeight", 0.0f),
+                s.Component("EngineComponent", "MinRPM", 1000.0f, "MaxRPM", 7000.0f, "ClutchTimeIn", 0.1f, "ClutchTimeOut", 0.2f,
+                    "Gears", s.List(s.Gear(10.0f, -5.0f), s.Gear(15.0f, 8.0f), s.Gear(30.0f, 6.0f), s.Gear(50.0f, 4.0f)), "MaxSpeed", 50.0f),
+                s.Component("VehicleInputStateComponent"),
+                s.Component("TrackPositionComponent") },
+                s.Axle("FrontAxle", true, -1.3f), s.Axle("RearAxle", false, 1.3f));
+
+            Object asset = s.m_Db.CreateObject();
+            asset.Set<Array>("children", s.List(Fields(s.m_Db.CreateObject(), "name", "root", "data", root, "children", s.List())));
+            return s.Save(asset, "cars/" + name + ".prefabs.sb");
+        }
+
+        private Object Axle(string name, bool front, float z)
+        {
+            return Actor(name, new[] { Transform(0.0f, 0.0f, 0.0f, 0.0f), Component("RaycastAxleComponent", "FrontAxle", front,
+                    "Driven", !front, "Steerable", front, "GripFactor", 1.0f, "Dampening", 4.5f, "Stiffness", 55.0f,
+                    "FrictionCurve", List(Vec("X", 0.0f, 0.0f), Vec("X", 2.0f, 90.0f), Vec("X", 10.0f, 60.0f), Vec("X", 360.0f, 100.0f))) },
+                Actor(name + "Left", new[] { Transform(-0.8f, 0.0f, z, 0.0f), Wheel() }),
+                Actor(name + "Right", new[] { Transform(0.8f, 0.0f, z, 0.0f), Wheel() }));
+        }
+
+        private Object Wheel()
+        {
+            return Component("RaycastWheelComponent", "Radius", 0.35f, "RestLength", 0.4f);
+        }
+
+        private Object Gear(float maximumSpeed, float acceleration)
+        {
+            return Fields(m_Db.CreateObject(), "MaximumSpeed", maximumSpeed, "Acceleration", acceleration);
+        }
+
+        private Object Transform(float x, float y, float z, float yaw)
+        {
+            return Component("TransformComponent", "LocalTranslation", Vec("x", x, y, z),
+                "LocalRotation", Fields(m_Db.CreateObject(), "yaw", yaw, "pitch", 0.0f, "roll", 0.0f), "LocalScale", Vec("x", 1.0f, 1.0f, 1.0f));
         }
 
         // Three nodes 150 m apart straight up +Z, 10 m of track either side
@@ -62,7 +103,7 @@ namespace Tests.GameWorld
             Object[] widths = new Object[3];
             for (int i = 0; i < 3; i++)
             {
-                nodes[i] = Fields(m_Db.CreateObject(), "Position", Vec(0.0f, 0.0f, 150.0f * i), "Tangent", Vec(0.0f, 0.0f, 1.0f),
+                nodes[i] = Fields(m_Db.CreateObject(), "Position", Vec("X", 0.0f, 0.0f, 150.0f * i), "Tangent", Vec("X", 0.0f, 0.0f, 1.0f),
                     "StartDistance", 150.0f * i, "EndDistance", 150.0f * (i + 1), "CornerRadius", 0.0f);
                 widths[i] = Fields(m_Db.CreateObject(), "MinimumTrackWidth", -10.0f, "MaximumTrackWidth", 10.0f,
                     "MinimumRoadWidth", -8.0f, "MaximumRoadWidth", 8.0f);
@@ -85,13 +126,15 @@ namespace Tests.GameWorld
             return actor;
         }
 
-        // A component: an object of the struct named as its type, with the fields given as name, value pairs
         private Object Component(string type, params object[] fields)
         {
             Struct structure = m_Db.CreateStruct(type);
             for (int i = 0; i < fields.Length; i += 2)
             {
-                structure.AddField((string)fields[i], new FieldType(Primitive(fields[i + 1])));
+                object value = fields[i + 1];
+                structure.AddField((string)fields[i], new FieldType(value is float ? PrimitiveType.PrimitiveTypeFloat
+                    : value is int ? PrimitiveType.PrimitiveTypeInt32
+                    : value is bool ? PrimitiveType.PrimitiveTypeBoolean : PrimitiveType.PrimitiveTypeReference));
             }
             return Fields(m_Db.CreateObject(structure), fields);
         }
@@ -103,27 +146,29 @@ namespace Tests.GameWorld
                 string name = (string)fields[i];
                 object value = fields[i + 1];
                 if (value is float) o.Set<float>(name, (float)value);
+                else if (value is int) o.Set<int>(name, (int)value);
+                else if (value is bool) o.Set<bool>(name, (bool)value);
+                else if (value is string) o.Set(name, (string)value);
                 else if (value is Array) o.Set<Array>(name, (Array)value);
                 else o.Set<Object>(name, (Object)value);
             }
             return o;
         }
 
-        private static PrimitiveType Primitive(object value)
-        {
-            return value is float ? PrimitiveType.PrimitiveTypeFloat : PrimitiveType.PrimitiveTypeReference;
-        }
-
         private Object Ref(string path)
         {
-            Object reference = m_Db.CreateObject();
-            reference.Set("path", path);
-            return reference;
+            return Fields(m_Db.CreateObject(), "path", path);
         }
 
-        private Object Vec(float x, float y, float z)
+        // A vector with its axes named from the first: "X" for X, Y, Z; "x" for x, y, z
+        private Object Vec(string x, params float[] values)
         {
-            return Fields(m_Db.CreateObject(), "X", x, "Y", y, "Z", z);
+            Object v = m_Db.CreateObject();
+            for (int i = 0; i < values.Length; i++)
+            {
+                v.Set<float>(((char)(x[0] + i)).ToString(), values[i]);
+            }
+            return v;
         }
 
         private Array List(params Object[] items)
@@ -134,6 +179,18 @@ namespace Tests.GameWorld
                 array.Set<Object>(i, items[i]);
             }
             return array;
+        }
+
+        private string Save(Object asset, string name)
+        {
+            m_Db.GetRoot().Set<Object>("asset", asset);
+            string path = Path.Combine(AppContext.BaseDirectory, "published", name);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            using (Stream file = File.Create(path))
+            {
+                Assert.True(m_Db.Save(file));
+            }
+            return "/published/" + name;
         }
     }
 }
