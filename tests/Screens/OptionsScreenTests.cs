@@ -9,8 +9,13 @@ using Xunit;
 namespace Tests.Screens
 {
     [Collection("Application")]
-    public class OptionsScreenTests
+    public class OptionsScreenTests : System.IDisposable
     {
+        public void Dispose()
+        {
+            ScreenLayouts.Close();
+        }
+
         // The options screen's first page as its layout data sets it out: a language box, three volume sliders
         // (each a minus and a plus button around a bar), the options buttons and the page arrows.
         private static void LoadOptionsLayouts()
@@ -80,7 +85,6 @@ namespace Tests.Screens
             ScreenLayouts.Tap(stack, page, "UI_BUTTON_LEFT_RIGHT_FILL_1", "BTN_MINUS");
             ScreenLayouts.Run(stack, 500);
             ScreenLayouts.Tap(stack, page, "UI_BUTTON_OPTIONS", "BTN_OK");
-            ScreenLayouts.Run(stack, 3000);
 
             try
             {

@@ -50,18 +50,49 @@ namespace Tests.Screens
             return this;
         }
 
+        public ScreenLayouts Images(params string[] names)
+        {
+            foreach (string name in names)
+            {
+                Box("IMAGE", name, null);
+            }
+            return this;
+        }
+
+        // An entity of the given type with its top left corner at (x, y).
+        public ScreenLayouts At(string type, string name, float x, float y)
+        {
+            Add(type, name, null, new List<Object> { Vertex(x, y), Vertex(x + 40, y + 40) });
+            return this;
+        }
+
+        // A helper point at (x, y).
+        public ScreenLayouts Point(string name, float x, float y)
+        {
+            Add("HELPERPOINT", name, null, new List<Object> { Vertex(x, y), Vertex(x, y) });
+            return this;
+        }
+
         private void Box(string type, string name, string layoutId)
+        {
+            float top = 50 * m_Row++;
+            Add(type, name, layoutId, new List<Object> { Vertex(0, top), Vertex(40, top + 40) });
+        }
+
+        private void Add(string type, string name, string layoutId, List<Object> vertices)
         {
             Object e = m_Db.CreateObject();
             e.Set("type", type);
             e.Set("entityName", name);
             e.Set("colorId", "WHITE");
+            e.Set("blendMode", "ALPHA");
+            e.Set<float>("width", 40);
+            e.Set<float>("height", 40);
             if (layoutId != null)
             {
                 e.Set("layout", layoutId);
             }
-            float top = 50 * m_Row++;
-            e.Set<Array>("vertices", List(new List<Object> { Vertex(0, top), Vertex(40, top + 40) }));
+            e.Set<Array>("vertices", List(vertices));
             m_Entities.Add(e);
             Object last = m_Layouts[m_Layouts.Count - 1];
             last.Set<Array>("entities", List(m_Entities));
@@ -117,25 +148,37 @@ namespace Tests.Screens
             }
         }
 
+        // MonoGame loads the GL entry points once a process: the GL library stays loaded when a test's own game
+        // closes its window (SDL unloads it with the last window), or the next device calls into freed code.
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void KeepGL()
+        {
+            System.Runtime.InteropServices.NativeLibrary.TryLoad("libEGL.so.1", out _);
+            System.Runtime.InteropServices.NativeLibrary.TryLoad("libGL.so.1", out _);
+        }
+
         // The application's view and sound, as the intro made them at the start: the screens lay out in the view's size.
+        // The game is one of its own, whose window the touch panel reads, whatever games the other tests made and closed.
         public static Application View()
         {
             Application app = Application.GetApplication();
             if (app.GetM3GView() == null)
             {
-                if (tallavo.SYDARO.m_SYDARO == null)
-                {
-                    new tallavo.SYDARO();
-                }
-                if (tallavo.SYDARO.graphicsDevice == null)
-                {
-                    ((Microsoft.Xna.Framework.IGraphicsDeviceManager)tallavo.SYDARO.m_SYDARO.Services.GetService(typeof(Microsoft.Xna.Framework.IGraphicsDeviceManager))).CreateDevice();
-                    tallavo.SYDARO.graphicsDevice = tallavo.SYDARO.m_SYDARO.GraphicsDevice;
-                }
+                new tallavo.SYDARO();
+                ((Microsoft.Xna.Framework.IGraphicsDeviceManager)tallavo.SYDARO.m_SYDARO.Services.GetService(typeof(Microsoft.Xna.Framework.IGraphicsDeviceManager))).CreateDevice();
+                tallavo.SYDARO.graphicsDevice = tallavo.SYDARO.m_SYDARO.GraphicsDevice;
                 app.OnCreate();
                 app.InitSound();
             }
+            tallavo.SYDARO.graphicsDevice = tallavo.SYDARO.m_SYDARO.GraphicsDevice;
             return app;
+        }
+
+        // After a test, the device and the created flag go back to how the other tests find a new process.
+        public static void Close()
+        {
+            tallavo.SYDARO.graphicsDevice = null;
+            typeof(M3GApplication).GetField("created", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         }
 
         // Lets a layer run for a while, a frame at a time.
