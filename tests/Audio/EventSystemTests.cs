@@ -33,10 +33,7 @@ namespace Tests.Audio
         static EventSystemTests()
         {
             // Waves load through the game's services and the project through the sound manager, as at the start.
-            if (tallavo.SYDARO.m_SYDARO == null)
-            {
-                new tallavo.SYDARO();
-            }
+            GameDevice.Game();
             string dir = Path.Combine(AppContext.BaseDirectory, "Content", "AudioTests");
             Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(dir, "test.fdp"), Project);

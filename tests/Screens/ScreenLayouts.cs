@@ -123,15 +123,7 @@ namespace Tests.Screens
             Application app = Application.GetApplication();
             if (app.GetM3GView() == null)
             {
-                if (tallavo.SYDARO.m_SYDARO == null)
-                {
-                    new tallavo.SYDARO();
-                }
-                if (tallavo.SYDARO.graphicsDevice == null)
-                {
-                    ((Microsoft.Xna.Framework.IGraphicsDeviceManager)tallavo.SYDARO.m_SYDARO.Services.GetService(typeof(Microsoft.Xna.Framework.IGraphicsDeviceManager))).CreateDevice();
-                    tallavo.SYDARO.graphicsDevice = tallavo.SYDARO.m_SYDARO.GraphicsDevice;
-                }
+                GameDevice.Device();
                 app.OnCreate();
                 app.InitSound();
             }
