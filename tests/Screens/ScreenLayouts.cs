@@ -148,36 +148,22 @@ namespace Tests.Screens
             }
         }
 
-        // MonoGame loads the GL entry points once a process: the GL library stays loaded when a test's own game
-        // closes its window (SDL unloads it with the last window), or the next device calls into freed code.
-        [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void KeepGL()
-        {
-            System.Runtime.InteropServices.NativeLibrary.TryLoad("libEGL.so.1", out _);
-            System.Runtime.InteropServices.NativeLibrary.TryLoad("libGL.so.1", out _);
-        }
-
         // The application's view and sound, as the intro made them at the start: the screens lay out in the view's size.
-        // The game is one of its own, whose window the touch panel reads, whatever games the other tests made and closed.
         public static Application View()
         {
             Application app = Application.GetApplication();
             if (app.GetM3GView() == null)
             {
-                new tallavo.SYDARO();
-                ((Microsoft.Xna.Framework.IGraphicsDeviceManager)tallavo.SYDARO.m_SYDARO.Services.GetService(typeof(Microsoft.Xna.Framework.IGraphicsDeviceManager))).CreateDevice();
-                tallavo.SYDARO.graphicsDevice = tallavo.SYDARO.m_SYDARO.GraphicsDevice;
+                GameDevice.Device();
                 app.OnCreate();
                 app.InitSound();
             }
-            tallavo.SYDARO.graphicsDevice = tallavo.SYDARO.m_SYDARO.GraphicsDevice;
             return app;
         }
 
-        // After a test, the device and the created flag go back to how the other tests find a new process.
+        // After a test, the application's created flag goes back to how the other tests find a new process.
         public static void Close()
         {
-            tallavo.SYDARO.graphicsDevice = null;
             typeof(M3GApplication).GetField("created", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         }
 
