@@ -4,6 +4,7 @@ using Xunit;
 
 namespace Tests.App
 {
+    [Collection("Engine statics")]
     public class DebugMenuTests
     {
         [Fact]
