@@ -50,18 +50,49 @@ namespace Tests.Screens
             return this;
         }
 
+        public ScreenLayouts Images(params string[] names)
+        {
+            foreach (string name in names)
+            {
+                Box("IMAGE", name, null);
+            }
+            return this;
+        }
+
+        // An entity of the given type with its top left corner at (x, y).
+        public ScreenLayouts At(string type, string name, float x, float y)
+        {
+            Add(type, name, null, new List<Object> { Vertex(x, y), Vertex(x + 40, y + 40) });
+            return this;
+        }
+
+        // A helper point at (x, y).
+        public ScreenLayouts Point(string name, float x, float y)
+        {
+            Add("HELPERPOINT", name, null, new List<Object> { Vertex(x, y), Vertex(x, y) });
+            return this;
+        }
+
         private void Box(string type, string name, string layoutId)
+        {
+            float top = 50 * m_Row++;
+            Add(type, name, layoutId, new List<Object> { Vertex(0, top), Vertex(40, top + 40) });
+        }
+
+        private void Add(string type, string name, string layoutId, List<Object> vertices)
         {
             Object e = m_Db.CreateObject();
             e.Set("type", type);
             e.Set("entityName", name);
             e.Set("colorId", "WHITE");
+            e.Set("blendMode", "ALPHA");
+            e.Set<float>("width", 40);
+            e.Set<float>("height", 40);
             if (layoutId != null)
             {
                 e.Set("layout", layoutId);
             }
-            float top = 50 * m_Row++;
-            e.Set<Array>("vertices", List(new List<Object> { Vertex(0, top), Vertex(40, top + 40) }));
+            e.Set<Array>("vertices", List(vertices));
             m_Entities.Add(e);
             Object last = m_Layouts[m_Layouts.Count - 1];
             last.Set<Array>("entities", List(m_Entities));
@@ -123,19 +154,17 @@ namespace Tests.Screens
             Application app = Application.GetApplication();
             if (app.GetM3GView() == null)
             {
-                if (tallavo.SYDARO.m_SYDARO == null)
-                {
-                    new tallavo.SYDARO();
-                }
-                if (tallavo.SYDARO.graphicsDevice == null)
-                {
-                    ((Microsoft.Xna.Framework.IGraphicsDeviceManager)tallavo.SYDARO.m_SYDARO.Services.GetService(typeof(Microsoft.Xna.Framework.IGraphicsDeviceManager))).CreateDevice();
-                    tallavo.SYDARO.graphicsDevice = tallavo.SYDARO.m_SYDARO.GraphicsDevice;
-                }
+                GameDevice.Device();
                 app.OnCreate();
                 app.InitSound();
             }
             return app;
+        }
+
+        // After a test, the application's created flag goes back to how the other tests find a new process.
+        public static void Close()
+        {
+            typeof(M3GApplication).GetField("created", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         }
 
         // Lets a layer run for a while, a frame at a time.
