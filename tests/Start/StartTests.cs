@@ -31,7 +31,7 @@ internal class StartupHook
 namespace Tests.Start
 {
     // Waits for each screen of the start and touches it as a finger would, through the view's listener in the
-    // view's 533x320; prints what it reached and stops the game when done or after 40 s.
+    // view's 533x320; prints what it reached, then leaves as the phone's back button does (after 40 s it stops).
     internal class StartPlayer : GameComponent
     {
         private Stopwatch m_Watch = Stopwatch.StartNew();
@@ -88,7 +88,13 @@ namespace Tests.Start
             else if (m_Step == 2 && CurrentScreen() == (int)Screen.SCREEN_MAINMENU && OnStack<MainMenuLayoutLayer>())
             {
                 Console.WriteLine("main menu");
-                Game.Exit();
+                m_Step = 3;
+                m_Frames = 0;
+            }
+            else if (m_Step == 3 && m_Frames == 30)
+            {
+                // the phone's back button on the main menu leaves the game
+                Application.GetApplication().OnHardBackKeyEvent();
             }
         }
     }
@@ -113,7 +119,8 @@ namespace Tests.Start
             }
         }
 
-        // The game runs as the start command runs it, in its own process (one MonoGame game per process).
+        // The game runs as the start command runs it, in its own process (one MonoGame game per process), and
+        // leaves by itself from the main menu.
         [Fact]
         public void TheTrialStartsThroughIntroAndPromoIntoTheMainMenu()
         {
@@ -129,9 +136,11 @@ namespace Tests.Start
                 game.BeginErrorReadLine();
                 string output = game.StandardOutput.ReadToEnd();
                 Assert.True(game.WaitForExit(60000));
+                Assert.Equal(0, game.ExitCode);
 
                 Assert.Contains("promo trial=True intro=False", output);
                 Assert.Contains("main menu", output);
+                Assert.DoesNotContain("stopped", output);
             }
         }
     }
