@@ -107,10 +107,6 @@ namespace Tests.App
                 Assert.True(db.Save(file));
             }
             VFS.GetVFS().Mount(new WP7_FileSystem(), "", "/");
-            if (tallavo.SYDARO.m_SYDARO == null)
-            {
-                new tallavo.SYDARO();
-            }
             ContentManager content = tallavo.SYDARO.content;
             tallavo.SYDARO.content = new FontContent();
             LayoutData data = LayoutData.GetInstance();
