@@ -1,5 +1,6 @@
 using cynovik.m3g;
 using microedition.m3g;
+using World = microedition.m3g.World;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Xunit;
@@ -12,30 +13,10 @@ namespace Tests.M3G
 {
     public class RenderTests
     {
-        // A MonoGame device without a window on screen (SDL falls back to its offscreen driver).
-        class DeviceGame : Game
-        {
-            public DeviceGame()
-            {
-                new GraphicsDeviceManager(this);
-                ((IGraphicsDeviceManager)Services.GetService(typeof(IGraphicsDeviceManager))).CreateDevice();
-            }
-        }
-
         [Fact]
         public void TreeRendersIntoTheDevice()
         {
-            using DeviceGame game = new DeviceGame();
-            GraphicsDevice previous = tallavo.SYDARO.graphicsDevice;
-            tallavo.SYDARO.graphicsDevice = game.GraphicsDevice;
-            try
-            {
-                Render(new RendererXNA(game.GraphicsDevice));
-            }
-            finally
-            {
-                tallavo.SYDARO.graphicsDevice = previous;
-            }
+            Render(new RendererXNA(GameDevice.Device()));
         }
 
         static void Render(RendererXNA renderer)
