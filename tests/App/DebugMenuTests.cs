@@ -4,7 +4,6 @@ using Xunit;
 
 namespace Tests.App
 {
-    [Collection("Engine statics")]
     public class DebugMenuTests
     {
         [Fact]

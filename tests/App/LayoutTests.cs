@@ -16,7 +16,6 @@ using PrimitiveType = cynovik.serialization.serialization.PrimitiveType;
 
 namespace Tests.App
 {
-    [Collection("Engine statics")]
     public class LayoutTests
     {
         // Hands out an empty sprite font for every font the layout data asks for (there is no graphics device here).
@@ -134,11 +133,5 @@ namespace Tests.App
             Assert.Equal(0, image.GetColor().GetGreen());
             Assert.Equal(65, image.GetBlendMode());
         }
-    }
-
-    // Tests that set the game's singletons (the game, its content, the file system, the layout data) run alone.
-    [CollectionDefinition("Engine statics", DisableParallelization = true)]
-    public class EngineStaticsCollection
-    {
     }
 }

@@ -5,7 +5,6 @@ using Xunit;
 
 namespace Tests.App
 {
-    [Collection("Engine statics")]
     public class RunLoopTests
     {
         // The application without a window: it notes what the platform and the run loop call.
