@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.IsolatedStorage;
 using cynovik;
 using cynovik.app;
 using cynovik.serialization;
@@ -33,6 +34,14 @@ namespace Tests.Rules
             Event("cop_e3", 1, "cop_rank2");
             Event("racer_e1", 0, "");
 
+            // The test process's isolated store keeps the saves of earlier runs, made from other game data.
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                foreach (string save in store.GetFileNames("sydaro_save*.sb"))
+                {
+                    store.DeleteFile(save);
+                }
+            }
             VFS.GetVFS().Mount(new WP7_FileSystem(), "", "/");
             app = new Application();
             app.FinishConstructor();
