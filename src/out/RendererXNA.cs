@@ -70,14 +70,11 @@ namespace microedition.m3g
             m_GlobalFog = globalfog;
         }
 
+        // The XNA back buffer already stands in the view's orientation (landscape, as the sprites draw into it),
+        // so the projection is not turned by it.
         public override void SetProjectionAndViewTransform( Matrix4 projection, Matrix4 view )
         {
-            Matrix4 p = projection;
-            if( m_Orientation != null )
-            {
-                p = m_OrientationTransform * p;
-            }
-            m_Projection = ToXna( s_ClipDepthToXna * p );
+            m_Projection = ToXna( s_ClipDepthToXna * projection );
             m_View = ToXna( view );
         }
 

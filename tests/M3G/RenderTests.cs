@@ -19,6 +19,70 @@ namespace Tests.M3G
             Render(new RendererXNA(GameDevice.Device()));
         }
 
+        // A texture pack's image goes onto the device when it is loaded: the sprite path draws only images that have one.
+        [Fact]
+        public void PackImageHasItsTextureWhenLoaded()
+        {
+            GameDevice.Device();
+            M3GWriter f = new M3GWriter();
+            int image = f.Add(Object3DSubtype.M3G_IMAGE2D, w =>
+            {
+                M3GWriter.Object3D(w, 0, null);
+                w.Write((byte)Image2D.RGBA); w.Write((sbyte)0); w.Write(2); w.Write(1);
+                w.Write(0); w.Write(8); w.Write(new byte[] { 255, 0, 0, 255, 0, 0, 255, 128 });
+            });
+            f.Add(Object3DSubtype.M3G_TEXTURE2D, w =>
+            {
+                M3GWriter.Object3D(w, 0, "button");
+                w.Write((sbyte)0); w.Write((sbyte)0);
+                w.Write(image);
+                w.Write(new byte[] { 0, 0, 0, (byte)M3GTexture2D.FUNC_MODULATE, (byte)M3GTexture2D.WRAP_CLAMP, (byte)M3GTexture2D.WRAP_CLAMP,
+                                     (byte)M3GTexture2D.FILTER_BASE_LEVEL, (byte)M3GTexture2D.FILTER_LINEAR });
+            });
+
+            M3GTexture2D texture = Assert.IsType<M3GTexture2D>(Assert.Single(new cynovik.m3g.Loader(new ObjectCache()).Load(f.ToStream(), "/published/texturepacks_ui")));
+            Color[] pixels = new Color[2];
+            texture.GetImage().texture2d.GetData(pixels);
+            Assert.Equal(new[] { new Color(255, 0, 0, 255), new Color(0, 0, 255, 128) }, pixels);
+        }
+
+        // A sprite layer of the 533x320 view, on the platform's portrait device turned 90 degrees, fills its top left
+        // quarter into the top left quarter of the 800x480 landscape back buffer, where the sprites go.
+        [Fact]
+        public void FillsStandTheRightWayUpInTheLandscapeBackBuffer()
+        {
+            RendererXNA renderer = new RendererXNA(GameDevice.Device());
+            cynovik.Orientation landscape = new cynovik.Orientation(320, 533, 90);
+            FillLayer layer = new FillLayer();
+            layer.SetOrientation(landscape);
+            renderer.SetOrientation(landscape);
+
+            Image2D target = new Image2D(Image2D.RGBA, 800, 480);
+            target.CreateColorTargetBitmap(0);
+            WP7_FrameBuffer frameBuffer = new WP7_FrameBuffer();
+            frameBuffer.SetColorTexture2D(new M3GTexture2D(target));
+            renderer.Bind(frameBuffer);
+            renderer.Clear(null);
+            layer.OnDraw(renderer);
+            renderer.Release();
+
+            Color[] pixels = new Color[800 * 480];
+            target.texture2d.GetData(pixels);
+            Assert.Equal(Color.Red, pixels[100 * 800 + 100]);
+            Assert.Equal(Color.Red, pixels[230 * 800 + 390]);
+            Assert.Equal(Color.Black, pixels[100 * 800 + 600]);
+            Assert.Equal(Color.Black, pixels[400 * 800 + 100]);
+        }
+
+        class FillLayer : cynovik.SpriteGraphicsLayer
+        {
+            public override void OnDraw(cynovik.SpriteGraphics sg)
+            {
+                sg.SetColor(cynovik.Color.RED);
+                sg.FillRect(0, 0, 266, 160);
+            }
+        }
+
         static void Render(RendererXNA renderer)
         {
             // a red quad from (-1,-1) to (1,1), counter-clockwise towards the camera, 5 units ahead of it

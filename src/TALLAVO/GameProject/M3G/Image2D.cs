@@ -89,6 +89,7 @@ namespace microedition.m3g
                 System.Array.Copy( palette, indices[ i ] * bpp, pixels, i * bpp, bpp );
             }
             m_Pixels = pixels;
+            LoadTexture();
         }
 
         // Pixels of the given mipmap level; the device makes the smaller levels itself.
@@ -104,6 +105,7 @@ namespace microedition.m3g
         public void Commit( BinaryReader in_, int size, string path, int objectIndex )
         {
             m_Pixels = in_.ReadBytes( size );
+            LoadTexture();
         }
 
         // Puts the pixels on the graphics device, or keeps the image for ClearImage2DLoader until there is one.
