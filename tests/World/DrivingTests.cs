@@ -32,7 +32,7 @@ namespace Tests.GameWorld
         }
 
         // The player's car loaded from its prefab onto a flat track, 20 m along, its wheels on the ground
-        private static RaycastDriver PlaceCar(out NFSScene scene)
+        public static RaycastDriver PlaceCar(out NFSScene scene)
         {
             SceneDeserializer deserializer = SceneDeserializer.NewInstance(TrackScene.Write("flat"), new ObjectCache());
             TrackLoader.Result result = new TrackLoaderSB().Load(deserializer, new Task(), 0.1f);
@@ -40,6 +40,7 @@ namespace Tests.GameWorld
             scene = new NFSScene();
             scene.SetScene(result.GetScene());
             scene.SetTrackComponent(result.GetTrackComponent());
+            scene.SetCheckLineCollection(result.GetCheckLineComponentCollection());
 
             Actor car = SceneDeserializer.DeserializePrefab(TrackScene.WriteCar("testcar"), "root", new ObjectCache());
             car.GetTransformComponent().SetLocalPosition(new Vector3(0.0f, 0.7f, 20.0f));

@@ -71,6 +71,18 @@ namespace Tests.GameWorld
             return s.Save(asset, "cars/" + name + ".prefabs.sb");
         }
 
+        // A road race on the track, by day
+        public static string WriteEvent(string name, string trackPath)
+        {
+            TrackScene s = new TrackScene();
+            Object root = s.Actor("Root", new[] { s.Component("RaceDescriptionComponent", "TrackFilename", trackPath,
+                "EnvironmentVariantFilename", "/published/environments/coast_day.prefabs.sb", "RaceName", name,
+                "RaceTypeFilename", "/published/races/roadrace.prefabs.sb", "RaceTime", 120.0f) });
+            Object asset = s.m_Db.CreateObject();
+            asset.Set<Array>("children", s.List(Fields(s.m_Db.CreateObject(), "name", "root", "data", root, "children", s.List())));
+            return s.Save(asset, "event/" + name + ".prefabs.sb");
+        }
+
         private Object Axle(string name, bool front, float z)
         {
             return Actor(name, new[] { Transform(0.0f, 0.0f, 0.0f, 0.0f), Component("RaycastAxleComponent", "FrontAxle", front,
@@ -133,7 +145,7 @@ namespace Tests.GameWorld
             {
                 object value = fields[i + 1];
                 structure.AddField((string)fields[i], new FieldType(value is float ? PrimitiveType.PrimitiveTypeFloat
-                    : value is int ? PrimitiveType.PrimitiveTypeInt32
+                    : value is int ? PrimitiveType.PrimitiveTypeInt32 : value is string ? PrimitiveType.PrimitiveTypeString
                     : value is bool ? PrimitiveType.PrimitiveTypeBoolean : PrimitiveType.PrimitiveTypeReference));
             }
             return Fields(m_Db.CreateObject(structure), fields);
