@@ -1,22 +1,13 @@
 // Stand-in for XNA's Microsoft.Xna.Framework.GamerServices.Guide on the phone: the game is in trial mode (unpaid)
 // and only a test's own call (SetTrialMode, visible to the test assembly alone) may say otherwise; the
-// Marketplace never sells it here; message boxes call back at once with no button chosen.
+// Marketplace never sells it here.
 using System;
-using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("Tests")]
 
 namespace Microsoft.Xna.Framework.GamerServices
 {
-    public enum MessageBoxIcon
-    {
-        None,
-        Error,
-        Warning,
-        Alert
-    }
-
     public static class Guide
     {
         static bool s_TrialMode = true;
@@ -38,17 +29,6 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public static void ShowMarketplace(PlayerIndex player)
         {
-        }
-
-        public static IAsyncResult BeginShowMessageBox(string title, string text, IEnumerable<string> buttons,
-            int focusButton, MessageBoxIcon icon, AsyncCallback callback, object state)
-        {
-            return CompletedAsyncResult.Complete(null, callback, state);
-        }
-
-        public static int? EndShowMessageBox(IAsyncResult result)
-        {
-            return (int?)((CompletedAsyncResult)result).Result;
         }
     }
 

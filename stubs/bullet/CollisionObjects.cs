@@ -45,10 +45,6 @@ namespace bullet
 		internal float m_deactivationTime;
 		internal float m_friction = 0.5f;
 		internal float m_restitution;
-		internal float m_hitFraction = 1.0f;
-		internal float m_ccdSweptSphereRadius;
-		internal float m_ccdMotionThreshold;
-		internal float m_contactProcessingThreshold = 1e18f;
 		internal btVector3 m_aabbMin, m_aabbMax;
 		private object m_userObjectPointer;
 
@@ -59,14 +55,11 @@ namespace bullet
 		}
 
 		public btCollisionShape getCollisionShape() { return m_collisionShape; }
-		public void setCollisionShape(btCollisionShape shape) { m_collisionShape = shape; }
 		public btBroadphaseProxy getBroadphaseHandle() { return m_broadphaseHandle; }
 		public object getUserPointer() { return m_userObjectPointer; }
 		public void setUserPointer(object userPointer) { m_userObjectPointer = userPointer; }
 		public float getFriction() { return m_friction; }
-		public void setFriction(float friction) { m_friction = friction; }
 		public float getRestitution() { return m_restitution; }
-		public void setRestitution(float restitution) { m_restitution = restitution; }
 		public int getCollisionFlags() { return m_collisionFlags; }
 		public void setCollisionFlags(int flags) { m_collisionFlags = flags; }
 		public bool isStaticObject() { return (m_collisionFlags & (int)btCollisionFlags.CF_STATIC_OBJECT) != 0; }
@@ -99,11 +92,10 @@ namespace bullet
 			}
 		}
 
-		public void setHitFraction(float hitFraction) { m_hitFraction = hitFraction; }
-		public float getHitFraction() { return m_hitFraction; }
-		public void setCcdSweptSphereRadius(float radius) { m_ccdSweptSphereRadius = radius; }
-		public void setCcdMotionThreshold(float threshold) { m_ccdMotionThreshold = threshold; }
-		public void setContactProcessingThreshold(float threshold) { m_contactProcessingThreshold = threshold; }
+		public void setHitFraction(float hitFraction) { }
+		public void setCcdSweptSphereRadius(float radius) { }
+		public void setCcdMotionThreshold(float threshold) { }
+		public void setContactProcessingThreshold(float threshold) { }
 
 		public virtual void Destructor() { }
 	}

@@ -193,7 +193,6 @@ namespace bullet
 		private List<btRigidBody> m_nonStaticRigidBodies = new List<btRigidBody>();
 		private btVector3 m_gravity = new btVector3(0.0f, -10.0f, 0.0f);
 		private float m_localTime;
-		private bool m_forceUpdateAllAabbs = true;
 		private btUpdateCallback m_preIntegrateTransformsCallback;
 		private btUpdateCallback m_postIntegrateTransformsCallback;
 		private btCustomIntegrateTransformsCallback m_customIntegrateTransformsCallback;
@@ -209,7 +208,7 @@ namespace bullet
 		public void setCustomIntegrateTransformsCallback(btCustomIntegrateTransformsCallback cb) { m_customIntegrateTransformsCallback = cb; }
 
 		// bounding boxes are found anew each step, whatever this says
-		public void setForceUpdateAllAabbs(bool forceUpdateAllAabbs) { m_forceUpdateAllAabbs = forceUpdateAllAabbs; }
+		public void setForceUpdateAllAabbs(bool forceUpdateAllAabbs) { }
 
 		public List<btRigidBody> getNonStaticRigidBodies() { return m_nonStaticRigidBodies; }
 

@@ -25,7 +25,6 @@ namespace bullet
 		public float m_massScaleA = 1.0f, m_massScaleB = 1.0f;
 
 		public float getDistance() { return m_distance1; }
-		public btVector3 getPositionWorldOnA() { return m_positionWorldOnA; }
 		public btVector3 getPositionWorldOnB() { return m_positionWorldOnB; }
 	}
 

@@ -23,10 +23,7 @@ namespace multiplayer
 
         public enum ManagerState
         {
-            IDLE,
-            BROWSING,
-            HOSTING,
-            JOINED
+            IDLE
         }
 
         private const int SYNC_FAILED_EVENT = 1062;

@@ -6,24 +6,13 @@ namespace microedition.m3g
         public new const int M3G_UNIQUE_CLASS_ID = 2;
 
         public const int ALPHA = 256;
-        public const int AMBIENT_COLOR = 257;
         public const int COLOR = 258;
-        public const int CROP = 259;
         public const int DENSITY = 260;
-        public const int DIFFUSE_COLOR = 261;
-        public const int EMISSIVE_COLOR = 262;
         public const int FAR_DISTANCE = 263;
-        public const int FIELD_OF_VIEW = 264;
-        public const int INTENSITY = 265;
-        public const int MORPH_WEIGHTS = 266;
         public const int NEAR_DISTANCE = 267;
         public const int ORIENTATION = 268;
         public const int PICKABILITY = 269;
         public const int SCALE = 270;
-        public const int SHININESS = 271;
-        public const int SPECULAR_COLOR = 272;
-        public const int SPOT_ANGLE = 273;
-        public const int SPOT_EXPONENT = 274;
         public const int TRANSLATION = 275;
         public const int VISIBILITY = 276;
 

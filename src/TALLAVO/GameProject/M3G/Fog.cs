@@ -5,7 +5,6 @@ namespace microedition.m3g
         public new const int M3G_UNIQUE_CLASS_ID = 7;
 
         public const int NONE = -1;
-        public const int EXPONENTIAL = 80;
         public const int LINEAR = 81;
 
         public Fog()

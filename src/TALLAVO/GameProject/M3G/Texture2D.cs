@@ -9,10 +9,7 @@ namespace microedition.m3g
         public const int FILTER_LINEAR = Filter.FILTER_LINEAR;
         public const int FILTER_NEAREST = Filter.FILTER_NEAREST;
         public const int FUNC_ADD = Func.FUNC_ADD;
-        public const int FUNC_BLEND = Func.FUNC_BLEND;
-        public const int FUNC_DECAL = Func.FUNC_DECAL;
         public const int FUNC_MODULATE = Func.FUNC_MODULATE;
-        public const int FUNC_REPLACE = Func.FUNC_REPLACE;
         public const int WRAP_CLAMP = Wrap.WRAP_CLAMP;
         public const int WRAP_REPEAT = Wrap.WRAP_REPEAT;
 
@@ -26,10 +23,7 @@ namespace microedition.m3g
         public static class Func
         {
             public const int FUNC_ADD = 224;
-            public const int FUNC_BLEND = 225;
-            public const int FUNC_DECAL = 226;
             public const int FUNC_MODULATE = 227;
-            public const int FUNC_REPLACE = 228;
         }
 
         public static class Wrap

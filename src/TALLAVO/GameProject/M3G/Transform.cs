@@ -67,11 +67,6 @@ namespace microedition.m3g
             m_Matrix = Matrix4.inverse( m_Matrix );
         }
 
-        public void Transpose()
-        {
-            m_Matrix = Matrix4.transpose( m_Matrix );
-        }
-
         public void PostMultiply( Transform transform )
         {
             m_Matrix = m_Matrix * transform.m_Matrix;

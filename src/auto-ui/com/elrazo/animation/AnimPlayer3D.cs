@@ -46,14 +46,6 @@ public class AnimPlayer3D
 
 	public const int ANIMFLAG_RESTART_LOOP	=((ANIMFLAG_RESTART)|(ANIMFLAG_LOOP));
 
-	public const int FLAG_LOOP				=ANIMFLAG_LOOP;
-	public const int FLAG_NO_LOOP			=ANIMFLAG_NONE;
-
-	public static class RepeatMode
-	{
-		public const int NoRepeat			=ANIMFLAG_NONE;
-	}
-
 	private string									m_AnimId;				//current anim - used for start, end, fps etc...
 
 	private float										m_FrameTime;			//time for 1 frame in ms

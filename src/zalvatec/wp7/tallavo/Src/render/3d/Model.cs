@@ -23,12 +23,6 @@ public class Model
 	public const int LOADFLAG_NOANIM3D_BIND = 8;
 	public const int LOADFLAG_NOCACHE_APPERANCES = 16;
 
-	public enum LoopingMode
-	{
-		LOOPING_NONE = AnimPlayer3D.ANIMFLAG_NONE,
-		LOOPING_REPEAT = AnimPlayer3D.ANIMFLAG_LOOP
-	}
-
 	private Group m_Group;
 	private AnimData3D m_AnimData3D;
 	private AnimPlayer3D m_AnimPlayer3D;

@@ -34,11 +34,6 @@ namespace general.rendering
 			swap.m_TextureFilename = object_.GetString("TextureFilename");
 		}
 
-		public string GetTextureFilename()
-		{
-			return m_TextureFilename;
-		}
-
 		public void SetTextureFilename(string filename)
 		{
 			m_TextureFilename = filename;
