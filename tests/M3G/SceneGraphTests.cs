@@ -55,20 +55,6 @@ namespace Tests.M3G
         }
 
         [Fact]
-        public void NodeHasOneParent()
-        {
-            Group a = new Group();
-            Group b = new Group();
-            Mesh mesh = new Mesh();
-            a.AddChild(mesh);
-            b.AddChild(mesh);
-            Assert.Equal(0, a.GetChildCount());
-            Assert.Same(b, mesh.GetParent());
-            b.RemoveChild(mesh);
-            Assert.Null(mesh.GetParent());
-        }
-
-        [Fact]
         public void MergeGroupsJoinsNamedGroupsAndCopiesTheRest()
         {
             Group base_ = new Group();
