@@ -35,8 +35,6 @@ public abstract class Component {
      */
     protected Component() {
     }
-    protected Component(ComponentType type) : this() {
-    }
 
 
     /**

@@ -39,11 +39,6 @@ namespace general.components
             m_LayerName = layerName;
         }
 
-        // Updates in the layer named after its component type.
-        public UpdateComponent(ComponentType type) : this(type.GetName())
-        {
-        }
-
         public override ComponentType GetType()
         {
             return Type();
