@@ -186,11 +186,6 @@ namespace Vectormath.Aos
 		}
 
 		// Transpose of a 4x4 matrix
-		public static Matrix4 transpose( Matrix4 mat )
-		{
-			return new Matrix4( mat.getRow( 0 ), mat.getRow( 1 ), mat.getRow( 2 ), mat.getRow( 3 ) );
-		}
-
 		// Compute the inverse of a 4x4 matrix
 		// NOTE:
 		// Result is unpredictable when the determinant of mat is equal to or near 0.
