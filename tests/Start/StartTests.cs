@@ -23,7 +23,14 @@ internal class StartupHook
             {
                 Thread.Sleep(10);
             }
-            SYDARO.m_SYDARO.Components.Add(new Tests.Start.StartPlayer(SYDARO.m_SYDARO));
+            if (Environment.GetEnvironmentVariable("START_PLAYER") == "menujobs")
+            {
+                SYDARO.m_SYDARO.Components.Add(new Tests.Start.MenuJobsPlayer(SYDARO.m_SYDARO));
+            }
+            else
+            {
+                SYDARO.m_SYDARO.Components.Add(new Tests.Start.StartPlayer(SYDARO.m_SYDARO));
+            }
         }).Start();
     }
 }
@@ -103,7 +110,7 @@ namespace Tests.Start
     {
         // Other tests write their own game description into the output's published/; the start reads the shipped
         // one, which the build also copied under Content/.
-        private static void UseShippedData()
+        internal static void UseShippedData()
         {
             string shipped = Path.Combine(AppContext.BaseDirectory, "Content", "published");
             foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))

@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using cynovik;
+using cynovik.layout;
+using Microsoft.Xna.Framework;
+using sydaro.ui;
+using tallavo;
+using Xunit;
+using Application = cynovik.app.Application;
+using Path = System.IO.Path;
+
+namespace Tests.Start
+{
+    // Plays the menu jobs from the main menu, one after the other, as a finger and the phone's back button would:
+    // each job is a list of steps run frame by frame; a step is done when it answers true. Prints "ok JOB" for each
+    // job it finished and "failed JOB: STEP" where it stuck (after 30 s, as tips take their time; the start's own loading 40 s), then leaves.
+    internal class MenuJobsPlayer : GameComponent
+    {
+        private List<KeyValuePair<string, Func<bool>>> m_Steps = new List<KeyValuePair<string, Func<bool>>>();
+        private int m_Step;
+        private Stopwatch m_StepWatch = Stopwatch.StartNew();
+        private int m_Frames;
+
+        public MenuJobsPlayer(Game game) : base(game)
+        {
+            MenuJobs.Add(this);
+        }
+
+        public void Step(string label, Func<bool> step)
+        {
+            m_Steps.Add(new KeyValuePair<string, Func<bool>>(label, step));
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            m_Frames++;
+            if (m_Step >= m_Steps.Count)
+            {
+                Game.Exit();
+                return;
+            }
+            bool done;
+            try
+            {
+                done = m_Steps[m_Step].Value();
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("failed " + m_Steps[m_Step].Key + ": " + e);
+                m_Step = m_Steps.Count;
+                return;
+            }
+            if (done)
+            {
+                m_Step++;
+                m_StepWatch.Restart();
+                m_Frames = 0;
+            }
+            else if (m_StepWatch.Elapsed.TotalSeconds > (m_Step == 0 ? 40 : 30))
+            {
+                Console.WriteLine("failed " + m_Steps[m_Step].Key + " (screen " + Current() + ")");
+                m_Step = m_Steps.Count;
+            }
+        }
+
+        public int Frames()
+        {
+            return m_Frames;
+        }
+
+        public static int Current()
+        {
+            return LayoutLayerFactory.GetInstance().GetCurrentScreenOnStack();
+        }
+
+        // The top layout layer shows its screen and takes taps.
+        public static LayoutLayer Showing(int screen)
+        {
+            LayoutLayer shown = null;
+            Application.GetApplication().GetLayerStack().ForEach(l =>
+            {
+                LayoutLayer layer = l as LayoutLayer;
+                if (layer != null && Call(layer, "GetCurrentScreen") == screen && Call(layer, "GetCurrentScreenState") == (int)ScreenState.SCREENSTATE_DISPLAY)
+                {
+                    shown = layer;
+                }
+            });
+            return Current() == screen ? shown : null;
+        }
+
+        private static int Call(LayoutLayer layer, string method)
+        {
+            return (int)typeof(LayoutLayer).GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(layer, null);
+        }
+
+        // The screen shows, once the tips that came up over it (first-time tips) are tapped away as a player would.
+        public bool Reach(int screen)
+        {
+            bool tip = false;
+            Application.GetApplication().GetLayerStack().ForEach(l => tip |= l is PopupTipLayoutLayer);
+            if (tip)
+            {
+                if (m_Frames % 30 == 0)
+                {
+                    Tap(266, 160);
+                }
+                return false;
+            }
+            return Showing(screen) != null;
+        }
+
+        public static void Tap(float x, float y)
+        {
+            Application.GetApplication().GetM3GView().GetListener().OnEvent(new PointerPressEvent((int)x, (int)y, 0));
+            Application.GetApplication().GetM3GView().GetListener().OnEvent(new PointerReleaseEvent((int)x, (int)y, 0));
+        }
+
+        // A tap on the middle of an entity of a layout, found by its path of sublayouts.
+        public static void Tap(string layoutId, params string[] path)
+        {
+            Layout layout = LayoutData.GetInstance().GetLayout(layoutId);
+            IViewM3G view = Application.GetApplication().GetM3GView();
+            FloatRectangle rect = new FloatRectangle(0, 0, view.GetWidth(), view.GetHeight());
+            for (int i = 0; i < path.Length; i++)
+            {
+                rect = layout.GetEntityRect(path[i], rect.Left, rect.Top, rect.Width, rect.Height);
+                if (i < path.Length - 1)
+                {
+                    layout = layout.GetSubLayout(path[i]).GetLayout();
+                }
+            }
+            Tap(rect.Left + rect.Width / 2, rect.Top + rect.Height / 2);
+        }
+
+        public static void Back()
+        {
+            Application.GetApplication().OnHardBackKeyEvent();
+        }
+    }
+
+    public class MenuJobsTests
+    {
+        // Runs the game with the menu jobs player and answers what it printed.
+        private static string Play()
+        {
+            StartTests.UseShippedData();
+            ProcessStartInfo start = new ProcessStartInfo("dotnet", "SYDARO.dll");
+            start.WorkingDirectory = AppContext.BaseDirectory;
+            start.Environment["DOTNET_STARTUP_HOOKS"] = typeof(MenuJobsPlayer).Assembly.Location;
+            start.Environment["START_PLAYER"] = "menujobs";
+            start.RedirectStandardOutput = true;
+            start.RedirectStandardError = true;
+            using (Process game = Process.Start(start))
+            {
+                string error = "";
+                game.ErrorDataReceived += (s, e) => { error += e.Data + "\n"; };
+                game.BeginErrorReadLine();
+                string output = game.StandardOutput.ReadToEnd();
+                Assert.True(game.WaitForExit(120000));
+                return output + error;
+            }
+        }
+
+        [Fact]
+        public void EachMenuJobIsReachedFromTheMainMenuAndDoesItsWork()
+        {
+            string output = Play();
+            File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "menujobs.log"), output);
+            Assert.DoesNotContain("failed", output);
+            foreach (string job in MenuJobs.Names)
+            {
+                Assert.Contains("ok " + job + "\n", output);
+            }
+        }
+    }
+}
