@@ -1,4 +1,5 @@
 using System;
+using cynovik;
 using sydaro.ui;
 using tallavo;
 using Application = cynovik.app.Application;
@@ -9,18 +10,63 @@ namespace Tests.Start
     // The menu jobs, each from the main menu back to it.
     internal static class MenuJobs
     {
-        public static readonly string[] Names = { "start", "career cop", "career racer" };
+        public static readonly string[] Names = { "start", "career cop", "career racer", "help" };
 
         private static void Ok(string job)
         {
             Console.Write("ok " + job + "\n");
         }
 
-        // The radial menu's item in the middle (its first item, Career, as the main menu opens) is tapped.
-        private static void MainMenuItem(P p, string job)
+        // The radial menu turns to the item (a tap on the item above the middle one brings that one to the middle),
+        // then the item in the middle is tapped. The trial's items: career, options, help, leaderboards, achievements.
+        private static void MainMenuItem(P p, string job, int item = 0)
         {
             p.Step(job + ": main menu", () => p.Reach((int)Screen.SCREEN_MAINMENU) && p.Frames() > 30);
+            p.Step(job + ": turn", () =>
+            {
+                object radial = P.Field(P.Showing((int)Screen.SCREEN_MAINMENU), "m_RadialMenu");
+                if ((float)P.Field(radial, "m_TransitionTimer") < 0.15f)
+                {
+                    return false;
+                }
+                if ((int)P.Field(radial, "m_ActiveMenuItemIndex") == item)
+                {
+                    return true;
+                }
+                if (p.Frames() % 10 == 0)
+                {
+                    P.Tap(108, 40);
+                }
+                return false;
+            });
             p.Step(job + ": radial", () => { P.Tap(140, 160); return true; });
+        }
+
+        // Help and legal: the radial's help item opens the help and legal screen; its help and about buttons open
+        // their pages, each with its text, whose back button returns; the legal buttons show their pages in the
+        // phone's browser (which opens nothing without a network) and the screen stays; back leads to the main menu.
+        private static void Help(P p)
+        {
+            string job = "help";
+            MainMenuItem(p, job, 2);
+            p.Step(job + ": help and legal", () => p.Reach((int)Screen.SCREEN_LEGAL));
+            p.Step(job + ": help", () => { P.Tap("UI_INFO", "BTN_HELP"); return true; });
+            p.Step(job + ": help page", () => p.Reach((int)Screen.SCREEN_HELP) && P.Text("UI_ABOUT", "ABOUT") == TextManager.GetInstance().GetString("UI_HELPTEXT_LITE"));
+            p.Step(job + ": help back", () => { P.Tap("UI_ABOUT", "BTN_BACK"); return true; });
+            p.Step(job + ": about", () => { if (!p.Reach((int)Screen.SCREEN_LEGAL)) return false; P.Tap("UI_INFO", "BTN_ABOUT"); return true; });
+            p.Step(job + ": about page", () => p.Reach((int)Screen.SCREEN_ABOUT) && P.Text("UI_ABOUT", "ABOUT").StartsWith(TextManager.GetInstance().GetString("UI_ABOUTTEXT_1")));
+            p.Step(job + ": about back", () => { P.Tap("UI_ABOUT", "BTN_BACK"); return true; });
+            p.Step(job + ": legal", () =>
+            {
+                if (!p.Reach((int)Screen.SCREEN_LEGAL)) return false;
+                P.Tap("UI_INFO", "BTN_LICENSE");
+                P.Tap("UI_INFO", "BTN_PRIVACY");
+                P.Tap("UI_INFO", "BTN_TERMS");
+                return true;
+            });
+            p.Step(job + ": legal stays", () => p.Frames() > 10 && p.Reach((int)Screen.SCREEN_LEGAL));
+            p.Step(job + ": back", () => { P.Tap("UI_INFO", "UI_BUTTON_BACK", "BTN_BACK"); return true; });
+            p.Step(job + ": main menu again", () => { if (!p.Reach((int)Screen.SCREEN_MAINMENU)) return false; Ok(job); return true; });
         }
 
         // Career: the career select's disc opens the career's event select; an event tapped there is the selected
@@ -49,6 +95,7 @@ namespace Tests.Start
 
             Career(p, "cop", "DISC_COP", Screen.SCREEN_TIER_BLACKLIST_COP, "UI_EVENT_SELECT_COP_1");
             Career(p, "racer", "DISC_RACER", Screen.SCREEN_TIER_CIRCUIT_RACER, "UI_EVENT_SELECT_RACER_1");
+            Help(p);
             p.Step("end: main menu", () => p.Reach((int)Screen.SCREEN_MAINMENU));
         }
     }

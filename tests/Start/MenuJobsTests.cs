@@ -135,6 +135,18 @@ namespace Tests.Start
             Tap(rect.Left + rect.Width / 2, rect.Top + rect.Height / 2);
         }
 
+        // A field of the game's own objects, as the screen shows it.
+        public static object Field(object o, string name)
+        {
+            return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
+        }
+
+        // The text a layout's text entity shows.
+        public static string Text(string layoutId, string entity)
+        {
+            return LayoutData.GetInstance().GetLayout(layoutId).GetTextEntity(entity).GetString();
+        }
+
         public static void Back()
         {
             Application.GetApplication().OnHardBackKeyEvent();
