@@ -45,6 +45,8 @@ namespace Tests.GameWorld
             Application app = ScreenLayouts.View();
             app.PreInit();
             app.InitLoadingLayout();
+            // the shipped layouts, which other tests replace with their own
+            Assert.True(cynovik.layout.LayoutData.GetInstance().Load("/published/layoutdata/layouts.xml.sb", "/published/fonts"));
             NFSScene scene;
             RaycastDriver player = DrivingTests.PlaceCar(out scene);
             player.SetSounds(new CarSoundComponent(false, false, ""));
