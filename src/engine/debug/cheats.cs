@@ -48,12 +48,12 @@ namespace sydaro.debug
         public void OnInitialiseDebugMenu(string name)
         {
             DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "reset"), new VoidCallerFunction(Reset));
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Invulnerability/Player"), m_InvulnerablePlayer);
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Invulnerability/Opponents"), m_InvulnerableOpponents);
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Event logic/Ignore Evasion Timer"), m_IgnoreEvasionTimer);
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Power Ups/Instant Recharge"), m_InstantlyRechargePowerups);
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Invulnerability/Player"), new BoolGetterFunction(() => GetInstance().m_InvulnerablePlayer), new BoolSetterFunction(v => GetInstance().m_InvulnerablePlayer = v));
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Invulnerability/Opponents"), new BoolGetterFunction(() => GetInstance().m_InvulnerableOpponents), new BoolSetterFunction(v => GetInstance().m_InvulnerableOpponents = v));
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Event logic/Ignore Evasion Timer"), new BoolGetterFunction(() => GetInstance().m_IgnoreEvasionTimer), new BoolSetterFunction(v => GetInstance().m_IgnoreEvasionTimer = v));
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Power Ups/Instant Recharge"), new BoolGetterFunction(() => GetInstance().m_InstantlyRechargePowerups), new BoolSetterFunction(v => GetInstance().m_InstantlyRechargePowerups = v));
             DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Progression/Complete Tutorial"), new VoidCallerFunction(CompleteTutorial));
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Progression/Ignore Locked"), m_EverythingUnlocked);
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Progression/Ignore Locked"), new BoolGetterFunction(() => GetInstance().m_EverythingUnlocked), new BoolSetterFunction(v => GetInstance().m_EverythingUnlocked = v));
             DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Progression/Complete Events/1-Star Selected"), new CompleteEventFunction(CompleteSelectedEvent), Rating.BRONZE);
             DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Progression/Complete Events/2-Star Selected"), new CompleteEventFunction(CompleteSelectedEvent), Rating.SILVER);
             DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Progression/Complete Events/3-Star Selected"), new CompleteEventFunction(CompleteSelectedEvent), Rating.GOLD);
