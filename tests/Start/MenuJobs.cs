@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using cynovik;
+using Microsoft.Xna.Framework.GamerServices;
 using sydaro.ui;
 using tallavo;
 using Application = cynovik.app.Application;
@@ -10,7 +12,7 @@ namespace Tests.Start
     // The menu jobs, each from the main menu back to it.
     internal static class MenuJobs
     {
-        public static readonly string[] Names = { "start", "career cop", "career racer", "help" };
+        public static readonly string[] Names = { "start", "career cop", "career racer", "help", "buy", "leaderboards", "achievements" };
 
         private static void Ok(string job)
         {
@@ -86,6 +88,37 @@ namespace Tests.Start
             p.Step(job + ": home", () => { P.Tap("UI_EVENT_DETAILS", "UI_BUTTON_BACK_HOME", "BTN_HOME"); return true; });
         }
 
+        // Buy now: the main menu's buy button opens the upsell, whose buy button opens the phone's store; the store
+        // sells nothing here, so the game stays a trial and the upsell stays; its back button leads to the main menu.
+        private static void Buy(P p)
+        {
+            string job = "buy";
+            p.Step(job + ": main menu", () => p.Reach((int)Screen.SCREEN_MAINMENU) && p.Frames() > 30);
+            p.Step(job + ": buy now", () => { P.Tap("UI_MAIN_MENU", "BUY_NOW"); return true; });
+            p.Step(job + ": upsell", () => p.Reach((int)Screen.SCREEN_UPSELL));
+            p.Step(job + ": buy", () => { P.Tap("UI_UPSELL", "BUY_NOW"); return true; });
+            p.Step(job + ": still a trial", () => p.Frames() > 10 && p.Reach((int)Screen.SCREEN_UPSELL) && SYDARO.TrialMode && Guide.IsTrialMode);
+            p.Step(job + ": back", () => { P.Tap("UI_UPSELL", "UI_BUTTON_BACK", "BTN_BACK"); return true; });
+            p.Step(job + ": main menu again", () => { if (!p.Reach((int)Screen.SCREEN_MAINMENU)) return false; Ok(job); return true; });
+        }
+
+        // Leaderboards and achievements: the trial's radial shows them greyed out; tapped in the middle, the item
+        // is not selected and the main menu stays.
+        private static void Greyed(P p, string job, int item, string stringId)
+        {
+            MainMenuItem(p, job, item);
+            p.Step(job + ": stays", () =>
+            {
+                LayoutLayer menu = P.Showing((int)Screen.SCREEN_MAINMENU);
+                if (p.Frames() < 30 || menu == null) return false;
+                object radial = P.Field(menu, "m_RadialMenu");
+                RadialMenuItem middle = ((List<RadialMenuItem>)P.Field(radial, "m_Items"))[item];
+                if (middle.GetStringID() != stringId || middle.GetEnabled() || (bool)P.Field(radial, "m_PlayingSelectedAnimation")) return false;
+                Ok(job);
+                return true;
+            });
+        }
+
         public static void Add(P p)
         {
             // the trial opens on the promo; its back button leads to the main menu
@@ -96,6 +129,9 @@ namespace Tests.Start
             Career(p, "cop", "DISC_COP", Screen.SCREEN_TIER_BLACKLIST_COP, "UI_EVENT_SELECT_COP_1");
             Career(p, "racer", "DISC_RACER", Screen.SCREEN_TIER_CIRCUIT_RACER, "UI_EVENT_SELECT_RACER_1");
             Help(p);
+            Buy(p);
+            Greyed(p, "leaderboards", 3, "UI_LEADERBOARDS");
+            Greyed(p, "achievements", 4, "UI_ACHIEVEMENTS");
             p.Step("end: main menu", () => p.Reach((int)Screen.SCREEN_MAINMENU));
         }
     }
