@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using cynovik;
 using Microsoft.Xna.Framework.GamerServices;
+using sydaro.layers;
 using sydaro.ui;
 using tallavo;
 using Application = cynovik.app.Application;
@@ -12,7 +13,7 @@ namespace Tests.Start
     // The menu jobs, each from the main menu back to it.
     internal static class MenuJobs
     {
-        public static readonly string[] Names = { "start", "career cop", "career racer", "help", "buy", "leaderboards", "achievements" };
+        public static readonly string[] Names = { "start", "career cop", "career racer", "help", "buy", "leaderboards", "achievements", "autolog" };
 
         private static void Ok(string job)
         {
@@ -119,6 +120,30 @@ namespace Tests.Start
             });
         }
 
+        // Autolog: the phone's game hides its autolog buttons and screens; the one autolog entry its code reaches is
+        // the event details' autolog button, which starts the selected event outside any autolog event: the event's
+        // loading screen comes up (and waits for a tap, which the race jobs give).
+        private static void Autolog(P p)
+        {
+            string job = "autolog";
+            MainMenuItem(p, job);
+            p.Step(job + ": career select", () => p.Reach((int)Screen.SCREEN_CAREER_SELECT));
+            p.Step(job + ": disc", () => { P.Tap("UI_CAREER_SELECT", "DISC_COP"); return true; });
+            p.Step(job + ": event select", () => p.Reach((int)Screen.SCREEN_TIER_BLACKLIST_COP));
+            p.Step(job + ": event", () => { P.Tap("UI_EVENT_SELECT_COP_1", "EVENT_01"); return true; });
+            p.Step(job + ": ok", () => { P.Tap("UI_EVENT_SELECT_COP_1", "UI_BUTTON_EVENT_SELECT", "BTN_OK"); return true; });
+            p.Step(job + ": event details", () => p.Reach((int)Screen.SCREEN_EVENT_INFO));
+            p.Step(job + ": autolog", () => { P.Tap("UI_EVENT_DETAILS", "UI_BUTTON_AUTOLOG_PRERACE", "BTN_OK"); return true; });
+            p.Step(job + ": event loading", () =>
+            {
+                bool loading = false;
+                Application.GetApplication().GetLayerStack().ForEach(l => loading |= l is LoadingScreenLayer);
+                if (!loading || Application.GetApplication().InAutologEvent()) return false;
+                Ok(job);
+                return true;
+            });
+        }
+
         public static void Add(P p)
         {
             // the trial opens on the promo; its back button leads to the main menu
@@ -132,7 +157,8 @@ namespace Tests.Start
             Buy(p);
             Greyed(p, "leaderboards", 3, "UI_LEADERBOARDS");
             Greyed(p, "achievements", 4, "UI_ACHIEVEMENTS");
-            p.Step("end: main menu", () => p.Reach((int)Screen.SCREEN_MAINMENU));
+            // the autolog job ends on the event's loading: it stays the last job
+            Autolog(p);
         }
     }
 }
