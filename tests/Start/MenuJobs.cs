@@ -1,4 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
+using cynovik;
+using sydaro.car;
+using sydaro.gamedata;
+using sydaro.gamedata.CareerType;
+using sydaro.layers;
+using sydaro.mainmenu;
 using sydaro.ui;
 using tallavo;
 using Application = cynovik.app.Application;
@@ -9,7 +17,7 @@ namespace Tests.Start
     // The menu jobs, each from the main menu back to it.
     internal static class MenuJobs
     {
-        public static readonly string[] Names = { "start", "career cop", "career racer" };
+        public static readonly string[] Names = { "start", "career cop", "career racer", "no quick race" };
 
         private static void Ok(string job)
         {
@@ -50,6 +58,168 @@ namespace Tests.Start
             Career(p, "cop", "DISC_COP", Screen.SCREEN_TIER_BLACKLIST_COP, "UI_EVENT_SELECT_COP_1");
             Career(p, "racer", "DISC_RACER", Screen.SCREEN_TIER_CIRCUIT_RACER, "UI_EVENT_SELECT_RACER_1");
             p.Step("end: main menu", () => p.Reach((int)Screen.SCREEN_MAINMENU));
+            NoQuickRace(p);
+        }
+
+        public static readonly string[] FullNames = { "car select", "quick race" };
+
+        private static ProgressionManager Progression()
+        {
+            return Application.GetApplication().GetProgressionManager();
+        }
+
+        private static object Field(object o, string name)
+        {
+            return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+        }
+
+        // The top layer of the given type, if there is one.
+        private static T Top<T>() where T : Layer
+        {
+            T top = null;
+            Application.GetApplication().GetLayerStack().ForEach(l => top = l as T ?? top);
+            return top;
+        }
+
+        // A dialog is shown over the screens.
+        private static bool DialogShown()
+        {
+            DialogLayoutLayer dialog = Top<DialogLayoutLayer>();
+            return dialog != null && (int)typeof(LayoutLayer).GetMethod("GetCurrentScreenState", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, null) == (int)ScreenState.SCREENSTATE_DISPLAY;
+        }
+
+        // The trial's main menu offers no Quick race: none of its radial items is Quick race.
+        private static void NoQuickRace(P p)
+        {
+            p.Step("no quick race: radial items", () =>
+            {
+                List<RadialMenuItem> items = (List<RadialMenuItem>)Field(Field(Top<MainMenuLayoutLayer>(), "m_RadialMenu"), "m_Items");
+                if (items.Count == 0 || items.Exists(i => i.GetStringID() == "UI_QUICKRACE"))
+                {
+                    throw new Exception(items.Count + " radial items");
+                }
+                Ok("no quick race");
+                return true;
+            });
+        }
+
+        // The car the car select shows is ready for taps once it has driven on.
+        private static bool CarReady(P p)
+        {
+            return p.Frames() > 15 && !Top<MainMenuLayer>().IsCarLoading() && (int)Field(Top<CarSelectLayoutLayer>(), "m_CarSwitchState") == 0;
+        }
+
+        // Car select (racer): the event select's car button opens it; the next car gets a random colour (car colour),
+        // a look around (free look), and OK makes it the selected car, which the racer's events use, back on the event select.
+        private static void CarSelect(P p)
+        {
+            string job = "car select";
+            string next = null;
+            Color colour = Color.WHITE;
+            CareerType racer = CareerType.CareerType_Racer;
+            MainMenuItem(p, job);
+            // with no save the first tap on Career asks about the tutorial: the player declines
+            p.Step(job + ": tutorial prompt", () => DialogShown());
+            p.Step(job + ": decline", () => { P.Tap("UI_CONFIRMATION", "BTN_CANCEL"); return true; });
+            p.Step(job + ": career select", () => p.Reach((int)Screen.SCREEN_CAREER_SELECT));
+            p.Step(job + ": disc", () => { P.Tap("UI_CAREER_SELECT", "DISC_RACER"); return true; });
+            p.Step(job + ": event select", () => p.Reach((int)Screen.SCREEN_TIER_CIRCUIT_RACER));
+            p.Step(job + ": car", () => { P.Tap("UI_EVENT_SELECT_RACER_1", "UI_BUTTON_EVENT_SELECT", "BTN_CAR"); return true; });
+            p.Step(job + ": car select", () => p.Reach((int)Screen.SCREEN_CAR_SELECT_RACER) && CarReady(p));
+            p.Step(job + ": next car", () =>
+            {
+                List<CarDescriptionComponent> cars = Application.GetApplication().GetGameDescription().GetCarDescriptions(racer);
+                next = cars[(cars.FindIndex(c => c.GetID() == Progression().GetSelectedCar(racer)) + 1) % cars.Count].GetID();
+                colour = Progression().GetCarColor(next);
+                P.Tap("UI_CAR_SELECT_RACER", "HLP_RIGHT");
+                return true;
+            });
+            p.Step(job + ": next car shown", () => CarReady(p));
+            p.Step(job + ": colour", () => { P.Tap("UI_CAR_SELECT_RACER", "UI_BUTTON_CAR_SELECT_RACER", "BTN_CAR_COLOUR"); return true; });
+            p.Step(job + ": car colour", () => p.Reach((int)Screen.SCREEN_CAR_COLOUR));
+            p.Step(job + ": random colour", () => { P.Tap("UI_CAR_COLOUR", "UI_BUTTON_CAR_COLOUR", "BTN_RANDOM"); return true; });
+            p.Step(job + ": colour ok", () => { P.Tap("UI_CAR_COLOUR", "UI_BUTTON_CAR_COLOUR", "BTN_OK"); return true; });
+            p.Step(job + ": colour saved", () => p.Reach((int)Screen.SCREEN_CAR_SELECT_RACER) && Progression().GetCarColor(next).GetARGB() != colour.GetARGB());
+            p.Step(job + ": free look", () => { P.Tap("UI_CAR_SELECT_RACER", "UI_BUTTON_CAR_SELECT_RACER", "BTN_FREELOOK"); return true; });
+            p.Step(job + ": free look shown", () => p.Reach((int)Screen.SCREEN_FREELOOK));
+            p.Step(job + ": free look back", () => { P.Tap("UI_FREELOOK", "UI_BUTTON_BACK", "BTN_BACK"); return true; });
+            p.Step(job + ": car select again", () => p.Reach((int)Screen.SCREEN_CAR_SELECT_RACER) && CarReady(p));
+            p.Step(job + ": ok", () => { P.Tap("UI_CAR_SELECT_RACER", "UI_BUTTON_CAR_SELECT_RACER", "BTN_OK"); return true; });
+            p.Step(job + ": selected", () =>
+            {
+                if (!p.Reach((int)Screen.SCREEN_TIER_CIRCUIT_RACER))
+                {
+                    return false;
+                }
+                if (Progression().GetSelectedCar(racer) != next)
+                {
+                    throw new Exception("selected car " + Progression().GetSelectedCar(racer) + ", not " + next);
+                }
+                Ok(job);
+                return true;
+            });
+            p.Step(job + ": home", () => { P.Tap("UI_EVENT_SELECT_RACER_1", "UI_BUTTON_BACK_HOME", "BTN_HOME"); return true; });
+        }
+
+        // Quick race (the full game's main menu offers it above Career): the cop career, the coast (whose event it
+        // holds) and the next cop car are picked, and OK hands the quick race over to the event loading (races are the
+        // race jobs').
+        private static void QuickRace(P p)
+        {
+            string job = "quick race";
+            string next = null;
+            CareerType cop = CareerType.CareerType_Cop;
+            p.Step(job + ": main menu", () => p.Reach((int)Screen.SCREEN_MAINMENU) && p.Frames() > 30);
+            p.Step(job + ": spin", () => { P.Tap(108, 40); return true; });
+            p.Step(job + ": radial", () => { if (p.Frames() < 20) return false; P.Tap(140, 160); return true; });
+            p.Step(job + ": quick race", () => p.Reach((int)Screen.SCREEN_QUICK_RACE) && p.Frames() > 10);
+            p.Step(job + ": cop", () => Box(p, "m_CareerBox", "UI_BUTTON_LEFT_RIGHT_1", "TEXT_COP"));
+            p.Step(job + ": coast", () => Box(p, "m_TrackBox", "UI_BUTTON_LEFT_RIGHT_3", "UI_COASTAL"));
+            p.Step(job + ": next car", () =>
+            {
+                ArrowBox cars = (ArrowBox)Field(Top<QuickRaceLayoutLayer>(), "m_CarBox");
+                List<CarDescriptionComponent> all = Application.GetApplication().GetGameDescription().GetCarDescriptions(cop);
+                next = all[(all.FindIndex(c => c.GetID() == cars.GetCurrentItem()) + 1) % all.Count].GetID();
+                P.Tap("UI_QUICKRACE", "UI_BUTTON_LEFT_RIGHT_5", "BTN_RIGHT");
+                return true;
+            });
+            p.Step(job + ": ok", () => { P.Tap("UI_QUICKRACE", "UI_BUTTON_QUICKRACE", "BTN_OK"); return true; });
+            p.Step(job + ": handed over", () =>
+            {
+                QuickRaceEventsDescriptionComponent quickRace = Application.GetApplication().GetQuickRaceEventsDescription();
+                if (Top<LoadingScreenLayer>() == null)
+                {
+                    return false;
+                }
+                if (!quickRace.IsActive() || quickRace.GetSelectedRace().GetRaceID() != "cop_event1" || Progression().GetSelectedCareer() != cop
+                    || quickRace.GetSelectedCar().GetID() != next)
+                {
+                    throw new Exception("quick race " + quickRace.IsActive() + " " + quickRace.GetSelectedRace()?.GetRaceID() + " " + quickRace.GetSelectedCar()?.GetID());
+                }
+                Ok(job);
+                return true;
+            });
+        }
+
+        // The quick race's arrow box shows the item once its right arrow is tapped on to it.
+        private static bool Box(P p, string box, string arrows, string item)
+        {
+            if (((ArrowBox)Field(Top<QuickRaceLayoutLayer>(), box)).GetCurrentItem() == item)
+            {
+                return true;
+            }
+            if (p.Frames() % 10 == 0)
+            {
+                P.Tap("UI_QUICKRACE", arrows, "BTN_RIGHT");
+            }
+            return false;
+        }
+
+        // The full game's jobs (the trial off, from no save); the quick race ends on its hand-over to the race.
+        public static void AddFull(P p)
+        {
+            CarSelect(p);
+            QuickRace(p);
         }
     }
 }

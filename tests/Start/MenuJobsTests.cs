@@ -26,7 +26,14 @@ namespace Tests.Start
 
         public MenuJobsPlayer(Game game) : base(game)
         {
-            MenuJobs.Add(this);
+            if (Environment.GetEnvironmentVariable("START_PLAYER") == "fulljobs")
+            {
+                MenuJobs.AddFull(this);
+            }
+            else
+            {
+                MenuJobs.Add(this);
+            }
         }
 
         public void Step(string label, Func<bool> step)
@@ -144,13 +151,13 @@ namespace Tests.Start
     public class MenuJobsTests
     {
         // Runs the game with the menu jobs player and answers what it printed.
-        private static string Play()
+        private static string Play(string player = "menujobs")
         {
             StartTests.UseShippedData();
             ProcessStartInfo start = new ProcessStartInfo("dotnet", "SYDARO.dll");
             start.WorkingDirectory = AppContext.BaseDirectory;
             start.Environment["DOTNET_STARTUP_HOOKS"] = typeof(MenuJobsPlayer).Assembly.Location;
-            start.Environment["START_PLAYER"] = "menujobs";
+            start.Environment["START_PLAYER"] = player;
             start.RedirectStandardOutput = true;
             start.RedirectStandardError = true;
             using (Process game = Process.Start(start))
@@ -171,6 +178,19 @@ namespace Tests.Start
             File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "menujobs.log"), output);
             Assert.DoesNotContain("failed", output);
             foreach (string job in MenuJobs.Names)
+            {
+                Assert.Contains("ok " + job + "\n", output);
+            }
+        }
+
+        // The full game (the trial off for this test's own run) offers what the trial does not.
+        [Fact]
+        public void EachFullGameMenuJobIsReachedFromTheMainMenuAndDoesItsWork()
+        {
+            string output = Play("fulljobs");
+            File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "fulljobs.log"), output);
+            Assert.DoesNotContain("failed", output);
+            foreach (string job in MenuJobs.FullNames)
             {
                 Assert.Contains("ok " + job + "\n", output);
             }

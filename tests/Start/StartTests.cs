@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.IsolatedStorage;
 using System.Threading;
 using cynovik;
 using Microsoft.Xna.Framework;
@@ -17,13 +18,25 @@ internal class StartupHook
 {
     public static void Initialize()
     {
+        if (Environment.GetEnvironmentVariable("START_PLAYER") == "fulljobs")
+        {
+            // the full game's jobs: this test's own case is a paid game, played from no save
+            Microsoft.Xna.Framework.GamerServices.Guide.SetTrialMode(false);
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                foreach (string save in store.GetFileNames("sydaro_save*.sb"))
+                {
+                    store.DeleteFile(save);
+                }
+            }
+        }
         new Thread(() =>
         {
             while (SYDARO.graphicsDevice == null)
             {
                 Thread.Sleep(10);
             }
-            if (Environment.GetEnvironmentVariable("START_PLAYER") == "menujobs")
+            if (Environment.GetEnvironmentVariable("START_PLAYER") == "menujobs" || Environment.GetEnvironmentVariable("START_PLAYER") == "fulljobs")
             {
                 SYDARO.m_SYDARO.Components.Add(new Tests.Start.MenuJobsPlayer(SYDARO.m_SYDARO));
             }
