@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using cynovik;
+using cynovik.app;
 using Microsoft.Xna.Framework.GamerServices;
 using sydaro.car;
 using sydaro.gamedata;
@@ -26,7 +27,8 @@ namespace Tests.Start
         }
 
         // The radial menu turns to the item (a tap on the item above the middle one brings that one to the middle),
-        // then the item in the middle is tapped. The trial's items: career, options, help, leaderboards, achievements.
+        // then the item in the middle is tapped. The trial's items: career, options, help, leaderboards, achievements;
+        // the full game's: career, quick race, stats, options, help, leaderboards, achievements.
         private static void MainMenuItem(P p, string job, int item = 0)
         {
             p.Step(job + ": main menu", () => p.Reach((int)Screen.SCREEN_MAINMENU) && p.Frames() > 30);
@@ -168,7 +170,7 @@ namespace Tests.Start
             Autolog(p);
         }
 
-        public static readonly string[] FullNames = { "car select", "quick race" };
+        public static readonly string[] FullNames = { "full leaderboards", "full achievements", "car select", "quick race" };
 
         private static ProgressionManager Progression()
         {
@@ -322,9 +324,48 @@ namespace Tests.Start
             return false;
         }
 
+        // Leaderboards (the full game): the radial's leaderboards item opens the cop or racer choice, the cop disc
+        // the cop's leaderboards and its money button the money leaderboard; with no gamer signed in the phone reads
+        // no leaderboard and the screen says so. Back leads through each screen to the main menu.
+        private static void Leaderboards(P p)
+        {
+            string job = "full leaderboards";
+            MainMenuItem(p, job, 5);
+            p.Step(job + ": cop or racer", () => p.Reach((int)Screen.SCREEN_LB_SELECT_COP_OR_RACER));
+            p.Step(job + ": cop", () => { P.Tap("UI_CAREER_SELECT", "DISC_COP"); return true; });
+            p.Step(job + ": cop leaderboards", () => p.Reach((int)Screen.SCREEN_LB_COP_SELECT));
+            p.Step(job + ": money", () => { P.Tap("UI_LEADERBOARD_SELECT", "BTN_MONEY"); return true; });
+            p.Step(job + ": money leaderboard", () => p.Reach((int)Screen.SCREEN_LB_COP_MONEY)
+                && LiveProcessor.gamestate == LiveProcessor.GameState.ErrorLeaderboard
+                && P.Text("UI_LEADERBOARD", "POPUP_MSG") == TextManager.GetInstance().GetString("STR_LIVE_ERROR"));
+            p.Step(job + ": back", () => { P.Tap("UI_LEADERBOARD", "UI_BUTTON_BACK", "BTN_BACK"); return true; });
+            p.Step(job + ": back to cop", () => { if (!p.Reach((int)Screen.SCREEN_LB_COP_SELECT)) return false; P.Tap("UI_LEADERBOARD_SELECT", "UI_BUTTON_BACK", "BTN_BACK"); return true; });
+            p.Step(job + ": back to cop or racer", () => { if (!p.Reach((int)Screen.SCREEN_LB_SELECT_COP_OR_RACER)) return false; P.Tap("UI_CAREER_SELECT", "UI_BUTTON_BACK", "BTN_BACK"); return true; });
+            p.Step(job + ": main menu again", () => { if (!p.Reach((int)Screen.SCREEN_MAINMENU)) return false; Ok(job); return true; });
+        }
+
+        // Achievements (the full game): the radial's achievements item opens the cop's achievements, with the points
+        // awarded of all; back leads to the main menu.
+        private static void Achievements(P p)
+        {
+            string job = "full achievements";
+            MainMenuItem(p, job, 6);
+            p.Step(job + ": achievements", () =>
+            {
+                sydaro.gamedata.Achievements achievements = Application.GetApplication().GetAchievements();
+                CareerType cop = CareerType.CareerType_Cop;
+                return p.Reach((int)Screen.SCREEN_LB_CAREER_ACHIEVEMENTS_COP)
+                    && P.Text("UI_STATS_ACHIEVEMENTS", "ACHIEVEMENT_SCORE_FIELD") == achievements.CalculateAwardedWP7Points(cop) + "/" + achievements.CalculateAllWP7Points(cop);
+            });
+            p.Step(job + ": back", () => { P.Tap("UI_STATS_ACHIEVEMENTS", "UI_BUTTON_BACK", "BTN_BACK"); return true; });
+            p.Step(job + ": main menu again", () => { if (!p.Reach((int)Screen.SCREEN_MAINMENU)) return false; Ok(job); return true; });
+        }
+
         // The full game's jobs (the trial off, from no save); the quick race ends on its hand-over to the race.
         public static void AddFull(P p)
         {
+            Leaderboards(p);
+            Achievements(p);
             CarSelect(p);
             QuickRace(p);
         }
