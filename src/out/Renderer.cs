@@ -507,7 +507,7 @@ namespace microedition.m3g
                         break;
                     }
                 }
-                m_RenderNodeList.Insert(i, rn);
+                m_RenderNodeList.Insert(Math.Min(i, m_RenderNodeList.Count), rn);
                 
                 RenderRenderNodeList(m_RenderNodeList);
                 m_RenderNodeList.Clear();
