@@ -27,6 +27,10 @@ internal class StartupHook
             {
                 SYDARO.m_SYDARO.Components.Add(new Tests.Start.MenuJobsPlayer(SYDARO.m_SYDARO));
             }
+            else if (Environment.GetEnvironmentVariable("START_PLAYER") == "racejobs")
+            {
+                SYDARO.m_SYDARO.Components.Add(new Tests.Start.RaceJobsPlayer(SYDARO.m_SYDARO));
+            }
             else
             {
                 SYDARO.m_SYDARO.Components.Add(new Tests.Start.StartPlayer(SYDARO.m_SYDARO));
