@@ -173,9 +173,9 @@ namespace sydaro.event_.state
     }
     public override void OnFixedUpdate(cynovik.Timestep timestep)
     {
-			UpdateCutscene(timestep);
+			if (m_CutscenePlayer != null) UpdateCutscene(timestep);
 
-			if (m_CutscenePlayer.IsFinished() == true)
+			if (m_CutscenePlayer == null || m_CutscenePlayer.IsFinished() == true)
       {
         Finish();
       }
@@ -239,7 +239,7 @@ namespace sydaro.event_.state
 
     public override float GetDurationSecs()
     {
-      return m_CutscenePlayer.GetAnimationTimeRemaining();
+      return m_CutscenePlayer != null ? m_CutscenePlayer.GetAnimationTimeRemaining() : 0.0f;
     }
 
     public void AddSplineOffsetCar(RaycastDriver carDriver, float splineDistanceOffset, float splineLateralOffset)

@@ -55,9 +55,9 @@ namespace sydaro.event_.state
 
     public override void OnFixedUpdate(cynovik.Timestep timestep)
     {
-        UpdateCutscene(timestep);
+        if (HasAnimation()) UpdateCutscene(timestep);
 
-        if (GetCutscenePlayer().IsFinished() == true)
+        if (!HasAnimation() || GetCutscenePlayer().IsFinished() == true)
         {
             if (m_NextCamera != null)
             {

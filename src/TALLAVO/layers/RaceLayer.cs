@@ -97,6 +97,10 @@ namespace sydaro.layers
             {
                 m_HudLayer = new HotPursuitHUDLayer(m_NfsScene, m_RaceComponent);
             }
+            else if (m_RaceComponent.GetType().IsOfType(sydaro.event_.FreeDriveComponent.Type()))
+            {
+                m_HudLayer = new FreeDriveHUDLayer(m_NfsScene, m_RaceComponent);
+            }
 
             m_HudLayer.Load(task);
 

@@ -39,6 +39,7 @@ namespace sydaro.event_ {
         }
 
         public override void Initialize(EventLoaderTask loader) {
+            SetRaceDescription(loader.GetRaceDescription());
             Application app = Application.GetApplication();
             sydaro.gamedata.CareerType.CareerType career = app.GetProgressionManager().GetSelectedCareer();
             CarDescriptionComponent carDescription = app.GetGameDescription().GetCarDescription(app.GetProgressionManager().GetSelectedCar(career), career);
@@ -51,6 +52,20 @@ namespace sydaro.event_ {
 
             GetIntroState().SetOnCompleteCallback(OnIntroComplete);
             SetNextState(GetIntroState());
+        }
+
+        protected override void OnDriverAdded(Driver driver) {
+            LoadPowerUps(driver as RaycastDriver, true);
+        }
+
+        protected override void OnReset() {
+            SetNextState(GetIntroState());
+        }
+
+        protected override void OnStartRace() {
+            sydaro.track.TrackComponent track = GetNFSScene().GetTrackComponent();
+            new StartPositionComponent(GetLocalDriver(), track, track.GetLinePosition(), 1, 0.0f, 0.0f).SetDriverToStartPosition();
+            AdvanceState();
         }
 
         protected override void OnIntroComplete() {

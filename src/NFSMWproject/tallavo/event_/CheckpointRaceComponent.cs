@@ -165,6 +165,7 @@ namespace sydaro.event_
 
             (driver as RaycastDriver).SetCarPosition(m_StartPointInfo.GetPosition());
             (driver as RaycastDriver).SetCarVelocity(new Vectormath.Aos.Vector3(0.0f, 0.0f, 0.0f));
+            driver.GetTrackPositionComponent().UpdateFromTransformComponent();
         }
 
 
