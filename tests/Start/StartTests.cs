@@ -31,6 +31,10 @@ internal class StartupHook
             {
                 SYDARO.m_SYDARO.Components.Add(new Tests.Start.DebugJobsPlayer(SYDARO.m_SYDARO));
             }
+            else if (Environment.GetEnvironmentVariable("START_PLAYER") == "modes")
+            {
+                SYDARO.m_SYDARO.Components.Add(new Tests.Start.ModeJobsPlayer(SYDARO.m_SYDARO));
+            }
             else if (Environment.GetEnvironmentVariable("START_PLAYER") == "racejobs")
             {
                 SYDARO.m_SYDARO.Components.Add(new Tests.Start.RaceJobsPlayer(SYDARO.m_SYDARO));
