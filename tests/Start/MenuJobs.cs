@@ -1,4 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
+using cynovik;
+using cynovik.app;
+using Microsoft.Xna.Framework.GamerServices;
+using sydaro.car;
+using sydaro.gamedata;
+using sydaro.gamedata.CareerType;
+using sydaro.layers;
+using sydaro.mainmenu;
 using sydaro.ui;
 using tallavo;
 using Application = cynovik.app.Application;
@@ -9,18 +19,64 @@ namespace Tests.Start
     // The menu jobs, each from the main menu back to it.
     internal static class MenuJobs
     {
-        public static readonly string[] Names = { "start", "career cop", "career racer" };
+        public static readonly string[] Names = { "start", "career cop", "career racer", "help", "buy", "leaderboards", "achievements", "no quick race", "autolog" };
 
         private static void Ok(string job)
         {
             Console.Write("ok " + job + "\n");
         }
 
-        // The radial menu's item in the middle (its first item, Career, as the main menu opens) is tapped.
-        private static void MainMenuItem(P p, string job)
+        // The radial menu turns to the item (a tap on the item above the middle one brings that one to the middle),
+        // then the item in the middle is tapped. The trial's items: career, options, help, leaderboards, achievements;
+        // the full game's: career, quick race, stats, options, help, leaderboards, achievements.
+        private static void MainMenuItem(P p, string job, int item = 0)
         {
             p.Step(job + ": main menu", () => p.Reach((int)Screen.SCREEN_MAINMENU) && p.Frames() > 30);
+            p.Step(job + ": turn", () =>
+            {
+                object radial = P.Field(P.Showing((int)Screen.SCREEN_MAINMENU), "m_RadialMenu");
+                if ((float)P.Field(radial, "m_TransitionTimer") < 0.15f)
+                {
+                    return false;
+                }
+                if ((int)P.Field(radial, "m_ActiveMenuItemIndex") == item)
+                {
+                    return true;
+                }
+                if (p.Frames() % 10 == 0)
+                {
+                    P.Tap(108, 40);
+                }
+                return false;
+            });
             p.Step(job + ": radial", () => { P.Tap(140, 160); return true; });
+        }
+
+        // Help and legal: the radial's help item opens the help and legal screen; its help and about buttons open
+        // their pages, each with its text, whose back button returns; the legal buttons show their pages in the
+        // phone's browser (which opens nothing without a network) and the screen stays; back leads to the main menu.
+        private static void Help(P p)
+        {
+            string job = "help";
+            MainMenuItem(p, job, 2);
+            p.Step(job + ": help and legal", () => p.Reach((int)Screen.SCREEN_LEGAL));
+            p.Step(job + ": help", () => { P.Tap("UI_INFO", "BTN_HELP"); return true; });
+            p.Step(job + ": help page", () => p.Reach((int)Screen.SCREEN_HELP) && P.Text("UI_ABOUT", "ABOUT") == TextManager.GetInstance().GetString("UI_HELPTEXT_LITE"));
+            p.Step(job + ": help back", () => { P.Tap("UI_ABOUT", "BTN_BACK"); return true; });
+            p.Step(job + ": about", () => { if (!p.Reach((int)Screen.SCREEN_LEGAL)) return false; P.Tap("UI_INFO", "BTN_ABOUT"); return true; });
+            p.Step(job + ": about page", () => p.Reach((int)Screen.SCREEN_ABOUT) && P.Text("UI_ABOUT", "ABOUT").StartsWith(TextManager.GetInstance().GetString("UI_ABOUTTEXT_1")));
+            p.Step(job + ": about back", () => { P.Tap("UI_ABOUT", "BTN_BACK"); return true; });
+            p.Step(job + ": legal", () =>
+            {
+                if (!p.Reach((int)Screen.SCREEN_LEGAL)) return false;
+                P.Tap("UI_INFO", "BTN_LICENSE");
+                P.Tap("UI_INFO", "BTN_PRIVACY");
+                P.Tap("UI_INFO", "BTN_TERMS");
+                return true;
+            });
+            p.Step(job + ": legal stays", () => p.Frames() > 10 && p.Reach((int)Screen.SCREEN_LEGAL));
+            p.Step(job + ": back", () => { P.Tap("UI_INFO", "UI_BUTTON_BACK", "BTN_BACK"); return true; });
+            p.Step(job + ": main menu again", () => { if (!p.Reach((int)Screen.SCREEN_MAINMENU)) return false; Ok(job); return true; });
         }
 
         // Career: the career select's disc opens the career's event select; an event tapped there is the selected
@@ -40,6 +96,61 @@ namespace Tests.Start
             p.Step(job + ": home", () => { P.Tap("UI_EVENT_DETAILS", "UI_BUTTON_BACK_HOME", "BTN_HOME"); return true; });
         }
 
+        // Buy now: the main menu's buy button opens the upsell, whose buy button opens the phone's store; the store
+        // sells nothing here, so the game stays a trial and the upsell stays; its back button leads to the main menu.
+        private static void Buy(P p)
+        {
+            string job = "buy";
+            p.Step(job + ": main menu", () => p.Reach((int)Screen.SCREEN_MAINMENU) && p.Frames() > 30);
+            p.Step(job + ": buy now", () => { P.Tap("UI_MAIN_MENU", "BUY_NOW"); return true; });
+            p.Step(job + ": upsell", () => p.Reach((int)Screen.SCREEN_UPSELL));
+            p.Step(job + ": buy", () => { P.Tap("UI_UPSELL", "BUY_NOW"); return true; });
+            p.Step(job + ": still a trial", () => p.Frames() > 10 && p.Reach((int)Screen.SCREEN_UPSELL) && SYDARO.TrialMode && Guide.IsTrialMode);
+            p.Step(job + ": back", () => { P.Tap("UI_UPSELL", "UI_BUTTON_BACK", "BTN_BACK"); return true; });
+            p.Step(job + ": main menu again", () => { if (!p.Reach((int)Screen.SCREEN_MAINMENU)) return false; Ok(job); return true; });
+        }
+
+        // Leaderboards and achievements: the trial's radial shows them greyed out; tapped in the middle, the item
+        // is not selected and the main menu stays.
+        private static void Greyed(P p, string job, int item, string stringId)
+        {
+            MainMenuItem(p, job, item);
+            p.Step(job + ": stays", () =>
+            {
+                LayoutLayer menu = P.Showing((int)Screen.SCREEN_MAINMENU);
+                if (p.Frames() < 30 || menu == null) return false;
+                object radial = P.Field(menu, "m_RadialMenu");
+                RadialMenuItem middle = ((List<RadialMenuItem>)P.Field(radial, "m_Items"))[item];
+                if (middle.GetStringID() != stringId || middle.GetEnabled() || (bool)P.Field(radial, "m_PlayingSelectedAnimation")) return false;
+                Ok(job);
+                return true;
+            });
+        }
+
+        // Autolog: the phone's game hides its autolog buttons and screens; the one autolog entry its code reaches is
+        // the event details' autolog button, which starts the selected event outside any autolog event: the event's
+        // loading screen comes up (and waits for a tap, which the race jobs give).
+        private static void Autolog(P p)
+        {
+            string job = "autolog";
+            MainMenuItem(p, job);
+            p.Step(job + ": career select", () => p.Reach((int)Screen.SCREEN_CAREER_SELECT));
+            p.Step(job + ": disc", () => { P.Tap("UI_CAREER_SELECT", "DISC_COP"); return true; });
+            p.Step(job + ": event select", () => p.Reach((int)Screen.SCREEN_TIER_BLACKLIST_COP));
+            p.Step(job + ": event", () => { P.Tap("UI_EVENT_SELECT_COP_1", "EVENT_01"); return true; });
+            p.Step(job + ": ok", () => { P.Tap("UI_EVENT_SELECT_COP_1", "UI_BUTTON_EVENT_SELECT", "BTN_OK"); return true; });
+            p.Step(job + ": event details", () => p.Reach((int)Screen.SCREEN_EVENT_INFO));
+            p.Step(job + ": autolog", () => { P.Tap("UI_EVENT_DETAILS", "UI_BUTTON_AUTOLOG_PRERACE", "BTN_OK"); return true; });
+            p.Step(job + ": event loading", () =>
+            {
+                bool loading = false;
+                Application.GetApplication().GetLayerStack().ForEach(l => loading |= l is LoadingScreenLayer);
+                if (!loading || Application.GetApplication().InAutologEvent()) return false;
+                Ok(job);
+                return true;
+            });
+        }
+
         public static void Add(P p)
         {
             // the trial opens on the promo; its back button leads to the main menu
@@ -49,7 +160,214 @@ namespace Tests.Start
 
             Career(p, "cop", "DISC_COP", Screen.SCREEN_TIER_BLACKLIST_COP, "UI_EVENT_SELECT_COP_1");
             Career(p, "racer", "DISC_RACER", Screen.SCREEN_TIER_CIRCUIT_RACER, "UI_EVENT_SELECT_RACER_1");
+            Help(p);
+            Buy(p);
+            Greyed(p, "leaderboards", 3, "UI_LEADERBOARDS");
+            Greyed(p, "achievements", 4, "UI_ACHIEVEMENTS");
             p.Step("end: main menu", () => p.Reach((int)Screen.SCREEN_MAINMENU));
+            NoQuickRace(p);
+            // the autolog job ends on the event's loading: it stays the last job
+            Autolog(p);
+        }
+
+        public static readonly string[] FullNames = { "full leaderboards", "full achievements", "car select", "quick race" };
+
+        private static ProgressionManager Progression()
+        {
+            return Application.GetApplication().GetProgressionManager();
+        }
+
+        private static object Field(object o, string name)
+        {
+            return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+        }
+
+        // The top layer of the given type, if there is one.
+        private static T Top<T>() where T : Layer
+        {
+            T top = null;
+            Application.GetApplication().GetLayerStack().ForEach(l => top = l as T ?? top);
+            return top;
+        }
+
+        // A dialog is shown over the screens.
+        private static bool DialogShown()
+        {
+            DialogLayoutLayer dialog = Top<DialogLayoutLayer>();
+            return dialog != null && (int)typeof(LayoutLayer).GetMethod("GetCurrentScreenState", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, null) == (int)ScreenState.SCREENSTATE_DISPLAY;
+        }
+
+        // The trial's main menu offers no Quick race: none of its radial items is Quick race.
+        private static void NoQuickRace(P p)
+        {
+            p.Step("no quick race: radial items", () =>
+            {
+                List<RadialMenuItem> items = (List<RadialMenuItem>)Field(Field(Top<MainMenuLayoutLayer>(), "m_RadialMenu"), "m_Items");
+                if (items.Count == 0 || items.Exists(i => i.GetStringID() == "UI_QUICKRACE"))
+                {
+                    throw new Exception(items.Count + " radial items");
+                }
+                Ok("no quick race");
+                return true;
+            });
+        }
+
+        // The car the car select shows is ready for taps once it has driven on.
+        private static bool CarReady(P p)
+        {
+            return p.Frames() > 15 && !Top<MainMenuLayer>().IsCarLoading() && (int)Field(Top<CarSelectLayoutLayer>(), "m_CarSwitchState") == 0;
+        }
+
+        // Car select (racer): the event select's car button opens it; the next car gets a random colour (car colour),
+        // a look around (free look), and OK makes it the selected car, which the racer's events use, back on the event select.
+        private static void CarSelect(P p)
+        {
+            string job = "car select";
+            string next = null;
+            Color colour = Color.WHITE;
+            CareerType racer = CareerType.CareerType_Racer;
+            MainMenuItem(p, job);
+            // with no save the first tap on Career asks about the tutorial: the player declines
+            p.Step(job + ": tutorial prompt", () => DialogShown());
+            p.Step(job + ": decline", () => { P.Tap("UI_CONFIRMATION", "BTN_CANCEL"); return true; });
+            p.Step(job + ": career select", () => p.Reach((int)Screen.SCREEN_CAREER_SELECT));
+            p.Step(job + ": disc", () => { P.Tap("UI_CAREER_SELECT", "DISC_RACER"); return true; });
+            p.Step(job + ": event select", () => p.Reach((int)Screen.SCREEN_TIER_CIRCUIT_RACER));
+            p.Step(job + ": car", () => { P.Tap("UI_EVENT_SELECT_RACER_1", "UI_BUTTON_EVENT_SELECT", "BTN_CAR"); return true; });
+            p.Step(job + ": car select", () => p.Reach((int)Screen.SCREEN_CAR_SELECT_RACER) && CarReady(p));
+            p.Step(job + ": next car", () =>
+            {
+                List<CarDescriptionComponent> cars = Application.GetApplication().GetGameDescription().GetCarDescriptions(racer);
+                next = cars[(cars.FindIndex(c => c.GetID() == Progression().GetSelectedCar(racer)) + 1) % cars.Count].GetID();
+                colour = Progression().GetCarColor(next);
+                P.Tap("UI_CAR_SELECT_RACER", "HLP_RIGHT");
+                return true;
+            });
+            p.Step(job + ": next car shown", () => CarReady(p));
+            p.Step(job + ": colour", () => { P.Tap("UI_CAR_SELECT_RACER", "UI_BUTTON_CAR_SELECT_RACER", "BTN_CAR_COLOUR"); return true; });
+            p.Step(job + ": car colour", () => p.Reach((int)Screen.SCREEN_CAR_COLOUR));
+            p.Step(job + ": random colour", () => { P.Tap("UI_CAR_COLOUR", "UI_BUTTON_CAR_COLOUR", "BTN_RANDOM"); return true; });
+            p.Step(job + ": colour ok", () => { P.Tap("UI_CAR_COLOUR", "UI_BUTTON_CAR_COLOUR", "BTN_OK"); return true; });
+            p.Step(job + ": colour saved", () => p.Reach((int)Screen.SCREEN_CAR_SELECT_RACER) && Progression().GetCarColor(next).GetARGB() != colour.GetARGB());
+            p.Step(job + ": free look", () => { P.Tap("UI_CAR_SELECT_RACER", "UI_BUTTON_CAR_SELECT_RACER", "BTN_FREELOOK"); return true; });
+            p.Step(job + ": free look shown", () => p.Reach((int)Screen.SCREEN_FREELOOK));
+            p.Step(job + ": free look back", () => { P.Tap("UI_FREELOOK", "UI_BUTTON_BACK", "BTN_BACK"); return true; });
+            p.Step(job + ": car select again", () => p.Reach((int)Screen.SCREEN_CAR_SELECT_RACER) && CarReady(p));
+            p.Step(job + ": ok", () => { P.Tap("UI_CAR_SELECT_RACER", "UI_BUTTON_CAR_SELECT_RACER", "BTN_OK"); return true; });
+            p.Step(job + ": selected", () =>
+            {
+                if (!p.Reach((int)Screen.SCREEN_TIER_CIRCUIT_RACER))
+                {
+                    return false;
+                }
+                if (Progression().GetSelectedCar(racer) != next)
+                {
+                    throw new Exception("selected car " + Progression().GetSelectedCar(racer) + ", not " + next);
+                }
+                Ok(job);
+                return true;
+            });
+            p.Step(job + ": home", () => { P.Tap("UI_EVENT_SELECT_RACER_1", "UI_BUTTON_BACK_HOME", "BTN_HOME"); return true; });
+        }
+
+        // Quick race (the full game's main menu offers it above Career): the cop career, the coast (whose event it
+        // holds) and the next cop car are picked, and OK hands the quick race over to the event loading (races are the
+        // race jobs').
+        private static void QuickRace(P p)
+        {
+            string job = "quick race";
+            string next = null;
+            CareerType cop = CareerType.CareerType_Cop;
+            p.Step(job + ": main menu", () => p.Reach((int)Screen.SCREEN_MAINMENU) && p.Frames() > 30);
+            p.Step(job + ": spin", () => { P.Tap(108, 40); return true; });
+            p.Step(job + ": radial", () => { if (p.Frames() < 20) return false; P.Tap(140, 160); return true; });
+            p.Step(job + ": quick race", () => p.Reach((int)Screen.SCREEN_QUICK_RACE) && p.Frames() > 10);
+            p.Step(job + ": cop", () => Box(p, "m_CareerBox", "UI_BUTTON_LEFT_RIGHT_1", "TEXT_COP"));
+            p.Step(job + ": coast", () => Box(p, "m_TrackBox", "UI_BUTTON_LEFT_RIGHT_3", "UI_COASTAL"));
+            p.Step(job + ": next car", () =>
+            {
+                ArrowBox cars = (ArrowBox)Field(Top<QuickRaceLayoutLayer>(), "m_CarBox");
+                List<CarDescriptionComponent> all = Application.GetApplication().GetGameDescription().GetCarDescriptions(cop);
+                next = all[(all.FindIndex(c => c.GetID() == cars.GetCurrentItem()) + 1) % all.Count].GetID();
+                P.Tap("UI_QUICKRACE", "UI_BUTTON_LEFT_RIGHT_5", "BTN_RIGHT");
+                return true;
+            });
+            p.Step(job + ": ok", () => { P.Tap("UI_QUICKRACE", "UI_BUTTON_QUICKRACE", "BTN_OK"); return true; });
+            p.Step(job + ": handed over", () =>
+            {
+                QuickRaceEventsDescriptionComponent quickRace = Application.GetApplication().GetQuickRaceEventsDescription();
+                if (Top<LoadingScreenLayer>() == null)
+                {
+                    return false;
+                }
+                if (!quickRace.IsActive() || quickRace.GetSelectedRace().GetRaceID() != "cop_event1" || Progression().GetSelectedCareer() != cop
+                    || quickRace.GetSelectedCar().GetID() != next)
+                {
+                    throw new Exception("quick race " + quickRace.IsActive() + " " + quickRace.GetSelectedRace()?.GetRaceID() + " " + quickRace.GetSelectedCar()?.GetID());
+                }
+                Ok(job);
+                return true;
+            });
+        }
+
+        // The quick race's arrow box shows the item once its right arrow is tapped on to it.
+        private static bool Box(P p, string box, string arrows, string item)
+        {
+            if (((ArrowBox)Field(Top<QuickRaceLayoutLayer>(), box)).GetCurrentItem() == item)
+            {
+                return true;
+            }
+            if (p.Frames() % 10 == 0)
+            {
+                P.Tap("UI_QUICKRACE", arrows, "BTN_RIGHT");
+            }
+            return false;
+        }
+
+        // Leaderboards (the full game): the radial's leaderboards item opens the cop or racer choice, the cop disc
+        // the cop's leaderboards and its money button the money leaderboard; with no gamer signed in the phone reads
+        // no leaderboard and the screen says so. Back leads through each screen to the main menu.
+        private static void Leaderboards(P p)
+        {
+            string job = "full leaderboards";
+            MainMenuItem(p, job, 5);
+            p.Step(job + ": cop or racer", () => p.Reach((int)Screen.SCREEN_LB_SELECT_COP_OR_RACER));
+            p.Step(job + ": cop", () => { P.Tap("UI_CAREER_SELECT", "DISC_COP"); return true; });
+            p.Step(job + ": cop leaderboards", () => p.Reach((int)Screen.SCREEN_LB_COP_SELECT));
+            p.Step(job + ": money", () => { P.Tap("UI_LEADERBOARD_SELECT", "BTN_MONEY"); return true; });
+            p.Step(job + ": money leaderboard", () => p.Reach((int)Screen.SCREEN_LB_COP_MONEY)
+                && LiveProcessor.gamestate == LiveProcessor.GameState.ErrorLeaderboard
+                && P.Text("UI_LEADERBOARD", "POPUP_MSG") == TextManager.GetInstance().GetString("STR_LIVE_ERROR"));
+            p.Step(job + ": back", () => { P.Tap("UI_LEADERBOARD", "UI_BUTTON_BACK", "BTN_BACK"); return true; });
+            p.Step(job + ": back to cop", () => { if (!p.Reach((int)Screen.SCREEN_LB_COP_SELECT)) return false; P.Tap("UI_LEADERBOARD_SELECT", "UI_BUTTON_BACK", "BTN_BACK"); return true; });
+            p.Step(job + ": back to cop or racer", () => { if (!p.Reach((int)Screen.SCREEN_LB_SELECT_COP_OR_RACER)) return false; P.Tap("UI_CAREER_SELECT", "UI_BUTTON_BACK", "BTN_BACK"); return true; });
+            p.Step(job + ": main menu again", () => { if (!p.Reach((int)Screen.SCREEN_MAINMENU)) return false; Ok(job); return true; });
+        }
+
+        // Achievements (the full game): the radial's achievements item opens the cop's achievements, with the points
+        // awarded of all; back leads to the main menu.
+        private static void Achievements(P p)
+        {
+            string job = "full achievements";
+            MainMenuItem(p, job, 6);
+            p.Step(job + ": achievements", () =>
+            {
+                sydaro.gamedata.Achievements achievements = Application.GetApplication().GetAchievements();
+                CareerType cop = CareerType.CareerType_Cop;
+                return p.Reach((int)Screen.SCREEN_LB_CAREER_ACHIEVEMENTS_COP)
+                    && P.Text("UI_STATS_ACHIEVEMENTS", "ACHIEVEMENT_SCORE_FIELD") == achievements.CalculateAwardedWP7Points(cop) + "/" + achievements.CalculateAllWP7Points(cop);
+            });
+            p.Step(job + ": back", () => { P.Tap("UI_STATS_ACHIEVEMENTS", "UI_BUTTON_BACK", "BTN_BACK"); return true; });
+            p.Step(job + ": main menu again", () => { if (!p.Reach((int)Screen.SCREEN_MAINMENU)) return false; Ok(job); return true; });
+        }
+
+        // The full game's jobs (the trial off, from no save); the quick race ends on its hand-over to the race.
+        public static void AddFull(P p)
+        {
+            Leaderboards(p);
+            Achievements(p);
+            CarSelect(p);
+            QuickRace(p);
         }
     }
 }
