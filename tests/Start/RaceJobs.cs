@@ -18,11 +18,11 @@ namespace Tests.Start
     // true; "ok JOB" for each job done, "failed JOB: STEP" where it stuck after 40 s), from no save: the racer
     // career's first event, a road race, from the event select; paused and quit to the menus. Then the event again,
     // paused and restarted; it is driven (the game's own input: auto accelerate, the phone lying flat) against its
-    // opponent to the finish, its results and the career results, then back to the menus with the event won and
-    // saved.
+    // opponent to the finish, its results and the career results, then the showroom of the car the win unlocks, whose
+    // OK selects it, and back to the menus with the event won and saved.
     internal class RaceJobsPlayer : GameComponent
     {
-        public static readonly string[] Names = { "pause quit", "pause restart", "road race" };
+        public static readonly string[] Names = { "pause quit", "pause restart", "road race", "showroom" };
 
         private List<KeyValuePair<string, Func<bool>>> m_Steps = new List<KeyValuePair<string, Func<bool>>>();
         private int m_Step;
@@ -231,6 +231,28 @@ namespace Tests.Start
                 }
                 return false;
             });
+            // the win's career points reach the racer's second rank, which unlocks its third car: the showroom shows it
+            // and its OK makes it the selected car
+            Step("showroom: shown", () =>
+            {
+                if (OnStack<LoadingScreenLayer>() && m_Frames % 45 == 0)
+                {
+                    P.Tap(266, 160);
+                }
+                return Shown<ShowroomLayoutLayer>();
+            });
+            Step("showroom: car", () =>
+            {
+                Application.GetApplication().GetLayerStack().ForEach(l =>
+                {
+                    if (l is sydaro.showroom.ShowroomLayer)
+                    {
+                        Console.WriteLine("showroom " + ((sydaro.car.CarDescriptionComponent)Field(l, "m_CarDescription")).GetID());
+                    }
+                });
+                P.Tap("UI_CONFIRMATION_SHOWROOM", "BTN_OK_GREEN");
+                return true;
+            });
             Menus("road race", Screen.SCREEN_UPSELL);
             Step("road race: saved", () =>
             {
@@ -242,7 +264,9 @@ namespace Tests.Start
                     saved |= events.GetObject(i).GetString("EventID") == RaceID() && events.GetObject(i).GetBoolean("EventGoldRatingAchieved");
                 }
                 Console.WriteLine("rating " + progression.GetEventRating(RaceID()) + " points " + progression.GetCareerPoints(sydaro.gamedata.CareerType.CareerType.CareerType_Racer) + " saved " + saved);
+                Console.WriteLine("selected " + progression.GetSelectedCar(sydaro.gamedata.CareerType.CareerType.CareerType_Racer));
                 Ok("road race");
+                Ok("showroom");
                 return true;
             });
         }
@@ -304,7 +328,7 @@ namespace Tests.Start
         }
 
         [Fact]
-        public void TheFirstRoadRaceIsPausedQuitRestartedAndWonIntoTheCareerAndItsSave()
+        public void TheFirstRoadRaceIsPausedQuitRestartedAndWonIntoTheCareerAndItsSaveAndTheShowroomOfTheCarItUnlocks()
         {
             string output = Play();
             File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "racejobs.log"), output);
@@ -316,6 +340,8 @@ namespace Tests.Start
             Assert.Contains("result SUCCESS", output);
             Assert.Contains("rating GOLD", output);
             Assert.Contains("saved True", output);
+            Assert.Contains("showroom racer_car3\n", output);
+            Assert.Contains("selected racer_car3\n", output);
         }
     }
 }
