@@ -75,28 +75,13 @@ namespace Tests.Start
         [Fact]
         public void ACheatSwitchedInTheDebugMenuFromTheStartIsWhatTheGameReads()
         {
-            StartTests.UseShippedData();
-            ProcessStartInfo start = new ProcessStartInfo("dotnet", "SYDARO.dll");
-            start.WorkingDirectory = AppContext.BaseDirectory;
-            start.Environment["DOTNET_STARTUP_HOOKS"] = typeof(DebugJobsPlayer).Assembly.Location;
-            start.Environment["START_PLAYER"] = "debug";
-            start.RedirectStandardOutput = true;
-            start.RedirectStandardError = true;
-            using (Process game = Process.Start(start))
-            {
-                string error = "";
-                game.ErrorDataReceived += (s, e) => { error += e.Data + "\n"; };
-                game.BeginErrorReadLine();
-                string output = game.StandardOutput.ReadToEnd();
-                Assert.True(game.WaitForExit(60000));
-                output += error;
+            string output = StartTests.Play("debug", 60000);
 
-                Assert.Contains("folders True True\n", output);
-                Assert.Contains("locked False False\n", output);
-                Assert.Contains("tapped True True\n", output);
-                Assert.Contains("reset False\n", output);
-                Assert.Contains("tapped again True\n", output);
-            }
+            Assert.Contains("folders True True\n", output);
+            Assert.Contains("locked False False\n", output);
+            Assert.Contains("tapped True True\n", output);
+            Assert.Contains("reset False\n", output);
+            Assert.Contains("tapped again True\n", output);
         }
     }
 }

@@ -162,25 +162,9 @@ namespace Tests.Start
 
     public class MenuJobsTests
     {
-        // Runs the game with the menu jobs player and answers what it printed.
         private static string Play(string player = "menujobs")
         {
-            StartTests.UseShippedData();
-            ProcessStartInfo start = new ProcessStartInfo("dotnet", "SYDARO.dll");
-            start.WorkingDirectory = AppContext.BaseDirectory;
-            start.Environment["DOTNET_STARTUP_HOOKS"] = typeof(MenuJobsPlayer).Assembly.Location;
-            start.Environment["START_PLAYER"] = player;
-            start.RedirectStandardOutput = true;
-            start.RedirectStandardError = true;
-            using (Process game = Process.Start(start))
-            {
-                string error = "";
-                game.ErrorDataReceived += (s, e) => { error += e.Data + "\n"; };
-                game.BeginErrorReadLine();
-                string output = game.StandardOutput.ReadToEnd();
-                Assert.True(game.WaitForExit(120000));
-                return output + error;
-            }
+            return StartTests.Play(player, 120000);
         }
 
         [Fact]

@@ -85,24 +85,11 @@ namespace Tests.Start
         [Fact]
         public void ACopTimeAttackRunsFromTheStartOverItsCheckpointsToItsResult()
         {
-            StartTests.UseShippedData();
-            ProcessStartInfo start = new ProcessStartInfo("dotnet", "SYDARO.dll");
-            start.WorkingDirectory = AppContext.BaseDirectory;
-            start.Environment["DOTNET_STARTUP_HOOKS"] = typeof(ModeJobsPlayer).Assembly.Location;
-            start.Environment["START_PLAYER"] = "modes";
-            start.RedirectStandardOutput = true;
-            start.RedirectStandardError = true;
-            using (Process game = Process.Start(start))
-            {
-                game.ErrorDataReceived += (s, e) => { };
-                game.BeginErrorReadLine();
-                string output = game.StandardOutput.ReadToEnd();
-                Assert.True(game.WaitForExit(80000));
+            string output = StartTests.Play("modes", 80000);
 
-                Assert.Contains("in race TimeAttackComponent", output);
-                Assert.Contains("results: 3 of 3 checkpoints, SUCCESS", output);
-                Assert.DoesNotContain("stopped", output);
-            }
+            Assert.Contains("in race TimeAttackComponent", output);
+            Assert.Contains("results: 3 of 3 checkpoints, SUCCESS", output);
+            Assert.DoesNotContain("stopped", output);
         }
     }
 }

@@ -306,25 +306,9 @@ namespace Tests.Start
 
     public class RaceJobsTests
     {
-        // Runs the game with the race jobs player and answers what it printed.
         private static string Play()
         {
-            StartTests.UseShippedData();
-            ProcessStartInfo start = new ProcessStartInfo("dotnet", "SYDARO.dll");
-            start.WorkingDirectory = AppContext.BaseDirectory;
-            start.Environment["DOTNET_STARTUP_HOOKS"] = typeof(RaceJobsPlayer).Assembly.Location;
-            start.Environment["START_PLAYER"] = "racejobs";
-            start.RedirectStandardOutput = true;
-            start.RedirectStandardError = true;
-            using (Process game = Process.Start(start))
-            {
-                string error = "";
-                game.ErrorDataReceived += (s, e) => { error += e.Data + "\n"; };
-                game.BeginErrorReadLine();
-                string output = game.StandardOutput.ReadToEnd();
-                Assert.True(game.WaitForExit(180000));
-                return output + error;
-            }
+            return StartTests.Play("racejobs", 180000);
         }
 
         [Fact]

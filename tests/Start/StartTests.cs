@@ -151,6 +151,27 @@ namespace Tests.Start
             }
         }
 
+        // Runs the game as the start command does, with the startup hook's player named, and answers what it printed.
+        internal static string Play(string player, int timeoutMs)
+        {
+            UseShippedData();
+            ProcessStartInfo start = new ProcessStartInfo("dotnet", "SYDARO.dll");
+            start.WorkingDirectory = AppContext.BaseDirectory;
+            start.Environment["DOTNET_STARTUP_HOOKS"] = typeof(StartPlayer).Assembly.Location;
+            start.Environment["START_PLAYER"] = player;
+            start.RedirectStandardOutput = true;
+            start.RedirectStandardError = true;
+            using (Process game = Process.Start(start))
+            {
+                string error = "";
+                game.ErrorDataReceived += (s, e) => { error += e.Data + "\n"; };
+                game.BeginErrorReadLine();
+                string output = game.StandardOutput.ReadToEnd();
+                Assert.True(game.WaitForExit(timeoutMs));
+                return output + error;
+            }
+        }
+
         // The game runs as the start command runs it, in its own process (one MonoGame game per process), and
         // leaves by itself from the main menu.
         [Fact]
