@@ -26,15 +26,15 @@ namespace Tests.Start
             Console.Write("ok " + job + "\n");
         }
 
-        // The radial menu turns to the item (a tap on the item above the middle one brings that one to the middle),
-        // then the item in the middle is tapped. The trial's items: career, options, help, leaderboards, achievements;
-        // the full game's: career, quick race, stats, options, help, leaderboards, achievements.
-        private static void MainMenuItem(P p, string job, int item = 0)
+        // The radial menu showing on the screen turns to the item (a tap on the item above the middle one brings
+        // that one to the middle), then the item in the middle is tapped. The trial's main menu items: career,
+        // options, help, leaderboards, achievements; the full game's: career, quick race, stats, options, help,
+        // leaderboards, achievements.
+        public static void RadialItem(P p, string job, int screen, int item)
         {
-            p.Step(job + ": main menu", () => p.Reach((int)Screen.SCREEN_MAINMENU) && p.Frames() > 30);
             p.Step(job + ": turn", () =>
             {
-                object radial = P.Field(P.Showing((int)Screen.SCREEN_MAINMENU), "m_RadialMenu");
+                object radial = P.Field(P.Showing(screen), "m_RadialMenu");
                 if ((float)P.Field(radial, "m_TransitionTimer") < 0.15f)
                 {
                     return false;
@@ -50,6 +50,12 @@ namespace Tests.Start
                 return false;
             });
             p.Step(job + ": radial", () => { P.Tap(140, 160); return true; });
+        }
+
+        private static void MainMenuItem(P p, string job, int item = 0)
+        {
+            p.Step(job + ": main menu", () => p.Reach((int)Screen.SCREEN_MAINMENU) && p.Frames() > 30);
+            RadialItem(p, job, (int)Screen.SCREEN_MAINMENU, item);
         }
 
         // Help and legal: the radial's help item opens the help and legal screen; its help and about buttons open

@@ -16,7 +16,7 @@ namespace Tests.Start
 {
     // Plays the menu jobs from the main menu, one after the other, as a finger and the phone's back button would:
     // each job is a list of steps run frame by frame; a step is done when it answers true. Prints "ok JOB" for each
-    // job it finished and "failed JOB: STEP" where it stuck (after 30 s, as tips take their time; the start's own loading 40 s), then leaves.
+    // job it finished and "failed JOB: STEP" where it stuck (after 40 s, as tips, loadings and races take their time), then leaves.
     internal class MenuJobsPlayer : GameComponent
     {
         private List<KeyValuePair<string, Func<bool>>> m_Steps = new List<KeyValuePair<string, Func<bool>>>();
@@ -29,6 +29,14 @@ namespace Tests.Start
             if (Environment.GetEnvironmentVariable("START_PLAYER") == "fulljobs")
             {
                 MenuJobs.AddFull(this);
+            }
+            else if (Environment.GetEnvironmentVariable("START_PLAYER") == "racejobs")
+            {
+                RaceJobs.Add(this);
+            }
+            else if (Environment.GetEnvironmentVariable("START_PLAYER") == "credits")
+            {
+                RaceJobs.AddCredits(this);
             }
             else
             {
@@ -66,7 +74,7 @@ namespace Tests.Start
                 m_StepWatch.Restart();
                 m_Frames = 0;
             }
-            else if (m_StepWatch.Elapsed.TotalSeconds > (m_Step == 0 ? 40 : 30))
+            else if (m_StepWatch.Elapsed.TotalSeconds > 40)
             {
                 Console.WriteLine("failed " + m_Steps[m_Step].Key + " (screen " + Current() + ")");
                 m_Step = m_Steps.Count;

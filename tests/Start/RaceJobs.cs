@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using cynovik;
-using Microsoft.Xna.Framework;
+using sydaro.event_.description;
 using sydaro.layers;
 using sydaro.ui;
 using Xunit;
@@ -14,30 +13,14 @@ using Path = System.IO.Path;
 
 namespace Tests.Start
 {
-    // Plays the race jobs from the start as a finger would (steps run frame by frame, each done when it answers
-    // true; "ok JOB" for each job done, "failed JOB: STEP" where it stuck after 40 s), from no save: the racer
+    // The race jobs from the start, played as a finger would on the menu jobs' player: from no save, the racer
     // career's first event, a road race, from the event select; paused and quit to the menus. Then the event again,
     // paused and restarted; it is driven (the game's own input: auto accelerate, the phone lying flat) against its
     // opponent to the finish, its results and the career results, then the showroom of the car the win unlocks, whose
     // OK selects it, and back to the menus with the event won and saved.
-    internal class RaceJobsPlayer : GameComponent
+    internal static class RaceJobs
     {
         public static readonly string[] Names = { "pause quit", "pause restart", "road race", "showroom" };
-
-        private List<KeyValuePair<string, Func<bool>>> m_Steps = new List<KeyValuePair<string, Func<bool>>>();
-        private int m_Step;
-        private Stopwatch m_StepWatch = Stopwatch.StartNew();
-        private int m_Frames;
-
-        public RaceJobsPlayer(Game game) : base(game)
-        {
-            Add();
-        }
-
-        private void Step(string label, Func<bool> step)
-        {
-            m_Steps.Add(new KeyValuePair<string, Func<bool>>(label, step));
-        }
 
         private static void Ok(string job)
         {
@@ -65,11 +48,6 @@ namespace Tests.Start
             return shown;
         }
 
-        private static object Field(object o, string name)
-        {
-            return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
-        }
-
         private static string RaceID()
         {
             return Application.GetApplication().GetGameDescription().GetRaceDescriptions(sydaro.gamedata.CareerType.CareerType.CareerType_Racer)[0].GetRaceID();
@@ -80,113 +58,113 @@ namespace Tests.Start
             return Application.GetApplication().GetRaceLayer().GetRaceComponent().GetLocalDriver().GetTrackPositionComponent().GetMainPathDistance();
         }
 
-        // The screen shows, once the tips that came up over it (first-time tips) are tapped away as a player would.
-        private bool Reach(Screen screen)
+        // The loading screen is tapped (it waits for a tap once loaded) until the race is on.
+        private static bool Race(P p)
         {
-            if (OnStack<PopupTipLayoutLayer>())
+            if (OnStack<RaceLayer>())
             {
-                if (m_Frames % 30 == 0)
-                {
-                    P.Tap(266, 160);
-                }
-                return false;
+                return true;
             }
-            return P.Showing((int)screen) != null;
-        }
-
-        // The radial menu showing on the screen turns to the item (a tap on the item above the middle one brings
-        // that one to the middle), then the item in the middle is tapped.
-        private void RadialItem(string job, int screen, int item)
-        {
-            Step(job + ": turn", () =>
+            if (p.Frames() % 45 == 0)
             {
-                object radial = Field(P.Showing(screen), "m_RadialMenu");
-                if ((float)Field(radial, "m_TransitionTimer") < 0.15f)
-                {
-                    return false;
-                }
-                if ((int)Field(radial, "m_ActiveMenuItemIndex") == item)
-                {
-                    return true;
-                }
-                if (m_Frames % 10 == 0)
-                {
-                    P.Tap(108, 40);
-                }
-                return false;
-            });
-            Step(job + ": item", () => { P.Tap(140, 160); return true; });
+                P.Tap(266, 160);
+            }
+            return false;
         }
 
         // From the career select to the racer career's first event, played: the loading screen is tapped to load and
         // tapped again once loaded.
-        private void Event(string job)
+        private static void Event(P p, string job)
         {
-            Step(job + ": disc", () => { P.Tap("UI_CAREER_SELECT", "DISC_RACER"); return true; });
-            Step(job + ": event select", () => Reach(Screen.SCREEN_TIER_CIRCUIT_RACER));
-            Step(job + ": event", () => { P.Tap("UI_EVENT_SELECT_RACER_1", "EVENT_01"); return true; });
-            Step(job + ": selected", () => Application.GetApplication().GetProgressionManager().GetSelectedEventID() == RaceID());
-            Step(job + ": ok", () => { P.Tap("UI_EVENT_SELECT_RACER_1", "UI_BUTTON_EVENT_SELECT", "BTN_OK"); return true; });
-            Step(job + ": event details", () => Reach(Screen.SCREEN_EVENT_INFO));
-            Step(job + ": play", () => { P.Tap("UI_EVENT_DETAILS", "UI_BUTTON_EVENT_SELECT", "BTN_OK"); return true; });
-            Step(job + ": loading", () => OnStack<LoadingScreenLayer>());
-            Step(job + ": race", () =>
-            {
-                if (OnStack<RaceLayer>())
-                {
-                    return true;
-                }
-                if (m_Frames % 45 == 0)
-                {
-                    P.Tap(266, 160);
-                }
-                return false;
-            });
+            p.Step(job + ": disc", () => { P.Tap("UI_CAREER_SELECT", "DISC_RACER"); return true; });
+            p.Step(job + ": event select", () => p.Reach((int)Screen.SCREEN_TIER_CIRCUIT_RACER));
+            p.Step(job + ": event", () => { P.Tap("UI_EVENT_SELECT_RACER_1", "EVENT_01"); return true; });
+            p.Step(job + ": selected", () => Application.GetApplication().GetProgressionManager().GetSelectedEventID() == RaceID());
+            p.Step(job + ": ok", () => { P.Tap("UI_EVENT_SELECT_RACER_1", "UI_BUTTON_EVENT_SELECT", "BTN_OK"); return true; });
+            p.Step(job + ": event details", () => p.Reach((int)Screen.SCREEN_EVENT_INFO));
+            p.Step(job + ": play", () => { P.Tap("UI_EVENT_DETAILS", "UI_BUTTON_EVENT_SELECT", "BTN_OK"); return true; });
+            p.Step(job + ": loading", () => OnStack<LoadingScreenLayer>());
+            p.Step(job + ": race", () => Race(p));
         }
 
         // The HUD's pause button, then the pause menu's item (2 restart, 3 quit) and the confirmation's OK.
-        private void Pause(string job, int item)
+        private static void Pause(P p, string job, int item)
         {
-            Step(job + ": driving", () => Distance() > 40);
-            Step(job + ": pause", () => { P.Tap("HUD_MINIMAP", "HLP_PAUSE"); return true; });
-            Step(job + ": paused", () => P.Showing((int)Screen.SCREEN_INGAME_PAUSE) != null);
-            RadialItem(job, (int)Screen.SCREEN_INGAME_PAUSE, item);
-            Step(job + ": confirmation", () => Shown<DialogLayoutLayer>());
-            Step(job + ": confirm", () => { P.Tap("UI_CONFIRMATION", "BTN_OK_GREEN"); return true; });
+            p.Step(job + ": driving", () => Distance() > 40);
+            p.Step(job + ": pause", () => { P.Tap("HUD_MINIMAP", "HLP_PAUSE"); return true; });
+            p.Step(job + ": paused", () => P.Showing((int)Screen.SCREEN_INGAME_PAUSE) != null);
+            MenuJobs.RadialItem(p, job, (int)Screen.SCREEN_INGAME_PAUSE, item);
+            p.Step(job + ": confirmation", () => Shown<DialogLayoutLayer>());
+            p.Step(job + ": confirm", () => { P.Tap("UI_CONFIRMATION", "BTN_OK_GREEN"); return true; });
         }
 
-        // To the menus the trial returns to from a race (the promo from the results, the career select when quit),
-        // once the loading screen is tapped to go on.
-        private void Menus(string job, Screen screen)
+        // To the menus the game returns to from a race (the trial's promo from the results, the career select when
+        // quit), once the loading screen is tapped to go on.
+        private static void Menus(P p, string job, Screen screen)
         {
-            Step(job + ": menus", () =>
+            p.Step(job + ": menus", () =>
             {
                 if (OnStack<LoadingScreenLayer>())
                 {
-                    if (m_Frames % 45 == 0)
+                    if (p.Frames() % 45 == 0)
                     {
                         P.Tap(266, 160);
                     }
                     return false;
                 }
-                return Application.GetApplication().GetRaceLayer() == null && Reach(screen);
+                return Application.GetApplication().GetRaceLayer() == null && p.Reach((int)screen);
             });
         }
 
-        private void Add()
+        // The screen's OK, tapped once the tips it brings are tapped away and the screen has settled (an entity still
+        // growing stops growing where the screen leaves, and the screen would wait for it).
+        private static void OkButton(P p, string step, Screen screen, string layoutId)
+        {
+            p.Step(step, () =>
+            {
+                LayoutLayer shown = P.Showing((int)screen);
+                if (shown == null)
+                {
+                    return true;
+                }
+                if (p.Frames() % 60 == 0 && p.Reach((int)screen)
+                    && !((Dictionary<int, LayoutContainer>)P.Field(shown, "m_Layouts"))[(int)screen].IsAnimating())
+                {
+                    P.Tap(layoutId, "UI_BUTTON_OK", "BTN_OK");
+                }
+                return false;
+            });
+        }
+
+        // The won race's results, tapped on to the career results, whose OK goes on.
+        private static void Results(P p, string job)
+        {
+            p.Step(job + ": results", () => p.Reach((int)Screen.SCREEN_INGAME_RACERWIN));
+            p.Step(job + ": won", () =>
+            {
+                sydaro.event_.RaceComponent race = Application.GetApplication().GetRaceLayer().GetRaceComponent();
+                Console.WriteLine("result " + race.GetEventResult(race.GetLocalDriver()).GetResult() + " bounty " + race.GetBountyEarned());
+                return true;
+            });
+            p.Step(job + ": tap", () => { P.Tap(266, 160); return true; });
+            p.Step(job + ": career results", () => p.Reach((int)Screen.SCREEN_INGAME_RESULTS_CAREER));
+            OkButton(p, job + ": ok", Screen.SCREEN_INGAME_RESULTS_CAREER, "UI_RESULTS_CAREER");
+        }
+
+        public static void Add(P p)
         {
             // from no save: the event select opens on the first tier
-            Step("start: promo", () => P.Showing((int)Screen.SCREEN_UPSELL) != null);
-            Step("start: no save", () => { Application.GetApplication().GetSaveGame().Reset(true, false); return true; });
-            Step("start: promo back", () => { P.Tap("UI_UPSELL", "UI_BUTTON_BACK"); return true; });
-            Step("start: main menu", () => Reach(Screen.SCREEN_MAINMENU) && m_Frames > 30);
-            RadialItem("start", (int)Screen.SCREEN_MAINMENU, 0);
-            Step("start: career select", () => Reach(Screen.SCREEN_CAREER_SELECT));
+            p.Step("start: promo", () => P.Showing((int)Screen.SCREEN_UPSELL) != null);
+            p.Step("start: no save", () => { Application.GetApplication().GetSaveGame().Reset(true, false); return true; });
+            p.Step("start: promo back", () => { P.Tap("UI_UPSELL", "UI_BUTTON_BACK"); return true; });
+            p.Step("start: main menu", () => p.Reach((int)Screen.SCREEN_MAINMENU) && p.Frames() > 30);
+            MenuJobs.RadialItem(p, "start", (int)Screen.SCREEN_MAINMENU, 0);
+            p.Step("start: career select", () => p.Reach((int)Screen.SCREEN_CAREER_SELECT));
 
-            Event("pause quit");
-            Pause("pause quit", 3);
-            Menus("pause quit", Screen.SCREEN_CAREER_SELECT);
-            Step("pause quit: unrated", () =>
+            Event(p, "pause quit");
+            Pause(p, "pause quit", 3);
+            Menus(p, "pause quit", Screen.SCREEN_CAREER_SELECT);
+            p.Step("pause quit: unrated", () =>
             {
                 if (Application.GetApplication().GetProgressionManager().GetEventRating(RaceID()) != sydaro.event_.Rating.Rating.UNRATED)
                 {
@@ -196,9 +174,9 @@ namespace Tests.Start
                 return true;
             });
 
-            Event("pause restart");
-            Pause("pause restart", 2);
-            Step("pause restart: restarted", () =>
+            Event(p, "pause restart");
+            Pause(p, "pause restart", 2);
+            p.Step("pause restart: restarted", () =>
             {
                 if (!OnStack<RaceLayer>() || OnStack<PauseLayoutLayer>() || Distance() > 20)
                 {
@@ -209,52 +187,31 @@ namespace Tests.Start
             });
 
             // the race won: the rating and the bounty reach the career's progression and its save
-            Step("road race: results", () => Reach(Screen.SCREEN_INGAME_RACERWIN));
-            Step("road race: won", () =>
-            {
-                sydaro.event_.RaceComponent race = Application.GetApplication().GetRaceLayer().GetRaceComponent();
-                Console.WriteLine("result " + race.GetEventResult(race.GetLocalDriver()).GetResult() + " bounty " + race.GetBountyEarned());
-                return true;
-            });
-            Step("road race: tap", () => { P.Tap(266, 160); return true; });
-            Step("road race: career results", () => Reach(Screen.SCREEN_INGAME_RESULTS_CAREER));
-            // the first tap may only cut the bounty bar's animation short
-            Step("road race: ok", () =>
-            {
-                if (P.Showing((int)Screen.SCREEN_INGAME_RESULTS_CAREER) == null)
-                {
-                    return true;
-                }
-                if (m_Frames % 60 == 0)
-                {
-                    P.Tap("UI_RESULTS_CAREER", "UI_BUTTON_OK", "BTN_OK");
-                }
-                return false;
-            });
+            Results(p, "road race");
             // the win's career points reach the racer's second rank, which unlocks its third car: the showroom shows it
             // and its OK makes it the selected car
-            Step("showroom: shown", () =>
+            p.Step("showroom: shown", () =>
             {
-                if (OnStack<LoadingScreenLayer>() && m_Frames % 45 == 0)
+                if (OnStack<LoadingScreenLayer>() && p.Frames() % 45 == 0)
                 {
                     P.Tap(266, 160);
                 }
                 return Shown<ShowroomLayoutLayer>();
             });
-            Step("showroom: car", () =>
+            p.Step("showroom: car", () =>
             {
                 Application.GetApplication().GetLayerStack().ForEach(l =>
                 {
                     if (l is sydaro.showroom.ShowroomLayer)
                     {
-                        Console.WriteLine("showroom " + ((sydaro.car.CarDescriptionComponent)Field(l, "m_CarDescription")).GetID());
+                        Console.WriteLine("showroom " + ((sydaro.car.CarDescriptionComponent)P.Field(l, "m_CarDescription")).GetID());
                     }
                 });
                 P.Tap("UI_CONFIRMATION_SHOWROOM", "BTN_OK_GREEN");
                 return true;
             });
-            Menus("road race", Screen.SCREEN_UPSELL);
-            Step("road race: saved", () =>
+            Menus(p, "road race", Screen.SCREEN_UPSELL);
+            p.Step("road race: saved", () =>
             {
                 sydaro.gamedata.ProgressionManager progression = Application.GetApplication().GetProgressionManager();
                 bool saved = false;
@@ -271,53 +228,71 @@ namespace Tests.Start
             });
         }
 
-        public override void Update(GameTime gameTime)
+        // The credits (the full game, from no save): every other event of both careers already won gold, the racer
+        // career's last event (its last tier's time attack) is played from the main menu as the event select picks it
+        // and won; the career results lead to the credits, which scroll their text to its end, then to the game
+        // complete screen, whose tap leads on to the menus.
+        public static void AddCredits(P p)
         {
-            m_Frames++;
-            if (m_Step >= m_Steps.Count)
+            string job = "credits";
+            p.Step(job + ": main menu", () => p.Reach((int)Screen.SCREEN_MAINMENU) && p.Frames() > 30);
+            p.Step(job + ": last event", () =>
             {
-                Game.Exit();
-                return;
-            }
-            bool done;
-            try
+                Application app = Application.GetApplication();
+                sydaro.gamedata.ProgressionManager progression = app.GetProgressionManager();
+                sydaro.gamedata.CareerType.CareerType racer = sydaro.gamedata.CareerType.CareerType.CareerType_Racer;
+                List<RaceDescriptionComponent> events = new List<RaceDescriptionComponent>(app.GetGameDescription().GetRaceDescriptions(sydaro.gamedata.CareerType.CareerType.CareerType_Cop));
+                events.AddRange(app.GetGameDescription().GetRaceDescriptions(racer));
+                RaceDescriptionComponent last = events[events.Count - 1];
+                events.Remove(last);
+                events.ForEach(e => progression.SetEventRating(e.GetRaceID(), sydaro.event_.Rating.Rating.GOLD));
+                progression.SetSelectedCareer(racer);
+                progression.SetSelectedTierID(last.GetParentTier().GetTierID(), racer);
+                progression.SetSelectedEventID(last.GetRaceID());
+                app.LoadEvent(app.GetGameDescription().GetRaceDescription(racer, last.GetParentTier().GetTierID(), last.GetRaceID()));
+                return true;
+            });
+            p.Step(job + ": race", () => Race(p));
+            Results(p, job);
+            // the full game's results go on to the achievements the race awarded
+            p.Step(job + ": achievements", () => p.Reach((int)Screen.SCREEN_INGAME_RESULTS_ACHIEVEMENTS));
+            OkButton(p, job + ": achievements ok", Screen.SCREEN_INGAME_RESULTS_ACHIEVEMENTS, "UI_RESULTS_ACHIEVEMENTS_1");
+            p.Step(job + ": scroll", () =>
             {
-                done = m_Steps[m_Step].Value();
-            }
-            catch (Exception e)
+                if (!Shown<CreditsLayoutLayer>() || P.Current() != (int)Screen.SCREEN_CREDITS)
+                {
+                    return false;
+                }
+                Console.WriteLine("credits " + P.Text("UI_CREDITS", "CREDITS").Replace("\n", " / "));
+                return true;
+            });
+            p.Step(job + ": game complete", () => p.Reach((int)Screen.SCREEN_CAREER_COMPLETE));
+            p.Step(job + ": tap", () => { P.Tap(266, 160); return true; });
+            p.Step(job + ": menus", () =>
             {
-                Console.WriteLine("failed " + m_Steps[m_Step].Key + ": " + e);
-                m_Step = m_Steps.Count;
-                return;
-            }
-            if (done)
-            {
-                m_Step++;
-                m_StepWatch.Restart();
-                m_Frames = 0;
-            }
-            else if (m_StepWatch.Elapsed.TotalSeconds > 40)
-            {
-                Console.WriteLine("failed " + m_Steps[m_Step].Key + " (screen " + P.Current() + ")");
-                m_Step = m_Steps.Count;
-            }
+                if (OnStack<LoadingScreenLayer>() && p.Frames() % 45 == 0)
+                {
+                    P.Tap(266, 160);
+                }
+                if (OnStack<CreditsLayoutLayer>() || !(Shown<ShowroomLayoutLayer>() || p.Reach((int)Screen.SCREEN_MAINMENU)))
+                {
+                    return false;
+                }
+                Ok(job);
+                return true;
+            });
         }
     }
 
     public class RaceJobsTests
     {
-        private static string Play()
-        {
-            return StartTests.Play("racejobs", 180000);
-        }
-
         [Fact]
         public void TheFirstRoadRaceIsPausedQuitRestartedAndWonIntoTheCareerAndItsSaveAndTheShowroomOfTheCarItUnlocks()
         {
-            string output = Play();
+            string output = StartTests.Play("racejobs", 180000);
             File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "racejobs.log"), output);
             Assert.DoesNotContain("failed", output);
-            foreach (string job in RaceJobsPlayer.Names)
+            foreach (string job in RaceJobs.Names)
             {
                 Assert.Contains("ok " + job + "\n", output);
             }
@@ -326,6 +301,17 @@ namespace Tests.Start
             Assert.Contains("saved True", output);
             Assert.Contains("showroom racer_car3\n", output);
             Assert.Contains("selected racer_car3\n", output);
+        }
+
+        // The full game (the trial off for this test's own run): the racer career's last event won brings the credits.
+        [Fact]
+        public void TheRacerCareersLastEventWonShowsTheCreditsAndTheGameComplete()
+        {
+            string output = StartTests.Play("credits", 150000);
+            File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "credits.log"), output);
+            Assert.DoesNotContain("failed", output);
+            Assert.Contains("ok credits\n", output);
+            Assert.Contains("credits " + TextManager.GetInstance().GetString("UI_CREDITS_TEXT_1") + " / " + TextManager.GetInstance().GetString("UI_CREDITS_TEXT_2") + "\n", output);
         }
     }
 }

@@ -18,7 +18,7 @@ internal class StartupHook
 {
     public static void Initialize()
     {
-        if (Environment.GetEnvironmentVariable("START_PLAYER") == "fulljobs")
+        if (Environment.GetEnvironmentVariable("START_PLAYER") == "fulljobs" || Environment.GetEnvironmentVariable("START_PLAYER") == "credits")
         {
             // the full game's jobs: this test's own case is a paid game, played from no save
             Microsoft.Xna.Framework.GamerServices.Guide.SetTrialMode(false);
@@ -36,7 +36,7 @@ internal class StartupHook
             {
                 Thread.Sleep(10);
             }
-            if (Environment.GetEnvironmentVariable("START_PLAYER") == "menujobs" || Environment.GetEnvironmentVariable("START_PLAYER") == "fulljobs")
+            if (Environment.GetEnvironmentVariable("START_PLAYER") is "menujobs" or "fulljobs" or "racejobs" or "credits")
             {
                 SYDARO.m_SYDARO.Components.Add(new Tests.Start.MenuJobsPlayer(SYDARO.m_SYDARO));
             }
@@ -47,10 +47,6 @@ internal class StartupHook
             else if (Environment.GetEnvironmentVariable("START_PLAYER") == "debug")
             {
                 SYDARO.m_SYDARO.Components.Add(new Tests.Start.DebugJobsPlayer(SYDARO.m_SYDARO));
-            }
-            else if (Environment.GetEnvironmentVariable("START_PLAYER") == "racejobs")
-            {
-                SYDARO.m_SYDARO.Components.Add(new Tests.Start.RaceJobsPlayer(SYDARO.m_SYDARO));
             }
             else
             {
