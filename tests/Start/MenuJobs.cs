@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using cynovik;
 using cynovik.app;
 using Microsoft.Xna.Framework.GamerServices;
@@ -149,9 +148,7 @@ namespace Tests.Start
             p.Step(job + ": autolog", () => { P.Tap("UI_EVENT_DETAILS", "UI_BUTTON_AUTOLOG_PRERACE", "BTN_OK"); return true; });
             p.Step(job + ": event loading", () =>
             {
-                bool loading = false;
-                Application.GetApplication().GetLayerStack().ForEach(l => loading |= l is LoadingScreenLayer);
-                if (!loading || Application.GetApplication().InAutologEvent()) return false;
+                if (!P.OnStack<LoadingScreenLayer>() || Application.GetApplication().InAutologEvent()) return false;
                 Ok(job);
                 return true;
             });
@@ -183,11 +180,6 @@ namespace Tests.Start
             return Application.GetApplication().GetProgressionManager();
         }
 
-        private static object Field(object o, string name)
-        {
-            return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-        }
-
         // The top layer of the given type, if there is one.
         private static T Top<T>() where T : Layer
         {
@@ -196,19 +188,12 @@ namespace Tests.Start
             return top;
         }
 
-        // A dialog is shown over the screens.
-        private static bool DialogShown()
-        {
-            DialogLayoutLayer dialog = Top<DialogLayoutLayer>();
-            return dialog != null && (int)typeof(LayoutLayer).GetMethod("GetCurrentScreenState", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, null) == (int)ScreenState.SCREENSTATE_DISPLAY;
-        }
-
         // The trial's main menu offers no Quick race: none of its radial items is Quick race.
         private static void NoQuickRace(P p)
         {
             p.Step("no quick race: radial items", () =>
             {
-                List<RadialMenuItem> items = (List<RadialMenuItem>)Field(Field(Top<MainMenuLayoutLayer>(), "m_RadialMenu"), "m_Items");
+                List<RadialMenuItem> items = (List<RadialMenuItem>)P.Field(P.Field(Top<MainMenuLayoutLayer>(), "m_RadialMenu"), "m_Items");
                 if (items.Count == 0 || items.Exists(i => i.GetStringID() == "UI_QUICKRACE"))
                 {
                     throw new Exception(items.Count + " radial items");
@@ -221,7 +206,7 @@ namespace Tests.Start
         // The car the car select shows is ready for taps once it has driven on.
         private static bool CarReady(P p)
         {
-            return p.Frames() > 15 && !Top<MainMenuLayer>().IsCarLoading() && (int)Field(Top<CarSelectLayoutLayer>(), "m_CarSwitchState") == 0;
+            return p.Frames() > 15 && !Top<MainMenuLayer>().IsCarLoading() && (int)P.Field(Top<CarSelectLayoutLayer>(), "m_CarSwitchState") == 0;
         }
 
         // Car select (racer): the event select's car button opens it; the next car gets a random colour (car colour),
@@ -234,7 +219,7 @@ namespace Tests.Start
             CareerType racer = CareerType.CareerType_Racer;
             MainMenuItem(p, job);
             // with no save the first tap on Career asks about the tutorial: the player declines
-            p.Step(job + ": tutorial prompt", () => DialogShown());
+            p.Step(job + ": tutorial prompt", () => P.Shown<DialogLayoutLayer>());
             p.Step(job + ": decline", () => { P.Tap("UI_CONFIRMATION", "BTN_CANCEL"); return true; });
             p.Step(job + ": career select", () => p.Reach((int)Screen.SCREEN_CAREER_SELECT));
             p.Step(job + ": disc", () => { P.Tap("UI_CAREER_SELECT", "DISC_RACER"); return true; });
@@ -292,7 +277,7 @@ namespace Tests.Start
             p.Step(job + ": coast", () => Box(p, "m_TrackBox", "UI_BUTTON_LEFT_RIGHT_3", "UI_COASTAL"));
             p.Step(job + ": next car", () =>
             {
-                ArrowBox cars = (ArrowBox)Field(Top<QuickRaceLayoutLayer>(), "m_CarBox");
+                ArrowBox cars = (ArrowBox)P.Field(Top<QuickRaceLayoutLayer>(), "m_CarBox");
                 List<CarDescriptionComponent> all = Application.GetApplication().GetGameDescription().GetCarDescriptions(cop);
                 next = all[(all.FindIndex(c => c.GetID() == cars.GetCurrentItem()) + 1) % all.Count].GetID();
                 P.Tap("UI_QUICKRACE", "UI_BUTTON_LEFT_RIGHT_5", "BTN_RIGHT");
@@ -319,7 +304,7 @@ namespace Tests.Start
         // The quick race's arrow box shows the item once its right arrow is tapped on to it.
         private static bool Box(P p, string box, string arrows, string item)
         {
-            if (((ArrowBox)Field(Top<QuickRaceLayoutLayer>(), box)).GetCurrentItem() == item)
+            if (((ArrowBox)P.Field(Top<QuickRaceLayoutLayer>(), box)).GetCurrentItem() == item)
             {
                 return true;
             }

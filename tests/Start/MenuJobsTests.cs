@@ -106,6 +106,22 @@ namespace Tests.Start
             return Current() == screen ? shown : null;
         }
 
+        // A layer of the type is on the stack.
+        public static bool OnStack<T>() where T : Layer
+        {
+            bool found = false;
+            Application.GetApplication().GetLayerStack().ForEach(l => found |= l is T);
+            return found;
+        }
+
+        // A layout layer of the type is on the stack, showing its screen.
+        public static bool Shown<T>() where T : LayoutLayer
+        {
+            bool shown = false;
+            Application.GetApplication().GetLayerStack().ForEach(l => shown |= l is T && Call((LayoutLayer)l, "GetCurrentScreenState") == (int)ScreenState.SCREENSTATE_DISPLAY);
+            return shown;
+        }
+
         private static int Call(LayoutLayer layer, string method)
         {
             return (int)typeof(LayoutLayer).GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(layer, null);
@@ -114,9 +130,7 @@ namespace Tests.Start
         // The screen shows, once the tips that came up over it (first-time tips) are tapped away as a player would.
         public bool Reach(int screen)
         {
-            bool tip = false;
-            Application.GetApplication().GetLayerStack().ForEach(l => tip |= l is PopupTipLayoutLayer);
-            if (tip)
+            if (OnStack<PopupTipLayoutLayer>())
             {
                 if (m_Frames % 30 == 0)
                 {

@@ -27,13 +27,6 @@ namespace Tests.Start
         {
         }
 
-        private static bool OnStack<T>()
-        {
-            bool found = false;
-            Application.GetApplication().GetLayerStack().ForEach(l => found |= l is T);
-            return found;
-        }
-
         public override void Update(GameTime gameTime)
         {
             m_Frames++;
@@ -60,17 +53,17 @@ namespace Tests.Start
                 app.LoadEvent(app.GetGameDescription().GetRaceDescription(career, race.GetParentTier().GetTierID(), race.GetRaceID()));
                 m_Step = 2;
             }
-            else if (m_Step == 2 && OnStack<LoadingScreenLayer>() && m_Frames % 30 == 0)
+            else if (m_Step == 2 && P.OnStack<LoadingScreenLayer>() && m_Frames % 30 == 0)
             {
                 // the loading screen waits for a tap once it has loaded
                 P.Tap(266, 160);
             }
-            else if (m_Step == 2 && OnStack<RaceLayer>() && Application.GetApplication().GetRaceLayer().GetRaceComponent().IsInRace())
+            else if (m_Step == 2 && P.OnStack<RaceLayer>() && Application.GetApplication().GetRaceLayer().GetRaceComponent().IsInRace())
             {
                 Console.WriteLine("in race " + Application.GetApplication().GetRaceLayer().GetRaceComponent().GetType().GetName());
                 m_Step = 3;
             }
-            else if (m_Step == 3 && OnStack<PostRaceLayoutLayer>())
+            else if (m_Step == 3 && P.OnStack<PostRaceLayoutLayer>())
             {
                 TimeAttackComponent race = (TimeAttackComponent)Application.GetApplication().GetRaceLayer().GetRaceComponent();
                 Console.WriteLine("results: " + race.GetNumCheckLinesCrossed() + " of " + race.GetNumCheckLines() + " checkpoints, "

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using cynovik;
 using sydaro.event_.description;
 using sydaro.layers;
@@ -27,27 +26,6 @@ namespace Tests.Start
             Console.Write("ok " + job + "\n");
         }
 
-        private static bool OnStack<T>() where T : Layer
-        {
-            bool found = false;
-            Application.GetApplication().GetLayerStack().ForEach(l => found |= l is T);
-            return found;
-        }
-
-        // A layout layer of the type is on the stack, showing its screen.
-        private static bool Shown<T>() where T : LayoutLayer
-        {
-            bool shown = false;
-            Application.GetApplication().GetLayerStack().ForEach(l =>
-            {
-                if (l is T && (int)typeof(LayoutLayer).GetMethod("GetCurrentScreenState", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(l, null) == (int)ScreenState.SCREENSTATE_DISPLAY)
-                {
-                    shown = true;
-                }
-            });
-            return shown;
-        }
-
         private static string RaceID()
         {
             return Application.GetApplication().GetGameDescription().GetRaceDescriptions(sydaro.gamedata.CareerType.CareerType.CareerType_Racer)[0].GetRaceID();
@@ -61,7 +39,7 @@ namespace Tests.Start
         // The loading screen is tapped (it waits for a tap once loaded) until the race is on.
         private static bool Race(P p)
         {
-            if (OnStack<RaceLayer>())
+            if (P.OnStack<RaceLayer>())
             {
                 return true;
             }
@@ -70,6 +48,15 @@ namespace Tests.Start
                 P.Tap(266, 160);
             }
             return false;
+        }
+
+        // The loading screen, while it is up, is tapped (it waits for a tap once loaded).
+        private static void TapLoading(P p)
+        {
+            if (P.OnStack<LoadingScreenLayer>() && p.Frames() % 45 == 0)
+            {
+                P.Tap(266, 160);
+            }
         }
 
         // From the career select to the racer career's first event, played: the loading screen is tapped to load and
@@ -83,7 +70,7 @@ namespace Tests.Start
             p.Step(job + ": ok", () => { P.Tap("UI_EVENT_SELECT_RACER_1", "UI_BUTTON_EVENT_SELECT", "BTN_OK"); return true; });
             p.Step(job + ": event details", () => p.Reach((int)Screen.SCREEN_EVENT_INFO));
             p.Step(job + ": play", () => { P.Tap("UI_EVENT_DETAILS", "UI_BUTTON_EVENT_SELECT", "BTN_OK"); return true; });
-            p.Step(job + ": loading", () => OnStack<LoadingScreenLayer>());
+            p.Step(job + ": loading", () => P.OnStack<LoadingScreenLayer>());
             p.Step(job + ": race", () => Race(p));
         }
 
@@ -94,7 +81,7 @@ namespace Tests.Start
             p.Step(job + ": pause", () => { P.Tap("HUD_MINIMAP", "HLP_PAUSE"); return true; });
             p.Step(job + ": paused", () => P.Showing((int)Screen.SCREEN_INGAME_PAUSE) != null);
             MenuJobs.RadialItem(p, job, (int)Screen.SCREEN_INGAME_PAUSE, item);
-            p.Step(job + ": confirmation", () => Shown<DialogLayoutLayer>());
+            p.Step(job + ": confirmation", () => P.Shown<DialogLayoutLayer>());
             p.Step(job + ": confirm", () => { P.Tap("UI_CONFIRMATION", "BTN_OK_GREEN"); return true; });
         }
 
@@ -104,15 +91,8 @@ namespace Tests.Start
         {
             p.Step(job + ": menus", () =>
             {
-                if (OnStack<LoadingScreenLayer>())
-                {
-                    if (p.Frames() % 45 == 0)
-                    {
-                        P.Tap(266, 160);
-                    }
-                    return false;
-                }
-                return Application.GetApplication().GetRaceLayer() == null && p.Reach((int)screen);
+                TapLoading(p);
+                return !P.OnStack<LoadingScreenLayer>() && Application.GetApplication().GetRaceLayer() == null && p.Reach((int)screen);
             });
         }
 
@@ -178,7 +158,7 @@ namespace Tests.Start
             Pause(p, "pause restart", 2);
             p.Step("pause restart: restarted", () =>
             {
-                if (!OnStack<RaceLayer>() || OnStack<PauseLayoutLayer>() || Distance() > 20)
+                if (!P.OnStack<RaceLayer>() || P.OnStack<PauseLayoutLayer>() || Distance() > 20)
                 {
                     return false;
                 }
@@ -192,11 +172,8 @@ namespace Tests.Start
             // and its OK makes it the selected car
             p.Step("showroom: shown", () =>
             {
-                if (OnStack<LoadingScreenLayer>() && p.Frames() % 45 == 0)
-                {
-                    P.Tap(266, 160);
-                }
-                return Shown<ShowroomLayoutLayer>();
+                TapLoading(p);
+                return P.Shown<ShowroomLayoutLayer>();
             });
             p.Step("showroom: car", () =>
             {
@@ -259,7 +236,7 @@ namespace Tests.Start
             OkButton(p, job + ": achievements ok", Screen.SCREEN_INGAME_RESULTS_ACHIEVEMENTS, "UI_RESULTS_ACHIEVEMENTS_1");
             p.Step(job + ": scroll", () =>
             {
-                if (!Shown<CreditsLayoutLayer>() || P.Current() != (int)Screen.SCREEN_CREDITS)
+                if (!P.Shown<CreditsLayoutLayer>() || P.Current() != (int)Screen.SCREEN_CREDITS)
                 {
                     return false;
                 }
@@ -270,11 +247,8 @@ namespace Tests.Start
             p.Step(job + ": tap", () => { P.Tap(266, 160); return true; });
             p.Step(job + ": menus", () =>
             {
-                if (OnStack<LoadingScreenLayer>() && p.Frames() % 45 == 0)
-                {
-                    P.Tap(266, 160);
-                }
-                if (OnStack<CreditsLayoutLayer>() || !(Shown<ShowroomLayoutLayer>() || p.Reach((int)Screen.SCREEN_MAINMENU)))
+                TapLoading(p);
+                if (P.OnStack<CreditsLayoutLayer>() || !(P.Shown<ShowroomLayoutLayer>() || p.Reach((int)Screen.SCREEN_MAINMENU)))
                 {
                     return false;
                 }

@@ -70,18 +70,6 @@ namespace Tests.Start
         {
         }
 
-        private static int CurrentScreen()
-        {
-            return LayoutLayerFactory.GetInstance().GetCurrentScreenOnStack();
-        }
-
-        private static bool OnStack<T>() where T : Layer
-        {
-            bool found = false;
-            Application.GetApplication().GetLayerStack().ForEach(l => found |= l is T);
-            return found;
-        }
-
         private static void Touch(Event e)
         {
             Application.GetApplication().GetM3GView().GetListener().OnEvent(e);
@@ -96,10 +84,10 @@ namespace Tests.Start
                 Game.Exit();
             }
             else if (m_Step == 0 && Application.GetApplication() != null && Application.GetApplication().GetM3GView() != null
-                && OnStack<MainMenuLayer>() && CurrentScreen() == (int)Screen.SCREEN_UPSELL)
+                && MenuJobsPlayer.OnStack<MainMenuLayer>() && MenuJobsPlayer.Current() == (int)Screen.SCREEN_UPSELL)
             {
                 // after the intro splash and the loading, a trial opens the main menu on its promo screen
-                Console.WriteLine("promo trial=" + SYDARO.TrialMode + " intro=" + OnStack<sydaro.layers.IntroSplashLayer>());
+                Console.WriteLine("promo trial=" + SYDARO.TrialMode + " intro=" + MenuJobsPlayer.OnStack<sydaro.layers.IntroSplashLayer>());
                 m_Step = 1;
                 m_Frames = 0;
             }
@@ -113,7 +101,7 @@ namespace Tests.Start
                 Touch(new PointerReleaseEvent(60, 286, 0));
                 m_Step = 2;
             }
-            else if (m_Step == 2 && CurrentScreen() == (int)Screen.SCREEN_MAINMENU && OnStack<MainMenuLayoutLayer>())
+            else if (m_Step == 2 && MenuJobsPlayer.Current() == (int)Screen.SCREEN_MAINMENU && MenuJobsPlayer.OnStack<MainMenuLayoutLayer>())
             {
                 Console.WriteLine("main menu");
                 m_Step = 3;
