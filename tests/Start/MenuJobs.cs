@@ -173,7 +173,7 @@ namespace Tests.Start
             Autolog(p);
         }
 
-        public static readonly string[] FullNames = { "full leaderboards", "full achievements", "car select", "quick race" };
+        public static readonly string[] FullNames = { "full leaderboards", "full achievements", "stats", "car select", "quick race" };
 
         private static ProgressionManager Progression()
         {
@@ -352,11 +352,40 @@ namespace Tests.Start
             p.Step(job + ": main menu again", () => { if (!p.Reach((int)Screen.SCREEN_MAINMENU)) return false; Ok(job); return true; });
         }
 
+        // Stats (the full game): the radial's stats item opens the cop's career stats, its bounty and rank and the next
+        // rank's bounty as the game ranks the career's points; the right arrow turns to the racer's; back leads to the
+        // main menu.
+        private static void Stats(P p)
+        {
+            string job = "stats";
+            MainMenuItem(p, job, 2);
+            p.Step(job + ": cop", () => p.Reach((int)Screen.SCREEN_CAREER_STATS_COP) && CareerStats(CareerType.CareerType_Cop));
+            p.Step(job + ": racer", () => { P.Tap("UI_STATS_CAREER", "HLP_RIGHT"); return true; });
+            p.Step(job + ": racer stats", () => p.Reach((int)Screen.SCREEN_CAREER_STATS_RACER) && CareerStats(CareerType.CareerType_Racer));
+            p.Step(job + ": back", () => { P.Tap("UI_STATS_CAREER", "UI_BUTTON_BACK", "BTN_BACK"); return true; });
+            p.Step(job + ": main menu again", () => { if (!p.Reach((int)Screen.SCREEN_MAINMENU)) return false; Ok(job); return true; });
+        }
+
+        // The career stats page's texts, as the career's points and the ranks they reach give them.
+        private static bool CareerStats(CareerType career)
+        {
+            GameDescriptionComponent game = Application.GetApplication().GetGameDescription();
+            TextManager text = TextManager.GetInstance();
+            int points = (int)Progression().GetCareerPoints(career);
+            RankDescriptionComponent next = game.GetNextRank(career, points);
+            return P.Text("UI_TITLE", "UI_TITLE") == text.GetString("UI_STATS")
+                && P.Text("UI_STATS_CAREER", "CURRENT") == LocaleUtilities.GetBountyString(points)
+                && P.Text("UI_STATS_CAREER", "BOUNTY_TOTAL") == text.GetString("UI_BOUNTY_TOTAL") + " " + LocaleUtilities.GetBountyString(points)
+                && P.Text("UI_STATS_CAREER", "NAME_CURRENT") == text.GetString(game.GetCurrentRank(career, points).GetRankTitle())
+                && P.Text("UI_STATS_CAREER", "NEXT") == (next == null ? "" : LocaleUtilities.GetBountyString(next.GetCareerPointsRequired()));
+        }
+
         // The full game's jobs (the trial off, from no save); the quick race ends on its hand-over to the race.
         public static void AddFull(P p)
         {
             Leaderboards(p);
             Achievements(p);
+            Stats(p);
             CarSelect(p);
             QuickRace(p);
         }
