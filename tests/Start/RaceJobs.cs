@@ -19,7 +19,7 @@ namespace Tests.Start
     // OK selects it, and back to the menus with the event won and saved.
     internal static class RaceJobs
     {
-        public static readonly string[] Names = { "pause quit", "pause restart", "road race", "showroom" };
+        public static readonly string[] Names = { "pause quit", "pause restart", "road race", "notification", "showroom" };
 
         private static void Ok(string job)
         {
@@ -116,8 +116,51 @@ namespace Tests.Start
             });
         }
 
+        // The career results' back button: there is no going back from them, which a notification says (its text
+        // is the dialog's own); a tap dismisses it and the career results stay.
+        private static void Notification(P p)
+        {
+            string job = "notification";
+            p.Step(job + ": back", () =>
+            {
+                if (P.Shown<DialogLayoutLayer>())
+                {
+                    return true;
+                }
+                if (p.Frames() % 30 == 0 && p.Reach((int)Screen.SCREEN_INGAME_RESULTS_CAREER))
+                {
+                    P.Back();
+                }
+                return false;
+            });
+            p.Step(job + ": shown", () =>
+            {
+                DialogLayoutLayer dialog = null;
+                Application.GetApplication().GetLayerStack().ForEach(l => dialog = l as DialogLayoutLayer ?? dialog);
+                DialogOptions options = (DialogOptions)P.Field(dialog, "m_Options");
+                string text = options.GetLocalisedString();
+                if (options.GetLayoutScreen() != (int)Screen.SCREEN_DIALOG_NOTIFICATION || text != TextManager.GetInstance().GetString("YOU_CANT_GO_BACK")
+                    || P.Text("UI_NOTIFICATION", "NOTIFICATION") != text)
+                {
+                    throw new Exception("notification " + P.Text("UI_NOTIFICATION", "NOTIFICATION"));
+                }
+                Console.WriteLine("notification " + text);
+                return true;
+            });
+            p.Step(job + ": tap", () => { P.Tap(266, 160); return true; });
+            p.Step(job + ": career results again", () =>
+            {
+                if (P.OnStack<DialogLayoutLayer>() || !p.Reach((int)Screen.SCREEN_INGAME_RESULTS_CAREER))
+                {
+                    return false;
+                }
+                Ok(job);
+                return true;
+            });
+        }
+
         // The won race's results, tapped on to the career results, whose OK goes on.
-        private static void Results(P p, string job)
+        private static void Results(P p, string job, bool back = false)
         {
             p.Step(job + ": results", () => p.Reach((int)Screen.SCREEN_INGAME_RACERWIN));
             p.Step(job + ": won", () =>
@@ -128,6 +171,10 @@ namespace Tests.Start
             });
             p.Step(job + ": tap", () => { P.Tap(266, 160); return true; });
             p.Step(job + ": career results", () => p.Reach((int)Screen.SCREEN_INGAME_RESULTS_CAREER));
+            if (back)
+            {
+                Notification(p);
+            }
             OkButton(p, job + ": ok", Screen.SCREEN_INGAME_RESULTS_CAREER, "UI_RESULTS_CAREER");
         }
 
@@ -167,7 +214,7 @@ namespace Tests.Start
             });
 
             // the race won: the rating and the bounty reach the career's progression and its save
-            Results(p, "road race");
+            Results(p, "road race", true);
             // the win's career points reach the racer's second rank, which unlocks its third car: the showroom shows it
             // and its OK makes it the selected car
             p.Step("showroom: shown", () =>
