@@ -84,15 +84,26 @@ namespace Tests.Start
             p.Step(job + ": main menu again", () => { if (!p.Reach((int)Screen.SCREEN_MAINMENU)) return false; Ok(job); return true; });
         }
 
-        // Career: the career select's disc opens the career's event select; an event tapped there is the selected
-        // event, and OK opens its details, from which the event would start; home leads back to the main menu.
+        // Career: the career select's disc opens the career's event select (its first tier); the second tier's button
+        // leads to the second tier, locked from the start (its event does not answer a tap), whose first tier's button
+        // leads back. An event tapped there is the selected event, and OK opens its details, from which the event would
+        // start; home leads back to the main menu.
         private static void Career(P p, string career, string disc, Screen eventSelect, string eventLayout)
         {
             string job = "career " + career;
+            // the second tier's screen and layout follow the first tier's
+            Screen tier2 = eventSelect + 1;
+            string tier2Layout = eventLayout.Replace("_1", "_2");
             MainMenuItem(p, job);
             p.Step(job + ": career select", () => p.Reach((int)Screen.SCREEN_CAREER_SELECT));
             p.Step(job + ": disc", () => { P.Tap("UI_CAREER_SELECT", disc); return true; });
             p.Step(job + ": event select", () => p.Reach((int)eventSelect));
+            p.Step(job + ": tier 2", () => { P.Tap(eventLayout, "UI_BUTTON_TIER_SELECT", "BTN_TIER_2"); return true; });
+            p.Step(job + ": tier 2 locked", () => p.Reach((int)tier2) && !Progression().IsTierUnlocked(Progression().GetSelectedTierID(Progression().GetSelectedCareer())));
+            p.Step(job + ": locked event", () => { P.Tap(tier2Layout, "EVENT_07"); return true; });
+            p.Step(job + ": not selected", () => p.Frames() > 10 && Progression().GetSelectedEventID() == Application.GetApplication().GetGameDescription().GetRaceDescriptions(Progression().GetSelectedCareer())[0].GetRaceID());
+            p.Step(job + ": tier 1", () => { P.Tap(tier2Layout, "UI_BUTTON_TIER_SELECT", "BTN_TIER_1"); return true; });
+            p.Step(job + ": tier 1 again", () => p.Reach((int)eventSelect) && Progression().IsTierUnlocked(Progression().GetSelectedTierID(Progression().GetSelectedCareer())));
             p.Step(job + ": event", () => { P.Tap(eventLayout, "EVENT_01"); return true; });
             p.Step(job + ": selected", () => Application.GetApplication().GetProgressionManager().GetSelectedEventID()
                 == Application.GetApplication().GetGameDescription().GetRaceDescriptions(Application.GetApplication().GetProgressionManager().GetSelectedCareer())[0].GetRaceID());

@@ -16,10 +16,11 @@ namespace Tests.Start
     // career's first event, a road race, from the event select; paused and quit to the menus. Then the event again,
     // paused and restarted; it is driven (the game's own input: auto accelerate, the phone lying flat) against its
     // opponent to the finish, its results and the career results, then the showroom of the car the win unlocks, whose
-    // OK selects it, and back to the menus with the event won and saved.
+    // OK selects it, and back to the menus with the event won and saved; back in the career, the second tier that the
+    // win unlocked.
     internal static class RaceJobs
     {
-        public static readonly string[] Names = { "pause quit", "pause restart", "road race", "showroom" };
+        public static readonly string[] Names = { "pause quit", "pause restart", "road race", "showroom", "tier 2" };
 
         private static void Ok(string job)
         {
@@ -203,6 +204,58 @@ namespace Tests.Start
                 Ok("showroom");
                 return true;
             });
+            Tier2(p);
+        }
+
+        // Back in the racer career, its event select opens on the first tier, whose unlock of the second tier (the
+        // won event's) moves on to the second tier's event select: its event is selected and OK opens its details,
+        // whose back returns; home leads to the main menu. Back in the career, the first tier moves on again (the
+        // unlocked event stays pending, as a tier of fewer than six events shows no unlock), else its second tier's
+        // button leads there; back leads to the career select.
+        private static void Tier2(P p)
+        {
+            string job = "tier 2";
+            string tierLayout = "UI_EVENT_SELECT_RACER_2";
+            Func<string> second = () => Application.GetApplication().GetGameDescription().GetRaceDescriptions(sydaro.gamedata.CareerType.CareerType.CareerType_Racer)[1].GetRaceID();
+            p.Step(job + ": promo back", () => { P.Tap("UI_UPSELL", "UI_BUTTON_BACK"); return true; });
+            RacerCareer(p, job);
+            p.Step(job + ": unlocked tier", () => p.Reach((int)Screen.SCREEN_EVENT_SELECT_RACER_TIER2));
+            p.Step(job + ": event", () => { P.Tap(tierLayout, "EVENT_07"); return true; });
+            p.Step(job + ": selected", () => Application.GetApplication().GetProgressionManager().GetSelectedEventID() == second());
+            p.Step(job + ": ok", () => { P.Tap(tierLayout, "UI_BUTTON_EVENT_SELECT", "BTN_OK"); return true; });
+            p.Step(job + ": event details", () => p.Reach((int)Screen.SCREEN_EVENT_INFO)
+                && Application.GetApplication().GetProgressionManager().GetSelectedTierID(sydaro.gamedata.CareerType.CareerType.CareerType_Racer) == "racer_tier2");
+            p.Step(job + ": details back", () => { P.Tap("UI_EVENT_DETAILS", "UI_BUTTON_BACK_HOME", "BTN_BACK"); return true; });
+            p.Step(job + ": details closed", () => p.Reach((int)Screen.SCREEN_EVENT_SELECT_RACER_TIER2));
+            p.Step(job + ": home", () => { P.Tap(tierLayout, "UI_BUTTON_BACK_HOME", "BTN_HOME"); return true; });
+            RacerCareer(p, job + " again");
+            p.Step(job + ": tier again", () =>
+            {
+                if (p.Frames() % 30 == 0 && P.Showing((int)Screen.SCREEN_TIER_CIRCUIT_RACER) != null)
+                {
+                    P.Tap("UI_EVENT_SELECT_RACER_1", "UI_BUTTON_TIER_SELECT", "BTN_TIER_2");
+                }
+                return p.Reach((int)Screen.SCREEN_EVENT_SELECT_RACER_TIER2);
+            });
+            p.Step(job + ": back", () => { P.Tap(tierLayout, "UI_BUTTON_BACK_HOME", "BTN_BACK"); return true; });
+            p.Step(job + ": career select again", () =>
+            {
+                if (!p.Reach((int)Screen.SCREEN_CAREER_SELECT))
+                {
+                    return false;
+                }
+                Ok(job);
+                return true;
+            });
+        }
+
+        // From the main menu to the racer career's event select.
+        private static void RacerCareer(P p, string job)
+        {
+            p.Step(job + ": main menu", () => p.Reach((int)Screen.SCREEN_MAINMENU) && p.Frames() > 30);
+            MenuJobs.RadialItem(p, job, (int)Screen.SCREEN_MAINMENU, 0);
+            p.Step(job + ": career select", () => p.Reach((int)Screen.SCREEN_CAREER_SELECT));
+            p.Step(job + ": disc", () => { P.Tap("UI_CAREER_SELECT", "DISC_RACER"); return true; });
         }
 
         // The credits (the full game, from no save): every other event of both careers already won gold, the racer
@@ -261,7 +314,7 @@ namespace Tests.Start
     public class RaceJobsTests
     {
         [Fact]
-        public void TheFirstRoadRaceIsPausedQuitRestartedAndWonIntoTheCareerAndItsSaveAndTheShowroomOfTheCarItUnlocks()
+        public void TheFirstRoadRaceIsPausedQuitRestartedAndWonIntoTheCareerAndItsSaveAndTheShowroomOfTheCarItUnlocksAndTheTierItUnlocks()
         {
             string output = StartTests.Play("racejobs", 180000);
             File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "racejobs.log"), output);
