@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using cynovik;
 using cynovik.app;
+using cynovik.layout;
 using Microsoft.Xna.Framework.GamerServices;
 using sydaro.car;
 using sydaro.gamedata;
@@ -173,7 +174,7 @@ namespace Tests.Start
             Autolog(p);
         }
 
-        public static readonly string[] FullNames = { "full leaderboards", "full achievements", "car select", "quick race" };
+        public static readonly string[] FullNames = { "full leaderboards", "full achievements", "tutorial", "car select", "quick race" };
 
         private static ProgressionManager Progression()
         {
@@ -218,9 +219,6 @@ namespace Tests.Start
             Color colour = Color.WHITE;
             CareerType racer = CareerType.CareerType_Racer;
             MainMenuItem(p, job);
-            // with no save the first tap on Career asks about the tutorial: the player declines
-            p.Step(job + ": tutorial prompt", () => P.Shown<DialogLayoutLayer>());
-            p.Step(job + ": decline", () => { P.Tap("UI_CONFIRMATION", "BTN_CANCEL"); return true; });
             p.Step(job + ": career select", () => p.Reach((int)Screen.SCREEN_CAREER_SELECT));
             p.Step(job + ": disc", () => { P.Tap("UI_CAREER_SELECT", "DISC_RACER"); return true; });
             p.Step(job + ": event select", () => p.Reach((int)Screen.SCREEN_TIER_CIRCUIT_RACER));
@@ -352,11 +350,70 @@ namespace Tests.Start
             p.Step(job + ": main menu again", () => { if (!p.Reach((int)Screen.SCREEN_MAINMENU)) return false; Ok(job); return true; });
         }
 
+        // The tutorial's popup shows the text of its step, slid in to its place.
+        private static bool Popup(string stringId)
+        {
+            TutorialHUD hud = Application.GetApplication().GetRaceLayer().GetHUDLayer().GetTutorialHUD();
+            SubLayout message = LayoutData.GetInstance().GetLayout("HUD_TUTORIAL_POPUP").GetSubLayout("HUD_TUTORIAL");
+            return !hud.IsTutorialTextAnimating() && !hud.IsTutorialTextInactive() && message.IsVisible() && message.GetVertex(0).GetAnchorOffsetY() == 0
+                && P.Text("HUD_TUTORIAL", "TXT_TUTORIAL") == TextManager.GetInstance().GetString(stringId);
+        }
+
+        private static string TutorialStep()
+        {
+            return P.Field(Application.GetApplication().GetRaceLayer().GetRaceComponent().GetCurrentState(), "m_CurrentSubState").ToString();
+        }
+
+        // Tutorial (the full game): with no save the first tap on Career asks about the tutorial, and OK starts the cop
+        // career's first event as the tutorial. Its popup tells the player that the car accelerates by itself (auto
+        // accelerate), then to tilt the phone to steer, with the steering wheel shown, and waits for the tilt (the phone
+        // lies flat); the pause offers to skip it in place of quit, and the skip leads to the career select with the
+        // tutorial done and saved.
+        private static void Tutorial(P p)
+        {
+            string job = "tutorial";
+            MainMenuItem(p, job);
+            p.Step(job + ": prompt", () => P.Shown<DialogLayoutLayer>());
+            p.Step(job + ": ok", () => { P.Tap("UI_CONFIRMATION", "BTN_OK_GREEN"); return true; });
+            p.Step(job + ": race", () => RaceJobs.Race(p) && Application.GetApplication().GetRaceLayer().GetRaceComponent().IsInTutorial());
+            p.Step(job + ": accelerate", () => Popup("TUTORIAL_ACCELERATE_AUTOMATICALLY"));
+            p.Step(job + ": steer", () => Popup("TUTORIAL_TILT_TO_STEER") && LayoutData.GetInstance().GetLayout("HUD_TUTORIAL_POPUP").GetEntity("STEERING").IsVisible());
+            p.Step(job + ": waits", () =>
+            {
+                if (TutorialStep() != "SUBSTATE_STEERING")
+                {
+                    throw new Exception("tutorial step " + TutorialStep());
+                }
+                return p.Frames() > 180;
+            });
+            p.Step(job + ": pause", () => { P.Tap("HUD_MINIMAP", "HLP_PAUSE"); return true; });
+            p.Step(job + ": paused", () => P.Showing((int)Screen.SCREEN_INGAME_PAUSE) != null);
+            RadialItem(p, job, (int)Screen.SCREEN_INGAME_PAUSE, 2);
+            p.Step(job + ": skip", () => P.Shown<DialogLayoutLayer>() && ((List<RadialMenuItem>)P.Field(P.Field(Top<PauseLayoutLayer>(), "m_RadialMenu"), "m_Items"))[2].GetStringID() == "UI_SKIP_TUTORIAL");
+            p.Step(job + ": confirm", () => { P.Tap("UI_CONFIRMATION", "BTN_OK_GREEN"); return true; });
+            p.Step(job + ": career select", () =>
+            {
+                RaceJobs.TapLoading(p);
+                if (Application.GetApplication().GetRaceLayer() != null || !p.Reach((int)Screen.SCREEN_CAREER_SELECT))
+                {
+                    return false;
+                }
+                if (!Progression().IsTutorialComplete() || !new sydaro.save.SaveGame().GetDatabase().GetRoot().Get("TutorialComplete", false))
+                {
+                    throw new Exception("tutorial not done");
+                }
+                Ok(job);
+                return true;
+            });
+            p.Step(job + ": back", () => { P.Tap("UI_CAREER_SELECT", "UI_BUTTON_BACK", "BTN_BACK"); return true; });
+        }
+
         // The full game's jobs (the trial off, from no save); the quick race ends on its hand-over to the race.
         public static void AddFull(P p)
         {
             Leaderboards(p);
             Achievements(p);
+            Tutorial(p);
             CarSelect(p);
             QuickRace(p);
         }

@@ -186,7 +186,7 @@ namespace Tests.Start
     {
         private static string Play(string player = "menujobs")
         {
-            return StartTests.Play(player, 120000);
+            return StartTests.Play(player, 200000);
         }
 
         [Fact]

@@ -37,7 +37,7 @@ namespace Tests.Start
         }
 
         // The loading screen is tapped (it waits for a tap once loaded) until the race is on.
-        private static bool Race(P p)
+        internal static bool Race(P p)
         {
             if (P.OnStack<RaceLayer>())
             {
@@ -51,7 +51,7 @@ namespace Tests.Start
         }
 
         // The loading screen, while it is up, is tapped (it waits for a tap once loaded).
-        private static void TapLoading(P p)
+        internal static void TapLoading(P p)
         {
             if (P.OnStack<LoadingScreenLayer>() && p.Frames() % 45 == 0)
             {
