@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using cynovik;
+using cynovik.layout;
 using sydaro.event_.description;
 using sydaro.layers;
 using sydaro.ui;
@@ -142,6 +143,16 @@ namespace Tests.Start
             p.Step("start: career select", () => p.Reach((int)Screen.SCREEN_CAREER_SELECT));
 
             Event(p, "pause quit");
+            // the trial's race opens with the event's star requirements in the tutorial's popup, slid in to its place
+            p.Step("pause quit: stars", () =>
+            {
+                TutorialHUD hud = Application.GetApplication().GetRaceLayer().GetHUDLayer().GetTutorialHUD();
+                RaceDescriptionComponent race = Application.GetApplication().GetGameDescription().GetRaceDescriptions(sydaro.gamedata.CareerType.CareerType.CareerType_Racer)[0];
+                string bronze = EventSelectLayoutLayer.GetStarRequirementsString(race, sydaro.gamedata.CareerType.CareerType.CareerType_Racer, sydaro.event_.Rating.Rating.BRONZE);
+                return !hud.IsTutorialTextAnimating() && !hud.IsTutorialTextInactive()
+                    && LayoutData.GetInstance().GetLayout("HUD_TUTORIAL_POPUP_LITE").GetEntity("STAR_UNLOCK_1").GetVertex(0).GetAnchorOffsetY() == 0
+                    && P.Text("HUD_TUTORIAL_POPUP_LITE", "STAR_UNLOCK_1").EndsWith(" - " + bronze);
+            });
             Pause(p, "pause quit", 3);
             Menus(p, "pause quit", Screen.SCREEN_CAREER_SELECT);
             p.Step("pause quit: unrated", () =>
