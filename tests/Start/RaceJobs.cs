@@ -269,7 +269,7 @@ namespace Tests.Start
         // won event's) moves on to the second tier's event select: its event is selected and OK opens its details,
         // whose back returns; home leads to the main menu. Back in the career, the first tier moves on again (the
         // unlocked event stays pending, as a tier of fewer than six events shows no unlock), else its second tier's
-        // button leads there; back leads to the career select.
+        // button leads there; the phone's back button (its back button's) leads to the career select.
         private static void Tier2(P p)
         {
             string job = "tier 2";
@@ -295,7 +295,7 @@ namespace Tests.Start
                 }
                 return p.Reach((int)Screen.SCREEN_EVENT_SELECT_RACER_TIER2);
             });
-            p.Step(job + ": back", () => { P.Tap(tierLayout, "UI_BUTTON_BACK_HOME", "BTN_BACK"); return true; });
+            p.Step(job + ": back", () => { P.Back(); return true; });
             p.Step(job + ": career select again", () =>
             {
                 if (!p.Reach((int)Screen.SCREEN_CAREER_SELECT))
