@@ -1,8 +1,6 @@
-using System.IO.IsolatedStorage;
 using cynovik;
 using cynovik.app;
 using cynovik.layout;
-using sydaro.save;
 using sydaro.ui;
 using Xunit;
 
@@ -70,37 +68,6 @@ namespace Tests.Screens
 
             Assert.Equal((int)Screen.SCREEN_OPTIONS_PAGE2, LayoutLayerFactory.GetInstance().GetCurrentScreenOnStack());
             stack.Clear();
-        }
-
-        [Fact]
-        public void TheSoundVolumeSetOnTheOptionsScreenIsKeptAcrossASaveAndALoad()
-        {
-            Application app = ScreenLayouts.View();
-            LayerStack stack = app.GetLayerStack();
-            app.GetOptions().soundVolume.SetValue(0.5f);
-            LayoutLayer options = OpenOptions(stack);
-            Layout page = LayoutData.GetInstance().GetLayout("UI_OPTIONS_1");
-
-            // One tap on the sound slider's minus button takes a twentieth off; OK saves the options.
-            ScreenLayouts.Tap(stack, page, "UI_BUTTON_LEFT_RIGHT_FILL_1", "BTN_MINUS");
-            ScreenLayouts.Run(stack, 500);
-            ScreenLayouts.Tap(stack, page, "UI_BUTTON_OPTIONS", "BTN_OK");
-
-            try
-            {
-                Assert.Equal(0.45f, app.GetOptions().soundVolume.GetValue(), 3);
-                SaveGame loaded = new SaveGame();
-                Assert.Equal(0.45f, loaded.GetDatabase().GetRoot().Get(app.GetOptions().soundVolume.GetDatabaseID(), 1.0f), 3);
-            }
-            finally
-            {
-                stack.Clear();
-                IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
-                if (store.FileExists(SaveGame.GetFilepathBin()))
-                {
-                    store.DeleteFile(SaveGame.GetFilepathBin());
-                }
-            }
         }
     }
 }

@@ -18,7 +18,7 @@ namespace Tests.Start
     // The menu jobs, each from the main menu back to it.
     internal static class MenuJobs
     {
-        public static readonly string[] Names = { "start", "career cop", "career racer", "help", "buy", "leaderboards", "achievements", "no quick race", "autolog" };
+        public static readonly string[] Names = { "start", "career cop", "career racer", "help", "options", "buy", "leaderboards", "achievements", "no quick race", "autolog" };
 
         private static void Ok(string job)
         {
@@ -101,6 +101,53 @@ namespace Tests.Start
             p.Step(job + ": home", () => { P.Tap("UI_EVENT_DETAILS", "UI_BUTTON_BACK_HOME", "BTN_HOME"); return true; });
         }
 
+        // Options: from music and master volumes of a half, the music slider's minus and the master slider's plus,
+        // tapped as the mouse gives them, each move their volume by a twentieth; OK makes them the options', in the
+        // save that the next start reads, and leads back to the main menu.
+        private static void Options(P p)
+        {
+            string job = "options";
+            Options options = null;
+            p.Step(job + ": volumes", () =>
+            {
+                options = Application.GetApplication().GetOptions();
+                options.musicVolume.SetValue(0.5f);
+                options.masterVolume.SetValue(0.5f);
+                return true;
+            });
+            MainMenuItem(p, job, 1);
+            p.Step(job + ": options", () => p.Reach((int)Screen.SCREEN_OPTIONS_PAGE1));
+            p.MouseTap(job + ": music minus", "UI_OPTIONS_1", "UI_BUTTON_LEFT_RIGHT_FILL_2", "BTN_MINUS");
+            p.MouseTap(job + ": master plus", "UI_OPTIONS_1", "UI_BUTTON_LEFT_RIGHT_FILL_3", "BTN_PLUS");
+            p.Step(job + ": sliders", () =>
+            {
+                OptionsLayoutLayer page = Top<OptionsLayoutLayer>();
+                Volumes("sliders", ((SliderArrowBox)P.Field(page, "m_MusicSlider")).GetNormalisedSliderPosition(), ((SliderArrowBox)P.Field(page, "m_MasterSlider")).GetNormalisedSliderPosition());
+                P.Tap("UI_OPTIONS_1", "UI_BUTTON_OPTIONS", "BTN_OK");
+                return true;
+            });
+            p.Step(job + ": main menu again", () =>
+            {
+                if (!p.Reach((int)Screen.SCREEN_MAINMENU))
+                {
+                    return false;
+                }
+                Volumes("options", options.musicVolume.GetValue(), options.masterVolume.GetValue());
+                cynovik.serialization.Object saved = new sydaro.save.SaveGame().GetDatabase().GetRoot();
+                Volumes("saved", saved.Get(options.musicVolume.GetDatabaseID(), 0f), saved.Get(options.masterVolume.GetDatabaseID(), 0f));
+                Ok(job);
+                return true;
+            });
+        }
+
+        private static void Volumes(string what, float music, float master)
+        {
+            if (Math.Abs(music - 0.45f) > 0.001f || Math.Abs(master - 0.55f) > 0.001f)
+            {
+                throw new Exception(what + ": music " + music + ", master " + master);
+            }
+        }
+
         // Buy now: the main menu's buy button opens the upsell, whose buy button opens the phone's store; the store
         // sells nothing here, so the game stays a trial and the upsell stays; its back button leads to the main menu.
         private static void Buy(P p)
@@ -164,6 +211,7 @@ namespace Tests.Start
             Career(p, "cop", "DISC_COP", Screen.SCREEN_TIER_BLACKLIST_COP, "UI_EVENT_SELECT_COP_1");
             Career(p, "racer", "DISC_RACER", Screen.SCREEN_TIER_CIRCUIT_RACER, "UI_EVENT_SELECT_RACER_1");
             Help(p);
+            Options(p);
             Buy(p);
             Greyed(p, "leaderboards", 3, "UI_LEADERBOARDS");
             Greyed(p, "achievements", 4, "UI_ACHIEVEMENTS");

@@ -150,6 +150,12 @@ namespace Tests.Start
         // A tap on the middle of an entity of a layout, found by its path of sublayouts.
         public static void Tap(string layoutId, params string[] path)
         {
+            FloatRectangle rect = Rect(layoutId, path);
+            Tap(rect.Left + rect.Width / 2, rect.Top + rect.Height / 2);
+        }
+
+        private static FloatRectangle Rect(string layoutId, string[] path)
+        {
             Layout layout = LayoutData.GetInstance().GetLayout(layoutId);
             IViewM3G view = Application.GetApplication().GetM3GView();
             FloatRectangle rect = new FloatRectangle(0, 0, view.GetWidth(), view.GetHeight());
@@ -161,7 +167,27 @@ namespace Tests.Start
                     layout = layout.GetSubLayout(path[i]).GetLayout();
                 }
             }
-            Tap(rect.Left + rect.Width / 2, rect.Top + rect.Height / 2);
+            return rect;
+        }
+
+        // A tap on the middle of an entity as the mouse gives it (tallavo.SYDARO.OnMouse): a press, a move on each
+        // frame the button is held, a release.
+        public void MouseTap(string label, string layoutId, params string[] path)
+        {
+            IEventListener view = null;
+            int x = 0;
+            int y = 0;
+            Step(label + ": press", () =>
+            {
+                FloatRectangle rect = Rect(layoutId, path);
+                x = (int)(rect.Left + rect.Width / 2);
+                y = (int)(rect.Top + rect.Height / 2);
+                view = Application.GetApplication().GetM3GView().GetListener();
+                view.OnEvent(new PointerPressEvent(x, y, 0));
+                return true;
+            });
+            Step(label + ": held", () => { view.OnEvent(new PointerMoveEvent(x, y, 0)); return m_Frames >= 3; });
+            Step(label + ": release", () => { view.OnEvent(new PointerReleaseEvent(x, y, 0)); return true; });
         }
 
         // A field of the game's own objects, as the screen shows it.
