@@ -14,12 +14,12 @@ namespace Tests.Start
 {
     // The race jobs from the start, played as a finger would on the menu jobs' player: from no save, the racer
     // career's first event, a road race, from the event select; paused and quit to the menus. Then the event again,
-    // paused and restarted; it is driven (the game's own input: auto accelerate, the phone lying flat) against its
+    // paused, its options' music volume turned down and kept (back on the pause menu), and restarted; it is driven (the game's own input: auto accelerate, the phone lying flat) against its
     // opponent to the finish, its results and the career results, then the showroom of the car the win unlocks, whose
     // OK selects it, and back to the menus with the event won and saved.
     internal static class RaceJobs
     {
-        public static readonly string[] Names = { "pause quit", "pause restart", "road race", "showroom" };
+        public static readonly string[] Names = { "pause quit", "pause options", "pause restart", "road race", "showroom" };
 
         private static void Ok(string job)
         {
@@ -74,15 +74,42 @@ namespace Tests.Start
             p.Step(job + ": race", () => Race(p));
         }
 
-        // The HUD's pause button, then the pause menu's item (2 restart, 3 quit) and the confirmation's OK.
-        private static void Pause(P p, string job, int item)
+        // The HUD's pause button, then (with options) the pause menu's options, then its item (2 restart, 3 quit) and
+        // the confirmation's OK.
+        private static void Pause(P p, string job, int item, bool options = false)
         {
             p.Step(job + ": driving", () => Distance() > 40);
             p.Step(job + ": pause", () => { P.Tap("HUD_MINIMAP", "HLP_PAUSE"); return true; });
             p.Step(job + ": paused", () => P.Showing((int)Screen.SCREEN_INGAME_PAUSE) != null);
+            if (options)
+            {
+                Options(p);
+            }
             MenuJobs.RadialItem(p, job, (int)Screen.SCREEN_INGAME_PAUSE, item);
             p.Step(job + ": confirmation", () => P.Shown<DialogLayoutLayer>());
             p.Step(job + ": confirm", () => { P.Tap("UI_CONFIRMATION", "BTN_OK_GREEN"); return true; });
+        }
+
+        // The pause menu's options item opens the in-game options, whose music slider's minus, tapped as the mouse
+        // gives it, takes a twentieth off the music volume; OK keeps it and returns to the pause menu.
+        private static void Options(P p)
+        {
+            string job = "pause options";
+            p.Step(job + ": music", () => { Application.GetApplication().GetOptions().musicVolume.SetValue(0.5f); return true; });
+            MenuJobs.RadialItem(p, job, (int)Screen.SCREEN_INGAME_PAUSE, 0);
+            p.Step(job + ": options", () => p.Reach((int)Screen.SCREEN_INGAME_OPTIONS_PAGE1));
+            p.MouseTap(job + ": music minus", "HUD_PAUSE_OPTIONS_1", "UI_BUTTON_LEFT_RIGHT_FILL_2", "BTN_MINUS");
+            p.Step(job + ": ok", () => { P.Tap("HUD_PAUSE_OPTIONS_1", "UI_BUTTON_PAUSE_OPTIONS", "BTN_OK"); return true; });
+            p.Step(job + ": paused again", () =>
+            {
+                if (P.Showing((int)Screen.SCREEN_INGAME_PAUSE) == null)
+                {
+                    return false;
+                }
+                Console.WriteLine("music " + Application.GetApplication().GetOptions().musicVolume.GetValue());
+                Ok(job);
+                return true;
+            });
         }
 
         // To the menus the game returns to from a race (the trial's promo from the results, the career select when
@@ -155,7 +182,7 @@ namespace Tests.Start
             });
 
             Event(p, "pause restart");
-            Pause(p, "pause restart", 2);
+            Pause(p, "pause restart", 2, true);
             p.Step("pause restart: restarted", () =>
             {
                 if (!P.OnStack<RaceLayer>() || P.OnStack<PauseLayoutLayer>() || Distance() > 20)
@@ -270,6 +297,7 @@ namespace Tests.Start
             {
                 Assert.Contains("ok " + job + "\n", output);
             }
+            Assert.Contains("music 0.45\n", output);
             Assert.Contains("result SUCCESS", output);
             Assert.Contains("rating GOLD", output);
             Assert.Contains("saved True", output);
