@@ -266,7 +266,7 @@ private void UpdateSliderPosition()
 
 private void IncrementPosition()
 {
-    SetNormalisedSliderPosition(Math.Min(m_SliderPosition.GetValue() + SLIDER_INCREMENT, 1.0f));
+    SetNormalisedSliderPosition(Math.Min(m_SliderPosition.GetTargetValue() + SLIDER_INCREMENT, 1.0f));
 	PlayUISound();
     UpdateSliderPosition();
 }
@@ -275,7 +275,7 @@ private void IncrementPosition()
 
 private void DecrementPosition()
 {
-    SetNormalisedSliderPosition(Math.Max(m_SliderPosition.GetValue() - SLIDER_INCREMENT, 0.0f));
+    SetNormalisedSliderPosition(Math.Max(m_SliderPosition.GetTargetValue() - SLIDER_INCREMENT, 0.0f));
 	PlayUISound();
     UpdateSliderPosition();
 }
