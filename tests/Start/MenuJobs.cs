@@ -84,15 +84,26 @@ namespace Tests.Start
             p.Step(job + ": main menu again", () => { if (!p.Reach((int)Screen.SCREEN_MAINMENU)) return false; Ok(job); return true; });
         }
 
-        // Career: the career select's disc opens the career's event select; an event tapped there is the selected
-        // event, and OK opens its details, from which the event would start; home leads back to the main menu.
+        // Career: the career select's disc opens the career's event select (its first tier); the second tier's button
+        // leads to the second tier, locked from the start (its event does not answer a tap), whose first tier's button
+        // leads back. An event tapped there is the selected event, and OK opens its details, from which the event would
+        // start; home leads back to the main menu.
         private static void Career(P p, string career, string disc, Screen eventSelect, string eventLayout)
         {
             string job = "career " + career;
+            // the second tier's screen and layout follow the first tier's
+            Screen tier2 = eventSelect + 1;
+            string tier2Layout = eventLayout.Replace("_1", "_2");
             MainMenuItem(p, job);
             p.Step(job + ": career select", () => p.Reach((int)Screen.SCREEN_CAREER_SELECT));
             p.Step(job + ": disc", () => { P.Tap("UI_CAREER_SELECT", disc); return true; });
             p.Step(job + ": event select", () => p.Reach((int)eventSelect));
+            p.Step(job + ": tier 2", () => { P.Tap(eventLayout, "UI_BUTTON_TIER_SELECT", "BTN_TIER_2"); return true; });
+            p.Step(job + ": tier 2 locked", () => p.Reach((int)tier2) && !Progression().IsTierUnlocked(Progression().GetSelectedTierID(Progression().GetSelectedCareer())));
+            p.Step(job + ": locked event", () => { P.Tap(tier2Layout, "EVENT_07"); return true; });
+            p.Step(job + ": not selected", () => p.Frames() > 10 && Progression().GetSelectedEventID() == Application.GetApplication().GetGameDescription().GetRaceDescriptions(Progression().GetSelectedCareer())[0].GetRaceID());
+            p.Step(job + ": tier 1", () => { P.Tap(tier2Layout, "UI_BUTTON_TIER_SELECT", "BTN_TIER_1"); return true; });
+            p.Step(job + ": tier 1 again", () => p.Reach((int)eventSelect) && Progression().IsTierUnlocked(Progression().GetSelectedTierID(Progression().GetSelectedCareer())));
             p.Step(job + ": event", () => { P.Tap(eventLayout, "EVENT_01"); return true; });
             p.Step(job + ": selected", () => Application.GetApplication().GetProgressionManager().GetSelectedEventID()
                 == Application.GetApplication().GetGameDescription().GetRaceDescriptions(Application.GetApplication().GetProgressionManager().GetSelectedCareer())[0].GetRaceID());
@@ -221,7 +232,7 @@ namespace Tests.Start
             Autolog(p);
         }
 
-        public static readonly string[] FullNames = { "full leaderboards", "full achievements", "car select", "quick race" };
+        public static readonly string[] FullNames = { "full leaderboards", "full achievements", "stats", "car select", "quick race" };
 
         private static ProgressionManager Progression()
         {
@@ -400,11 +411,40 @@ namespace Tests.Start
             p.Step(job + ": main menu again", () => { if (!p.Reach((int)Screen.SCREEN_MAINMENU)) return false; Ok(job); return true; });
         }
 
+        // Stats (the full game): the radial's stats item opens the cop's career stats, its bounty and rank and the next
+        // rank's bounty as the game ranks the career's points; the right arrow turns to the racer's; back leads to the
+        // main menu.
+        private static void Stats(P p)
+        {
+            string job = "stats";
+            MainMenuItem(p, job, 2);
+            p.Step(job + ": cop", () => p.Reach((int)Screen.SCREEN_CAREER_STATS_COP) && CareerStats(CareerType.CareerType_Cop));
+            p.Step(job + ": racer", () => { P.Tap("UI_STATS_CAREER", "HLP_RIGHT"); return true; });
+            p.Step(job + ": racer stats", () => p.Reach((int)Screen.SCREEN_CAREER_STATS_RACER) && CareerStats(CareerType.CareerType_Racer));
+            p.Step(job + ": back", () => { P.Tap("UI_STATS_CAREER", "UI_BUTTON_BACK", "BTN_BACK"); return true; });
+            p.Step(job + ": main menu again", () => { if (!p.Reach((int)Screen.SCREEN_MAINMENU)) return false; Ok(job); return true; });
+        }
+
+        // The career stats page's texts, as the career's points and the ranks they reach give them.
+        private static bool CareerStats(CareerType career)
+        {
+            GameDescriptionComponent game = Application.GetApplication().GetGameDescription();
+            TextManager text = TextManager.GetInstance();
+            int points = (int)Progression().GetCareerPoints(career);
+            RankDescriptionComponent next = game.GetNextRank(career, points);
+            return P.Text("UI_TITLE", "UI_TITLE") == text.GetString("UI_STATS")
+                && P.Text("UI_STATS_CAREER", "CURRENT") == LocaleUtilities.GetBountyString(points)
+                && P.Text("UI_STATS_CAREER", "BOUNTY_TOTAL") == text.GetString("UI_BOUNTY_TOTAL") + " " + LocaleUtilities.GetBountyString(points)
+                && P.Text("UI_STATS_CAREER", "NAME_CURRENT") == text.GetString(game.GetCurrentRank(career, points).GetRankTitle())
+                && P.Text("UI_STATS_CAREER", "NEXT") == (next == null ? "" : LocaleUtilities.GetBountyString(next.GetCareerPointsRequired()));
+        }
+
         // The full game's jobs (the trial off, from no save); the quick race ends on its hand-over to the race.
         public static void AddFull(P p)
         {
             Leaderboards(p);
             Achievements(p);
+            Stats(p);
             CarSelect(p);
             QuickRace(p);
         }
