@@ -59,8 +59,9 @@ namespace Tests.Start
         }
 
         // Help and legal: the radial's help item opens the help and legal screen; its help and about buttons open
-        // their pages, each with its text, whose back button returns; the legal buttons show their pages in the
-        // phone's browser (which opens nothing without a network) and the screen stays; back leads to the main menu.
+        // their pages, each with its text, whose back button (or the phone's) returns; the legal buttons show their pages
+        // in the phone's browser (which opens nothing without a network) and the screen stays; the phone's back button
+        // leads to the main menu.
         private static void Help(P p)
         {
             string job = "help";
@@ -68,7 +69,7 @@ namespace Tests.Start
             p.Step(job + ": help and legal", () => p.Reach((int)Screen.SCREEN_LEGAL));
             p.Step(job + ": help", () => { P.Tap("UI_INFO", "BTN_HELP"); return true; });
             p.Step(job + ": help page", () => p.Reach((int)Screen.SCREEN_HELP) && P.Text("UI_ABOUT", "ABOUT") == TextManager.GetInstance().GetString("UI_HELPTEXT_LITE"));
-            p.Step(job + ": help back", () => { P.Tap("UI_ABOUT", "BTN_BACK"); return true; });
+            p.Step(job + ": help back", () => { P.Back(); return true; });
             p.Step(job + ": about", () => { if (!p.Reach((int)Screen.SCREEN_LEGAL)) return false; P.Tap("UI_INFO", "BTN_ABOUT"); return true; });
             p.Step(job + ": about page", () => p.Reach((int)Screen.SCREEN_ABOUT) && P.Text("UI_ABOUT", "ABOUT").StartsWith(TextManager.GetInstance().GetString("UI_ABOUTTEXT_1")));
             p.Step(job + ": about back", () => { P.Tap("UI_ABOUT", "BTN_BACK"); return true; });
@@ -81,7 +82,7 @@ namespace Tests.Start
                 return true;
             });
             p.Step(job + ": legal stays", () => p.Frames() > 10 && p.Reach((int)Screen.SCREEN_LEGAL));
-            p.Step(job + ": back", () => { P.Tap("UI_INFO", "UI_BUTTON_BACK", "BTN_BACK"); return true; });
+            p.Step(job + ": back", () => { P.Back(); return true; });
             p.Step(job + ": main menu again", () => { if (!p.Reach((int)Screen.SCREEN_MAINMENU)) return false; Ok(job); return true; });
         }
 
