@@ -52,7 +52,7 @@ namespace Tests.Start
             p.Step(job + ": radial", () => { P.Tap(140, 160); return true; });
         }
 
-        private static void MainMenuItem(P p, string job, int item = 0)
+        internal static void MainMenuItem(P p, string job, int item = 0)
         {
             p.Step(job + ": main menu", () => p.Reach((int)Screen.SCREEN_MAINMENU) && p.Frames() > 30);
             RadialItem(p, job, (int)Screen.SCREEN_MAINMENU, item);
@@ -242,7 +242,7 @@ namespace Tests.Start
         }
 
         // The top layer of the given type, if there is one.
-        private static T Top<T>() where T : Layer
+        internal static T Top<T>() where T : Layer
         {
             T top = null;
             Application.GetApplication().GetLayerStack().ForEach(l => top = l as T ?? top);
@@ -438,13 +438,18 @@ namespace Tests.Start
                 && P.Text("UI_STATS_CAREER", "NEXT") == (next == null ? "" : LocaleUtilities.GetBountyString(next.GetCareerPointsRequired()));
         }
 
+        // The tutorial HUD's popup shows, with the entity slid in to its place.
+        internal static bool PopupIn(Entity entity)
+        {
+            TutorialHUD hud = Application.GetApplication().GetRaceLayer().GetHUDLayer().GetTutorialHUD();
+            return !hud.IsTutorialTextAnimating() && !hud.IsTutorialTextInactive() && entity.GetVertex(0).GetAnchorOffsetY() == 0;
+        }
+
         // The tutorial's popup shows the text of its step, slid in to its place.
         private static bool Popup(string stringId)
         {
-            TutorialHUD hud = Application.GetApplication().GetRaceLayer().GetHUDLayer().GetTutorialHUD();
             SubLayout message = LayoutData.GetInstance().GetLayout("HUD_TUTORIAL_POPUP").GetSubLayout("HUD_TUTORIAL");
-            return !hud.IsTutorialTextAnimating() && !hud.IsTutorialTextInactive() && message.IsVisible() && message.GetVertex(0).GetAnchorOffsetY() == 0
-                && P.Text("HUD_TUTORIAL", "TXT_TUTORIAL") == TextManager.GetInstance().GetString(stringId);
+            return PopupIn(message) && message.IsVisible() && P.Text("HUD_TUTORIAL", "TXT_TUTORIAL") == TextManager.GetInstance().GetString(stringId);
         }
 
         private static string TutorialStep()

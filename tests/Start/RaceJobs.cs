@@ -164,9 +164,7 @@ namespace Tests.Start
             });
             p.Step(job + ": shown", () =>
             {
-                DialogLayoutLayer dialog = null;
-                Application.GetApplication().GetLayerStack().ForEach(l => dialog = l as DialogLayoutLayer ?? dialog);
-                DialogOptions options = (DialogOptions)P.Field(dialog, "m_Options");
+                DialogOptions options = (DialogOptions)P.Field(MenuJobs.Top<DialogLayoutLayer>(), "m_Options");
                 string text = options.GetLocalisedString();
                 if (options.GetLayoutScreen() != (int)Screen.SCREEN_DIALOG_NOTIFICATION || text != TextManager.GetInstance().GetString("YOU_CANT_GO_BACK")
                     || P.Text("UI_NOTIFICATION", "NOTIFICATION") != text)
@@ -213,19 +211,16 @@ namespace Tests.Start
             p.Step("start: promo", () => P.Showing((int)Screen.SCREEN_UPSELL) != null);
             p.Step("start: no save", () => { Application.GetApplication().GetSaveGame().Reset(true, false); return true; });
             p.Step("start: promo back", () => { P.Tap("UI_UPSELL", "UI_BUTTON_BACK"); return true; });
-            p.Step("start: main menu", () => p.Reach((int)Screen.SCREEN_MAINMENU) && p.Frames() > 30);
-            MenuJobs.RadialItem(p, "start", (int)Screen.SCREEN_MAINMENU, 0);
+            MenuJobs.MainMenuItem(p, "start");
             p.Step("start: career select", () => p.Reach((int)Screen.SCREEN_CAREER_SELECT));
 
             Event(p, "pause quit");
             // the trial's race opens with the event's star requirements in the tutorial's popup, slid in to its place
             p.Step("pause quit: stars", () =>
             {
-                TutorialHUD hud = Application.GetApplication().GetRaceLayer().GetHUDLayer().GetTutorialHUD();
                 RaceDescriptionComponent race = Application.GetApplication().GetGameDescription().GetRaceDescriptions(sydaro.gamedata.CareerType.CareerType.CareerType_Racer)[0];
                 string bronze = EventSelectLayoutLayer.GetStarRequirementsString(race, sydaro.gamedata.CareerType.CareerType.CareerType_Racer, sydaro.event_.Rating.Rating.BRONZE);
-                return !hud.IsTutorialTextAnimating() && !hud.IsTutorialTextInactive()
-                    && LayoutData.GetInstance().GetLayout("HUD_TUTORIAL_POPUP_LITE").GetEntity("STAR_UNLOCK_1").GetVertex(0).GetAnchorOffsetY() == 0
+                return MenuJobs.PopupIn(LayoutData.GetInstance().GetLayout("HUD_TUTORIAL_POPUP_LITE").GetEntity("STAR_UNLOCK_1"))
                     && P.Text("HUD_TUTORIAL_POPUP_LITE", "STAR_UNLOCK_1").EndsWith(" - " + bronze);
             });
             Pause(p, "pause quit", 3);
@@ -337,8 +332,7 @@ namespace Tests.Start
         // From the main menu to the racer career's event select.
         private static void RacerCareer(P p, string job)
         {
-            p.Step(job + ": main menu", () => p.Reach((int)Screen.SCREEN_MAINMENU) && p.Frames() > 30);
-            MenuJobs.RadialItem(p, job, (int)Screen.SCREEN_MAINMENU, 0);
+            MenuJobs.MainMenuItem(p, job);
             p.Step(job + ": career select", () => p.Reach((int)Screen.SCREEN_CAREER_SELECT));
             p.Step(job + ": disc", () => { P.Tap("UI_CAREER_SELECT", "DISC_RACER"); return true; });
         }
