@@ -115,8 +115,9 @@ namespace Tests.Start
         }
 
         // Options: from music and master volumes of a half, the music slider's minus and the master slider's plus,
-        // tapped as the mouse gives them, each move their volume by a twentieth; OK makes them the options', in the
-        // save that the next start reads, and leads back to the main menu.
+        // tapped as the mouse gives them, each move their volume by a twentieth, which the bar shows (its fill spans the
+        // bar, which is clipped to the volume); OK makes them the options', in the save that the next start reads, and
+        // leads back to the main menu.
         private static void Options(P p)
         {
             string job = "options";
@@ -136,6 +137,10 @@ namespace Tests.Start
             {
                 OptionsLayoutLayer page = Top<OptionsLayoutLayer>();
                 Volumes("sliders", ((SliderArrowBox)P.Field(page, "m_MusicSlider")).GetNormalisedSliderPosition(), ((SliderArrowBox)P.Field(page, "m_MasterSlider")).GetNormalisedSliderPosition());
+                if (P.Rect("UI_OPTIONS_1", "UI_BUTTON_LEFT_RIGHT_FILL_3", "BAR_FILL", "BAR_FILL").Width < P.Rect("UI_OPTIONS_1", "UI_BUTTON_LEFT_RIGHT_FILL_3", "BAR_FILL").Width)
+                {
+                    throw new Exception("the bar's fill is narrower than its bar, which shows no volume above it");
+                }
                 P.Tap("UI_OPTIONS_1", "UI_BUTTON_OPTIONS", "BTN_OK");
                 return true;
             });

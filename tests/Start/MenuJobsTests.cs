@@ -154,7 +154,7 @@ namespace Tests.Start
             Tap(rect.Left + rect.Width / 2, rect.Top + rect.Height / 2);
         }
 
-        private static FloatRectangle Rect(string layoutId, string[] path)
+        internal static FloatRectangle Rect(string layoutId, params string[] path)
         {
             Layout layout = LayoutData.GetInstance().GetLayout(layoutId);
             IViewM3G view = Application.GetApplication().GetM3GView();
