@@ -5,6 +5,9 @@ using cynovik.app;
 using cynovik.layout;
 using Microsoft.Xna.Framework.GamerServices;
 using sydaro.car;
+using sydaro.event_;
+using sydaro.event_.description;
+using sydaro.event_.Rating;
 using sydaro.gamedata;
 using sydaro.gamedata.CareerType;
 using sydaro.layers;
@@ -89,7 +92,7 @@ namespace Tests.Start
         // Career: the career select's disc opens the career's event select (its first tier); the second tier's button
         // leads to the second tier, locked from the start (its event does not answer a tap), whose first tier's button
         // leads back. An event tapped there is the selected event, and OK opens its details, from which the event would
-        // start; home leads back to the main menu.
+        // start, showing its name, type and stars; home leads back to the main menu.
         private static void Career(P p, string career, string disc, Screen eventSelect, string eventLayout)
         {
             string job = "career " + career;
@@ -110,8 +113,29 @@ namespace Tests.Start
             p.Step(job + ": selected", () => Application.GetApplication().GetProgressionManager().GetSelectedEventID()
                 == Application.GetApplication().GetGameDescription().GetRaceDescriptions(Application.GetApplication().GetProgressionManager().GetSelectedCareer())[0].GetRaceID());
             p.Step(job + ": ok", () => { P.Tap(eventLayout, "UI_BUTTON_EVENT_SELECT", "BTN_OK"); return true; });
-            p.Step(job + ": event details", () => { if (!p.Reach((int)Screen.SCREEN_EVENT_INFO)) return false; Ok(job); return true; });
+            p.Step(job + ": event details", () => { if (!p.Reach((int)Screen.SCREEN_EVENT_INFO)) return false; EventDetails(); Ok(job); return true; });
             p.Step(job + ": home", () => { P.Tap("UI_EVENT_DETAILS", "UI_BUTTON_BACK_HOME", "BTN_HOME"); return true; });
+        }
+
+        // The event details show the selected event's name and type, and each star's bounty and requirement as the
+        // event select gives them.
+        private static void EventDetails()
+        {
+            CareerType career = Progression().GetSelectedCareer();
+            RaceDescriptionComponent race = Application.GetApplication().GetGameDescription().GetRaceDescriptions(career).Find(r => r.GetRaceID() == Progression().GetSelectedEventID());
+            TextManager text = TextManager.GetInstance();
+            List<string> expected = new List<string> { text.GetString(race.GetRaceName()), text.GetString(EventStringDescription.GetEventTypeName(race.GetRaceTypeFilename(), career)) };
+            List<string> shown = new List<string> { P.OnScreenText("UI_EVENT_DETAILS", "EVENT_DECRIPTION"), P.OnScreenText("UI_EVENT_DETAILS", "EVENT") };
+            Rating[] stars = { Rating.BRONZE, Rating.SILVER, Rating.GOLD };
+            for (int i = 0; i < stars.Length; i++)
+            {
+                expected.Add(LocaleUtilities.GetBountyString(race.GetReward(stars[i], Progression().GetEventRating(race.GetRaceID()))) + " - " + EventSelectLayoutLayer.GetStarRequirementsString(race, career, stars[i]));
+                shown.Add(P.OnScreenText("UI_EVENT_DETAILS", "STAR_UNLOCK_" + (i + 1)));
+            }
+            if (expected[0] == "" || expected[1] == "" || string.Join("\n", shown) != string.Join("\n", expected))
+            {
+                throw new Exception("event details show " + string.Join(" / ", shown));
+            }
         }
 
         // Options: from music and master volumes of a half, the music slider's minus and the master slider's plus,
@@ -275,34 +299,65 @@ namespace Tests.Start
             return p.Frames() > 15 && !Top<MainMenuLayer>().IsCarLoading() && (int)P.Field(Top<CarSelectLayoutLayer>(), "m_CarSwitchState") == 0;
         }
 
-        // Car select (racer): the event select's car button opens it; the next car gets a random colour (car colour),
-        // a look around (free look), and OK makes it the selected car, which the racer's events use, back on the event select.
+        // The car select shows the car's make and model, and its speed on the speed bar, whose fill is clipped to the
+        // bar's fraction that the speed (of ten) gives.
+        private static bool CarShown(CarDescriptionComponent car)
+        {
+            TextManager text = TextManager.GetInstance();
+            SubLayout bar = (SubLayout)P.OnScreen("UI_CAR_SELECT_RACER", "BAR_SPD");
+            FloatRectangle rect = P.Rect("UI_CAR_SELECT_RACER", "BAR_SPD");
+            // the clip's top right corner, where the fill ends
+            object edge = ((System.Collections.IList)P.Field(bar.GetClipRegion(), "m_Edges"))[2];
+            float fraction = (((Vectormath.Aos.Vector2)P.Field(edge, "m_P1")).mX - rect.Left) / rect.Width;
+            return P.OnScreenText("UI_CAR_SELECT_RACER", "UI_CAR_TXT_BRANDS_MODEL") == text.GetString(car.GetManufacturer()) + " " + text.GetString(car.GetModel())
+                && Math.Abs(fraction - car.GetSpeed() / 10) < 0.02f;
+        }
+
+        // Car select (racer): the event select's car button opens it, showing the selected car; the next car shows its
+        // own, gets a random colour and then the hue dragged on the hue slider (car colour), a look around (free look),
+        // and OK makes it the selected car, which the racer's events use, back on the event select.
         private static void CarSelect(P p)
         {
             string job = "car select";
             string next = null;
             Color colour = Color.WHITE;
+            Color dragged = Color.WHITE;
             CareerType racer = CareerType.CareerType_Racer;
+            Func<List<CarDescriptionComponent>> cars = () => Application.GetApplication().GetGameDescription().GetCarDescriptions(racer);
             MainMenuItem(p, job);
             p.Step(job + ": career select", () => p.Reach((int)Screen.SCREEN_CAREER_SELECT));
             p.Step(job + ": disc", () => { P.Tap("UI_CAREER_SELECT", "DISC_RACER"); return true; });
             p.Step(job + ": event select", () => p.Reach((int)Screen.SCREEN_TIER_CIRCUIT_RACER));
             p.Step(job + ": car", () => { P.Tap("UI_EVENT_SELECT_RACER_1", "UI_BUTTON_EVENT_SELECT", "BTN_CAR"); return true; });
-            p.Step(job + ": car select", () => p.Reach((int)Screen.SCREEN_CAR_SELECT_RACER) && CarReady(p));
+            p.Step(job + ": car select", () => p.Reach((int)Screen.SCREEN_CAR_SELECT_RACER) && CarReady(p) && CarShown(cars().Find(c => c.GetID() == Progression().GetSelectedCar(racer))));
             p.Step(job + ": next car", () =>
             {
-                List<CarDescriptionComponent> cars = Application.GetApplication().GetGameDescription().GetCarDescriptions(racer);
-                next = cars[(cars.FindIndex(c => c.GetID() == Progression().GetSelectedCar(racer)) + 1) % cars.Count].GetID();
+                next = cars()[(cars().FindIndex(c => c.GetID() == Progression().GetSelectedCar(racer)) + 1) % cars().Count].GetID();
                 colour = Progression().GetCarColor(next);
                 P.Tap("UI_CAR_SELECT_RACER", "HLP_RIGHT");
                 return true;
             });
-            p.Step(job + ": next car shown", () => CarReady(p));
+            p.Step(job + ": next car shown", () => CarReady(p) && CarShown(cars().Find(c => c.GetID() == next)));
             p.Step(job + ": colour", () => { P.Tap("UI_CAR_SELECT_RACER", "UI_BUTTON_CAR_SELECT_RACER", "BTN_CAR_COLOUR"); return true; });
             p.Step(job + ": car colour", () => p.Reach((int)Screen.SCREEN_CAR_COLOUR));
             p.Step(job + ": random colour", () => { P.Tap("UI_CAR_COLOUR", "UI_BUTTON_CAR_COLOUR", "BTN_RANDOM"); return true; });
+            p.Step(job + ": random colour shown", () => { colour = (Color)P.Field(Top<CarSelectLayoutLayer>(), "m_CurrentCarColour"); return true; });
+            p.MouseDrag(job + ": hue", 80, "UI_CAR_COLOUR", "UI_COLOUR_SLIDER", "COLOUR_FILL_H");
+            p.Step(job + ": hue dragged", () =>
+            {
+                // the hue slider spans its fill: the drag's end sets the hue (of 360) at its place along the fill
+                CarSelectLayoutLayer layer = Top<CarSelectLayoutLayer>();
+                FloatRectangle fill = P.Rect("UI_CAR_COLOUR", "UI_COLOUR_SLIDER", "COLOUR_FILL_H");
+                int hue = (int)(((int)(fill.Left + fill.Width / 2) + 80 - fill.Left) / fill.Width * 360);
+                dragged = (Color)P.Field(layer, "m_CurrentCarColour");
+                if ((int)P.Field(layer, "m_Hue") != hue || dragged.GetARGB() == colour.GetARGB())
+                {
+                    throw new Exception("hue " + P.Field(layer, "m_Hue") + ", not " + hue);
+                }
+                return true;
+            });
             p.Step(job + ": colour ok", () => { P.Tap("UI_CAR_COLOUR", "UI_BUTTON_CAR_COLOUR", "BTN_OK"); return true; });
-            p.Step(job + ": colour saved", () => p.Reach((int)Screen.SCREEN_CAR_SELECT_RACER) && Progression().GetCarColor(next).GetARGB() != colour.GetARGB());
+            p.Step(job + ": colour saved", () => p.Reach((int)Screen.SCREEN_CAR_SELECT_RACER) && Progression().GetCarColor(next).GetARGB() == dragged.GetARGB());
             p.Step(job + ": free look", () => { P.Tap("UI_CAR_SELECT_RACER", "UI_BUTTON_CAR_SELECT_RACER", "BTN_FREELOOK"); return true; });
             p.Step(job + ": free look shown", () => p.Reach((int)Screen.SCREEN_FREELOOK));
             p.Step(job + ": free look back", () => { P.Tap("UI_FREELOOK", "UI_BUTTON_BACK", "BTN_BACK"); return true; });

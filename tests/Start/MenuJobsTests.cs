@@ -6,6 +6,7 @@ using System.Reflection;
 using cynovik;
 using cynovik.layout;
 using Microsoft.Xna.Framework;
+using sydaro.tips;
 using sydaro.ui;
 using tallavo;
 using Xunit;
@@ -127,13 +128,20 @@ namespace Tests.Start
             return (int)typeof(LayoutLayer).GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(layer, null);
         }
 
-        // The screen shows, once the tips that came up over it (first-time tips) are tapped away as a player would.
+        // The screen shows, once the tips that came up over it (first-time tips), each showing its text, are tapped
+        // away as a player would.
         public bool Reach(int screen)
         {
             if (OnStack<PopupTipLayoutLayer>())
             {
                 if (m_Frames % 30 == 0)
                 {
+                    PopUpTip tip = PopUpTipManager.GetInstance().GetCurrentTip();
+                    string shown = OnScreenText("UI_NOTIFICATION_FIRSTPLAY", "NOTIFICATION");
+                    if (tip != null && (shown == "" || shown != TextManager.GetInstance().GetString(tip.GetTextID())))
+                    {
+                        throw new Exception("first-play tip " + tip.GetTextID() + " shows " + shown);
+                    }
                     Tap(266, 160);
                 }
                 return false;
@@ -170,9 +178,45 @@ namespace Tests.Start
             return rect;
         }
 
+        // The entity at the path of a layout's own entities and sublayouts, as the screen shows it: outside the layout
+        // data's ENTITIES catch-all, with an area on the screen.
+        public static Entity OnScreen(string layoutId, params string[] path)
+        {
+            Layout layout = LayoutData.GetInstance().GetLayout(layoutId);
+            IViewM3G view = Application.GetApplication().GetM3GView();
+            FloatRectangle rect = new FloatRectangle(0, 0, view.GetWidth(), view.GetHeight());
+            Entity entity = null;
+            foreach (string name in path)
+            {
+                layout = entity == null ? layout : ((SubLayout)entity).GetLayout();
+                entity = layout.GetEntities().Find(e => e.GetId() == name);
+                if (entity == null)
+                {
+                    throw new Exception(layoutId + " holds no " + string.Join("/", path) + " of its own");
+                }
+                rect = entity.GetRect(rect.Left, rect.Top, rect.Width, rect.Height);
+            }
+            if (rect.Width <= 0 || rect.Height <= 0)
+            {
+                throw new Exception(layoutId + " shows " + string.Join("/", path) + " nowhere");
+            }
+            return entity;
+        }
+
+        public static string OnScreenText(string layoutId, params string[] path)
+        {
+            return ((AbstractText)OnScreen(layoutId, path)).GetString();
+        }
+
         // A tap on the middle of an entity as the mouse gives it (tallavo.SYDARO.OnMouse): a press, a move on each
         // frame the button is held, a release.
         public void MouseTap(string label, string layoutId, params string[] path)
+        {
+            MouseDrag(label, 0, layoutId, path);
+        }
+
+        // A drag from the middle of an entity, dx to the right, as the mouse gives it.
+        public void MouseDrag(string label, int dx, string layoutId, params string[] path)
         {
             IEventListener view = null;
             int x = 0;
@@ -186,8 +230,8 @@ namespace Tests.Start
                 view.OnEvent(new PointerPressEvent(x, y, 0));
                 return true;
             });
-            Step(label + ": held", () => { view.OnEvent(new PointerMoveEvent(x, y, 0)); return m_Frames >= 3; });
-            Step(label + ": release", () => { view.OnEvent(new PointerReleaseEvent(x, y, 0)); return true; });
+            Step(label + ": held", () => { view.OnEvent(new PointerMoveEvent(x + dx * m_Frames / 3, y, 0)); return m_Frames >= 3; });
+            Step(label + ": release", () => { view.OnEvent(new PointerReleaseEvent(x + dx, y, 0)); return true; });
         }
 
         // A field of the game's own objects, as the screen shows it.

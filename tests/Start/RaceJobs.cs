@@ -14,14 +14,16 @@ using Path = System.IO.Path;
 namespace Tests.Start
 {
     // The race jobs from the start, played as a finger would on the menu jobs' player: from no save, the racer
-    // career's first event, a road race, from the event select; paused and quit to the menus. Then the event again,
-    // paused, its options' music volume turned down and kept (back on the pause menu), and restarted; it is driven
+    // career's first event, a road race, from the event select; its HUD's camera icon turns the camera, the pause's
+    // resume button resumes, the brake is held until the jammer is charged, whose button shows its message; paused and
+    // quit to the menus (the pause's dialogs asking their question). Then the event again, with a tip on its loading
+    // screen, paused, its options' music volume turned down and kept (back on the pause menu), and restarted; it is driven
     // (the game's own input: auto accelerate, the phone lying flat) against its opponent to the finish, its results
     // and the career results, then the showroom of the car the win unlocks, whose OK selects it, and back to the menus
     // with the event won and saved; back in the career, the second tier that the win unlocked.
     internal static class RaceJobs
     {
-        public static readonly string[] Names = { "pause quit", "pause options", "pause restart", "road race", "notification", "showroom", "tier 2" };
+        public static readonly string[] Names = { "camera", "resume", "power-up", "pause quit", "pause options", "pause restart", "road race", "notification", "showroom", "tier 2" };
 
         private static void Ok(string job)
         {
@@ -61,9 +63,9 @@ namespace Tests.Start
             }
         }
 
-        // From the career select to the racer career's first event, played: the loading screen is tapped to load and
-        // tapped again once loaded.
-        private static void Event(P p, string job)
+        // From the career select to the racer career's first event, played: the loading screen (with the tip checked) is
+        // tapped to load and tapped again once loaded.
+        private static void Event(P p, string job, bool tip = false)
         {
             p.Step(job + ": disc", () => { P.Tap("UI_CAREER_SELECT", "DISC_RACER"); return true; });
             p.Step(job + ": event select", () => p.Reach((int)Screen.SCREEN_TIER_CIRCUIT_RACER));
@@ -72,8 +74,26 @@ namespace Tests.Start
             p.Step(job + ": ok", () => { P.Tap("UI_EVENT_SELECT_RACER_1", "UI_BUTTON_EVENT_SELECT", "BTN_OK"); return true; });
             p.Step(job + ": event details", () => p.Reach((int)Screen.SCREEN_EVENT_INFO));
             p.Step(job + ": play", () => { P.Tap("UI_EVENT_DETAILS", "UI_BUTTON_EVENT_SELECT", "BTN_OK"); return true; });
-            p.Step(job + ": loading", () => P.OnStack<LoadingScreenLayer>());
+            p.Step(job + ": loading", () => P.OnStack<LoadingScreenLayer>() && (!tip || LoadingTip()));
             p.Step(job + ": race", () => Race(p));
+        }
+
+        // The (trial's) loading screen shows the text of the tip it picked for the event; a power-up tip (the first race
+        // of a career shows only that) is a picture in its place, until the next tip comes up.
+        private static bool LoadingTip()
+        {
+            LoadingScreenLayer loading = MenuJobs.Top<LoadingScreenLayer>();
+            string tip = ((List<string>)P.Field(loading, "m_LoadingTips"))[(int)P.Field(loading, "m_CurrentLoadingTipIndex")];
+            string shown = P.OnScreenText("UI_LOADING_LITE", "LOADING");
+            if (tip.EndsWith("PowerupTutorialID") && shown == "")
+            {
+                return false;
+            }
+            if (shown == "" || shown != TextManager.GetInstance().GetString(tip))
+            {
+                throw new Exception("loading shows " + shown + " for " + tip);
+            }
+            return true;
         }
 
         // The HUD's pause button, then (with options) the pause menu's options, then its item (2 restart, 3 quit) and
@@ -88,7 +108,8 @@ namespace Tests.Start
                 Options(p);
             }
             MenuJobs.RadialItem(p, job, (int)Screen.SCREEN_INGAME_PAUSE, item);
-            p.Step(job + ": confirmation", () => P.Shown<DialogLayoutLayer>());
+            p.Step(job + ": confirmation", () => P.Shown<DialogLayoutLayer>()
+                && P.OnScreenText("UI_CONFIRMATION", "CONFIRMATION") == TextManager.GetInstance().GetString(item == 2 ? "UI_RESTART_RACE_PROMPT" : "UI_QUIT_RACE_PROMPT_ALT2"));
             p.Step(job + ": confirm", () => { P.Tap("UI_CONFIRMATION", "BTN_OK_GREEN"); return true; });
         }
 
@@ -223,6 +244,7 @@ namespace Tests.Start
                 return MenuJobs.PopupIn(LayoutData.GetInstance().GetLayout("HUD_TUTORIAL_POPUP_LITE").GetEntity("STAR_UNLOCK_1"))
                     && P.Text("HUD_TUTORIAL_POPUP_LITE", "STAR_UNLOCK_1").EndsWith(" - " + bronze);
             });
+            Hud(p);
             Pause(p, "pause quit", 3);
             Menus(p, "pause quit", Screen.SCREEN_CAREER_SELECT);
             p.Step("pause quit: unrated", () =>
@@ -235,7 +257,7 @@ namespace Tests.Start
                 return true;
             });
 
-            Event(p, "pause restart");
+            Event(p, "pause restart", true);
             Pause(p, "pause restart", 2, true);
             p.Step("pause restart: restarted", () =>
             {
@@ -262,7 +284,13 @@ namespace Tests.Start
                 {
                     if (l is sydaro.showroom.ShowroomLayer)
                     {
-                        Console.WriteLine("showroom " + ((sydaro.car.CarDescriptionComponent)P.Field(l, "m_CarDescription")).GetID());
+                        // the unlocked car's make and model
+                        sydaro.car.CarDescriptionComponent car = (sydaro.car.CarDescriptionComponent)P.Field(l, "m_CarDescription");
+                        if (P.OnScreenText("UI_CONFIRMATION_SHOWROOM", "UI_CAR_TXT_BRANDS_MODEL") != TextManager.GetInstance().GetString(car.GetManufacturer()) + " " + TextManager.GetInstance().GetString(car.GetModel()))
+                        {
+                            throw new Exception("showroom shows " + P.OnScreenText("UI_CONFIRMATION_SHOWROOM", "UI_CAR_TXT_BRANDS_MODEL"));
+                        }
+                        Console.WriteLine("showroom " + car.GetID());
                     }
                 });
                 P.Tap("UI_CONFIRMATION_SHOWROOM", "BTN_OK_GREEN");
@@ -285,6 +313,73 @@ namespace Tests.Start
                 return true;
             });
             Tier2(p);
+        }
+
+        // The race's HUD: its camera icon's tap turns to the next camera. Its pause button pauses, and the pause's
+        // resume button (where the pause button was) resumes. The brake held (the screen's lower left) while the jammer
+        // charges, its button then tapped activates it, and the HUD's power-up message shows it.
+        private static void Hud(P p)
+        {
+            int camera = 0;
+            IEventListener view = null;
+            sydaro.powerups.PowerUpManager powerUps = null;
+            p.Step("camera: tap", () =>
+            {
+                // once the race is on and the fade into it is over
+                if (!Application.GetApplication().GetRaceLayer().GetRaceComponent().IsInRace() || P.OnStack<FadeLayer>())
+                {
+                    return false;
+                }
+                camera = Application.GetApplication().GetOptions().cameraMode.GetValue();
+                P.OnScreen("HUD_MINIMAP", "HLP_CAMERA");
+                P.Tap("HUD_MINIMAP", "HLP_CAMERA");
+                return true;
+            });
+            p.Step("camera: next", () =>
+            {
+                if (Application.GetApplication().GetOptions().cameraMode.GetValue() == camera)
+                {
+                    return false;
+                }
+                Ok("camera");
+                return true;
+            });
+            p.Step("resume: pause", () => { P.Tap("HUD_MINIMAP", "HLP_PAUSE"); return true; });
+            p.Step("resume: paused", () => P.Showing((int)Screen.SCREEN_INGAME_PAUSE) != null);
+            p.Step("resume: tap", () => { P.OnScreen("HUD_PAUSE", "HLP_PAUSE"); P.Tap("HUD_PAUSE", "HLP_PAUSE"); return true; });
+            p.Step("resume: resumed", () =>
+            {
+                if (P.OnStack<PauseLayoutLayer>() || Application.GetApplication().GetRaceLayer().IsPaused())
+                {
+                    return false;
+                }
+                Ok("resume");
+                return true;
+            });
+            p.Step("power-up: brake", () =>
+            {
+                powerUps = Application.GetApplication().GetRaceLayer().GetRaceComponent().GetLocalDriver().GetPowerUpManager();
+                view = Application.GetApplication().GetM3GView().GetListener();
+                view.OnEvent(new PointerPressEvent(100, 250, 0));
+                return true;
+            });
+            p.Step("power-up: charged", () =>
+            {
+                view.OnEvent(new PointerMoveEvent(100, 250, 0));
+                return powerUps.IsPowerUpReady(sydaro.powerups.PowerUpID.Jammer);
+            });
+            p.Step("power-up: release", () => { view.OnEvent(new PointerReleaseEvent(100, 250, 0)); return true; });
+            // the racer's three power-ups (overdrive, jammer, oil slick) take the first, third and fifth buttons
+            p.Step("power-up: jammer", () => { P.Tap("HUD_MINIMAP", "HLP_PU_3"); return true; });
+            p.Step("power-up: message", () =>
+            {
+                if (P.OnScreenText("HUD_MINIMAP", "HUD_PU_NOTIFICATION_BG", "TEXT_PU") != TextManager.GetInstance().GetString("PU_PLAYER_ACTIVATED_JAMMER"))
+                {
+                    return false;
+                }
+                Ok("power-up");
+                return true;
+            });
         }
 
         // Back in the racer career, its event select opens on the first tier, whose unlock of the second tier (the
@@ -395,7 +490,7 @@ namespace Tests.Start
         [Fact]
         public void TheFirstRoadRaceIsPausedQuitRestartedAndWonIntoTheCareerAndItsSaveAndTheShowroomOfTheCarItUnlocksAndTheTierItUnlocks()
         {
-            string output = StartTests.Play("racejobs", 180000);
+            string output = StartTests.Play("racejobs", 240000);
             File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "racejobs.log"), output);
             Assert.DoesNotContain("failed", output);
             foreach (string job in RaceJobs.Names)
