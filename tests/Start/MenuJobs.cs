@@ -340,8 +340,22 @@ namespace Tests.Start
             p.Step(job + ": next car shown", () => CarReady(p) && CarShown(cars().Find(c => c.GetID() == next)));
             p.Step(job + ": colour", () => { P.Tap("UI_CAR_SELECT_RACER", "UI_BUTTON_CAR_SELECT_RACER", "BTN_CAR_COLOUR"); return true; });
             p.Step(job + ": car colour", () => p.Reach((int)Screen.SCREEN_CAR_COLOUR));
-            p.Step(job + ": random colour", () => { P.Tap("UI_CAR_COLOUR", "UI_BUTTON_CAR_COLOUR", "BTN_RANDOM"); return true; });
-            p.Step(job + ": random colour shown", () => { colour = (Color)P.Field(Top<CarSelectLayoutLayer>(), "m_CurrentCarColour"); return true; });
+            p.Step(job + ": random colour", () =>
+            {
+                // tapped again for a dull one (little saturation or brightness), whose hue hardly shows
+                CarSelectLayoutLayer layer = Top<CarSelectLayoutLayer>();
+                Color random = (Color)P.Field(layer, "m_CurrentCarColour");
+                if (random.GetARGB() != colour.GetARGB() && (int)P.Field(layer, "m_Sat") > 20 && (int)P.Field(layer, "m_Value") > 20)
+                {
+                    colour = random;
+                    return true;
+                }
+                if (p.Frames() % 10 == 1)
+                {
+                    P.Tap("UI_CAR_COLOUR", "UI_BUTTON_CAR_COLOUR", "BTN_RANDOM");
+                }
+                return false;
+            });
             p.MouseDrag(job + ": hue", 80, "UI_CAR_COLOUR", "UI_COLOUR_SLIDER", "COLOUR_FILL_H");
             p.Step(job + ": hue dragged", () =>
             {
