@@ -329,7 +329,8 @@ namespace Tests.Start
             p.Step(job + ": disc", () => { P.Tap("UI_CAREER_SELECT", "DISC_RACER"); return true; });
             p.Step(job + ": event select", () => p.Reach((int)Screen.SCREEN_TIER_CIRCUIT_RACER));
             p.Step(job + ": car", () => { P.Tap("UI_EVENT_SELECT_RACER_1", "UI_BUTTON_EVENT_SELECT", "BTN_CAR"); return true; });
-            p.Step(job + ": car select", () => p.Reach((int)Screen.SCREEN_CAR_SELECT_RACER) && CarReady(p) && CarShown(cars().Find(c => c.GetID() == Progression().GetSelectedCar(racer))));
+            p.Step(job + ": car select", () => p.Reach((int)Screen.SCREEN_CAR_SELECT_RACER) && CarReady(p) && CarShown(cars().Find(c => c.GetID() == Progression().GetSelectedCar(racer)))
+                && RaceJobs.Title("UI_CAR_SELECT_RACER", "UI_TITLE_SELECT_CAR"));
             p.Step(job + ": next car", () =>
             {
                 next = cars()[(cars().FindIndex(c => c.GetID() == Progression().GetSelectedCar(racer)) + 1) % cars().Count].GetID();

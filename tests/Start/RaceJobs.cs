@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using cynovik;
 using cynovik.layout;
+using sydaro.event_;
 using sydaro.event_.description;
 using sydaro.layers;
 using sydaro.ui;
@@ -23,11 +24,22 @@ namespace Tests.Start
     // with the event won and saved; back in the career, the second tier that the win unlocked.
     internal static class RaceJobs
     {
-        public static readonly string[] Names = { "camera", "resume", "power-up", "pause quit", "pause options", "pause restart", "road race", "notification", "showroom", "tier 2" };
+        public static readonly string[] Names = { "camera", "minimap", "resume", "power-up", "pause quit", "pause options", "pause restart", "road race", "notification", "showroom", "tier 2" };
 
         private static void Ok(string job)
         {
             Console.Write("ok " + job + "\n");
+        }
+
+        // The screen's title (the text of its own UI_TITLE) reads the string the code sets for it.
+        internal static bool Title(string layoutId, string stringId)
+        {
+            string shown = P.OnScreenText(layoutId, "UI_TITLE", "UI_TITLE");
+            if (shown != TextManager.GetInstance().GetString(stringId))
+            {
+                throw new Exception(layoutId + " is titled " + shown);
+            }
+            return true;
         }
 
         private static string RaceID()
@@ -218,7 +230,8 @@ namespace Tests.Start
                 return true;
             });
             p.Step(job + ": tap", () => { P.Tap(266, 160); return true; });
-            p.Step(job + ": career results", () => p.Reach((int)Screen.SCREEN_INGAME_RESULTS_CAREER));
+            p.Step(job + ": career results", () => p.Reach((int)Screen.SCREEN_INGAME_RESULTS_CAREER)
+                && Title("UI_RESULTS_CAREER", EventStringDescription.GetEventDescription(Application.GetApplication().GetRaceLayer().GetRaceComponent()).winResultTextID));
             if (back)
             {
                 Notification(p);
@@ -344,8 +357,40 @@ namespace Tests.Start
                 Ok("camera");
                 return true;
             });
+            // the minimap is drawn in its place on the HUD, and the health bar, at full health, shows the whole arc from
+            // its HELP_HEALTH_END to its HELP_HEALTH around the minimap's centre
+            p.Step("minimap: placed", () =>
+            {
+                HUDLayer hud = MenuJobs.Top<HUDLayer>();
+                sydaro.minimap.Minimap map = hud.GetMinimap();
+                FloatRectangle place = P.Rect("HUD_MINIMAP", "MINIMAP_BASE");
+                P.OnScreen("HUD_MINIMAP", "MINIMAP_BASE");
+                float x = (float)P.Field(map, "m_CentreX");
+                float y = (float)P.Field(map, "m_CentreY");
+                if ((float)P.Field(map, "m_Radius") <= 0 || !place.ContainsPoint(x, y))
+                {
+                    throw new Exception("minimap at " + x + "," + y + " radius " + P.Field(map, "m_Radius"));
+                }
+                FloatRectangle bar = P.Rect("HUD_MINIMAP", "HUD_HEALTH_BAR");
+                P.OnScreen("HUD_MINIMAP", "HUD_HEALTH_BAR", "HEALTH_BAR");
+                Vectormath.Aos.Vector2 centre = LayoutData.GetInstance().GetLayout("HUD_MINIMAP").GetHelperPointPosition("HUD_MINIMAP_CENTRE", 0, 0, 533, 320);
+                Vectormath.Aos.Vector2 start = LayoutData.GetInstance().GetLayout("HUD_HEALTH_BAR").GetHelperPointPosition("HELP_HEALTH", bar.Left, bar.Top, bar.Width, bar.Height);
+                Vectormath.Aos.Vector2 end = LayoutData.GetInstance().GetLayout("HUD_HEALTH_BAR").GetHelperPointPosition("HELP_HEALTH_END", bar.Left, bar.Top, bar.Width, bar.Height);
+                // the clip: the centre, a point far out towards the arc's start (empty health) and one towards its end
+                System.Collections.IList edges = (System.Collections.IList)P.Field(typeof(HUDLayer).GetField("m_HealthBarClipRegion", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(hud), "m_Edges");
+                Func<int, Vectormath.Aos.Vector2> corner = i => (Vectormath.Aos.Vector2)P.Field(edges[i], "m_P1");
+                Func<Vectormath.Aos.Vector2, Vectormath.Aos.Vector2, bool> towards = (a, b) =>
+                    Math.Abs((a.mX - centre.mX) * (b.mY - centre.mY) - (a.mY - centre.mY) * (b.mX - centre.mX)) < 0.01f * Vectormath.Aos.Vector2.length(a - centre) * Vectormath.Aos.Vector2.length(b - centre)
+                    && (a.mX - centre.mX) * (b.mX - centre.mX) + (a.mY - centre.mY) * (b.mY - centre.mY) > 0;
+                if (!place.ContainsPoint(centre.mX, centre.mY) || Vectormath.Aos.Vector2.length(corner(0) - centre) > 0.5f || !towards(corner(1), end) || !towards(corner(2), start))
+                {
+                    throw new Exception("health clip " + corner(0).mX + "," + corner(0).mY + " " + corner(1).mX + "," + corner(1).mY + " " + corner(2).mX + "," + corner(2).mY);
+                }
+                Ok("minimap");
+                return true;
+            });
             p.Step("resume: pause", () => { P.Tap("HUD_MINIMAP", "HLP_PAUSE"); return true; });
-            p.Step("resume: paused", () => P.Showing((int)Screen.SCREEN_INGAME_PAUSE) != null);
+            p.Step("resume: paused", () => P.Showing((int)Screen.SCREEN_INGAME_PAUSE) != null && Title("HUD_PAUSE", "UI_PAUSED"));
             p.Step("resume: tap", () => { P.OnScreen("HUD_PAUSE", "HLP_PAUSE"); P.Tap("HUD_PAUSE", "HLP_PAUSE"); return true; });
             p.Step("resume: resumed", () =>
             {
