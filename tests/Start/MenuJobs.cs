@@ -119,7 +119,7 @@ namespace Tests.Start
 
         // The event details show the selected event's name and type, and each star's bounty and requirement as the
         // event select gives them.
-        private static void EventDetails()
+        internal static void EventDetails()
         {
             CareerType career = Progression().GetSelectedCareer();
             RaceDescriptionComponent race = Application.GetApplication().GetGameDescription().GetRaceDescriptions(career).Find(r => r.GetRaceID() == Progression().GetSelectedEventID());
@@ -263,7 +263,7 @@ namespace Tests.Start
             Autolog(p);
         }
 
-        public static readonly string[] FullNames = { "full leaderboards", "full achievements", "stats", "tutorial", "car select", "quick race" };
+        public static readonly string[] FullNames = { "full leaderboards", "full achievements", "stats", "tutorial", "car select", "event selects", "quick race" };
 
         private static ProgressionManager Progression()
         {
@@ -576,6 +576,63 @@ namespace Tests.Start
             p.Step(job + ": back", () => { P.Tap("UI_CAREER_SELECT", "UI_BUTTON_BACK", "BTN_BACK"); return true; });
         }
 
+        // Each tier's event select in both careers, with every event won (as the game reads a save of the whole career
+        // when it starts): its title is the tier's name, and its six places show their events' names and gold stars.
+        private static void EventSelects(P p)
+        {
+            string job = "event selects";
+            Func<GameDescriptionComponent> game = () => Application.GetApplication().GetGameDescription();
+            p.Step(job + ": all won", () =>
+            {
+                foreach (CareerType career in new[] { CareerType.CareerType_Cop, CareerType.CareerType_Racer })
+                {
+                    game().GetRaceDescriptions(career).ForEach(r => Progression().SetEventRating(r.GetRaceID(), Rating.GOLD));
+                }
+                Progression().InitProgression();
+                return true;
+            });
+            MainMenuItem(p, job);
+            p.Step(job + ": career select", () => p.Reach((int)Screen.SCREEN_CAREER_SELECT));
+            foreach (string career in new[] { "COP", "RACER" })
+            {
+                string layout = "UI_EVENT_SELECT_" + career + "_";
+                Screen first = career == "COP" ? Screen.SCREEN_EVENT_SELECT_COP_TIER1 : Screen.SCREEN_EVENT_SELECT_RACER_TIER1;
+                p.Step(job + ": disc", () => { P.Tap("UI_CAREER_SELECT", "DISC_" + career); return true; });
+                for (int tier = 1; tier <= 4; tier++)
+                {
+                    int t = tier;
+                    if (t > 1)
+                    {
+                        p.Step(job + ": tier " + t, () => { P.Tap(layout + (t - 1), "UI_BUTTON_TIER_SELECT", "BTN_TIER_" + t); return true; });
+                    }
+                    p.Step(job + ": " + career + " tier " + t, () =>
+                    {
+                        if (!p.Reach((int)first + t - 1))
+                        {
+                            return false;
+                        }
+                        TierDescriptionComponent tierDescription = game().GetTierDescription(Progression().GetSelectedTierID(Progression().GetSelectedCareer()));
+                        RaceJobs.Title(layout + t, tierDescription.GetTierName());
+                        List<RaceDescriptionComponent> races = tierDescription.GetRaceDescriptions();
+                        for (int i = 0; i < 6; i++)
+                        {
+                            string place = "EVENT_" + ((t - 1) * 6 + i + 1).ToString("00");
+                            string name = P.OnScreenText(layout + t, place, "EVENT_NAME");
+                            if (races.Count != 6 || name == "" || name != TextManager.GetInstance().GetString(races[i].GetRaceName()) || !P.OnScreen(layout + t, place, "STAR_FULL_3").IsVisible())
+                            {
+                                throw new Exception(layout + t + " " + place + " shows " + name);
+                            }
+                        }
+                        return true;
+                    });
+                }
+                p.Step(job + ": back", () => { P.Back(); return true; });
+                p.Step(job + ": career select again", () => p.Reach((int)Screen.SCREEN_CAREER_SELECT));
+            }
+            p.Step(job + ": main menu", () => { P.Tap("UI_CAREER_SELECT", "UI_BUTTON_BACK", "BTN_BACK"); return true; });
+            p.Step(job + ": done", () => { if (!p.Reach((int)Screen.SCREEN_MAINMENU)) return false; Ok(job); return true; });
+        }
+
         // The full game's jobs (the trial off, from no save); the quick race ends on its hand-over to the race.
         public static void AddFull(P p)
         {
@@ -584,6 +641,7 @@ namespace Tests.Start
             Stats(p);
             Tutorial(p);
             CarSelect(p);
+            EventSelects(p);
             QuickRace(p);
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using cynovik;
 using cynovik.layout;
 using sydaro.event_;
@@ -21,10 +22,11 @@ namespace Tests.Start
     // screen, paused, its options' music volume turned down and kept (back on the pause menu), and restarted; it is driven
     // (the game's own input: auto accelerate, the phone lying flat) against its opponent to the finish, its results
     // and the career results, then the showroom of the car the win unlocks, whose OK selects it, and back to the menus
-    // with the event won and saved; back in the career, the second tier that the win unlocked.
+    // with the event won and saved; back in the career, the event of the tier that the win unlocked, and the cop
+    // career's own first tier.
     internal static class RaceJobs
     {
-        public static readonly string[] Names = { "camera", "minimap", "resume", "power-up", "pause quit", "pause options", "pause restart", "road race", "notification", "showroom", "tier 2" };
+        public static readonly string[] Names = { "camera", "minimap", "resume", "power-up", "pause quit", "pause options", "pause restart", "road race", "notification", "showroom", "next event", "cop first tier" };
 
         private static void Ok(string job)
         {
@@ -325,7 +327,7 @@ namespace Tests.Start
                 Ok("showroom");
                 return true;
             });
-            Tier2(p);
+            NextEvent(p);
         }
 
         // The race's HUD: its camera icon's tap turns to the next camera. Its pause button pauses, and the pause's
@@ -427,44 +429,82 @@ namespace Tests.Start
             });
         }
 
-        // Back in the racer career, its event select opens on the first tier, whose unlock of the second tier (the
-        // won event's) moves on to the second tier's event select: its event is selected and OK opens its details,
-        // whose back returns; home leads to the main menu. Back in the career, the first tier moves on again (the
-        // unlocked event stays pending, as a tier of fewer than six events shows no unlock), else its second tier's
-        // button leads there; the phone's back button (its back button's) leads to the career select.
-        private static void Tier2(P p)
+        // Back in the racer career, its event select opens on the first tier and stays there: the won event's place
+        // shows its name and its gold stars, and the event its win unlocked (the tier's second) plays its unlock on its
+        // place, then shows its name, unlocked and not yet won; tapped, it is the selected event, whose OK opens its
+        // details; home leads to the main menu. The cop career's event select then opens on its own first tier and
+        // stays there, its first event opens its details, whose back returns to it, and the phone's back button leads
+        // to the career select.
+        private static void NextEvent(P p)
         {
-            string job = "tier 2";
-            string tierLayout = "UI_EVENT_SELECT_RACER_2";
-            Func<string> second = () => Application.GetApplication().GetGameDescription().GetRaceDescriptions(sydaro.gamedata.CareerType.CareerType.CareerType_Racer)[1].GetRaceID();
+            string job = "next event";
+            string layout = "UI_EVENT_SELECT_RACER_1";
+            EventSelectLayoutLayer select = null;
+            Func<sydaro.gamedata.CareerType.CareerType, int, RaceDescriptionComponent> race = (career, i) => Application.GetApplication().GetGameDescription().GetRaceDescriptions(career)[i];
+            sydaro.gamedata.CareerType.CareerType racer = sydaro.gamedata.CareerType.CareerType.CareerType_Racer;
+            sydaro.gamedata.CareerType.CareerType cop = sydaro.gamedata.CareerType.CareerType.CareerType_Cop;
             p.Step(job + ": promo back", () => { P.Tap("UI_UPSELL", "UI_BUTTON_BACK"); return true; });
             RacerCareer(p, job);
-            p.Step(job + ": unlocked tier", () => p.Reach((int)Screen.SCREEN_EVENT_SELECT_RACER_TIER2));
-            p.Step(job + ": event", () => { P.Tap(tierLayout, "EVENT_07"); return true; });
-            p.Step(job + ": selected", () => Application.GetApplication().GetProgressionManager().GetSelectedEventID() == second());
-            p.Step(job + ": ok", () => { P.Tap(tierLayout, "UI_BUTTON_EVENT_SELECT", "BTN_OK"); return true; });
-            p.Step(job + ": event details", () => p.Reach((int)Screen.SCREEN_EVENT_INFO)
-                && Application.GetApplication().GetProgressionManager().GetSelectedTierID(sydaro.gamedata.CareerType.CareerType.CareerType_Racer) == "racer_tier2");
-            p.Step(job + ": details back", () => { P.Tap("UI_EVENT_DETAILS", "UI_BUTTON_BACK_HOME", "BTN_BACK"); return true; });
-            p.Step(job + ": details closed", () => p.Reach((int)Screen.SCREEN_EVENT_SELECT_RACER_TIER2));
-            p.Step(job + ": home", () => { P.Tap(tierLayout, "UI_BUTTON_BACK_HOME", "BTN_HOME"); return true; });
-            RacerCareer(p, job + " again");
-            p.Step(job + ": tier again", () =>
+            p.Step(job + ": unlock plays", () =>
             {
-                if (p.Frames() % 30 == 0 && P.Showing((int)Screen.SCREEN_TIER_CIRCUIT_RACER) != null)
-                {
-                    P.Tap("UI_EVENT_SELECT_RACER_1", "UI_BUTTON_TIER_SELECT", "BTN_TIER_2");
-                }
-                return p.Reach((int)Screen.SCREEN_EVENT_SELECT_RACER_TIER2);
+                select = MenuJobs.Top<EventSelectLayoutLayer>();
+                return select != null && ((System.Collections.IList)P.Field(select, "m_EventUnlockAnimations")).Cast<object>().Any(u => (string)P.Field(u, "markerId") == "EVENT_02");
             });
-            p.Step(job + ": back", () => { P.Back(); return true; });
-            p.Step(job + ": career select again", () =>
+            p.Step(job + ": unlocked", () => p.Reach((int)Screen.SCREEN_TIER_CIRCUIT_RACER) && ((System.Collections.IList)P.Field(select, "m_EventUnlockAnimations")).Count == 0);
+            p.Step(job + ": stays", () =>
+            {
+                if (P.Current() != (int)Screen.SCREEN_TIER_CIRCUIT_RACER)
+                {
+                    throw new Exception("the event select turned to screen " + P.Current());
+                }
+                return p.Frames() > 60;
+            });
+            p.Step(job + ": places", () =>
+            {
+                string won = P.OnScreenText(layout, "EVENT_01", "EVENT_NAME");
+                string unlocked = P.OnScreenText(layout, "EVENT_02", "EVENT_NAME");
+                if (won != TextManager.GetInstance().GetString(race(racer, 0).GetRaceName()) || !P.OnScreen(layout, "EVENT_01", "STAR_FULL_3").IsVisible()
+                    || unlocked != TextManager.GetInstance().GetString(race(racer, 1).GetRaceName()) || P.OnScreen(layout, "EVENT_02", "ICON_LOCKED").IsVisible()
+                    || P.OnScreen(layout, "EVENT_02", "STAR_FULL_1").IsVisible())
+                {
+                    throw new Exception("places show " + won + ", " + unlocked);
+                }
+                Console.WriteLine("unlocked " + unlocked);
+                return true;
+            });
+            p.Step(job + ": event", () => { P.Tap(layout, "EVENT_02"); return true; });
+            p.Step(job + ": selected", () => Application.GetApplication().GetProgressionManager().GetSelectedEventID() == race(racer, 1).GetRaceID());
+            p.Step(job + ": ok", () => { P.Tap(layout, "UI_BUTTON_EVENT_SELECT", "BTN_OK"); return true; });
+            p.Step(job + ": event details", () => { if (!p.Reach((int)Screen.SCREEN_EVENT_INFO)) return false; MenuJobs.EventDetails(); Ok(job); return true; });
+            p.Step(job + ": home", () => { P.Tap("UI_EVENT_DETAILS", "UI_BUTTON_BACK_HOME", "BTN_HOME"); return true; });
+
+            string copJob = "cop first tier";
+            MenuJobs.MainMenuItem(p, copJob);
+            p.Step(copJob + ": career select", () => p.Reach((int)Screen.SCREEN_CAREER_SELECT));
+            p.Step(copJob + ": disc", () => { P.Tap("UI_CAREER_SELECT", "DISC_COP"); return true; });
+            p.Step(copJob + ": event select", () => p.Reach((int)Screen.SCREEN_EVENT_SELECT_COP_TIER1));
+            p.Step(copJob + ": stays", () =>
+            {
+                if (P.Current() != (int)Screen.SCREEN_EVENT_SELECT_COP_TIER1)
+                {
+                    throw new Exception("the event select turned to screen " + P.Current());
+                }
+                return p.Frames() > 60;
+            });
+            p.Step(copJob + ": event", () => { P.Tap("UI_EVENT_SELECT_COP_1", "EVENT_01"); return true; });
+            p.Step(copJob + ": selected", () => Application.GetApplication().GetProgressionManager().GetSelectedEventID() == race(cop, 0).GetRaceID());
+            p.Step(copJob + ": ok", () => { P.Tap("UI_EVENT_SELECT_COP_1", "UI_BUTTON_EVENT_SELECT", "BTN_OK"); return true; });
+            p.Step(copJob + ": event details", () => { if (!p.Reach((int)Screen.SCREEN_EVENT_INFO)) return false; MenuJobs.EventDetails(); return true; });
+            p.Step(copJob + ": details back", () => { P.Tap("UI_EVENT_DETAILS", "UI_BUTTON_BACK_HOME", "BTN_BACK"); return true; });
+            p.Step(copJob + ": details closed", () => p.Reach((int)Screen.SCREEN_EVENT_SELECT_COP_TIER1));
+            p.Step(copJob + ": back", () => { P.Back(); return true; });
+            p.Step(copJob + ": career select again", () =>
             {
                 if (!p.Reach((int)Screen.SCREEN_CAREER_SELECT))
                 {
                     return false;
                 }
-                Ok(job);
+                Ok(copJob);
                 return true;
             });
         }
@@ -533,7 +573,7 @@ namespace Tests.Start
     public class RaceJobsTests
     {
         [Fact]
-        public void TheFirstRoadRaceIsPausedQuitRestartedAndWonIntoTheCareerAndItsSaveAndTheShowroomOfTheCarItUnlocksAndTheTierItUnlocks()
+        public void TheFirstRoadRaceIsPausedQuitRestartedAndWonIntoTheCareerAndItsSaveAndTheShowroomOfTheCarItUnlocksAndTheEventItUnlocks()
         {
             string output = StartTests.Play("racejobs", 240000);
             File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "racejobs.log"), output);
