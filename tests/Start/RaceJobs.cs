@@ -451,14 +451,7 @@ namespace Tests.Start
                 return select != null && ((System.Collections.IList)P.Field(select, "m_EventUnlockAnimations")).Cast<object>().Any(u => (string)P.Field(u, "markerId") == "EVENT_02");
             });
             p.Step(job + ": unlocked", () => p.Reach((int)Screen.SCREEN_TIER_CIRCUIT_RACER) && ((System.Collections.IList)P.Field(select, "m_EventUnlockAnimations")).Count == 0);
-            p.Step(job + ": stays", () =>
-            {
-                if (P.Current() != (int)Screen.SCREEN_TIER_CIRCUIT_RACER)
-                {
-                    throw new Exception("the event select turned to screen " + P.Current());
-                }
-                return p.Frames() > 60;
-            });
+            Stays(p, job, Screen.SCREEN_TIER_CIRCUIT_RACER);
             p.Step(job + ": places", () =>
             {
                 string won = P.OnScreenText(layout, "EVENT_01", "EVENT_NAME");
@@ -483,14 +476,7 @@ namespace Tests.Start
             p.Step(copJob + ": career select", () => p.Reach((int)Screen.SCREEN_CAREER_SELECT));
             p.Step(copJob + ": disc", () => { P.Tap("UI_CAREER_SELECT", "DISC_COP"); return true; });
             p.Step(copJob + ": event select", () => p.Reach((int)Screen.SCREEN_EVENT_SELECT_COP_TIER1));
-            p.Step(copJob + ": stays", () =>
-            {
-                if (P.Current() != (int)Screen.SCREEN_EVENT_SELECT_COP_TIER1)
-                {
-                    throw new Exception("the event select turned to screen " + P.Current());
-                }
-                return p.Frames() > 60;
-            });
+            Stays(p, copJob, Screen.SCREEN_EVENT_SELECT_COP_TIER1);
             p.Step(copJob + ": event", () => { P.Tap("UI_EVENT_SELECT_COP_1", "EVENT_01"); return true; });
             p.Step(copJob + ": selected", () => Application.GetApplication().GetProgressionManager().GetSelectedEventID() == race(cop, 0).GetRaceID());
             p.Step(copJob + ": ok", () => { P.Tap("UI_EVENT_SELECT_COP_1", "UI_BUTTON_EVENT_SELECT", "BTN_OK"); return true; });
@@ -506,6 +492,19 @@ namespace Tests.Start
                 }
                 Ok(copJob);
                 return true;
+            });
+        }
+
+        // The screen stays for two seconds' frames.
+        private static void Stays(P p, string job, Screen screen)
+        {
+            p.Step(job + ": stays", () =>
+            {
+                if (P.Current() != (int)screen)
+                {
+                    throw new Exception("the screen turned to " + P.Current());
+                }
+                return p.Frames() > 60;
             });
         }
 
