@@ -444,7 +444,7 @@ namespace Tests.Start
             sydaro.gamedata.CareerType.CareerType racer = sydaro.gamedata.CareerType.CareerType.CareerType_Racer;
             sydaro.gamedata.CareerType.CareerType cop = sydaro.gamedata.CareerType.CareerType.CareerType_Cop;
             p.Step(job + ": promo back", () => { P.Tap("UI_UPSELL", "UI_BUTTON_BACK"); return true; });
-            RacerCareer(p, job);
+            Career(p, job, "DISC_RACER");
             p.Step(job + ": unlock plays", () =>
             {
                 select = MenuJobs.Top<EventSelectLayoutLayer>();
@@ -472,9 +472,7 @@ namespace Tests.Start
             p.Step(job + ": home", () => { P.Tap("UI_EVENT_DETAILS", "UI_BUTTON_BACK_HOME", "BTN_HOME"); return true; });
 
             string copJob = "cop first tier";
-            MenuJobs.MainMenuItem(p, copJob);
-            p.Step(copJob + ": career select", () => p.Reach((int)Screen.SCREEN_CAREER_SELECT));
-            p.Step(copJob + ": disc", () => { P.Tap("UI_CAREER_SELECT", "DISC_COP"); return true; });
+            Career(p, copJob, "DISC_COP");
             p.Step(copJob + ": event select", () => p.Reach((int)Screen.SCREEN_EVENT_SELECT_COP_TIER1));
             Stays(p, copJob, Screen.SCREEN_EVENT_SELECT_COP_TIER1);
             p.Step(copJob + ": event", () => { P.Tap("UI_EVENT_SELECT_COP_1", "EVENT_01"); return true; });
@@ -508,12 +506,12 @@ namespace Tests.Start
             });
         }
 
-        // From the main menu to the racer career's event select.
-        private static void RacerCareer(P p, string job)
+        // From the main menu to a career's event select, by its disc on the career select.
+        private static void Career(P p, string job, string disc)
         {
             MenuJobs.MainMenuItem(p, job);
             p.Step(job + ": career select", () => p.Reach((int)Screen.SCREEN_CAREER_SELECT));
-            p.Step(job + ": disc", () => { P.Tap("UI_CAREER_SELECT", "DISC_RACER"); return true; });
+            p.Step(job + ": disc", () => { P.Tap("UI_CAREER_SELECT", disc); return true; });
         }
 
         // The credits (the full game, from no save): every other event of both careers already won gold, the racer
