@@ -577,7 +577,8 @@ namespace Tests.Start
         }
 
         // Each tier's event select in both careers, with every event won (as the game reads a save of the whole career
-        // when it starts): its title is the tier's name, and its six places show their events' names and gold stars.
+        // when it starts): its title is the tier's name, its panel is headed with the career's event and describes the
+        // selected event, beside the career button, and its six places show their events' names and gold stars.
         private static void EventSelects(P p)
         {
             string job = "event selects";
@@ -613,6 +614,12 @@ namespace Tests.Start
                         }
                         TierDescriptionComponent tierDescription = game().GetTierDescription(Progression().GetSelectedTierID(Progression().GetSelectedCareer()));
                         RaceJobs.Title(layout + t, tierDescription.GetTierName());
+                        // the panel's heading, the selected event's description and the career button on their own places
+                        string heading = P.OnScreenText(layout + t, "EVENT_TITLE");
+                        if (heading == "" || heading != TextManager.GetInstance().GetString("UI_" + career + "_EVENT") || !P.OnScreen(layout + t, "EVENT_DESCRIPTION").IsVisible() || P.OnScreen(layout + t, "BTN_CAREER") == null)
+                        {
+                            throw new Exception(layout + t + " is headed " + heading);
+                        }
                         List<RaceDescriptionComponent> races = tierDescription.GetRaceDescriptions();
                         for (int i = 0; i < 6; i++)
                         {

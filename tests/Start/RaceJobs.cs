@@ -15,9 +15,9 @@ using Path = System.IO.Path;
 
 namespace Tests.Start
 {
-    // The race jobs from the start, played as a finger would on the menu jobs' player: from no save, the racer
-    // career's first event, a road race, from the event select; its HUD's camera icon turns the camera, the pause's
-    // resume button resumes, the brake is held until the jammer is charged, whose button shows its message; paused and
+    // The race jobs from the start, played as a finger would on the menu jobs' player: from no save, the event select's
+    // panel and career button, then the racer career's first event, a road race, from the event select; its HUD's
+    // camera icon turns the camera, the pause's resume button resumes, the brake is held until the jammer is charged, whose button shows its message; paused and
     // quit to the menus (the pause's dialogs asking their question). Then the event again, with a tip on its loading
     // screen, paused, its options' music volume turned down and kept (back on the pause menu), and restarted; it is driven
     // (the game's own input: auto accelerate, the phone lying flat) against its opponent to the finish, its results
@@ -26,7 +26,7 @@ namespace Tests.Start
     // career's own first tier.
     internal static class RaceJobs
     {
-        public static readonly string[] Names = { "camera", "minimap", "resume", "power-up", "pause quit", "pause options", "pause restart", "road race", "notification", "showroom", "next event", "cop first tier" };
+        public static readonly string[] Names = { "event panel", "career button", "camera", "minimap", "resume", "power-up", "pause quit", "pause options", "pause restart", "road race", "notification", "showroom", "next event", "cop first tier" };
 
         private static void Ok(string job)
         {
@@ -92,10 +92,17 @@ namespace Tests.Start
             p.Step(job + ": race", () => Race(p));
         }
 
-        // The (trial's) loading screen shows the text of the tip it picked for the event; a power-up tip (the first race
-        // of a career shows only that) is a picture in its place, until the next tip comes up.
+        // The (trial's) loading screen shows the controls and the text of the tip it picked for the event; a power-up tip
+        // (the first race of a career shows only that) is a picture in its place, until the next tip comes up.
         private static bool LoadingTip()
         {
+            foreach (string control in new[] { "TUTORIAL_TILT_TO_STEER", "TUTORIAL_PRESS_TO_BRAKE", "TUTORIAL_SWIPE_UP_TO_NITRO" })
+            {
+                if (P.OnScreenText("UI_LOADING_LITE", control) == "" || P.OnScreenText("UI_LOADING_LITE", control) != TextManager.GetInstance().GetString(control))
+                {
+                    throw new Exception("loading shows " + P.OnScreenText("UI_LOADING_LITE", control) + " for " + control);
+                }
+            }
             LoadingScreenLayer loading = MenuJobs.Top<LoadingScreenLayer>();
             string tip = ((List<string>)P.Field(loading, "m_LoadingTips"))[(int)P.Field(loading, "m_CurrentLoadingTipIndex")];
             string shown = P.OnScreenText("UI_LOADING_LITE", "LOADING");
@@ -250,6 +257,7 @@ namespace Tests.Start
             MenuJobs.MainMenuItem(p, "start");
             p.Step("start: career select", () => p.Reach((int)Screen.SCREEN_CAREER_SELECT));
 
+            Panel(p);
             Event(p, "pause quit");
             // the trial's race opens with the event's star requirements in the tutorial's popup, slid in to its place
             p.Step("pause quit: stars", () =>
@@ -328,6 +336,75 @@ namespace Tests.Start
                 return true;
             });
             NextEvent(p);
+        }
+
+        // The event select's panel, from no save: the racer's first event selected shows its heading, its type and its
+        // bronze, silver and gold bounty a line each, with their stars; the locked second event shows its type and the
+        // event it needs, the bounties and stars hidden. The career button leads to the cop career's event select, whose
+        // own career button leads back; the phone's back button leads to the career select.
+        private static void Panel(P p)
+        {
+            string job = "event panel";
+            string layout = "UI_EVENT_SELECT_RACER_1";
+            sydaro.gamedata.CareerType.CareerType racer = sydaro.gamedata.CareerType.CareerType.CareerType_Racer;
+            Func<int, string> type = i => TextManager.GetInstance().GetString(EventStringDescription.GetEventTypeName(Application.GetApplication().GetGameDescription().GetRaceDescriptions(racer)[i].GetRaceTypeFilename(), racer));
+            Func<bool> stars = () => new[] { "STAR_1", "STAR_2A", "STAR_2B", "STAR_3A", "STAR_3B", "STAR_3C" }.All(star => P.OnScreen(layout, star).IsVisible());
+            p.Step(job + ": disc", () => { P.Tap("UI_CAREER_SELECT", "DISC_RACER"); return true; });
+            p.Step(job + ": event select", () => p.Reach((int)Screen.SCREEN_TIER_CIRCUIT_RACER));
+            p.Step(job + ": event", () => { P.Tap(layout, "EVENT_01"); return true; });
+            p.Step(job + ": unlocked", () =>
+            {
+                RaceDescriptionComponent race = Application.GetApplication().GetGameDescription().GetRaceDescriptions(racer)[0];
+                string bounties = string.Join("\n", new[] { sydaro.event_.Rating.Rating.BRONZE, sydaro.event_.Rating.Rating.SILVER, sydaro.event_.Rating.Rating.GOLD }.Select(r => LocaleUtilities.GetBountyString(race.GetReward(r, sydaro.event_.Rating.Rating.UNRATED))));
+                string title = P.OnScreenText(layout, "EVENT_TITLE");
+                string shown = P.OnScreenText(layout, "EVENT_DESCRIPTION");
+                if (title == "" || title != TextManager.GetInstance().GetString("UI_RACER_EVENT") || type(0) == "" || shown != type(0) + "\n" + bounties
+                    || !P.OnScreen(layout, "EVENT_DESCRIPTION").IsVisible() || P.OnScreen(layout, "EVENT_DESCRIPTION_LOCKED").IsVisible() || !stars())
+                {
+                    throw new Exception("the panel shows " + title + " / " + shown);
+                }
+                return true;
+            });
+            p.Step(job + ": locked event", () => { P.Tap(layout, "EVENT_02"); return true; });
+            p.Step(job + ": locked", () =>
+            {
+                if (!P.OnScreen(layout, "EVENT_DESCRIPTION_LOCKED").IsVisible())
+                {
+                    return false;
+                }
+                string shown = P.OnScreenText(layout, "EVENT_DESCRIPTION_LOCKED");
+                if (type(1) == "" || shown != type(1) + "\n" + TextManager.GetInstance().GetString("UI_REQUIRED_EVENT") || P.OnScreen(layout, "EVENT_DESCRIPTION").IsVisible() || stars())
+                {
+                    throw new Exception("the locked event's panel shows " + shown);
+                }
+                Ok(job);
+                return true;
+            });
+            string button = "career button";
+            p.Step(button + ": tap", () =>
+            {
+                // once the locked event's tip is tapped away
+                if (!p.Reach((int)Screen.SCREEN_TIER_CIRCUIT_RACER))
+                {
+                    return false;
+                }
+                P.OnScreen(layout, "BTN_CAREER");
+                P.Tap(layout, "BTN_CAREER");
+                return true;
+            });
+            p.Step(button + ": cop", () => p.Reach((int)Screen.SCREEN_EVENT_SELECT_COP_TIER1) && P.OnScreenText("UI_EVENT_SELECT_COP_1", "EVENT_TITLE") == TextManager.GetInstance().GetString("UI_COP_EVENT"));
+            p.Step(button + ": tap again", () => { P.OnScreen("UI_EVENT_SELECT_COP_1", "BTN_CAREER"); P.Tap("UI_EVENT_SELECT_COP_1", "BTN_CAREER"); return true; });
+            p.Step(button + ": racer", () => p.Reach((int)Screen.SCREEN_TIER_CIRCUIT_RACER) && Application.GetApplication().GetProgressionManager().GetSelectedCareer() == racer);
+            p.Step(button + ": back", () => { P.Back(); return true; });
+            p.Step(button + ": career select", () =>
+            {
+                if (!p.Reach((int)Screen.SCREEN_CAREER_SELECT))
+                {
+                    return false;
+                }
+                Ok(button);
+                return true;
+            });
         }
 
         // The race's HUD: its camera icon's tap turns to the next camera. Its pause button pauses, and the pause's
