@@ -62,16 +62,16 @@ namespace Tests.Start
         }
 
         // Help and legal: the radial's help item opens the help and legal screen; its help and about buttons open
-        // their pages, each with its text, whose back button (or the phone's) returns; the legal buttons show their pages
-        // in the phone's browser (which opens nothing without a network) and the screen stays; the phone's back button
-        // leads to the main menu.
-        private static void Help(P p)
+        // their pages, each with its text (the help's is the trial's or the full game's), whose back button (or the
+        // phone's) returns; the legal buttons show their pages in the phone's browser (which opens nothing without a
+        // network) and the screen stays; the phone's back button leads to the main menu.
+        private static void Help(P p, string job, int item, string helpText)
         {
-            string job = "help";
-            MainMenuItem(p, job, 2);
+            MainMenuItem(p, job, item);
             p.Step(job + ": help and legal", () => p.Reach((int)Screen.SCREEN_LEGAL));
             p.Step(job + ": help", () => { P.Tap("UI_INFO", "BTN_HELP"); return true; });
-            p.Step(job + ": help page", () => p.Reach((int)Screen.SCREEN_HELP) && P.Text("UI_ABOUT", "ABOUT") == TextManager.GetInstance().GetString("UI_HELPTEXT_LITE"));
+            p.Step(job + ": help page", () => p.Reach((int)Screen.SCREEN_HELP) && TextManager.GetInstance().GetString(helpText) != ""
+                && P.Text("UI_ABOUT", "ABOUT") == TextManager.GetInstance().GetString(helpText));
             p.Step(job + ": help back", () => { P.Back(); return true; });
             p.Step(job + ": about", () => { if (!p.Reach((int)Screen.SCREEN_LEGAL)) return false; P.Tap("UI_INFO", "BTN_ABOUT"); return true; });
             p.Step(job + ": about page", () => p.Reach((int)Screen.SCREEN_ABOUT) && P.Text("UI_ABOUT", "ABOUT").StartsWith(TextManager.GetInstance().GetString("UI_ABOUTTEXT_1")));
@@ -252,7 +252,7 @@ namespace Tests.Start
 
             Career(p, "cop", "DISC_COP", Screen.SCREEN_TIER_BLACKLIST_COP, "UI_EVENT_SELECT_COP_1");
             Career(p, "racer", "DISC_RACER", Screen.SCREEN_TIER_CIRCUIT_RACER, "UI_EVENT_SELECT_RACER_1");
-            Help(p);
+            Help(p, "help", 2, "UI_HELPTEXT_LITE");
             Options(p);
             Buy(p);
             Greyed(p, "leaderboards", 3, "UI_LEADERBOARDS");
@@ -263,7 +263,7 @@ namespace Tests.Start
             Autolog(p);
         }
 
-        public static readonly string[] FullNames = { "full leaderboards", "full achievements", "stats", "tutorial", "car select", "event selects", "quick race" };
+        public static readonly string[] FullNames = { "full leaderboards", "full achievements", "stats", "full help", "tutorial", "car select", "event selects", "quick race" };
 
         private static ProgressionManager Progression()
         {
@@ -313,9 +313,10 @@ namespace Tests.Start
                 && Math.Abs(fraction - car.GetSpeed() / 10) < 0.02f;
         }
 
-        // Car select (racer): the event select's car button opens it, showing the selected car; the next car shows its
-        // own, gets a random colour and then the hue dragged on the hue slider (car colour), a look around (free look),
-        // and OK makes it the selected car, which the racer's events use, back on the event select.
+        // Car select (racer): the event select's car button opens it, showing the selected car and its title; the next
+        // car shows its own, gets a random colour and then the hue dragged on the hue slider (car colour, with its own
+        // title), a look around (free look), and OK makes it the selected car, which the racer's events use, back on
+        // the event select.
         private static void CarSelect(P p)
         {
             string job = "car select";
@@ -340,7 +341,7 @@ namespace Tests.Start
             });
             p.Step(job + ": next car shown", () => CarReady(p) && CarShown(cars().Find(c => c.GetID() == next)));
             p.Step(job + ": colour", () => { P.Tap("UI_CAR_SELECT_RACER", "UI_BUTTON_CAR_SELECT_RACER", "BTN_CAR_COLOUR"); return true; });
-            p.Step(job + ": car colour", () => p.Reach((int)Screen.SCREEN_CAR_COLOUR));
+            p.Step(job + ": car colour", () => p.Reach((int)Screen.SCREEN_CAR_COLOUR) && RaceJobs.Title("UI_CAR_COLOUR", "UI_TITLE_CAR_COLOUR"));
             p.Step(job + ": random colour", () =>
             {
                 // tapped again for a dull one (little saturation or brightness), whose hue hardly shows
@@ -449,17 +450,17 @@ namespace Tests.Start
         }
 
         // Leaderboards (the full game): the radial's leaderboards item opens the cop or racer choice, the cop disc
-        // the cop's leaderboards and its money button the money leaderboard; with no gamer signed in the phone reads
-        // no leaderboard and the screen says so. Back leads through each screen to the main menu.
+        // the cop's leaderboards and its money button the money leaderboard, each with its title; with no gamer signed
+        // in the phone reads no leaderboard and the screen says so. Back leads through each screen to the main menu.
         private static void Leaderboards(P p)
         {
             string job = "full leaderboards";
             MainMenuItem(p, job, 5);
-            p.Step(job + ": cop or racer", () => p.Reach((int)Screen.SCREEN_LB_SELECT_COP_OR_RACER));
+            p.Step(job + ": cop or racer", () => p.Reach((int)Screen.SCREEN_LB_SELECT_COP_OR_RACER) && RaceJobs.Title("UI_CAREER_SELECT", "UI_LEADERBOARDS"));
             p.Step(job + ": cop", () => { P.Tap("UI_CAREER_SELECT", "DISC_COP"); return true; });
-            p.Step(job + ": cop leaderboards", () => p.Reach((int)Screen.SCREEN_LB_COP_SELECT));
+            p.Step(job + ": cop leaderboards", () => p.Reach((int)Screen.SCREEN_LB_COP_SELECT) && RaceJobs.Title("UI_LEADERBOARD_SELECT", "UI_COP_LEADERBOARDS"));
             p.Step(job + ": money", () => { P.Tap("UI_LEADERBOARD_SELECT", "BTN_MONEY"); return true; });
-            p.Step(job + ": money leaderboard", () => p.Reach((int)Screen.SCREEN_LB_COP_MONEY)
+            p.Step(job + ": money leaderboard", () => p.Reach((int)Screen.SCREEN_LB_COP_MONEY) && RaceJobs.Title("UI_LEADERBOARD", "UI_COP_MONEY_LEADERBOARD")
                 && LiveProcessor.gamestate == LiveProcessor.GameState.ErrorLeaderboard
                 && P.Text("UI_LEADERBOARD", "POPUP_MSG") == TextManager.GetInstance().GetString("STR_LIVE_ERROR"));
             p.Step(job + ": back", () => { P.Tap("UI_LEADERBOARD", "UI_BUTTON_BACK", "BTN_BACK"); return true; });
@@ -577,7 +578,8 @@ namespace Tests.Start
         }
 
         // Each tier's event select in both careers, with every event won (as the game reads a save of the whole career
-        // when it starts): its title is the tier's name, and its six places show their events' names and gold stars.
+        // when it starts), from the full game's career select (titled as such): its title is the tier's name, and its
+        // six places show their events' names and gold stars.
         private static void EventSelects(P p)
         {
             string job = "event selects";
@@ -592,7 +594,7 @@ namespace Tests.Start
                 return true;
             });
             MainMenuItem(p, job);
-            p.Step(job + ": career select", () => p.Reach((int)Screen.SCREEN_CAREER_SELECT));
+            p.Step(job + ": career select", () => p.Reach((int)Screen.SCREEN_CAREER_SELECT) && RaceJobs.Title("UI_CAREER_SELECT", "UI_TITLE_CAREER"));
             foreach (string career in new[] { "COP", "RACER" })
             {
                 string layout = "UI_EVENT_SELECT_" + career + "_";
@@ -639,6 +641,7 @@ namespace Tests.Start
             Leaderboards(p);
             Achievements(p);
             Stats(p);
+            Help(p, "full help", 4, "UI_HELPTEXT_NO_AUTOLOG");
             Tutorial(p);
             CarSelect(p);
             EventSelects(p);

@@ -33,11 +33,12 @@ namespace Tests.Start
             Console.Write("ok " + job + "\n");
         }
 
-        // The screen's title (the text of its own UI_TITLE) reads the string the code sets for it.
+        // The screen's title (the text of its own UI_TITLE) reads the string the code sets for it, which the string
+        // table holds (a missing id would read as an empty title).
         internal static bool Title(string layoutId, string stringId)
         {
             string shown = P.OnScreenText(layoutId, "UI_TITLE", "UI_TITLE");
-            if (shown != TextManager.GetInstance().GetString(stringId))
+            if (shown == "" || shown != TextManager.GetInstance().GetString(stringId))
             {
                 throw new Exception(layoutId + " is titled " + shown);
             }
@@ -305,6 +306,7 @@ namespace Tests.Start
                         {
                             throw new Exception("showroom shows " + P.OnScreenText("UI_CONFIRMATION_SHOWROOM", "UI_CAR_TXT_BRANDS_MODEL"));
                         }
+                        Title("UI_CONFIRMATION_SHOWROOM", "UI_TITLE_NEW_CAR");
                         Console.WriteLine("showroom " + car.GetID());
                     }
                 });
@@ -516,8 +518,8 @@ namespace Tests.Start
 
         // The credits (the full game, from no save): every other event of both careers already won gold, the racer
         // career's last event (its last tier's time attack) is played from the main menu as the event select picks it
-        // and won; the career results lead to the credits, which scroll their text to its end, then to the game
-        // complete screen, whose tap leads on to the menus.
+        // and won (its first checkpoint showing its action message); the career results lead to the credits, which
+        // scroll their text to its end, then to the game complete screen, whose tap leads on to the menus.
         public static void AddCredits(P p)
         {
             string job = "credits";
@@ -539,6 +541,12 @@ namespace Tests.Start
                 return true;
             });
             p.Step(job + ": race", () => Race(p));
+            // driven on, the time attack's first checkpoint shows its action's name in the HUD's action message
+            p.Step(job + ": checkpoint", () =>
+            {
+                string checkpoint = TextManager.GetInstance().GetString("UNIVERSAL_ACTION_CHECKPOINT");
+                return checkpoint != "" && P.OnScreenText("HUD_MINIMAP", "HUD_PA_NOTIFICATION_BG", "TEXT_PA") == checkpoint;
+            });
             Results(p, job);
             // the full game's results go on to the achievements the race awarded
             p.Step(job + ": achievements", () => p.Reach((int)Screen.SCREEN_INGAME_RESULTS_ACHIEVEMENTS));
