@@ -99,9 +99,10 @@ namespace Tests.Start
         {
             foreach (string control in new[] { "TUTORIAL_TILT_TO_STEER", "TUTORIAL_PRESS_TO_BRAKE", "TUTORIAL_SWIPE_UP_TO_NITRO" })
             {
-                if (P.OnScreenText("UI_LOADING_LITE", control) == "" || P.OnScreenText("UI_LOADING_LITE", control) != TextManager.GetInstance().GetString(control))
+                string shownControl = P.OnScreenText("UI_LOADING_LITE", control);
+                if (shownControl == "" || shownControl != TextManager.GetInstance().GetString(control))
                 {
-                    throw new Exception("loading shows " + P.OnScreenText("UI_LOADING_LITE", control) + " for " + control);
+                    throw new Exception("loading shows " + shownControl + " for " + control);
                 }
             }
             LoadingScreenLayer loading = MenuJobs.Top<LoadingScreenLayer>();
@@ -350,7 +351,7 @@ namespace Tests.Start
             string layout = "UI_EVENT_SELECT_RACER_1";
             sydaro.gamedata.CareerType.CareerType racer = sydaro.gamedata.CareerType.CareerType.CareerType_Racer;
             Func<int, string> type = i => TextManager.GetInstance().GetString(EventStringDescription.GetEventTypeName(Application.GetApplication().GetGameDescription().GetRaceDescriptions(racer)[i].GetRaceTypeFilename(), racer));
-            Func<bool> stars = () => new[] { "STAR_1", "STAR_2A", "STAR_2B", "STAR_3A", "STAR_3B", "STAR_3C" }.All(star => P.OnScreen(layout, star).IsVisible());
+            Func<bool, bool> stars = shown => new[] { "STAR_1", "STAR_2A", "STAR_2B", "STAR_3A", "STAR_3B", "STAR_3C" }.All(star => P.OnScreen(layout, star).IsVisible() == shown);
             p.Step(job + ": disc", () => { P.Tap("UI_CAREER_SELECT", "DISC_RACER"); return true; });
             p.Step(job + ": event select", () => p.Reach((int)Screen.SCREEN_TIER_CIRCUIT_RACER));
             p.Step(job + ": event", () => { P.Tap(layout, "EVENT_01"); return true; });
@@ -361,7 +362,7 @@ namespace Tests.Start
                 string title = P.OnScreenText(layout, "EVENT_TITLE");
                 string shown = P.OnScreenText(layout, "EVENT_DESCRIPTION");
                 if (title == "" || title != TextManager.GetInstance().GetString("UI_RACER_EVENT") || type(0) == "" || shown != type(0) + "\n" + bounties
-                    || !P.OnScreen(layout, "EVENT_DESCRIPTION").IsVisible() || P.OnScreen(layout, "EVENT_DESCRIPTION_LOCKED").IsVisible() || !stars())
+                    || !P.OnScreen(layout, "EVENT_DESCRIPTION").IsVisible() || P.OnScreen(layout, "EVENT_DESCRIPTION_LOCKED").IsVisible() || !stars(true))
                 {
                     throw new Exception("the panel shows " + title + " / " + shown);
                 }
@@ -375,7 +376,7 @@ namespace Tests.Start
                     return false;
                 }
                 string shown = P.OnScreenText(layout, "EVENT_DESCRIPTION_LOCKED");
-                if (type(1) == "" || shown != type(1) + "\n" + TextManager.GetInstance().GetString("UI_REQUIRED_EVENT") || P.OnScreen(layout, "EVENT_DESCRIPTION").IsVisible() || stars())
+                if (type(1) == "" || shown != type(1) + "\n" + TextManager.GetInstance().GetString("UI_REQUIRED_EVENT") || P.OnScreen(layout, "EVENT_DESCRIPTION").IsVisible() || !stars(false))
                 {
                     throw new Exception("the locked event's panel shows " + shown);
                 }
@@ -397,16 +398,7 @@ namespace Tests.Start
             p.Step(button + ": cop", () => p.Reach((int)Screen.SCREEN_EVENT_SELECT_COP_TIER1) && P.OnScreenText("UI_EVENT_SELECT_COP_1", "EVENT_TITLE") == TextManager.GetInstance().GetString("UI_COP_EVENT"));
             p.Step(button + ": tap again", () => { P.OnScreen("UI_EVENT_SELECT_COP_1", "BTN_CAREER"); P.Tap("UI_EVENT_SELECT_COP_1", "BTN_CAREER"); return true; });
             p.Step(button + ": racer", () => p.Reach((int)Screen.SCREEN_TIER_CIRCUIT_RACER) && Application.GetApplication().GetProgressionManager().GetSelectedCareer() == racer);
-            p.Step(button + ": back", () => { P.Back(); return true; });
-            p.Step(button + ": career select", () =>
-            {
-                if (!p.Reach((int)Screen.SCREEN_CAREER_SELECT))
-                {
-                    return false;
-                }
-                Ok(button);
-                return true;
-            });
+            BackToCareerSelect(p, button);
         }
 
         // The race's HUD: its camera icon's tap turns to the next camera. Its pause button pauses, and the pause's
@@ -560,14 +552,20 @@ namespace Tests.Start
             p.Step(copJob + ": event details", () => { if (!p.Reach((int)Screen.SCREEN_EVENT_INFO)) return false; MenuJobs.EventDetails(); return true; });
             p.Step(copJob + ": details back", () => { P.Tap("UI_EVENT_DETAILS", "UI_BUTTON_BACK_HOME", "BTN_BACK"); return true; });
             p.Step(copJob + ": details closed", () => p.Reach((int)Screen.SCREEN_EVENT_SELECT_COP_TIER1));
-            p.Step(copJob + ": back", () => { P.Back(); return true; });
-            p.Step(copJob + ": career select again", () =>
+            BackToCareerSelect(p, copJob);
+        }
+
+        // The phone's back button leads from an event select to the career select, which ends the job.
+        private static void BackToCareerSelect(P p, string job)
+        {
+            p.Step(job + ": back", () => { P.Back(); return true; });
+            p.Step(job + ": career select again", () =>
             {
                 if (!p.Reach((int)Screen.SCREEN_CAREER_SELECT))
                 {
                     return false;
                 }
-                Ok(copJob);
+                Ok(job);
                 return true;
             });
         }
