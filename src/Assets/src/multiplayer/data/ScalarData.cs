@@ -77,7 +77,7 @@ namespace multiplayer.data
         /// <returns>converted string</returns>
 	    public static string ToString(NetworkStringStruct networkString)
         {
-            return new string(networkString.Buffer);
+            return new string(networkString.Buffer, 0, (int)networkString.Length);
         }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace multiplayer.data
         /// <param name="string_">string to assign result to</param>
         public static void ToString(NetworkStringStruct networkString, ref string string_)
         {
-            string_ = new string(networkString.Buffer);
+            string_ = new string(networkString.Buffer, 0, (int)networkString.Length);
         }
 
 
