@@ -392,10 +392,9 @@ namespace sydaro.event_
                     SplineSideReturnCodes side = CheckDriverChasingOtherDriverFromSplinePoints(otherDistancefromPathSplinePoint, otherPath, chasingPath);
                     if (side == SplineSideReturnCodes.SPLINE_SIDE_START)
                     {
-                        TrackSplineCoordinate coords = chasingPosition.GetSplineCoordinate();
-                        chasingDistance = coords.GetDistance();
+                        chasingDistance = chasingPath.GetStartDistance();
 
-                        otherDistance = otherPath.GetStartDistance();
+                        otherDistance = otherDistancefromPathSplinePoint;
                     }
                     else if (side == SplineSideReturnCodes.SPLINE_SIDE_MIDDLE)
                     {
@@ -403,9 +402,9 @@ namespace sydaro.event_
                     }
                     else if (side == SplineSideReturnCodes.SPLINE_SIDE_END)
                     {
-                        chasingDistance = chasingPosition.GetSplineCoordinate().GetDistance();
+                        chasingDistance = chasingPath.GetEndDistance();
 
-                        otherDistance = otherPath.GetEndDistance();
+                        otherDistance = otherDistancefromPathSplinePoint;
                     }
                 }
                 else
