@@ -33,7 +33,7 @@ namespace cynovik
             layer.m_LayerStack = this;
             layer.SetOrientation(m_Orientation);
             layer.OnEvent(new LayerInsertEvent());
-            if (m_Overlay == null)
+            if (GetOverlayIterator() == null)
             {
                 m_Overlay = layer;
             }
@@ -118,7 +118,8 @@ namespace cynovik
             // NOTE: Using an iterator on a list that is being 
             // modified is dangerous.
             Layer iter = GetOverlayIterator();
-            for (int i = m_Layers.Count - 1; i >= 0; i--) {
+            int end = (iter != null) ? m_Layers.IndexOf(iter) : m_Layers.Count;
+            for (int i = end - 1; i >= 0; i--) {
                 Layer l = m_Layers[i];
                 if (l == iter)
                 {
