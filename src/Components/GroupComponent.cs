@@ -52,6 +52,7 @@ public class GroupComponent : NodeComponent {
     }
 
     private Group             m_Group;
+    private bool              m_GroupHeldByBase;
 
     public Group GetGroup() {
         return m_Group;
@@ -62,10 +63,11 @@ public class GroupComponent : NodeComponent {
     }
     public GroupComponent(Group group) : base(group) {
         m_Group = group;
+        m_GroupHeldByBase = true;
     }
 
     public override void Destructor() {
-        if (m_Group != null) {
+        if (m_Group != null && !m_GroupHeldByBase) {
             m_Group.Destructor();
         }
         m_Group = null;

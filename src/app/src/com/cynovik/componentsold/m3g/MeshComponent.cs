@@ -44,7 +44,6 @@ namespace cynovik.componentsold.m3g
 
         public override void Destructor()
         {
-            if (m_Mesh != null) m_Mesh.Destructor();
             m_Mesh = null;
             base.Destructor();
         }
