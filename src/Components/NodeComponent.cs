@@ -104,7 +104,7 @@ public class NodeComponent : Component {
             foreach (Actor child in children) {
                 NodeComponent childNode = child.GetNodeComponent();
                 if (childNode != null) {
-                    childNode.SetParentVisibility(m_GlobalVisible);
+                    childNode.SetParentVisibility(m_GlobalVisible && m_Visible);
                 }
             }
         }
