@@ -120,8 +120,8 @@ namespace cynovik.debug
 				bool alsoAFolder = !a.action.Actionable();
 				bool bAlsoAFolder = !b.action.Actionable();
 
-				if( alsoAFolder && !bAlsoAFolder ) return 1;
-				else if( !alsoAFolder && bAlsoAFolder ) return -1;
+				if( alsoAFolder && !bAlsoAFolder ) return -1;
+				else if( !alsoAFolder && bAlsoAFolder ) return 1;
 			}
 
 			if( m_SortByName )
