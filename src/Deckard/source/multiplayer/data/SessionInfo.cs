@@ -24,9 +24,9 @@ namespace multiplayer.data
 
         public SessionInfo(int stringFields, int numberFields)
         {
-            m_StringFields = new List<string>(stringFields);
+            m_StringFields = new List<string>(Enumerable.Repeat(string.Empty, stringFields));
 
-            m_NumberFields = new List<uint>(numberFields);
+            m_NumberFields = new List<uint>(Enumerable.Repeat(0u, numberFields));
         }
 
         public uint GetStringFieldCount()
