@@ -88,7 +88,7 @@ namespace sydaro.cameras
         public override void OnUpdate( Timestep timestep )
         {
             Vector3 offset = m_DesiredOffset * m_SmoothedOffsetScale.GetFilteredValue();
-            Vector3 pivot = m_TargetTransformComponent.GetWorldTransform().getTranslation();
+            Vector3 pivot = ( m_TargetTransformComponent != null ) ? m_TargetTransformComponent.GetWorldTransform().getTranslation() : new Vector3( 0.0f, 0.0f, 0.0f );
 
             m_LocalTime += timestep.GetSeconds();
 
@@ -412,6 +412,7 @@ namespace sydaro.cameras
 
                     int accumulatedFrameTime = 0;
 				    int totalTime = timestep.GetMilliseconds() + m_FixedRemainder;
+				    m_FixedRemainder = 0;
 				    while( accumulatedFrameTime < totalTime )
 				    {
 					    if ( ( totalTime - accumulatedFrameTime ) < fixedTimestepMs )
