@@ -790,8 +790,8 @@ namespace sydaro.physics
 			m_RigidBodyComponent = ci.m_RigidBodyComponent;
 			m_OtherRigidBodyComponent = ci.m_OtherRigidBodyComponent;
 			m_Normal = ci.m_Normal;
-			m_Contacts = ci.m_Contacts;
-			m_Normals = ci.m_Normals;
+			m_Contacts = ( Vector3[] )ci.m_Contacts.Clone();
+			m_Normals = ( Vector3[] )ci.m_Normals.Clone();
 			m_RawContactCount = ci.m_RawContactCount;
 			m_Depth = ci.m_Depth;
 			m_CollisionRelativeNormalVelocity = ci.m_CollisionRelativeNormalVelocity;
