@@ -235,7 +235,7 @@ namespace sydaro.cameras
 		public void InitiliseFreelook(Vector3 currentCameraPos)
 		{	
 			if(m_TargetTransformComponent != null){
-				Vector3 camToTarget = (m_TargetTransformComponent.GetLocalPosition() - currentCameraPos);
+				Vector3 camToTarget = (currentCameraPos - m_TargetTransformComponent.GetLocalPosition());
 				m_FreeLookVelocityCurrent = 0.0f;
 				m_CurrentLookFromZoom = Vector3.length(camToTarget);
 		
@@ -326,7 +326,7 @@ namespace sydaro.cameras
 				m_FreeLookVelocityDest = 0f;
 			}
 			
-			if(oldAzimuth != m_NextLookFromAzimuth)
+			if(oldAzimuth != m_NextLookFromAzimuth || m_FreeLookVelocityDest != 0f)
 			{
 				m_FreeLookVelocityDest= MathUtilities.Min(MAX_VELOCITY, Math.Max(-MAX_VELOCITY, m_FreeLookVelocityDest));
 			}
