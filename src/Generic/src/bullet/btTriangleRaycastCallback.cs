@@ -66,7 +66,7 @@ namespace bullet
                 return;
             }
 
-            if ((m_flags & (uint)EFlags.kF_FilterBackfaces) != 0 && distanceFrom > 0.0f)
+            if ((m_flags & (uint)EFlags.kF_FilterBackfaces) != 0 && distanceFrom <= 0.0f)
             {
                 return;
             }
@@ -93,7 +93,7 @@ namespace bullet
                         if (toVert2.cross(toVert0).dot(triangleNormal) >= edgeTolerance)
                         {
                             triangleNormal.normalize();
-                            if ((m_flags & (uint)EFlags.kF_KeepUnflippedNormal) != 0 || distanceFrom <= 0.0f)
+                            if ((m_flags & (uint)EFlags.kF_KeepUnflippedNormal) == 0 && distanceFrom <= 0.0f)
                             {
                                 m_hitFraction = reportHit(-triangleNormal, fraction, partId, triangleIndex);
                                 return;
