@@ -44,7 +44,7 @@ namespace cynovik {
 			{
 				type = IFFChunk.Type.FILLER;
 				stream.Read(out size);
-				stream.SetPosition((int)(size | 1) + (int)IFFChunk.GetHeaderSize(type) - 8,
+				stream.SetPosition((int)((size + 1) & ~1u) + (int)IFFChunk.GetHeaderSize(type) - 8,
 					SeekOffset.CURRENT);
 				IFFChunk chunk = new IFFChunk(parent);
 				chunk.m_Type = IFFChunk.Type.FILLER;
@@ -73,7 +73,7 @@ namespace cynovik {
 				(buf[0] == 'C' && buf[1] == 'A' && buf[2] == 'T' && buf[3] >= '1' && buf[3] <= '9'))
 			{
 				stream.Read(out size);
-				stream.SetPosition((int)(size | 1) + (int)IFFChunk.GetHeaderSize(IFFChunk.Type.FORM) - 8, SeekOffset.CURRENT);
+				stream.SetPosition((int)((size + 1) & ~1u) + (int)IFFChunk.GetHeaderSize(IFFChunk.Type.FORM) - 8, SeekOffset.CURRENT);
 				errorstate = true;
 				return null;
 			}
@@ -104,7 +104,7 @@ namespace cynovik {
 			char[] charName = new char[4] { (char) buf[0], (char) buf[1], (char) buf[2], (char) buf[3] };
 			chunk2.m_Name = new String(charName);
 			chunk2.m_Type = type;
-			chunk2.m_DataSize = size;
+			chunk2.m_DataSize = (type == IFFChunk.Type.DATA) ? size : 0;
 			if ( type != IFFChunk.Type.DATA ) {
 				int b = (int)size;
 				while (b >= 8) {
@@ -115,6 +115,7 @@ namespace cynovik {
 					}
 					b -= (int)child.GetSize();
 					if ( child.GetChunkType() == IFFChunk.Type.FILLER ) {
+						chunk2.m_DataSize += child.GetSize();
 						child = null;
 					}
 					else {
@@ -311,7 +312,7 @@ namespace cynovik {
 		
 		public IFFChunk AddChild(byte[] data, UInt32 datasize, String name)
 		{
-			if (this.m_Type == IFFChunk.Type.DATA || this.m_Type == IFFChunk.Type.FILLER || this.m_Type == IFFChunk.Type.PROP)
+			if (this.m_Type == IFFChunk.Type.DATA || this.m_Type == IFFChunk.Type.FILLER)
 			{
 				return null;
 			}
