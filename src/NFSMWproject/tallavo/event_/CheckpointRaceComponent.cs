@@ -303,7 +303,13 @@ namespace sydaro.event_
                 }
             }
 
-            return result / (end - start);
+            float span = m_Reversed ? (start - end) : (end - start);
+            if (span < 0.0f)
+            {
+                span += m_MainPathTotalSize;
+            }
+
+            return result / span;
         }
 
         public float GetLocalDriverPosition()
