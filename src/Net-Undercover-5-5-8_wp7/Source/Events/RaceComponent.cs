@@ -804,7 +804,7 @@ namespace sydaro.event_
         public virtual void AddDriver(Driver driver)
         {
             m_Drivers.Add(driver);
-            m_Results.Add(new EventResult());
+            m_Results.Add(null);
             OnDriverAdded(driver);
 
             driver.SetController(driver.GetInRaceController());     
@@ -918,7 +918,7 @@ namespace sydaro.event_
 
             if (m_UpdateInRaceState == true && m_InRaceState != null)
             {
-                m_InRaceState.FixedUpdate(timestep);
+                m_InRaceState.FrameUpdate(timestep);
             }
         }
 
@@ -937,9 +937,9 @@ namespace sydaro.event_
                 m_InRaceState.FixedUpdate(timestep);
             }
 
-            if (m_StateAdvanced == true && state != null)
+            if (m_StateAdvanced == true && GetCurrentState() != null)
             {
-                state.FixedUpdate(timestep);
+                GetCurrentState().FixedUpdate(timestep);
             }
         }
 
