@@ -291,7 +291,7 @@ namespace sydaro.car
                     var num6 = math.radians(45f);
                     var num7 = math.clamp(math.radians(GetSteeringAngle()), -num6, num6);
                     var num8 = math.clamp(num7 * 8f * GetHandBrakePosition() * num5, -3.14159274f, 3.14159274f);
-                    if (m_EngineComponent.IsNitroActive() || m_EngineComponent.IsOverdriveActive())
+                    if (m_EngineComponent != null && (m_EngineComponent.IsNitroActive() || m_EngineComponent.IsOverdriveActive()))
                     {
                         num8 *= Tweaks.GetOverdriveHandbrakeYawSpeedScale();
                     }
@@ -756,7 +756,7 @@ namespace sydaro.car
                 wheel.SetSurfaceSpeed(Vector3.length(vector4));
                 var vector6 = num12 * vector5;
                 var vector7 = new Vector3(0.0f);
-                if (axle.GetDriven())
+                if (axle.GetDriven() && m_EngineComponent != null)
                 {
                     var num14 = 0.0f;
                     if (GetReversePosition() != 0f)
