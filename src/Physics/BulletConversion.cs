@@ -140,6 +140,11 @@ namespace cynovik.physics
 			Vector4 m1 = new Vector4(c0.m_floats1, c1.m_floats1, c2.m_floats1, 0.0f);
 			Vector4 m2 = new Vector4(c0.m_floats2, c1.m_floats2, c2.m_floats2, 0.0f);
 			Vector4 m3 = new Vector4(origin.m_floats0, origin.m_floats1, origin.m_floats2, 1.0f);
+			matrix.mCol0 = m0;
+			matrix.mCol1 = m1;
+			matrix.mCol2 = m2;
+			matrix.mCol3 = m3;
+			t.Set(matrix);
 		}
 	}
 }
