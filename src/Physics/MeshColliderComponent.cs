@@ -103,7 +103,7 @@ namespace sydaro.physics
 
 		public static bool CustomMaterialCombinerCallback( ref btManifoldPoint cp, btCollisionObject colObj0, int partId0, int index0, btCollisionObject colObj1, int partId1, int index1 )
 		{
-			btInternalEdgeUtility.btAdjustInternalEdgeContacts( ref cp, colObj1, colObj0, partId0, index0 );
+			btInternalEdgeUtility.btAdjustInternalEdgeContacts( ref cp, colObj1, colObj0, partId1, index1 );
 
 			if( cp.m_normalWorldOnB.dot( new btVector3( 0.0f, 1.0f, 0.0f ) ) < 0.0f )
 			{
