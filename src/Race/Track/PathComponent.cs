@@ -104,7 +104,7 @@ namespace sydaro.track
             if(pathDistance > m_StartDistance)
                 distance += pathDistance - m_StartDistance;
             if(m_StartParent != null)
-                distance += m_StartParent.GetTrackDistanceToStart(m_StartParent.MapMainPathToCurrentPath(m_StartDistance));
+                distance += m_StartParent.GetTrackDistanceToStart(m_StartParent.MapMainPathToCurrentPath(m_StartMainPathDistance));
             return distance;
         }
 
@@ -233,7 +233,7 @@ namespace sydaro.track
 
             if (currentPathDistance < m_StartDistance)
                 return m_StartParent.MapCurrentPathToMainPath(currentPathDistance);
-            else if (currentPathDistance > m_EndDistance)
+            else if (currentPathDistance > m_EndDistance && m_EndParent != null)
             {
                 float newCurrentPathDistance = m_EndParent.MapMainPathToCurrentPath(m_EndMainPathDistance) + (currentPathDistance - m_EndDistance);
                 return m_EndParent.MapCurrentPathToMainPath(newCurrentPathDistance);
