@@ -546,7 +546,6 @@ namespace cynovik
 				return; // fully transparent text would not be visible
 			}
 
-			SetBlending(font.GetBlending());
 			SpriteFont sf = font.GetSpriteFont();
 			Single s_w = font.MeasureStringAdvance(s);
 			x = alignment.GetX(s_w, x);
@@ -556,6 +555,7 @@ namespace cynovik
 			y *= 1.5F;
 
 			PushAppearance();
+			SetBlending(font.GetBlending());
 
 			Attribute m_a = m_AttributeStack[m_AttributePtr];
 			XnaMatrix tr_matrix = m_Translation2DStack[m_TransformPtr];
@@ -823,14 +823,14 @@ namespace cynovik
 			vertices[5] = y2;
 			vertices[6] = x2;
 			vertices[7] = y1;
-			texCoords[0] = 0;
-			texCoords[1] = 1;
-			texCoords[2] = 0;
-			texCoords[3] = 0;
-			texCoords[4] = 1;
-			texCoords[5] = 0;
-			texCoords[6] = 1;
-			texCoords[7] = 1;
+			texCoords[0] = u1;
+			texCoords[1] = v1;
+			texCoords[2] = u1;
+			texCoords[3] = v2;
+			texCoords[4] = u2;
+			texCoords[5] = v2;
+			texCoords[6] = u2;
+			texCoords[7] = v1;
 			FillQuad(vertices, texCoords);
 		}
 		public void DrawTextureRegion(Single x1, Single y1, Single x2, Single y2, Texture2D texture0, Texture2D texture1, Single u1, Single v1, Single u2, Single v2)
@@ -844,14 +844,14 @@ namespace cynovik
 			vertices[5] = y2;
 			vertices[6] = x2;
 			vertices[7] = y1;
-			texCoords[0] = 0;
-			texCoords[1] = 1;
-			texCoords[2] = 0;
-			texCoords[3] = 0;
-			texCoords[4] = 1;
-			texCoords[5] = 0;
-			texCoords[6] = 1;
-			texCoords[7] = 1;
+			texCoords[0] = u1;
+			texCoords[1] = v1;
+			texCoords[2] = u1;
+			texCoords[3] = v2;
+			texCoords[4] = u2;
+			texCoords[5] = v2;
+			texCoords[6] = u2;
+			texCoords[7] = v1;
 			FillQuad(vertices, texCoords);
 		}
 		public void DrawTextureRegion(Single[] vertices, Single[] texCoords, Texture2D texture)
