@@ -92,7 +92,7 @@ namespace FMOD
             if (Velocity > 0)
             {
                 startTime = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
-                sustained = true;
+                sustained = sustainPoint > 0;
             }
             return FMOD_RESULT.FMOD_OK;
         }
