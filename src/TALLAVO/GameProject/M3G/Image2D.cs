@@ -98,6 +98,7 @@ namespace microedition.m3g
             if( level == 0 )
             {
                 m_Pixels = (byte[])pixels.Clone();
+                LoadTexture();
             }
         }
 
