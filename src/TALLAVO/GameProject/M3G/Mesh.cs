@@ -388,6 +388,12 @@ namespace microedition.m3g
         {
             int current = GetSubmeshCount();
             
+            if( count < current )
+            {
+                m_Submeshes.RemoveRange( count, current - count );
+                SetDrawCacheDirty( true );
+            }
+            
             m_Submeshes.Capacity = count;
             for( int i = current; i < count; i++ )
             {
