@@ -162,6 +162,7 @@ namespace cynovik.scene2d {
 			this.v0.mX = holder.target.mX;
 			this.v0.mY = holder.target.mY;
 			this.v0.mZ = holder.target.mZ;
+			this.v0.mW = holder.target.mW;
 
         }
         
