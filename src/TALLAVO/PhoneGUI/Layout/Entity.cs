@@ -489,7 +489,7 @@ namespace cynovik.layout
         {
             SubLayout r = new SubLayout();
             DuplicateTo(r);
-            CloneReferencedLayout();
+            r.CloneReferencedLayout();
             return r;
         }
 
