@@ -383,7 +383,7 @@ namespace cynovik
         {
             this.listItself = listItself_;
             m_iBegin = 0;
-            m_Begin = listItself[m_iBegin];
+            m_Begin = listItself.Count > 0 ? listItself[m_iBegin] : null;
             m_iBreak = 0;
             m_Break = m_Begin;
             m_iEnd = listItself.Count;
@@ -562,7 +562,7 @@ namespace cynovik
 			listItself = listItself_;
             m_IFont = font;
 			m_iBegin = 0;
-			m_Begin = listItself[m_iBegin];
+			m_Begin = listItself.Length > 0 ? listItself[m_iBegin] : '\0';
 			m_iBreak = 0;
 			m_Break = m_Begin;
 			m_iEnd = listItself.Length;
