@@ -95,6 +95,11 @@ namespace cynovik.componentsold
 			// Deserialize all deferred components
 			deserializer.DeserializeDeferredComponents();
 
+			if (actor == null)
+			{
+				return null;
+			}
+
 			// Notify all root actors that all their components are deserialized
 			deserializer.NotifyActorComponents(actor);
 
@@ -135,6 +140,11 @@ namespace cynovik.componentsold
 
 			// Notify all root actors that all their components are deserialized
 			deserializer.NotifyRootActorComponents();
+
+			if (actor == null)
+			{
+				return null;
+			}
 
 			parent.AddChild(actor);
 
