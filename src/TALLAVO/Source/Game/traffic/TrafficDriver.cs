@@ -263,9 +263,9 @@ namespace sydaro.traffic
             }
 
             TrackSplineCoordinate splineCoordinate = GetTrackPositionComponent().GetSplineCoordinate();
-            if (MathUtilities.Abs(splineCoordinate.GetDistance() - splineDistance) < (m_CarRadius + otherRadius))
+            if (MathUtilities.Abs(splineCoordinate.GetDistance() - splineDistance) < (GetRadius() + otherRadius))
             {
-                if (MathUtilities.Abs(GetTrackPositionComponent().GetSplineCoordinate().GetLateralOffset() - splineOffset) < (m_CarRadius + otherRadius))
+                if (MathUtilities.Abs(GetTrackPositionComponent().GetSplineCoordinate().GetLateralOffset() - splineOffset) < (GetRadius() + otherRadius))
                 {
                         return true;
                 }
@@ -408,7 +408,7 @@ namespace sydaro.traffic
 
                     if(angle != 0) {
                         Matrix3 swerveAngleMatrix = Matrix3.rotationY(angle);
-                        rotationMatrix += swerveAngleMatrix;
+                        rotationMatrix = rotationMatrix * swerveAngleMatrix;
                     }
                 }
 
