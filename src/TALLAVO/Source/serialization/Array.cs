@@ -135,13 +135,17 @@ namespace cynovik.serialization
 		
 		public static bool operator ==(Array first, Array other)
         {
+			if ((object)first == null || (object)other == null)
+			{
+				return (object)first == (object)other;
+			}
 			return first.m_Db == other.m_Db && first.m_ObjectIndex == other.m_ObjectIndex;
         }
 		
 		
         public static bool operator !=(Array first, Array other)
         {
-            return first.m_Db != other.m_Db || first.m_ObjectIndex != other.m_ObjectIndex;
+            return !(first == other);
         }
 
 
