@@ -213,8 +213,10 @@ namespace cynovik
                 if (pageIt.format == format && pageIt.retain == false)
                 {
                     ClearBufferedGlyphPage(pageIt);
-                    pageIt.allocator.Alloc(width, height, ref bbox);
-                    return pageIt;
+                    if (pageIt.allocator.Alloc(width, height, ref bbox))
+                    {
+                        return pageIt;
+                    }
                 }
             }
 
