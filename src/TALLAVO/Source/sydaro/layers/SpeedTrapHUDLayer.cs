@@ -155,7 +155,7 @@ namespace sydaro.layers
 			layout.SetMutableText("TEXT_INFO_TITLE", TextManager.GetInstance().GetString("RACE_SPEED_SCORE"));
 		}
 
-        protected void DrawTimer(cynovik.layout.Layout layout)
+        protected override void DrawTimer(cynovik.layout.Layout layout)
         {
             float alertTimeSecs = 10;
             float timeLeft = GetRaceComponent().GetRaceTimer().GetSeconds();
