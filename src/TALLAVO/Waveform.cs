@@ -198,7 +198,7 @@ namespace FMOD
 					effectVolume = effectInstance.Volume;
                     effectInstance.Volume = 0;
                 }
-                else
+                else if (isMuted)
 				{
 					isMuted = false;
 					effectInstance.Volume = effectVolume;
