@@ -109,7 +109,7 @@ namespace sydaro.driveractions
                                  thisRigidBody.GetCollisionGroup() == 4)
                         {
                             // Are we in the air?
-                            if (!InAir())
+                            if (InAir())
                             {
                                 // End air time
                                 SetInAir(false);
