@@ -40,26 +40,39 @@ namespace sydaro.driveractions
         {
             if (m_TargetsToEvade.Count > 0)
             {
+                bool anyActive = false;
+                bool anyNear = false;
+
                 foreach (RaycastDriver targetToEvade in m_TargetsToEvade)
                 {
                     if (targetToEvade != null && targetToEvade.IsEnabled())
                     {
+                        anyActive = true;
+
                         TrackObjectQuery trackObjectQuery = GetTrackObjectQuery(targetToEvade.GetVehicleActor());
 
                         if (trackObjectQuery.GetDistanceSqrBetween() < (sydaro.debug.Tweaks.GetEvadeCopCarRadius()*sydaro.debug.Tweaks.GetEvadeCopCarRadius()))
                         {
-                            m_EvasionTimer = 0f;
+                            anyNear = true;
                         }
-                        else
+                    }
+                }
+
+                if (anyActive)
+                {
+                    if (anyNear)
+                    {
+                        m_EvasionTimer = 0f;
+                    }
+                    else
+                    {
+                        m_EvasionTimer += timestep.GetSeconds();
+
+                        if (m_EvasionTimer > sydaro.debug.Tweaks.GetEvadeMinimumTime())
                         {
-                            m_EvasionTimer += timestep.GetSeconds();
+                            m_EvasionTimer = 0f;
 
-                            if (m_EvasionTimer > sydaro.debug.Tweaks.GetEvadeMinimumTime())
-                            {
-                                m_EvasionTimer = 0f;
-
-                                OnActionTrigger();
-                            }
+                            OnActionTrigger();
                         }
                     }
                 }

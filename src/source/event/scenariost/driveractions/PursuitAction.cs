@@ -36,6 +36,8 @@ namespace sydaro.driveractions
 
             if (this.m_TargetsToPursuit.Count > 0)
             {
+                bool anyNear = false;
+
                 foreach (RaycastDriver target in m_TargetsToPursuit)
                 {
                     if (target.GetVehicleActor().IsEnabled())
@@ -44,19 +46,27 @@ namespace sydaro.driveractions
 
                         if (trackObjectQuery.GetDistanceSqrBetween() > Tweaks.GetPursuitCopCarRadius() * Tweaks.GetPursuitCopCarRadius())
                         {
-                            this.m_PursuitTimer = 0.0f;
                             playerInRadius = false;
                         }
                         else
                         {
-                            this.m_PursuitTimer += timestep.GetSeconds();
-                            if (this.m_PursuitTimer > Tweaks.GetPursuitMinimumTime())
-                            {
-                                this.m_PursuitTimer = 0.0f;
-                                this.OnActionTrigger();
-                            }
+                            anyNear = true;
                         }
                     }
+                }
+
+                if (anyNear)
+                {
+                    this.m_PursuitTimer += timestep.GetSeconds();
+                    if (this.m_PursuitTimer > Tweaks.GetPursuitMinimumTime())
+                    {
+                        this.m_PursuitTimer = 0.0f;
+                        this.OnActionTrigger();
+                    }
+                }
+                else if (!playerInRadius)
+                {
+                    this.m_PursuitTimer = 0.0f;
                 }
             }
 
