@@ -77,7 +77,7 @@ namespace cynovik
 			// Strip any extensions from the end.
 			index = filename.IndexOf('.');
 			if (index == -1) {
-				return "";
+				return filename;
 			}
 			
 			return filename.Substring(0, index);
