@@ -167,8 +167,8 @@ namespace cynovik
 
 			public void AlignVariableSize( int alignment ) {
 
-				System.Array.Resize( ref m_Variable, math.math.align( m_Variable.Length, alignment ) );
-				m_VariableSize = m_Variable.Length;
+				m_VariableSize = math.math.align( m_VariableSize, alignment );
+				System.Array.Resize( ref m_Variable, m_VariableSize * m_size );
 
 			}
 
