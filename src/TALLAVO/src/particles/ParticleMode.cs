@@ -64,6 +64,7 @@ namespace particles
 			SetRotationSpeed((KeyframeSequence)null);
 			SetColor(null);
 			this.SetAppearance(appearance);
+			m_NormalizedParticleLife = true;
 		}
 		
 		public void SetId(string id)
@@ -350,9 +351,9 @@ namespace particles
 				float rand1 = (float)random.NextDouble()*2*(float)System.Math.PI;
 				float rand2 = ((float)random.NextDouble() - 0.5f) * (float)System.Math.PI;
 				float rand3 = (float)random.NextDouble() * m_EmissionRadius;
-				position[0] = rand3 * (float)System.Math.Sin(rand2) * (float)System.Math.Cos(rand1);
-				position[1] = rand3 * (float)System.Math.Sin(rand2) * (float)System.Math.Sin(rand1);
-				position[2] = rand3 * (float)(System.Math.Cos(rand1));
+				position[0] = rand3 * (float)System.Math.Cos(rand2) * (float)System.Math.Cos(rand1);
+				position[1] = rand3 * (float)System.Math.Cos(rand2) * (float)System.Math.Sin(rand1);
+				position[2] = rand3 * (float)(System.Math.Sin(rand2));
 			}
 		}
 		
