@@ -27,6 +27,11 @@ namespace sydaro.layers {
         }
 
         public bool OnLayerInserted(Event event_) {
+            if (m_SwipeInput == null) {
+                m_SwipeInput = new SwipeInputLayer();
+                foreach (IEventListener eventListener in m_EventListeners)
+                    m_SwipeInput.AddEventListener(eventListener);
+            }
             m_SwipeInput.SetSwipeTimeout(Tweaks.GetSwipeGameTimeoutSecs());
             m_SwipeInput.SetRegisterSwipe(SwipeInputLayer.SwipeType.SWIPE_TRACK_UP, 2, Tweaks.GetSwipeNitroMinDistance(), Tweaks.GetSwipeNitroTolerance());
             m_SwipeInput.SetRegisterSwipe(SwipeInputLayer.SwipeType.SWIPE_TRACK_DOWN, 6, Tweaks.GetSwipeHandbrakeMinDistance(), Tweaks.GetSwipeHandbrakeTolerance());
