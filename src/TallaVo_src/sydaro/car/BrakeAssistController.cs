@@ -60,7 +60,7 @@ namespace sydaro.car
                 if (cornerRadius != 0.0f || m_TargetSpeed < engineComponent.GetScaledMaxSpeed())
                 {
                     float steeringAngle = m_RaycastCarComponent.GetMaxTyreForceSteeringAngle();
-                    float maxForce = (float)Math.Cos(steeringAngle) * m_GripScale * m_RaycastCarComponent.GetMaxTyreForce(steeringAngle);
+                    float maxForce = (float)Math.Cos(steeringAngle) * m_GripScale * m_RaycastCarComponent.GetMaxTyreForce(steeringAngle) / m_RaycastCarComponent.GetRigidBodyComponent().GetMass();
 
                     // centripetal acceleration = speed^2/cornerRadius. 
                     // speed^2 = cornerRadius*centripetalAcceleration. 
