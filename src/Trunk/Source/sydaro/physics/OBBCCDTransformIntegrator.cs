@@ -46,10 +46,10 @@ namespace sydaro.physics
 			predictedTransform.Constructor();
 			foreach( btRigidBody rigidBody in rigidBodies )
 			{
-				if( rigidBody.isActive() )
+				if( rigidBody != null && rigidBody.isActive() )
 				{
 					RigidBodyComponent rigidBodyComponent = (RigidBodyComponent)rigidBody.getUserPointer();
-					if( RequiresCCD( (collisionGroup)rigidBodyComponent.GetCollisionGroup() ) )
+					if( rigidBodyComponent != null && RequiresCCD( (collisionGroup)rigidBodyComponent.GetCollisionGroup() ) )
 					{
 						State state;
 						bool found = m_StateLookup.TryGetValue( rigidBody, out state );
@@ -159,9 +159,8 @@ namespace sydaro.physics
 									firstCollisionTime = collisionTime;
 									lastImpactStateA = stateIdxA;
 									lastImpactStateB = stateIdxB;
+									runAnotherPass = true;
 								}
-
-								runAnotherPass = true;
 							}
 						}
 					}
@@ -201,8 +200,7 @@ namespace sydaro.physics
 
 			bool needsCollision = ( componentA.GetCollisionGroup() & componentB.GetCollisionMask() ) != 0;
 			needsCollision = needsCollision &&
-							 !( componentB.GetCollisionGroup() == 0 ) &&
-							 !( componentA.GetCollisionMask() == 0 );
+							 ( componentB.GetCollisionGroup() & componentA.GetCollisionMask() ) != 0;
 			return needsCollision;
 		}
 
