@@ -169,17 +169,17 @@ namespace sydaro.ui
 		{
 			float width = cynovik.app.Application.GetApplication().GetM3GView().GetWidth();
 			float height = cynovik.app.Application.GetApplication().GetM3GView().GetHeight();
-			float posX = m_HelperRectEntity.GetVertex(0).GetScreenX(0.0f, width);
-			float posY = m_HelperRectEntity.GetVertex(0).GetScreenY(0.0f, height);
+			float posX = m_HelperRectEntity != null ? m_HelperRectEntity.GetVertex(0).GetScreenX(0.0f, width) : 0.0f;
+			float posY = m_HelperRectEntity != null ? m_HelperRectEntity.GetVertex(0).GetScreenY(0.0f, height) : 0.0f;
 
 			if (event_.GetType() == 1)
 			{
 				PointerPressEvent ppe = event_ as PointerPressEvent;
 				if (ppe != null)
 				{
-					if (m_HelperRectEntity.ContainsPoint(0.0f, 0.0f, width, height, ppe.GetX(), ppe.GetY()) ||
+					if (m_HelperRectEntity != null && (m_HelperRectEntity.ContainsPoint(0.0f, 0.0f, width, height, ppe.GetX(), ppe.GetY()) ||
 					    (m_SliderType == SliderType.SLIDERTYPE_VERTICAL && ppe.GetY() >= m_Min && ppe.GetY() <= m_Max && ppe.GetX() >= posX && ppe.GetX() <= posX + m_HelperRectEntity.GetWidth(0.0f, width)) ||
-					    (m_SliderType == SliderType.SLIDERTYPE_HORIZONTAL && ppe.GetX() >= m_Min && ppe.GetX() <= m_Max && ppe.GetY() >= posY && ppe.GetY() <= posY + m_HelperRectEntity.GetHeight(0.0f, height)))
+					    (m_SliderType == SliderType.SLIDERTYPE_HORIZONTAL && ppe.GetX() >= m_Min && ppe.GetX() <= m_Max && ppe.GetY() >= posY && ppe.GetY() <= posY + m_HelperRectEntity.GetHeight(0.0f, height))))
 
 					{
 						m_Pressed = true;
