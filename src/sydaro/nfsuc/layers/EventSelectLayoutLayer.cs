@@ -1235,7 +1235,7 @@ namespace sydaro.ui
 
                 string soundName = m_IsCop ? "ui/unique/select_tier/cop" : "ui/unique/select_tier/racer";
 
-                new Sound(soundName);
+                new Sound(soundName, new bullet.btVector3(), true);
             }
 
             if (tierIndex == m_TierSelected)
@@ -1277,11 +1277,11 @@ namespace sydaro.ui
 
                     if (progressionManager.IsEventUnlocked(m_EventIDs[eventIndex]))
                     {
-                        new Sound(SoundLoader.GetUISoundSelect());
+                        new Sound(SoundLoader.GetUISoundSelect(), new bullet.btVector3(), true);
                     }
                     else
                     {
-                        new Sound(SoundLoader.GetUISoundLocked());
+                        new Sound(SoundLoader.GetUISoundLocked(), new bullet.btVector3(), true);
 
                         if (PopUpTipManager.GetInstance().tierSelectScreenTappedLockedEvent.ShouldCheck())
                             PopUpTipManager.GetInstance().tierSelectScreenTappedLockedEvent.Enqueue();
@@ -1354,7 +1354,7 @@ namespace sydaro.ui
 
             string soundName = m_IsCop ? "ui/unique/select_tier/cop" : "ui/unique/select_tier/racer";
 
-            new Sound(soundName);
+            new Sound(soundName, new bullet.btVector3(), true);
 
             return true;
         }
@@ -2357,7 +2357,7 @@ namespace sydaro.ui
 
                     eventUnlock.phase = EventUnlock.Phase.ScalingIn;
 
-                    new Sound("ui/unique/event/unlock");
+                    new Sound("ui/unique/event/unlock", new bullet.btVector3(), true);
                 }
             }
         }

@@ -566,6 +566,7 @@ namespace sydaro.car
             if(m_IsLocal && m_IsCop) 
             {
                 m_SoundRoadblock = new Sound("effects/powerups/roadblock_start", new btVector3());
+                m_SoundRoadblock.Start();
                 m_SoundRoadblock.SetVolume(0.8f);
             }
         }
@@ -657,12 +658,12 @@ namespace sydaro.car
             }//crit
             else if (m_VoQueueNotification.Count > 0) 
             {
-                if (m_Vo == null) 
+                if (m_Vo == null || !m_Vo.IsPlaying()) 
                 {
                     PlayNextVO(VOPriority.Notification);
                 }
             }//notif
-            else if (m_VoQueueChatter.Count > 0 && m_Vo == null) 
+            else if (m_VoQueueChatter.Count > 0 && (m_Vo == null || !m_Vo.IsPlaying())) 
             {
                 PlayNextVO(VOPriority.Chatter);
             }//chat
