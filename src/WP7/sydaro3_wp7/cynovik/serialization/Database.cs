@@ -97,7 +97,10 @@ namespace cynovik.serialization
 
 			// we do this here instead of in the member init to avoid
 			// loading twice.
-			m_Valid = Load(iStream);
+			using (iStream)
+			{
+				m_Valid = Load(iStream);
+			}
 
 		}
 		/// <summary>
@@ -121,7 +124,10 @@ namespace cynovik.serialization
 
 			// we do this here instead of in the member init to avoid
 			// loading twice.
-			m_Valid = Load(iStream);
+			using (iStream)
+			{
+				m_Valid = Load(iStream);
+			}
 		}
 
 		/// <summary>
@@ -156,14 +162,17 @@ namespace cynovik.serialization
 		/// <returns>Returns false if the database fails to save for any reason.</returns>
 		public bool Save(string path)
 		{
-			Stream oStream = VFS.GetVFS().OpenOutputStream(path);
-
-			if (!oStream.CanWrite)
+			using (Stream oStream = VFS.GetVFS().OpenOutputStream(path))
 			{
-				return false;
-			}
+				if (!oStream.CanWrite)
+				{
+					return false;
+				}
 
-			return Save(oStream);
+				bool saved = Save(oStream);
+				oStream.Flush();
+				return saved;
+			}
 		}
 		/// <summary>
 		/// Save the database to the specified stream.
