@@ -5,7 +5,7 @@ namespace cynovik {
 	internal class IFFCodec {
 		public static IFFChunk Load(string path)
 		{
-			Stream stream = VFS.GetVFS().OpenInputStream(path);
+			using (Stream stream = VFS.GetVFS().OpenInputStream(path))
 			if (stream != null)
 			{
 				return Load(stream);

@@ -12,7 +12,7 @@ namespace cynovik.m3g {
     }
 
     public List< microedition.m3g.Object3D > Load(string path) {
-              Stream stream = VFS.GetVFS().OpenInputStream(path);
+              using (Stream stream = VFS.GetVFS().OpenInputStream(path))
               if (stream != null && stream.CanRead) {
                   currentPath = path;
                   currentObject = 0;
