@@ -48,11 +48,25 @@ namespace sydaro.physics
     public void CalculateMinAndMaxPoints(Matrix4 transform, ref Vector3 min, ref Vector3 max)
     {
       Vector3 halfExtents = GetHalfExtents();
-      Point3 xyz1 = new Point3(-halfExtents);
-      Point3 xyz2 = new Point3(halfExtents);
+      float hx = halfExtents.mX;
+      float hy = halfExtents.mY;
+      float hz = halfExtents.mZ;
 
-      min = (transform * xyz1).getXYZ();
-      max = (transform * xyz2).getXYZ();
+      for (int i = 0; i < 8; ++i)
+      {
+        Point3 corner = new Point3((i & 1) != 0 ? hx : -hx, (i & 2) != 0 ? hy : -hy, (i & 4) != 0 ? hz : -hz);
+        Vector3 p = (transform * corner).getXYZ();
+        if (i == 0)
+        {
+          min = p;
+          max = p;
+        }
+        else
+        {
+          min = Vector3.minPerElem(min, p);
+          max = Vector3.maxPerElem(max, p);
+        }
+      }
     }
 
     public override btCollisionShape GetCollisionShape()
