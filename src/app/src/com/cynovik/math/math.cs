@@ -132,6 +132,7 @@ namespace cynovik.math
             tLocal.mX = tLocal.mX + (x * xAxisLocal.mX + y * yAxisLocal.mX + z * zAxisLocal.mX);
             tLocal.mY = tLocal.mY + (x * xAxisLocal.mY + y * yAxisLocal.mY + z * zAxisLocal.mY);
             tLocal.mZ = tLocal.mZ + (x * xAxisLocal.mZ + y * yAxisLocal.mZ + z * zAxisLocal.mZ);
+            matrix.mCol3 = tLocal;
         }
 
         public static void matrix4PostRotate(ref Matrix4 matrix, float degrees, Vector3 axis)
@@ -294,20 +295,20 @@ namespace cynovik.math
 
             if (b.mX == 0)
             {
-                if (b.mY > 0) angle1 = M_PI / 2.0f; else angle1 = 3.0f * M_PI / 2.0f;
+                if (b.mY > 0) angle1 = M_PI / 2.0f; else angle1 = -M_PI / 2.0f;
             }
             else
             {
-                angle1 = (float)Math.Atan(b.mY / b.mX);
+                angle1 = (float)Math.Atan2(b.mY, b.mX);
             }
 
             if (a.mX == 0)
             {
-                if (a.mY > 0) angle2 = (float)Math.PI / 2.0f; else angle2 = 3.0f * (float)Math.PI / 2.0f;
+                if (a.mY > 0) angle2 = (float)Math.PI / 2.0f; else angle2 = -(float)Math.PI / 2.0f;
             }
             else
             {
-                angle2 = (float) Math.Atan((float) a.mY / a.mX);
+                angle2 = (float) Math.Atan2((float) a.mY, a.mX);
             }
 
             return angle1 - angle2;
