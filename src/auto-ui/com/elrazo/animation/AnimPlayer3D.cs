@@ -286,7 +286,7 @@ public class AnimPlayer3D
 			m_AnimEndTime=(int)(animEndFrame*m_FrameTime);
 
 			//Set the start time depending on whether we are playing reverse or not (also convert to M3G time)
-			if((m_Flags&ANIMFLAG_REVERSE)!=0)
+			if(((m_Flags|animFlags)&ANIMFLAG_REVERSE)!=0)
 			{
 				m_AnimTime=m_AnimEndTime;
 			}
@@ -344,7 +344,7 @@ public class AnimPlayer3D
 		//Set playback flags for loop and valid
 		int flags=ANIMFLAG_ANIMATING;
 		if(loopFlag) flags|=ANIMFLAG_LOOP;
-		flags|=(m_Flags&ANIMFLAG_REVERSE);
+		flags|=((m_Flags|animFlags)&ANIMFLAG_REVERSE);
 		if(validFlag) flags|=ANIMFLAG_VALID;
 		m_Flags=flags;
 
@@ -756,7 +756,7 @@ public class AnimPlayer3D
 
 		//if we have a negative step time, convert it to a positive step time
 		//by wrapping with length of anim
-		while(stepTime<0)
+		while((stepTime<0)&&(m_AnimEndTime>m_AnimStartTime))
 		{
 			stepTime=stepTime+(m_AnimEndTime-m_AnimStartTime);
 		}
@@ -764,10 +764,10 @@ public class AnimPlayer3D
 		//Restart the anim if step runs over end of a non-looping anim
 		if(!IsLooping())
 		{
-			while(stepTime>(m_AnimEndTime-m_AnimTime))
+			while((m_AnimEndTime>m_AnimStartTime)&&(stepTime>(IsReverse()?(m_AnimTime-m_AnimStartTime):(m_AnimEndTime-m_AnimTime))))
 			{
-				stepTime-=(int)(m_AnimEndTime-m_AnimTime);
-				UpdateAnim((m_AnimEndTime-m_AnimTime));
+				stepTime-=(int)(IsReverse()?(m_AnimTime-m_AnimStartTime):(m_AnimEndTime-m_AnimTime));
+				UpdateAnim(IsReverse()?(m_AnimTime-m_AnimStartTime):(m_AnimEndTime-m_AnimTime));
 				SetAnim(GetAnimID(),ANIMFLAG_RESTART);
 			}
 		}
@@ -869,7 +869,10 @@ public class AnimPlayer3D
 			AnimChannel animChannel=channelPair.Value;
 			animChannel.m_SignalFilter.SetSteadyState(0.0f);
 
-			animChannel.m_AnimationController.SetWeight(0.0f);
+			if(animChannel.m_AnimationController!=null)
+			{
+				animChannel.m_AnimationController.SetWeight(0.0f);
+			}
 		}
 	}
 
@@ -903,7 +906,10 @@ public class AnimPlayer3D
 			//positions, when this smoothing is then summed when we get a weird mixing effect.
 			//To prevent it we just set the weights manually.
 			animChannel.m_SignalFilter.SetSteadyState(filterTarget);
-			animChannel.m_AnimationController.SetWeight(filterTarget);
+			if(animChannel.m_AnimationController!=null)
+			{
+				animChannel.m_AnimationController.SetWeight(filterTarget);
+			}
 		}
 
 	}
