@@ -248,6 +248,7 @@ namespace sydaro.driveractions
         
             public void StartCooldownTime()
             {
+                m_NudgePendingTimer = 0.0f;
                 m_NudgeCooldownTimer = debug.Tweaks.GetNudgeCooldownTime();
             }
 
