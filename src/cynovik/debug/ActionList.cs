@@ -61,7 +61,7 @@ namespace cynovik.debug
         {
             lock (GetThreadLock())
             {
-                Remove(name);
+                m_Actions.RemoveAll(a => a.name == name);
                 NamedAction newAction;
                 newAction.name = name;
                 newAction.action = action;
@@ -206,12 +206,12 @@ namespace cynovik.debug
 
         public void Lock()
         {
-            m_ThreadLock.Lock();
+            System.Threading.Monitor.Enter(GetThreadLock());
         }
 
         public void Unlock()
         {
-            m_ThreadLock.Unlock();
+            System.Threading.Monitor.Exit(GetThreadLock());
         }
 
         string GetSerializationPath(string name)
