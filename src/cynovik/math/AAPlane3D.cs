@@ -39,12 +39,14 @@ namespace cynovik.math
         // the two objects are considered equivalent if they have the same normal axis and position
         public static bool operator == (AAPlane3D first, AAPlane3D other)
         {
+            if (ReferenceEquals(first, null) || ReferenceEquals(other, null)) return ReferenceEquals(first, other);
             return (first.GetNormalAxis() == other.GetNormalAxis() && first.GetPosition() == other.GetPosition());
         }
 
         // the two objects are considered equivalent if they have the same normal axis and position
         public static bool operator != (AAPlane3D first, AAPlane3D other)
         {
+            if (ReferenceEquals(first, null) || ReferenceEquals(other, null)) return !ReferenceEquals(first, other);
             return (first.GetNormalAxis() != other.GetNormalAxis() || first.GetPosition() != other.GetPosition());
         }
 
