@@ -44,7 +44,7 @@ namespace cynovik.scene2d
 					}
 					if (m_Keyframes.Count > 0){
 						m_Keyframes[0].Begin();					
-						seconds -= new_time;
+						seconds = new_time - duration;
 					}
 				} else {
 					k.SetCurrentTime(new_time);
