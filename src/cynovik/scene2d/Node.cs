@@ -144,7 +144,7 @@ namespace cynovik.scene2d
 
 		virtual public void ForEach(FunctionForEach func) {}
 		virtual public void ForEachOnUpdate(Timestep timestep) {}
-		virtual public Node Find(FunctionFind predicate) { return this; }
+		virtual public Node Find(FunctionFind predicate) { return null; }
 
 		virtual public void OnPrepare (SpriteGraphics sg){}        
 		virtual public void OnUpdate (Timestep timestep) 
