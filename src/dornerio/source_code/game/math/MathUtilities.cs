@@ -429,7 +429,7 @@ namespace general.math
 				{
 					change = Math.Sign(delta);
 				}
-				else if ((delta > 0 && from + change > to) || (delta < 0 && from + change < to))
+				if ((delta > 0 && from + change > to) || (delta < 0 && from + change < to))
 				{
 					change = delta;
 				}
