@@ -83,7 +83,7 @@ namespace sydaro.track
             {
                 MeshComponent meshComponent = m_Meshes[i];
                 Vector3 worldPos = m_OriginalWorldTranslations[i];
-                Vector3 pos = worldPos + new Vector3(cameraPosition.mX, 0.0f, cameraPosition.mZ);
+                Vector3 pos = new Vector3(cameraPosition.mX, 0.0f, cameraPosition.mZ);
                 Matrix4 localTransform = m_OriginalWorldTransforms[i];
                 localTransform = Matrix4.translation(pos) * localTransform;
 
