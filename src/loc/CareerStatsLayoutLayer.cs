@@ -1231,7 +1231,10 @@ namespace sydaro.ui
                         careerType = CareerType.CareerType.CareerType_Racer;
                     }
 
-                    LayoutLayerFactory.GetInstance().ChangedToScreen(MainMenuLayer.GetEventSelectScreen(Application.GetApplication().GetProgressionManager().GetTierIndexInCareer(raceDescription.GetParentTier().GetTierID()), careerType));
+                    if (raceDescription != null)
+                    {
+                        LayoutLayerFactory.GetInstance().ChangedToScreen(MainMenuLayer.GetEventSelectScreen(Application.GetApplication().GetProgressionManager().GetTierIndexInCareer(raceDescription.GetParentTier().GetTierID()), careerType));
+                    }
 
                     if (screen == GL.race_setup_return_back)
                     {
@@ -2209,7 +2212,10 @@ namespace sydaro.ui
                 careerType = CareerType.CareerType.CareerType_Racer;
             }
 
-            LayoutLayerFactory.GetInstance().ChangedToScreen(MainMenuLayer.GetEventSelectScreen(Application.GetApplication().GetProgressionManager().GetTierIndexInCareer(raceDescription.GetParentTier().GetTierID()), careerType));
+            if (raceDescription != null)
+            {
+                LayoutLayerFactory.GetInstance().ChangedToScreen(MainMenuLayer.GetEventSelectScreen(Application.GetApplication().GetProgressionManager().GetTierIndexInCareer(raceDescription.GetParentTier().GetTierID()), careerType));
+            }
             layerFactory.ChangedToScreen(GL.showroom_return_back);
 
             ShowroomLoaderTask loaderTask = new ShowroomLoaderTask(0);

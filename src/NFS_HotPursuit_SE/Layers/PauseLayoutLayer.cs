@@ -503,7 +503,10 @@ namespace sydaro.ui
             }
 
             // it will be the parent tier of the event to get us to the right list of events
-            factory.ChangedToScreen(sydaro.mainmenu.MainMenuLayer.GetEventSelectScreen(theApp.GetProgressionManager().GetTierIndexInCareer(raceDescription.GetParentTier().GetTierID()), careerType));  // tier list
+            if (raceDescription != null)
+            {
+                factory.ChangedToScreen(sydaro.mainmenu.MainMenuLayer.GetEventSelectScreen(theApp.GetProgressionManager().GetTierIndexInCareer(raceDescription.GetParentTier().GetTierID()), careerType));  // tier list
+            }
             factory.ChangedToScreen(sydaro.mainmenu.MainMenuLayer.EVENTLIST);
 
             // switch screen stack to show the showroom
