@@ -22,7 +22,7 @@ namespace sydaro.cameras
 
         public float GetStrength()
         {
-            return m_WeightInterpolator.GetValue() * m_Strength;
+            return (1.0f - m_WeightInterpolator.GetValue()) * m_Strength;
         }
 
         public Vector3 GetShakeTranslation()
