@@ -378,7 +378,7 @@ class ParticleLoader
 			emitter.m_Type = children[i].GetUnsignedInt("ParticleType");
 			emitter.m_Count = children[i].GetUnsignedInt("ParticleCount");
 			emitter.m_EmissionMode = DeserializeEmissionMode(children[i].GetStructArrayWithType("Children", "EmissionDefinition")[0], scale);
-			emitter.m_ParticleMode = DeserializeParticleMode(children[i].GetStructArrayWithType("Children", "ParticleDefinition")[0], scale, false, cache);
+			emitter.m_ParticleMode = DeserializeParticleMode(children[i].GetStructArrayWithType("Children", "ParticleDefinition")[0], scale, emitter.m_Type == BicolourParticleType, cache);
 			effect.m_Emitters.Add(emitter);
 		}
 		return effect;
