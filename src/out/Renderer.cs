@@ -55,7 +55,7 @@ namespace microedition.m3g
         }
 
         public void CompileRenderableNodeList(Actor actor) {
-            if (actor != null) {
+            if (actor == null) {
                 return;
             }
 
@@ -138,6 +138,9 @@ namespace microedition.m3g
             PolygonMode aPm = a.GetPolygonMode();
             PolygonMode bPm = b.GetPolygonMode();
             if (aPm != bPm) {
+                if (aPm == null || bPm == null) {
+                    return false;
+                }
                 if (aPm.GetCulling() != bPm.GetCulling() ||
                     aPm.GetWinding() != bPm.GetWinding()) {
                     return false;
