@@ -20,6 +20,11 @@ namespace microedition.m3g
             ColorSourceBlend = Blend.SourceAlpha, AlphaSourceBlend = Blend.SourceAlpha,
             ColorDestinationBlend = Blend.One, AlphaDestinationBlend = Blend.One
         };
+        public static BlendState blendStateAlphaAddPremultiplied = new BlendState
+        {
+            ColorSourceBlend = Blend.One, AlphaSourceBlend = Blend.One,
+            ColorDestinationBlend = Blend.One, AlphaDestinationBlend = Blend.One
+        };
         public static BlendState blendStateModulate = new BlendState
         {
             ColorSourceBlend = Blend.DestinationColor, AlphaSourceBlend = Blend.DestinationAlpha,
@@ -377,7 +382,7 @@ namespace microedition.m3g
             case CompositingMode.ALPHA_ADD:
                 return blendStateAlphaAdd;
             case CompositingMode.ALPHA_ADD_PREMULTIPLIED:
-                return BlendState.Additive;
+                return blendStateAlphaAddPremultiplied;
             case CompositingMode.ALPHA_PREMULTIPLIED:
                 return BlendState.AlphaBlend;
             case CompositingMode.MODULATE:

@@ -567,8 +567,10 @@ namespace cynovik
 					blendState = RendererXNA.blendStateAlpha;
 					break;
 				case 65:
-				case 69:
 					blendState = RendererXNA.blendStateAlphaAdd;
+					break;
+				case 69:
+					blendState = RendererXNA.blendStateAlphaAddPremultiplied;
 					break;
 				case 66:
 					blendState = RendererXNA.blendStateModulate;
@@ -658,8 +660,10 @@ namespace cynovik
 					blendState = RendererXNA.blendStateAlpha;
 					break;
 				case 65:
-				case 69:
 					blendState = RendererXNA.blendStateAlphaAdd;
+					break;
+				case 69:
+					blendState = RendererXNA.blendStateAlphaAddPremultiplied;
 					break;
 				case 66:
 					blendState = RendererXNA.blendStateModulate;
@@ -1079,8 +1083,10 @@ namespace cynovik
 						blendState = RendererXNA.blendStateAlpha;
 						break;
 					case 65:
-					case 69:
 						blendState = RendererXNA.blendStateAlphaAdd;
+						break;
+					case 69:
+						blendState = RendererXNA.blendStateAlphaAddPremultiplied;
 						break;
 					case 66:
 						blendState = RendererXNA.blendStateModulate;
