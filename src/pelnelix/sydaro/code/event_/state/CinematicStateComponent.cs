@@ -57,6 +57,25 @@ using sydaro.event_.state;
             // true if damage was enabled on the racer car before this cinematic was activated.
             protected bool m_RacerDamageEnabledPreviously;
             
+            // true while the saved damage flags still have to be put back on the cars.
+            private bool m_DamageRestorePending;
+            
+            private void RestoreDamageEnabled() {
+                if ((m_DamageRestorePending == false)) {
+                    return;
+                }
+                m_DamageRestorePending = false;
+                if (((m_Cop != null) 
+                            && (m_Cop.GetHealthComponent() != null))) {
+                    m_Cop.GetHealthComponent().SetDamageEnabled(m_CopDamageEnabledPreviously);
+                }
+                if ((((m_Cop != m_Racer) 
+                            && (m_Racer != null)) 
+                            && (m_Racer.GetHealthComponent() != null))) {
+                    m_Racer.GetHealthComponent().SetDamageEnabled(m_RacerDamageEnabledPreviously);
+                }
+            }
+            
             public virtual void SetTarget(CinematicTarget t) {
                 m_Target = t;
             }
@@ -296,6 +315,7 @@ using sydaro.event_.state;
                     CinematicComponent effect = m_ChildEffects[eff];
                     m_DurationSecs = Math.Max(m_DurationSecs, effect.GetDurationSecs());
                 }
+                m_DamageRestorePending = true;
                 if (((m_Cop != null) 
                             && (m_Cop.GetHealthComponent() != null))) {
                     m_CopDamageEnabledPreviously = m_Cop.GetHealthComponent().GetDamageEnabled();
@@ -314,6 +334,7 @@ using sydaro.event_.state;
                     CinematicComponent effect = m_ChildEffects[eff];
                     effect.OnDeactivate();
                 }
+                RestoreDamageEnabled();
             }
             
             protected override void OnReset() {
@@ -343,15 +364,7 @@ using sydaro.event_.state;
                     allChildrenFinished = (allChildrenFinished && effect.IsFinished());
                 }
                 if ((allChildrenFinished && (IsFinished() == false))) {
-                    if (((m_Cop != null) 
-                                && (m_Cop.GetHealthComponent() != null))) {
-                        m_Cop.GetHealthComponent().SetDamageEnabled(m_CopDamageEnabledPreviously);
-                    }
-                    if ((((m_Cop != m_Racer) 
-                                && (m_Racer != null)) 
-                                && (m_Racer.GetHealthComponent() != null))) {
-                        m_Racer.GetHealthComponent().SetDamageEnabled(m_RacerDamageEnabledPreviously);
-                    }
+                    RestoreDamageEnabled();
                     Finish();
                 }
             }
