@@ -588,11 +588,19 @@ namespace cynovik.componentsold
             Debug.Assert( child.GetParent() == this );
             Debug.Assert( m_Children.Contains( child ) );
 
+            if ( !withDestruction )
+            {
+                child.SetParentEnabled( true );
+            }
+
             child.OnRemovedFromParent();
 
             child.NotifyComponentsParentChanged();
 
-            child.OnDestroying();
+            if ( withDestruction )
+            {
+                child.OnDestroying();
+            }
 
             m_Children.Remove( child );
 
@@ -818,12 +826,18 @@ namespace cynovik.componentsold
                 if ( parent == null )
                     return this;
 
+                if ( sepIdx != -1 )
+                    return parent.FindRelativeActor( path.Substring( sepIdx + 1 ) );
+
                 return parent;
             }
 
             if ( name == "." )
             {
                 // Current node
+                if ( sepIdx != -1 )
+                    return FindRelativeActor( path.Substring( sepIdx + 1 ) );
+
                 return this;
             }
 
@@ -922,7 +936,7 @@ namespace cynovik.componentsold
         /// <returns>The full path, containing (unnamed) for any actors with unassigned names</returns>
         public string GetPath()
         {
-            string name = GetName().Length == 0 ? "(unnamed)" : GetName();
+            string name = string.IsNullOrEmpty( GetName() ) ? "(unnamed)" : GetName();
             Actor parent = GetParent();
             return parent == null ? "/" + name : parent.GetPath() + "/" + name;
         }
