@@ -182,6 +182,7 @@ namespace cynovik.componentsold.transforms
 
             m_WorldSpace = worldSpace;
             UpdateCachedParentTransform();
+            InvalidateWorldTransform();
         }
 
         /// <summary>
@@ -209,6 +210,7 @@ namespace cynovik.componentsold.transforms
             if (m_LocalTransformSetManually)
             {
                 m_LocalTransform.setTranslation(localPosition);
+                InvalidateWorldTransform();
                 return;
             }
 
@@ -303,7 +305,7 @@ namespace cynovik.componentsold.transforms
         {
             m_LocalTransform = transform;
             m_LocalTransformSetManually = true;
-            m_WorldTransformDirty = true;
+            InvalidateWorldTransform();
         }
 
         /// <summary>
@@ -313,7 +315,7 @@ namespace cynovik.componentsold.transforms
         public void ResetManualTransform()
         {
             m_LocalTransformSetManually = false;
-            m_WorldTransformDirty = true;
+            InvalidateLocalTransform();
         }
 
         /// <summary>
@@ -447,6 +449,8 @@ namespace cynovik.componentsold.transforms
             {
                 m_CachedParentTransform.m_Children.Add(this);
             }
+
+            InvalidateWorldTransform();
         }
 
         /// <summary>
