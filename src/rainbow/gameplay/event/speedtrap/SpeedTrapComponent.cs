@@ -391,7 +391,7 @@ namespace sydaro.event_
 								{
 									m_Post1RemainingTime = GetRaceTimer().GetSeconds() - franticTimeRequirement;
 								}
-								else if (complete == 1 && m_CopSpawner != null)
+								if (complete == 1 && m_CopSpawner != null)
 								{
 									m_CopSpawner.EnableCop();
 								}
