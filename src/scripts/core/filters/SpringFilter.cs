@@ -70,6 +70,7 @@ namespace general.filters
 		{
 			m_Value=value;
 			m_Target=value;
+			m_Velocity=0.0f;
 		}
 
 		public float GetValue()
