@@ -55,6 +55,7 @@ namespace general.filters
 		public void Reset(float value)
 		{
 			m_Value=value;
+			m_PreviousValue=value;
 			m_Target=value;
 		}
 
