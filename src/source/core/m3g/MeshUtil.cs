@@ -81,7 +81,7 @@ namespace cynovik.m3g
 				}
 
 				return new IndexBuffer(
-					8,								// Primitive type	
+					indexBuffer.GetPrimitiveType(),	// Primitive type	
 					shiftedLengths,					// Strip lengths
 					shiftedIndices					// Indices
 					);
@@ -89,7 +89,7 @@ namespace cynovik.m3g
 			else
 			{
 				return new IndexBuffer(
-					8,								// Primitive type	
+					indexBuffer.GetPrimitiveType(),	// Primitive type	
 					indexBuffer.GetPrimitiveCount(),// Primitive count
 					shiftedIndices					// Indices
 					);
