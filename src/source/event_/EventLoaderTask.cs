@@ -279,7 +279,10 @@ namespace sydaro.event_
                         result = null;
                         // Pass the track to the light nodes
                         m_NfsScene.GetTrackComponent().ApplyEnvironmentVariantToLightNodes(m_RaceDescription.GetEnvironmentVariantFilename());
-                        m_NfsScene.GetTrackComponent().ApplyVisibilityTag(m_EnvironmentVariant.GetVisibilityTag());
+                        if (m_EnvironmentVariant != null)
+                        {
+                            m_NfsScene.GetTrackComponent().ApplyVisibilityTag(m_EnvironmentVariant.GetVisibilityTag());
+                        }
                         m_NfsScene.GetTrackComponent().SnapTrackCollidablesToTrack(m_NfsScene);
                         m_NfsScene.GetTrackCuller().SetTrackComponent(m_NfsScene.GetTrackComponent());
                         m_DriverActionManager = new DriverActionManager(m_NfsScene);
@@ -488,7 +491,7 @@ namespace sydaro.event_
         {
             ObjectCache cache = Application.GetApplication().GetM3GCache();
             Actor actor = SceneDeserializer.DeserializePrefab("/published/objects/chopper.sb", "root", cache);
-            actor.GetComponent<ChopperComponent>(ChopperComponent.Type()).SetSpotlightEnabled(m_NfsScene.GetEnvironmentVariant().AreChopperSpotlightsEnabled());
+            actor.GetComponent<ChopperComponent>(ChopperComponent.Type()).SetSpotlightEnabled(m_NfsScene.GetEnvironmentVariant() != null && m_NfsScene.GetEnvironmentVariant().AreChopperSpotlightsEnabled());
             return actor;
         }
     }

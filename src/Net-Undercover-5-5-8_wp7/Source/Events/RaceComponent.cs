@@ -896,7 +896,7 @@ namespace sydaro.event_
             loader.GetNFSScene().AddDriver(driver);
             SetAiPowerupChargeTimes(driver);
 
-            bool enableLights = loader.GetNFSScene().GetEnvironmentVariant().AreRaycastCarLightsEnabled();
+            bool enableLights = loader.GetNFSScene().GetEnvironmentVariant() != null && loader.GetNFSScene().GetEnvironmentVariant().AreRaycastCarLightsEnabled();
 
             LightsComponent lights = driver.GetVehicleActor().GetComponent<LightsComponent>(LightsComponent.Type());
             if (lights != null)

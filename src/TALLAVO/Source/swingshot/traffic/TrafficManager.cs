@@ -93,7 +93,7 @@ namespace sydaro.traffic
             vehicleActor = loader.LoadPrefab(prefabFilename, cynovik.app.Application.GetApplication().GetM3GCache());
             nfsScene.GetScene().AddRootActor(vehicleActor);
 
-            bool lightsEnabled = nfsScene.GetEnvironmentVariant().AreTrafficCarLightsEnabled();
+            bool lightsEnabled = nfsScene.GetEnvironmentVariant() != null && nfsScene.GetEnvironmentVariant().AreTrafficCarLightsEnabled();
             sydaro.car.LightsComponent lightsComponent = vehicleActor.GetComponent<sydaro.car.LightsComponent>(sydaro.car.LightsComponent.Type());
             if(lightsComponent != null)
                 lightsComponent.EnableLights(lightsEnabled);
