@@ -308,7 +308,10 @@ namespace sydaro.ui
 			{
 				careerType = CareerType.CareerType.CareerType_Racer;
 			}
-			LayoutLayerFactory.GetInstance().ChangedToScreen((int)sydaro.mainmenu.MainMenuLayer.GetEventSelectScreen(Application.GetApplication().GetProgressionManager().GetTierIndexInCareer(raceDescription.GetParentTier().GetTierID()), careerType));
+			if(raceDescription != null)
+			{
+				LayoutLayerFactory.GetInstance().ChangedToScreen((int)sydaro.mainmenu.MainMenuLayer.GetEventSelectScreen(Application.GetApplication().GetProgressionManager().GetTierIndexInCareer(raceDescription.GetParentTier().GetTierID()), careerType));
+			}
 			lf.ChangedToScreen((int)Screen.SCREEN_SHOWROOM);
 
 			sydaro.showroom.ShowroomLoaderTask sht			= new sydaro.showroom.ShowroomLoaderTask(0);//index doesnt matter
