@@ -392,7 +392,8 @@ namespace sydaro.ui
 						float circularity = 0.98f;
 						
 						if(m_SwipeState == SwipeState.SWIPE_STATE_SWIPE_NONE
-						&&  a > circularity * m)
+						&&  a > circularity * m
+						&&  m > m_ActiveItemTapRadius)
 						{
 							// Made a full CW swipe
 							m_SwipeState = SwipeState.SWIPE_STATE_SWIPE_MADE_POS;
@@ -412,7 +413,8 @@ namespace sydaro.ui
 							return true;
 						}
 						else if(m_SwipeState == SwipeState.SWIPE_STATE_SWIPE_NONE
-						&&  a < -circularity * m)
+						&&  a < -circularity * m
+						&&  m > m_ActiveItemTapRadius)
 						{
 							// Made a full CCW swipe
 							m_SwipeState = SwipeState.SWIPE_STATE_SWIPE_MADE_NEG;
