@@ -34,7 +34,7 @@ namespace cynovik
 	
 		public long GetCPUTicksPerSecond() 
 		{
-			return 1000;
+			return TimeSpan.TicksPerSecond;
 		}
 		
 		public byte[] GetDeviceToken() { return m_DeviceToken; }
