@@ -35,7 +35,7 @@ namespace sydaro.ui
 
         public static LocaleUtilities.Locale GetDeviceLanguage(LocaleUtilities.Locale defaultLocal)
         {
-            String localeCode = System.Globalization.CultureInfo.CurrentCulture.Name;
+            String localeCode = System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
 
             for (LocaleUtilities.Locale locale = LocaleUtilities.Locale.LOCALE_ENGLISH;
              locale < LocaleUtilities.Locale.LOCALE_LAST + 1; ++locale)
