@@ -51,7 +51,7 @@ public class StartPositionComponent
     
     public Vector3 GetTangent() { return m_PointInfo.GetTangent(); }
 
-    public Vector3 GetWorldPosition() { return m_PointInfo.GetPosition() + m_PointInfo.GetTangent() * m_PointInfo.GetSplineCoordinate().GetLateralOffset(); }
+    public Vector3 GetWorldPosition() { return m_PointInfo.GetPosition(); }
 	
 	public void SetDriverToStartPosition()
 	{
