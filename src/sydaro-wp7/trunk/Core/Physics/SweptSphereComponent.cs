@@ -86,6 +86,9 @@ public class SweptSphereComponent : cynovik.componentsold.Component
 		Vector3 intersectionPoint = new Vector3();
 
 		float rV = Vector3.length(rayDirection);
+		if (rV <= 0.0f) {
+			return (0);
+		}
 		
 		if (RaySphereIntersection(
     		sphere0.GetCentre(),
