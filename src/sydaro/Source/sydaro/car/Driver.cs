@@ -204,7 +204,7 @@ namespace sydaro.car
         public void SetVehicleActor(Actor vehicleActor)
         {
             m_VehicleActor = vehicleActor;
-		        m_RigidBodyComponent = m_VehicleActor.GetComponent<RigidBodyComponent>(RigidBodyComponent.Type());
+		        m_RigidBodyComponent = m_VehicleActor != null ? m_VehicleActor.GetComponent<RigidBodyComponent>(RigidBodyComponent.Type()) : null;
             if(m_VehicleActor != null)
             {
                 if(m_Controller != null)
