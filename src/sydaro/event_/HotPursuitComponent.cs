@@ -255,6 +255,13 @@ namespace sydaro.event_
                 m_Reversed = false;
             }
 
+            //start and finish distances are needed to decide the direction of travel
+            sydaro.track.TrackFixedPositionComponent startLinePos = GetPositionOfLine(loader.GetRaceDescription().GetActorUnsafe().GetComponent<sydaro.event_.description.StartLineNameComponent>(sydaro.event_.description.StartLineNameComponent.Type()).GetName(), loader.GetNFSScene());
+            sydaro.track.TrackFixedPositionComponent finishLinePos = GetPositionOfLine(loader.GetRaceDescription().GetActorUnsafe().GetComponent<sydaro.event_.description.FinishLineNameComponent>(sydaro.event_.description.FinishLineNameComponent.Type()).GetName(), loader.GetNFSScene());
+            m_StartMainPathDistance = startLinePos.GetPathComponent().MapCurrentPathToMainPath(startLinePos.GetDistance());
+            m_EndMainPathDistance = finishLinePos.GetPathComponent().MapCurrentPathToMainPath(finishLinePos.GetDistance());
+            m_MainPathTotalSize = finishLinePos.GetPathComponent().GetMainPath().GetEndDistance();
+
             //reverse track
             if (m_StartMainPathDistance != m_EndMainPathDistance)
             {
