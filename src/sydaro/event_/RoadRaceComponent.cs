@@ -177,7 +177,7 @@ namespace sydaro.event_ {
                 m_Reversed = false;
             }
 
-            m_StartingPlayerHealth = raceDescription.GetPlayerHealth();
+            m_StartingPlayerHealth = raceDescription != null ? raceDescription.GetPlayerHealth() : m_StartingPlayerHealth;
 
             // Check that direction override is consistent with the locations of the start line and finish line.
             if (m_StartMainPathDistance != m_EndMainPathDistance) {
