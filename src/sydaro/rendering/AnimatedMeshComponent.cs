@@ -110,6 +110,7 @@ namespace sydaro.rendering
                     }
                 }
 
+                m_Group.SetRenderingEnable(true);
                 m_Group.SetTransformTo(GetActorUnsafe().GetTransformComponent().GetWorldTransform());				
                 GetAnimPlayer().UpdateAnim( timestep.GetMilliseconds() );
             }
