@@ -136,7 +136,7 @@ namespace sydaro.ui
 				{
 					m_Items.Remove(item);
 					UpdateEnabledAppearance();
-					return;
+					break;
 				}
 			}
 			SetCurrentItem(0);
