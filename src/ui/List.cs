@@ -327,7 +327,7 @@ namespace sydaro.ui
 		{
 			if (!m_PointerThreshold)
 			{
-				PointerCancelEvent e = new PointerCancelEvent(x, y, m_PointerX);
+				PointerCancelEvent e = new PointerCancelEvent(x, y, pointer);
 				foreach (ListItem item in m_ListItems)
 					item.OnEvent(e);
 			}
