@@ -94,8 +94,7 @@ namespace sydaro
 							if (actorA == actor1 && actorB == actor2) {
 								queryOut = query1;
 								if (changed) {
-									m_TrackObjectQueries.Clear();
-									m_TrackObjectQueries.AddRange(tempList);
+									m_TrackObjectQueries.RemoveAll(p => p.first == null && p.second == null);
 								}
 								tempList.Clear();
 								return it;
@@ -107,8 +106,7 @@ namespace sydaro
 							if (actorA == actor1 && actorB == actor2) {
 								queryOut = query2;
 								if (changed) {
-									m_TrackObjectQueries.Clear();
-									m_TrackObjectQueries.AddRange(tempList);
+									m_TrackObjectQueries.RemoveAll(p => p.first == null && p.second == null);
 								}
 								tempList.Clear();
 								return it;
