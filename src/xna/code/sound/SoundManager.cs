@@ -127,7 +127,7 @@ public enum FadeSpeed {
 	}
 
 	public void Reinit() {
-		if (m_EventSystem != null) {
+		if (m_EventSystem == null) {
 			Init();
 		}
 	}
@@ -228,7 +228,7 @@ public enum FadeSpeed {
 
 	public void UnloadAllFSBs() {
 		while (m_PreloadedSounds.Count > 0) {
-			UnloadFSB((m_PreloadedSounds[0]).m_Name);
+			UnloadFSB((m_PreloadedSounds[0]).m_Name.Substring(cynovik.Platform.GetPlatform().GetResourcePath().Length));
 		}
 	}
 
