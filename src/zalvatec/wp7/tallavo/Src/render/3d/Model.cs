@@ -177,6 +177,7 @@ public class Model
 		if (m_CachedNode != null)
 		{
 			m_CachedNode.m_InUse = false;
+			m_CachedNode = null;
 		}
     }
 
