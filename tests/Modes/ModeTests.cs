@@ -64,7 +64,7 @@ namespace Tests.Modes
 
         // A shipped career event, loaded as the loading screen loads it (the render side answering on a thread of
         // its own), with the shipped car of its career the player's, and started as the race layer starts it.
-        private RaceComponent Load(string eventName, CareerType career)
+        private RaceComponent Load(string eventName, CareerType career, string environmentVariant = null)
         {
             Application app = ScreenLayouts.View();
             app.PreInit();
@@ -85,6 +85,13 @@ namespace Tests.Modes
             TierDescriptionComponent tier = careerDescription.GetTierDescription(0);
             race.SetParentTier(tier);
             race.SetRaceID(tier.GetRaceIDs()[0]);
+            if (environmentVariant != null)
+            {
+                // a quick race's, in the player's car, at the time of day he picked
+                race.SetupForQuickRace();
+                race.SetEnvironmentVariantFilename(environmentVariant);
+                app.GetQuickRaceEventsDescription().SetSelectedCar(m_Cars.Find(c => c.GetID() == "racer_car1"));
+            }
             app.GetProgressionManager().SetSelectedTierID(tier.GetTierID(), career);
             app.GetProgressionManager().SetSelectedEventID(race.GetRaceID());
             EventLoaderTask loader = new EventLoaderTask(race);
@@ -188,6 +195,11 @@ namespace Tests.Modes
         public void AHotPursuitIsLostWhenTheCopBustsTheRacerAndWonAtTheFinishLine()
         {
             HotPursuitComponent race = (HotPursuitComponent)Load("racer_event2", CareerType.CareerType_Racer);
+            // on the grid, the racer on the start line and the cop a metre behind him, each to his side of the road
+            Vector3 racerStart = race.GetRacer().GetCarPosition();
+            Vector3 copStart = race.GetCop().GetCarPosition();
+            Assert.Equal(1.0f, racerStart.mZ - copStart.mZ, 1);
+            Assert.Equal(4.0f, System.Math.Abs(racerStart.mX - copStart.mX), 1);
             Assert.True(RunUntil(race, () => race.IsInRace() && race.IsCopSpawned(), 15000), "no cop");
             // the racer stopped beside the cop is busted when the catch time has run out
             float time = race.GetRaceTimer().GetSeconds();
@@ -208,6 +220,28 @@ namespace Tests.Modes
             Assert.False(race.IsInRace());
             Assert.Equal(sydaro.event_.EventResultType.EventResultType.SUCCESS, Result(race, race.GetRacer()).GetResult());
             Assert.Equal(sydaro.event_.Rating.Rating.GOLD, Result(race, race.GetRacer()).GetRating());
+        }
+
+        [Fact]
+        public void ARestartDuringTheIntroLeavesTheCarsOpenToDamage()
+        {
+            HotPursuitComponent race = (HotPursuitComponent)Load("racer_event2", CareerType.CareerType_Racer);
+            // the intro holds the cars safe from damage while it plays
+            Assert.True(RunUntil(race, () => race.GetCurrentState() == race.GetIntroState(), 3000));
+            Assert.False(race.GetRacer().GetHealthComponent().GetDamageEnabled());
+            RaceLayer raceLayer = Application.GetApplication().GetRaceLayer();
+            raceLayer.BeginRestart();
+            Assert.True(RunUntil(race, () => !raceLayer.IsRestartPending() && race.IsInRace(), 15000));
+            Assert.True(race.GetRacer().GetHealthComponent().GetDamageEnabled());
+            Assert.True(race.GetCop().GetHealthComponent().GetDamageEnabled());
+        }
+
+        [Fact]
+        public void AQuickRaceAtATimeOfDayWithNoEnvironmentOfItsOwnLoadsWithoutOne()
+        {
+            // the name the quick race gives the coast's dusk, which the game does not hold
+            RaceComponent race = Load("racer_event2", CareerType.CareerType_Racer, "/published/environments/coast_dusk.prefabs.sb");
+            Assert.True(RunUntil(race, race.IsInRace, 15000));
         }
 
         [Fact]

@@ -7,6 +7,8 @@ using general.components;
 using sydaro.car;
 using sydaro.driveractions;
 using sydaro.event_;
+using sydaro.gamedata;
+using sydaro.gamedata.ProgressionType;
 using sydaro.layers;
 using sydaro.mainmenu;
 using sydaro.ui;
@@ -77,8 +79,8 @@ namespace Tests.Screens
             return raceLayer;
         }
 
-        [Fact]
-        public void QuittingFromThePauseScreenLeavesTheRaceForTheMainMenu()
+        // Quits the race from the pause screen over it as the player does; gives the task of the loading screen that comes up.
+        private static object QuitFromPause()
         {
             Application app = ScreenLayouts.View();
             LayerStack stack = app.GetLayerStack();
@@ -99,7 +101,7 @@ namespace Tests.Screens
             ScreenLayouts.Run(stack, 3000);
             ScreenLayouts.Tap(stack, LayoutData.GetInstance().GetLayout("UI_CONFIRMATION"), "BTN_OK_GREEN");
 
-            // The pause screen and the race go, the loading screen comes up to load the main menu.
+            // The pause screen and the race go, the loading screen comes up.
             List<Layer> layers = new List<Layer>();
             for (int t = 0; t < 5000 && !(layers.Count > 0 && layers[layers.Count - 1] is LoadingScreenLayer); t += 50)
             {
@@ -111,8 +113,38 @@ namespace Tests.Screens
             stack.Clear();
             Assert.DoesNotContain(pause, layers);
             LoadingScreenLayer loading = Assert.IsType<LoadingScreenLayer>(layers[layers.Count - 1]);
-            Assert.IsType<MainMenuLoaderTask>(typeof(LoadingScreenLayer).GetField("m_RaceLoaderTask",
-                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(loading));
+            return typeof(LoadingScreenLayer).GetField("m_RaceLoaderTask",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(loading);
+        }
+
+        [Fact]
+        public void QuittingFromThePauseScreenLeavesTheRaceForTheMainMenu()
+        {
+            Assert.IsType<MainMenuLoaderTask>(QuitFromPause());
+        }
+
+        [Fact]
+        public void QuittingWithANewCarAndNoCareerEventShowsTheCarInTheShowroom()
+        {
+            // a race that is no career event (a quick race) has won a car
+            Application app = ScreenLayouts.View();
+            ProgressionManager progression = app.GetProgressionManager();
+            string selected = progression.GetSelectedEventID();
+            app.GetSaveGame().GetDatabase().GetRoot().Unset("SelectedEvent");
+            ((Progression)typeof(ProgressionManager).GetField("m_CarProgression", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(progression)).GetNewUnlocks().Add(new UnlockInfo("racer_car1", ProgressionType.ProgressionType_Car));
+            try
+            {
+                Assert.IsType<sydaro.showroom.ShowroomLoaderTask>(QuitFromPause());
+            }
+            finally
+            {
+                progression.ResetNewUnlocks();
+                if (!string.IsNullOrEmpty(selected))
+                {
+                    progression.SetSelectedEventID(selected);
+                }
+            }
         }
     }
 }
