@@ -154,26 +154,26 @@ namespace sydaro.car
 
         public void CalculateWheelbase()
         {
-            var num = 0f;
+            var wheelBase = 0f;
             foreach (var raycastAxleComponent in m_Axles)
             {
                 var wheelAttachments = raycastAxleComponent.GetWheelAttachments();
                 var wheelAttachment = wheelAttachments[0];
-                if (num == 0f)
+                if (wheelBase == 0f)
                 {
                     var transformComponent = wheelAttachment.GetWheel().GetActorUnsafe().GetTransformComponent();
                     var z = transformComponent.GetLocalPosition().mZ;
-                    num = z;
+                    wheelBase = z;
                 }
                 else
                 {
-                    var transformComponent2 = wheelAttachment.GetWheel().GetActorUnsafe().GetTransformComponent();
-                    var mZ = transformComponent2.GetLocalPosition().mZ;
-                    num -= mZ;
+                    var transformComponent = wheelAttachment.GetWheel().GetActorUnsafe().GetTransformComponent();
+                    var z = transformComponent.GetLocalPosition().mZ;
+                    wheelBase -= z;
                 }
             }
 
-            m_WheelBaseLength = Math.Abs(num);
+            m_WheelBaseLength = Math.Abs(wheelBase);
         }
 
         public void Update(Timestep timestep)
@@ -189,28 +189,28 @@ namespace sydaro.car
             var transformComponent = GetActorUnsafe().GetTransformComponent();
             transformComponent.SetLocalPosition(m_RigidBodyComponent.GetPosition());
             transformComponent.SetLocalRotation(m_RigidBodyComponent.GetRotation());
-            var vector = new Vector3(transformComponent.InverseTransformDirection(m_RigidBodyComponent.GetLinearVelocity()));
-            m_Speed = -vector.mZ;
+            var localVelocity = new Vector3(transformComponent.InverseTransformDirection(m_RigidBodyComponent.GetLinearVelocity()));
+            m_Speed = -localVelocity.mZ;
             AddSpeedSample(timestep);
             const float topSpeed = 15.0f;
             m_WheelSpin = (1f - math.clamp(m_Speed / topSpeed, 0.0f, 1f)) * GetThrottlePosition();
-            var num = Math.Abs(m_Speed);
-            var vector2 = new Vector3(0.0f, -m_DownForceCoefficient * num * num, 0.0f);
-            vector2 = transformComponent.TransformDirection(vector2);
-            if (vector2.mY > 0f)
+            var absSpeed = Math.Abs(m_Speed);
+            var downForce = new Vector3(0.0f, -m_DownForceCoefficient * absSpeed * absSpeed, 0.0f);
+            downForce = transformComponent.TransformDirection(downForce);
+            if (downForce.mY > 0f)
             {
-                vector2.mY = -vector2.mY;
+                downForce.mY = -downForce.mY;
             }
 
-            m_RigidBodyComponent.ApplyImpulse(vector2 * timestep.GetSeconds());
-            var num2 = m_DragCoefficient;
+            m_RigidBodyComponent.ApplyImpulse(downForce * timestep.GetSeconds());
+            var dragCoefficient = m_DragCoefficient;
             if (GetThrottlePosition() == 0f)
             {
-                num2 *= 3f;
+                dragCoefficient *= 3f;
             }
 
-            var vector3 = new Vector3(0.0f, 0.0f, num2 * m_Speed * Math.Abs(m_Speed));
-            m_RigidBodyComponent.ApplyImpulse(transformComponent.TransformDirection(vector3) * timestep.GetSeconds());
+            var drag = new Vector3(0.0f, 0.0f, dragCoefficient * m_Speed * Math.Abs(m_Speed));
+            m_RigidBodyComponent.ApplyImpulse(transformComponent.TransformDirection(drag) * timestep.GetSeconds());
             m_MaxWheelSlipAngle = 0.0f;
             m_MaxBackWheelSlipAngle = 0.0f;
             foreach (var raycastAxleComponent in m_Axles)
@@ -223,24 +223,24 @@ namespace sydaro.car
             }
 
             var isOneWheelGrounded = false;
-            var vector4 = new Vector3(0.0f);
-            foreach (var raycastAxleComponent2 in m_Axles)
+            var totalSuspensionImpulse = new Vector3(0.0f);
+            foreach (var raycastAxleComponent in m_Axles)
             {
-                var wheelAttachments2 = raycastAxleComponent2.GetWheelAttachments();
-                foreach (var wheelAttachment2 in wheelAttachments2)
+                var wheelAttachments = raycastAxleComponent.GetWheelAttachments();
+                foreach (var wheelAttachment in wheelAttachments)
                 {
-                    if (!wheelAttachment2.ShouldApplyImpulse())
+                    if (!wheelAttachment.ShouldApplyImpulse())
                     {
                         continue;
                     }
 
-                    var impulsePos = new Vector3(wheelAttachment2.GetImpulsePosition() - m_RigidBodyComponent.GetPosition());
-                    var impulseCollection = wheelAttachment2.GetImpulseCollection();
+                    var impulsePos = new Vector3(wheelAttachment.GetImpulsePosition() - m_RigidBodyComponent.GetPosition());
+                    var impulseCollection = wheelAttachment.GetImpulseCollection();
                     m_RigidBodyComponent.ApplyLocalImpulse(impulseCollection.GetSuspensionImpulse(), impulsePos);
-                    vector4 += impulseCollection.GetSuspensionImpulse();
-                    var impulsePos2 = new Vector3(impulsePos);
-                    impulsePos2.mY = (1f - Tweaks.GetNitroPitchDamping()) * impulsePos2.mY;
-                    m_RigidBodyComponent.ApplyLocalImpulse(m_UsableLongitudinalGripScale * impulseCollection.GetDriveImpulse(), impulsePos2);
+                    totalSuspensionImpulse += impulseCollection.GetSuspensionImpulse();
+                    var driveImpulsePos = new Vector3(impulsePos);
+                    driveImpulsePos.mY = (1f - Tweaks.GetNitroPitchDamping()) * driveImpulsePos.mY;
+                    m_RigidBodyComponent.ApplyLocalImpulse(m_UsableLongitudinalGripScale * impulseCollection.GetDriveImpulse(), driveImpulsePos);
                     impulsePos.mY *= 1f - m_ChassisRollDamping;
                     m_RigidBodyComponent.ApplyLocalImpulse(m_UsableLateralGripScale * impulseCollection.GetTyreImpulse(), impulsePos);
                     isOneWheelGrounded = true;
@@ -266,75 +266,75 @@ namespace sydaro.car
                 m_EngineComponent.Update(timestep);
             }
 
-            var vector5 = new Vector3(0.0f);
+            var turningTorque = new Vector3(0.0f);
             var steeringAngle = GetSteeringAngle();
-            var num3 = math.clamp(steeringAngle / Tweaks.GetRaycastCarTurningMaxInputAngle(), -1f, 1f);
+            var steeringInput = math.clamp(steeringAngle / Tweaks.GetRaycastCarTurningMaxInputAngle(), -1f, 1f);
             if (GetDriftModeWeight() != 0f)
             {
                 var steepestFriction = 1f - GetHandBrakePosition();
                 if (steepestFriction > 0f)
                 {
-                    vector5 = steepestFriction * GetDriftModeWeight() * num3 * m_DriftModeMaxTurningTorque * GetUpDirection(m_RigidBodyComponent.GetTransform());
+                    turningTorque = steepestFriction * GetDriftModeWeight() * steeringInput * m_DriftModeMaxTurningTorque * GetUpDirection(m_RigidBodyComponent.GetTransform());
                 }
             }
 
             if (GetHandBrakePosition() > 0f)
             {
-                var z = m_RigidBodyComponent.GetInverseLocalInertia().mY;
-                if (z > 0f)
+                var inverseYawInertia = m_RigidBodyComponent.GetInverseLocalInertia().mY;
+                if (inverseYawInertia > 0f)
                 {
                     var handbrakeSpeedScale = Tweaks.GetHandbrakeSpeedScale();
                     var minHandbrakeSpeed = Tweaks.GetMinHandbrakeSpeed();
-                    var num4 = Vector3.length(m_RigidBodyComponent.GetLinearVelocity()) - minHandbrakeSpeed;
-                    var num5 = math.clamp(num4, 0.0f, handbrakeSpeedScale) / handbrakeSpeedScale;
-                    num5 = math.clamp(num5, 0.0f, 1f);
-                    var num6 = math.radians(45f);
-                    var num7 = math.clamp(math.radians(GetSteeringAngle()), -num6, num6);
-                    var num8 = math.clamp(num7 * 8f * GetHandBrakePosition() * num5, -3.14159274f, 3.14159274f);
+                    var speedAboveMinHandbrake = Vector3.length(m_RigidBodyComponent.GetLinearVelocity()) - minHandbrakeSpeed;
+                    var handbrakeSpeedFactor = math.clamp(speedAboveMinHandbrake, 0.0f, handbrakeSpeedScale) / handbrakeSpeedScale;
+                    handbrakeSpeedFactor = math.clamp(handbrakeSpeedFactor, 0.0f, 1f);
+                    var maxSteeringRadians = math.radians(45f);
+                    var steeringRadians = math.clamp(math.radians(GetSteeringAngle()), -maxSteeringRadians, maxSteeringRadians);
+                    var targetYawRate = math.clamp(steeringRadians * 8f * GetHandBrakePosition() * handbrakeSpeedFactor, -3.14159274f, 3.14159274f);
                     if (m_EngineComponent != null && (m_EngineComponent.IsNitroActive() || m_EngineComponent.IsOverdriveActive()))
                     {
-                        num8 *= Tweaks.GetOverdriveHandbrakeYawSpeedScale();
+                        targetYawRate *= Tweaks.GetOverdriveHandbrakeYawSpeedScale();
                     }
 
                     var upDirection = GetUpDirection(m_RigidBodyComponent.GetTransform());
-                    var num9 = Vector3.dot(upDirection, m_RigidBodyComponent.GetAngularVelocity());
-                    var num10 = (num8 - num9) / z;
-                    vector5 += upDirection * num10;
-                    if (num5 <= 0f)
+                    var yawRate = Vector3.dot(upDirection, m_RigidBodyComponent.GetAngularVelocity());
+                    var yawCorrection = (targetYawRate - yawRate) / inverseYawInertia;
+                    turningTorque += upDirection * yawCorrection;
+                    if (handbrakeSpeedFactor <= 0f)
                     {
                         m_VehicleInputStateComponent.SetInput(VehicleInputStateComponent.InputType.Handbrake, 0.0f);
                     }
                 }
 
-                var v = transformComponent.GetWorldTransform().mCol2;
-                var xyz = v.getXYZ();
+                var zColumn = transformComponent.GetWorldTransform().mCol2;
+                var backDirection = zColumn.getXYZ();
                 if (Vector3.lengthSqr(m_RigidBodyComponent.GetLinearVelocity()) > 0f)
                 {
-                    var normalized = Vector3.normalize(m_RigidBodyComponent.GetLinearVelocity());
-                    var num11 = (Vector3.dot(xyz, normalized) + 1f) * 0.5f;
-                    num11 = Math.Min((num11 + 0.02f) * 1.2f, 1f);
-                    var singleAxisConstraint = new SingleAxisConstraint(m_RigidBodyComponent, normalized, m_RigidBodyComponent.GetPosition());
-                    var num12 = m_UsableLongitudinalGripScale * 0.04f * num11;
+                    var velocityDirection = Vector3.normalize(m_RigidBodyComponent.GetLinearVelocity());
+                    var misalignment = (Vector3.dot(backDirection, velocityDirection) + 1f) * 0.5f;
+                    misalignment = Math.Min((misalignment + 0.02f) * 1.2f, 1f);
+                    var singleAxisConstraint = new SingleAxisConstraint(m_RigidBodyComponent, velocityDirection, m_RigidBodyComponent.GetPosition());
+                    var slowdownScale = m_UsableLongitudinalGripScale * 0.04f * misalignment;
                     var impulseMagnitude = singleAxisConstraint.GetImpulseMagnitude();
-                    var num13 = Math.Sign(impulseMagnitude) * Math.Abs(impulseMagnitude) * num12;
-                    m_RigidBodyComponent.ApplyImpulse(normalized * num13);
+                    var slowdownImpulse = Math.Sign(impulseMagnitude) * Math.Abs(impulseMagnitude) * slowdownScale;
+                    m_RigidBodyComponent.ApplyImpulse(velocityDirection * slowdownImpulse);
                 }
             }
 
-            var num14 = Vector3.length(vector4);
-            var num15 = math.clamp(num14 / (m_RigidBodyComponent.GetMass() * 10f) / timestep.GetSeconds(), 0.0f, 1f);
-            m_RigidBodyComponent.ApplyTorque(num15 * vector5);
+            var suspensionImpulseLength = Vector3.length(totalSuspensionImpulse);
+            var groundContactFactor = math.clamp(suspensionImpulseLength / (m_RigidBodyComponent.GetMass() * 10f) / timestep.GetSeconds(), 0.0f, 1f);
+            m_RigidBodyComponent.ApplyTorque(groundContactFactor * turningTorque);
             if (GetBrakePosition() > 0f)
             {
-                var v2 = transformComponent.GetWorldTransform().mCol2;
-                var vector6 = -v2.getXYZ();
+                var zColumn = transformComponent.GetWorldTransform().mCol2;
+                var forwardDirection = -zColumn.getXYZ();
                 var linearVelocity = m_RigidBodyComponent.GetLinearVelocity();
                 const float maxBrakingForce = 700f;
-                var num16 = Vector3.dot(linearVelocity, vector6) * m_RigidBodyComponent.GetMass();
-                var num17 = Math.Sign(num16);
-                num16 *= num17;
-                var num18 = Math.Min(num16, maxBrakingForce);
-                m_RigidBodyComponent.ApplyImpulse(vector6 * -num18 * num17);
+                var forwardMomentum = Vector3.dot(linearVelocity, forwardDirection) * m_RigidBodyComponent.GetMass();
+                var momentumSign = Math.Sign(forwardMomentum);
+                forwardMomentum *= momentumSign;
+                var brakingImpulse = Math.Min(forwardMomentum, maxBrakingForce);
+                m_RigidBodyComponent.ApplyImpulse(forwardDirection * -brakingImpulse * momentumSign);
             }
         }
 
@@ -425,14 +425,14 @@ namespace sydaro.car
                     else
                     {
                         m_AverageSpeed = 0.0f;
-                        var num = 0;
+                        var sampleCount = 0;
                         foreach (var speedSample in m_SpeedSamples)
                         {
                             m_AverageSpeed += speedSample.speed;
-                            num++;
+                            sampleCount++;
                         }
 
-                        m_AverageSpeed /= num;
+                        m_AverageSpeed /= sampleCount;
                         m_AverageSpeedDirty = false;
                     }
                 }
@@ -648,7 +648,7 @@ namespace sydaro.car
         private bool IsUpdateRequired(Timestep timestep, ref Timestep localTimestep)
         {
             m_LocalTime += timestep.GetSeconds();
-            var num = 1f;
+            var simulationRate = 1f;
             var physicsWorld = m_RigidBodyComponent.GetPhysicsWorld();
             if (physicsWorld != null)
             {
@@ -658,14 +658,14 @@ namespace sydaro.car
                     return true;
                 }
 
-                num = physicsWorld.GetSimulationRate();
+                simulationRate = physicsWorld.GetSimulationRate();
             }
 
-            var num2 = 0.033f * num;
+            var stepSeconds = 0.033f * simulationRate;
             var shouldUpdate = false;
-            while (m_LocalTime >= num2)
+            while (m_LocalTime >= stepSeconds)
             {
-                m_LocalTime -= num2;
+                m_LocalTime -= stepSeconds;
                 shouldUpdate = true;
             }
 
@@ -674,7 +674,7 @@ namespace sydaro.car
                 return false;
             }
 
-            localTimestep = new Timestep((int) (num2 * 1000f));
+            localTimestep = new Timestep((int) (stepSeconds * 1000f));
             return true;
         }
 
@@ -687,7 +687,7 @@ namespace sydaro.car
             if (wheel.IsGrounded())
             {
                 var collisionInfo = wheel.GetCollisionInfo();
-                var vector = new Vector3(m_RigidBodyComponent.GetWorldPointVelocity(collisionInfo.GetCollisionPoint()));
+                var contactPointVelocity = new Vector3(m_RigidBodyComponent.GetWorldPointVelocity(collisionInfo.GetCollisionPoint()));
                 var steeringAngle = 0.0f;
                 if (axle.GetSteerable())
                 {
@@ -702,77 +702,77 @@ namespace sydaro.car
                 }
 
                 steeringAngle = (1f - GetDriftModeWeight()) * math.clamp(steeringAngle, -180f, 180f);
-                var matrix = CalculateWheelTransform(wheel, steeringAngle);
-                var suspensionDirection = new Vector3(-matrix.mCol1.getXYZ());
-                var x = new Vector3(-matrix.mCol0.getXYZ());
-                var num2 = Vector3.dot(collisionInfo.GetCollisionNormal(), vector);
-                var num3 = Vector3.dot(collisionInfo.GetCollisionNormal(), suspensionDirection);
+                var wheelTransform = CalculateWheelTransform(wheel, steeringAngle);
+                var suspensionDirection = new Vector3(-wheelTransform.mCol1.getXYZ());
+                var axleDirection = new Vector3(-wheelTransform.mCol0.getXYZ());
+                var suspensionVelocity = Vector3.dot(collisionInfo.GetCollisionNormal(), contactPointVelocity);
+                var normalDotSuspension = Vector3.dot(collisionInfo.GetCollisionNormal(), suspensionDirection);
                 var suspensionCompression = wheel.GetSuspensionCompression();
-                if (num3 >= -0.1f)
+                if (normalDotSuspension >= -0.1f)
                 {
-                    num2 = 0.0f;
+                    suspensionVelocity = 0.0f;
                 }
                 else
                 {
-                    var num4 = -1f / num3;
-                    num2 *= num4;
+                    var projectionScale = -1f / normalDotSuspension;
+                    suspensionVelocity *= projectionScale;
                 }
 
                 var suspensionStiffness = axle.GetSuspensionStiffness() * suspensionCompression;
-                var suspensionDampening = axle.GetSuspensionDampening() * num2;
-                var num5 = (suspensionStiffness - suspensionDampening) * 1000f;
-                if (num5 < 0f)
+                var suspensionDampening = axle.GetSuspensionDampening() * suspensionVelocity;
+                var suspensionForce = (suspensionStiffness - suspensionDampening) * 1000f;
+                if (suspensionForce < 0f)
                 {
-                    num5 = 0f;
+                    suspensionForce = 0f;
                 }
 
-                var vector2 = collisionInfo.GetCollisionNormal() * num5;
-                var vector3 = -Vector3.cross(collisionInfo.GetCollisionNormal(), x);
-                var vector4 = new Vector3(vector - collisionInfo.GetCollisionNormal() * Vector3.dot(collisionInfo.GetCollisionNormal(), vector));
-                var v = new Vector3(MathUtilities.InverseTransformDirection(matrix, vector4));
-                var num6 = Vector3.lengthSqr(v);
-                var num7 = v.mZ >= 0f ? v.mZ : -v.mZ;
-                slipAngle = math.degrees((float) Math.Atan2(v.mX, num7));
-                var vector5 = Vector3.cross(collisionInfo.GetCollisionNormal(), vector3);
-                var singleAxisConstraint = new SingleAxisConstraint(m_RigidBodyComponent, vector5, collisionInfo.GetCollisionPoint());
-                var num8 = 0.2f / timestep.GetSeconds();
+                var suspensionImpulse = collisionInfo.GetCollisionNormal() * suspensionForce;
+                var driveDirection = -Vector3.cross(collisionInfo.GetCollisionNormal(), axleDirection);
+                var surfaceVelocity = new Vector3(contactPointVelocity - collisionInfo.GetCollisionNormal() * Vector3.dot(collisionInfo.GetCollisionNormal(), contactPointVelocity));
+                var localSurfaceVelocity = new Vector3(MathUtilities.InverseTransformDirection(wheelTransform, surfaceVelocity));
+                var surfaceSpeedSqr = Vector3.lengthSqr(localSurfaceVelocity);
+                var absLongitudinalSpeed = localSurfaceVelocity.mZ >= 0f ? localSurfaceVelocity.mZ : -localSurfaceVelocity.mZ;
+                slipAngle = math.degrees((float) Math.Atan2(localSurfaceVelocity.mX, absLongitudinalSpeed));
+                var lateralDirection = Vector3.cross(collisionInfo.GetCollisionNormal(), driveDirection);
+                var singleAxisConstraint = new SingleAxisConstraint(m_RigidBodyComponent, lateralDirection, collisionInfo.GetCollisionPoint());
+                var impulseScale = 0.2f / timestep.GetSeconds();
                 var gripFactor = m_GripFactor;
-                var num9 = m_RigidBodyComponent.GetMass() / m_WheelComponents.Count * 10f;
-                var num10 = num5 / num9;
-                float num12;
-                if (num6 > 9f)
+                var wheelWeight = m_RigidBodyComponent.GetMass() / m_WheelComponents.Count * 10f;
+                var loadRatio = suspensionForce / wheelWeight;
+                float lateralImpulse;
+                if (surfaceSpeedSqr > 9f)
                 {
-                    var num11 = (float) (Math.Log(num10 + 1f) / Math.Log(2.0));
-                    var num13 = num11 * num9;
-                    num12 = Math.Sign(slipAngle) * Math.Min(Math.Abs(singleAxisConstraint.GetImpulseMagnitude()) * num8, Math.Abs(gripFactor * num13 * axle.GetSidewaysFrictionForce(slipAngle)));
+                    var loadFactor = (float) (Math.Log(loadRatio + 1f) / Math.Log(2.0));
+                    var wheelLoad = loadFactor * wheelWeight;
+                    lateralImpulse = Math.Sign(slipAngle) * Math.Min(Math.Abs(singleAxisConstraint.GetImpulseMagnitude()) * impulseScale, Math.Abs(gripFactor * wheelLoad * axle.GetSidewaysFrictionForce(slipAngle)));
                 }
                 else
                 {
-                    num12 = Math.Sign(slipAngle) * Math.Abs(singleAxisConstraint.GetImpulseMagnitude()) * num8;
+                    lateralImpulse = Math.Sign(slipAngle) * Math.Abs(singleAxisConstraint.GetImpulseMagnitude()) * impulseScale;
                     slipAngle = 0.0f;
                 }
 
                 wheel.SetSlipAngle(slipAngle);
-                wheel.SetSurfaceSpeed(Vector3.length(vector4));
-                var vector6 = num12 * vector5;
-                var vector7 = new Vector3(0.0f);
+                wheel.SetSurfaceSpeed(Vector3.length(surfaceVelocity));
+                var tyreImpulse = lateralImpulse * lateralDirection;
+                var driveImpulse = new Vector3(0.0f);
                 if (axle.GetDriven() && m_EngineComponent != null)
                 {
-                    var num14 = 0.0f;
+                    var acceleration = 0.0f;
                     if (GetReversePosition() != 0f)
                     {
-                        num14 = m_EngineComponent.GetReverseGearAcceleration() * GetReversePosition();
+                        acceleration = m_EngineComponent.GetReverseGearAcceleration() * GetReversePosition();
                     }
                     else if (GetThrottlePosition() != 0f)
                     {
-                        num14 = m_EngineComponent.GetScaledAcceleration() * GetThrottlePosition();
+                        acceleration = m_EngineComponent.GetScaledAcceleration() * GetThrottlePosition();
                     }
 
-                    if (Math.Abs(num14) > 0f)
+                    if (Math.Abs(acceleration) > 0f)
                     {
-                        var num15 = m_RigidBodyComponent.GetMass() / m_DrivenWheelsCount;
-                        var num16 = math.clamp(num5 / num9, 0.0f, 1f);
-                        vector7 = num16 * num14 * num15 * vector3;
+                        var massPerDrivenWheel = m_RigidBodyComponent.GetMass() / m_DrivenWheelsCount;
+                        var tractionFactor = math.clamp(suspensionForce / wheelWeight, 0.0f, 1f);
+                        driveImpulse = tractionFactor * acceleration * massPerDrivenWheel * driveDirection;
                     }
                 }
 
@@ -780,19 +780,19 @@ namespace sydaro.car
                 {
                     if (axle.IsFrontAxle())
                     {
-                        const float num17 = 0.1f;
-                        var num18 = (num17 * GetHandBrakePosition() - 1f) * -1f;
-                        vector6 *= num18;
+                        const float frontHandbrakeGripLoss = 0.1f;
+                        var frontGripScale = (frontHandbrakeGripLoss * GetHandBrakePosition() - 1f) * -1f;
+                        tyreImpulse *= frontGripScale;
                     }
                     else
                     {
-                        const float num19 = 0.8f;
-                        var num20 = (num19 * GetHandBrakePosition() - 1f) * -1f;
-                        vector6 *= num20;
+                        const float rearHandbrakeGripLoss = 0.8f;
+                        var rearGripScale = (rearHandbrakeGripLoss * GetHandBrakePosition() - 1f) * -1f;
+                        tyreImpulse *= rearGripScale;
                     }
                 }
 
-                result = new RaycastAxleComponent.WheelImpulseCollection(vector2, vector6, vector7, timestep);
+                result = new RaycastAxleComponent.WheelImpulseCollection(suspensionImpulse, tyreImpulse, driveImpulse, timestep);
             }
             else
             {
@@ -803,9 +803,9 @@ namespace sydaro.car
             var meshActorChildIndex = wheel.GetMeshActorChildIndex();
             if (meshActorChildIndex != -1)
             {
-                var components = wheel.GetActorUnsafe().GetChildren()[meshActorChildIndex].GetTransformComponent();
+                var wheelMeshTransform = wheel.GetActorUnsafe().GetChildren()[meshActorChildIndex].GetTransformComponent();
                 var localPosition = new Vector3(0f, -math.clamp(wheel.GetSuspensionLength(), 0.0f, wheel.GetRestLength()), 0f);
-                components.SetLocalPosition(localPosition);
+                wheelMeshTransform.SetLocalPosition(localPosition);
                 if (axle.IsFrontAxle() && Math.Abs(slipAngle) > m_MaxWheelSlipAngle)
                 {
                     m_MaxWheelSlipAngle = Math.Abs(slipAngle);
@@ -816,13 +816,13 @@ namespace sydaro.car
                     m_MaxBackWheelSlipAngle = Math.Abs(slipAngle);
                 }
 
-                var num23 = m_Speed / wheel.GetCircumference();
-                wheel.RotateWheelAroundAxle(-num23 * timestep.GetSeconds());
+                var wheelRotationSpeed = m_Speed / wheel.GetCircumference();
+                wheel.RotateWheelAroundAxle(-wheelRotationSpeed * timestep.GetSeconds());
                 if (axle.IsFrontAxle())
                 {
-                    var num24 = math.radians(GetSteeringAngle());
-                    var quat = Quat.rotationY(num24) * components.GetLocalRotation();
-                    components.SetLocalRotation(quat);
+                    var steeringRadians = math.radians(GetSteeringAngle());
+                    var quat = Quat.rotationY(steeringRadians) * wheelMeshTransform.GetLocalRotation();
+                    wheelMeshTransform.SetLocalRotation(quat);
                 }
             }
 
@@ -837,23 +837,23 @@ namespace sydaro.car
             }
 
             var collisionInfo = wheel.GetCollisionInfo();
-            var num = Vector3.dot(collisionInfo.GetCollisionNormal(), contactPointVelocity);
-            var num2 = Vector3.dot(collisionInfo.GetCollisionNormal(), suspensionDirection);
-            if (num2 >= -0.1f)
+            var suspensionVelocity = Vector3.dot(collisionInfo.GetCollisionNormal(), contactPointVelocity);
+            var normalDotSuspension = Vector3.dot(collisionInfo.GetCollisionNormal(), suspensionDirection);
+            if (normalDotSuspension >= -0.1f)
             {
-                num = 0.0f;
+                suspensionVelocity = 0.0f;
             }
             else
             {
-                var num3 = -1f / num2;
-                num *= num3;
+                var projectionScale = -1f / normalDotSuspension;
+                suspensionVelocity *= projectionScale;
             }
 
             var suspensionStiffness = axle.GetSuspensionStiffness() * wheel.GetSuspensionCompression();
-            var suspensionDampening = axle.GetSuspensionDampening() * num;
-            var num4 = (suspensionStiffness - suspensionDampening) * m_RigidBodyComponent.GetMass();
-            num4 = Math.Max(0.0f, num4);
-            return num4;
+            var suspensionDampening = axle.GetSuspensionDampening() * suspensionVelocity;
+            var impulseMagnitude = (suspensionStiffness - suspensionDampening) * m_RigidBodyComponent.GetMass();
+            impulseMagnitude = Math.Max(0.0f, impulseMagnitude);
+            return impulseMagnitude;
         }
 
         private Matrix4 CalculateWheelTransform(RaycastWheelComponent wheel, float steeringAngle)
@@ -867,10 +867,10 @@ namespace sydaro.car
         {
             var suspensionPosition = wheel.GetSuspensionPosition();
             var suspensionDirection = wheel.GetSuspensionDirection();
-            var vector = suspensionPosition + wheel.GetSuspensionLength() * suspensionDirection;
-            LineGraphics.GetLineGraphics().DrawLine(suspensionPosition, vector, Color.GREEN);
-            var v = vector + wheel.GetRadius() * suspensionDirection;
-            LineGraphics.GetLineGraphics().DrawLine(vector, v, Color.BLUE);
+            var suspensionEnd = suspensionPosition + wheel.GetSuspensionLength() * suspensionDirection;
+            LineGraphics.GetLineGraphics().DrawLine(suspensionPosition, suspensionEnd, Color.GREEN);
+            var wheelBottom = suspensionEnd + wheel.GetRadius() * suspensionDirection;
+            LineGraphics.GetLineGraphics().DrawLine(suspensionEnd, wheelBottom, Color.BLUE);
         }
 
         private void AddSpeedSample(Timestep timestep)
