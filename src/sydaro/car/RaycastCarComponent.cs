@@ -162,14 +162,12 @@ namespace sydaro.car
                 if (wheelBase == 0f)
                 {
                     var transformComponent = wheelAttachment.GetWheel().GetActorUnsafe().GetTransformComponent();
-                    var z = transformComponent.GetLocalPosition().mZ;
-                    wheelBase = z;
+                    wheelBase = transformComponent.GetLocalPosition().mZ;
                 }
                 else
                 {
                     var transformComponent = wheelAttachment.GetWheel().GetActorUnsafe().GetTransformComponent();
-                    var z = transformComponent.GetLocalPosition().mZ;
-                    wheelBase -= z;
+                    wheelBase -= transformComponent.GetLocalPosition().mZ;
                 }
             }
 
@@ -392,20 +390,17 @@ namespace sydaro.car
 
         public static Vector3 GetForwardDirection(Matrix4 transform)
         {
-            var v = transform[2];
-            return -v.getXYZ();
+            return -transform[2].getXYZ();
         }
 
         public static Vector3 GetSideDirection(Matrix4 transform)
         {
-            var v = transform[0];
-            return v.getXYZ();
+            return transform[0].getXYZ();
         }
 
         public static Vector3 GetUpDirection(Matrix4 transform)
         {
-            var v = transform[1];
-            return v.getXYZ();
+            return transform[1].getXYZ();
         }
 
         public float GetAverageSpeed()
