@@ -146,7 +146,7 @@ namespace sydaro.car
             m_Crashed = false;
             m_EnableSFX = true;
             m_LastCollisionContact = 0;
-            PowerUpManager value = new PowerUpManager();
+            PowerUpManager powerUpManager = new PowerUpManager();
             PowerUpUsageRules usageRules;
             if (isCop)
             {
@@ -164,8 +164,8 @@ namespace sydaro.car
                 m_HitByPowerUp[i].m_Frequency = 0f;
                 m_HitByPowerUp[i].m_Severity = 0f;
             }
-            value.SetUsageRules(usageRules);
-            SetPowerUpManager(value);
+            powerUpManager.SetUsageRules(usageRules);
+            SetPowerUpManager(powerUpManager);
         }
 
         public bool IsFlipped(Timestep timestep)
@@ -200,19 +200,19 @@ namespace sydaro.car
             TrackSplinePointInfo splinePointInfo = GetTrackPositionComponent().GetSplinePointInfo();
             Vector3 normal = splinePointInfo.GetNormal();
             Vector3 tangent = GetTrackPositionComponent().GetSplinePointInfo().GetTangent();
-            Vector3 p = Vector3.cross(normal, tangent);
+            Vector3 up = Vector3.cross(normal, tangent);
             if (Application.GetApplication().GetRaceLayer().GetRaceComponent().IsPathBackwards())
             {
                 normal = -normal;
                 tangent = -tangent;
             }
-            Matrix3 m = new Matrix3(normal, p, -tangent);
-            m_RigidBodyComponent.SetRotation(new Quat(m));
+            Matrix3 orientation = new Matrix3(normal, up, -tangent);
+            m_RigidBodyComponent.SetRotation(new Quat(orientation));
             Vector3 position = m_RigidBodyComponent.GetPosition();
             float height = 0f;
             m_TrackComponent.GetHeight(position, ref height);
             position.mY = height;
-            position += p * m_RaycastCarComponent.GetChassisRestHeight();
+            position += up * m_RaycastCarComponent.GetChassisRestHeight();
             m_RigidBodyComponent.SetPosition(position);
             Vector3 velocity = new Vector3(0f, 0f, 0f);
             m_RigidBodyComponent.SetAngularVelocity(velocity);
@@ -313,14 +313,14 @@ namespace sydaro.car
                 {
                     List<Driver> drivers = Application.GetApplication().GetRaceLayer().GetRaceComponent()
                         .GetDrivers();
-                    foreach (Driver item in drivers)
+                    foreach (Driver driver in drivers)
                     {
-                        RaycastDriver raycastDriver = item as RaycastDriver;
+                        RaycastDriver raycastDriver = driver as RaycastDriver;
                         if (raycastDriver != null && raycastDriver.GetRigidBodyComponent() == otherRigidBodyComponent && raycastDriver.GetPowerUpManager().IsPowerUpActive(PowerUpID.Overdrive))
                         {
-                            Vector3 v = otherRigidBodyComponent.GetTransform().getUpper3x3() * new Vector3(0f, 0f, -1f);
-                            Vector3 v2 = Vector3.normalize(rigidBodyComponent.GetPosition() - otherRigidBodyComponent.GetPosition());
-                            if (Vector3.dot(v, v2) >= Tweaks.GetOverdriveImpactFOV())
+                            Vector3 otherForward = otherRigidBodyComponent.GetTransform().getUpper3x3() * new Vector3(0f, 0f, -1f);
+                            Vector3 toThisCar = Vector3.normalize(rigidBodyComponent.GetPosition() - otherRigidBodyComponent.GetPosition());
+                            if (Vector3.dot(otherForward, toThisCar) >= Tweaks.GetOverdriveImpactFOV())
                             {
                                 OnHitByPowerUp(PowerUpID.Overdrive);
                             }
@@ -332,41 +332,41 @@ namespace sydaro.car
             if (collisionInfo.GetOtherRigidBodyComponent().GetCollisionGroup() == 4)
             {
                 Vector3 linearVelocity = collisionInfo.GetRigidBodyComponent().GetLinearVelocity();
-                float num = Vector3.length(linearVelocity);
-                if (num > Tweaks.GetTrafficCollisionMinEnergyLossSpeed())
+                float speed = Vector3.length(linearVelocity);
+                if (speed > Tweaks.GetTrafficCollisionMinEnergyLossSpeed())
                 {
                     float trafficCollisionMinEnergyLossSpeed = Tweaks.GetTrafficCollisionMinEnergyLossSpeed();
                     float trafficCollisionMaxEnergyLossSpeed = Tweaks.GetTrafficCollisionMaxEnergyLossSpeed();
-                    Vector3 v3 = linearVelocity / num;
-                    float t = math.clamp((num - trafficCollisionMinEnergyLossSpeed) / (trafficCollisionMaxEnergyLossSpeed - trafficCollisionMinEnergyLossSpeed), 0f, 1f);
-                    num -= MathUtilities.Lerp(t, Tweaks.GetTrafficCollisionMinEnergyLoss(), Tweaks.GetTrafficCollisionMaxEnergyLoss());
-                    if (num < 0f)
+                    Vector3 velocityDirection = linearVelocity / speed;
+                    float t = math.clamp((speed - trafficCollisionMinEnergyLossSpeed) / (trafficCollisionMaxEnergyLossSpeed - trafficCollisionMinEnergyLossSpeed), 0f, 1f);
+                    speed -= MathUtilities.Lerp(t, Tweaks.GetTrafficCollisionMinEnergyLoss(), Tweaks.GetTrafficCollisionMaxEnergyLoss());
+                    if (speed < 0f)
                     {
-                        num = 0f;
+                        speed = 0f;
                     }
-                    collisionInfo.GetRigidBodyComponent().SetLinearVelocity(num * v3);
+                    collisionInfo.GetRigidBodyComponent().SetLinearVelocity(speed * velocityDirection);
                 }
             }
             else if (collisionInfo.GetOtherRigidBodyComponent().GetCollisionGroup() == 16)
             {
-                Vector3 linearVelocity2 = collisionInfo.GetRigidBodyComponent().GetLinearVelocity();
+                Vector3 linearVelocity = collisionInfo.GetRigidBodyComponent().GetLinearVelocity();
                 Vector3 normal = collisionInfo.GetNormal();
-                float num2 = Vector3.dot(normal, linearVelocity2);
-                Vector3 linearVelocity3 = linearVelocity2 - 1f * num2 * normal;
-                collisionInfo.GetRigidBodyComponent().SetLinearVelocity(linearVelocity3);
+                float normalSpeed = Vector3.dot(normal, linearVelocity);
+                Vector3 slidingVelocity = linearVelocity - 1f * normalSpeed * normal;
+                collisionInfo.GetRigidBodyComponent().SetLinearVelocity(slidingVelocity);
             }
             else if (collisionInfo.GetOtherRigidBodyComponent().GetCollisionGroup() == 1 && IsPlayer())
             {
-                TrackCollidableComponent component = collisionInfo.GetOtherRigidBodyComponent().GetActorUnsafe().GetComponent<TrackCollidableComponent>(TrackCollidableComponent.Type());
-                if (component != null && !component.HasBeenHit())
+                TrackCollidableComponent trackCollidable = collisionInfo.GetOtherRigidBodyComponent().GetActorUnsafe().GetComponent<TrackCollidableComponent>(TrackCollidableComponent.Type());
+                if (trackCollidable != null && !trackCollidable.HasBeenHit())
                 {
                     PostEvent(new DriverDestroyedScenery());
                 }
             }
             if (Application.GetApplication().GetRaceLayer() != null && !IsPlayer() && collisionInfo.GetOtherRigidBodyComponent().GetCollisionGroup() == 2 && !m_HitByPowerUp[1].m_WasHit && !m_HitByPowerUp[0].m_WasHit)
             {
-                RaycastCarComponent component2 = collisionInfo.GetOtherRigidBodyComponent().GetActorUnsafe().GetComponent<RaycastCarComponent>(RaycastCarComponent.Type());
-                if (!IsCop() && component2 != null && component2.GetDriver() != null && component2.GetDriver().IsPlayer())
+                RaycastCarComponent otherCar = collisionInfo.GetOtherRigidBodyComponent().GetActorUnsafe().GetComponent<RaycastCarComponent>(RaycastCarComponent.Type());
+                if (!IsCop() && otherCar != null && otherCar.GetDriver() != null && otherCar.GetDriver().IsPlayer())
                 {
                     m_AdjustedGripScale.Reset(Tweaks.GetAICollisionGripLossScale(), 1f, (int)(Tweaks.GetAICollisionGripLossTime() * 1000f), InterpolationType.INTERP_Linear);
                 }
@@ -451,44 +451,44 @@ namespace sydaro.car
 
         private static Quat AlignToVector(Vector3 input, Vector3 target)
         {
-            float num = math.angleBetween(input, target);
-            return Quat.rotation(num, Vector3.cross(input, target));
+            float angle = math.angleBetween(input, target);
+            return Quat.rotation(angle, Vector3.cross(input, target));
         }
 
         public void SpawnDeathSparks()
         {
             Matrix4 worldTransform = m_VehicleActor.GetTransformComponent().GetWorldTransform();
-            Matrix4 mat = Matrix4.inverse(worldTransform);
+            Matrix4 inverseWorldTransform = Matrix4.inverse(worldTransform);
             EffectInstance effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/deathsparks.bin", true);
-            Quat quat = GetCarRotation() * Quat.rotation((float)Math.PI / 2f, new Vector3(1f, 0f, 0f));
-            Matrix4 m = new Matrix4(quat, worldTransform.getTranslation());
-            m = mat * m;
-            effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), m);
+            Quat effectRotation = GetCarRotation() * Quat.rotation((float)Math.PI / 2f, new Vector3(1f, 0f, 0f));
+            Matrix4 effectTransform = new Matrix4(effectRotation, worldTransform.getTranslation());
+            effectTransform = inverseWorldTransform * effectTransform;
+            effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), effectTransform);
             effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/deathsmoke.bin", true);
-            effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), m);
+            effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), effectTransform);
             m_DeathSparkState = 4;
             m_DeathSparkTimer = 0.3f;
             m_Crashed = true;
             for (int i = 0; i < 5; i++)
             {
-                EffectInstance effectInstance2 = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/deathsparks2.bin", true);
+                EffectInstance sparkEffect = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/deathsparks2.bin", true);
                 Vector3 translation = worldTransform.getTranslation();
                 translation.mX += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 3f;
                 translation.mY += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 1.2f;
                 translation.mZ += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 3.8f;
-                Quat quat2 = GetCarRotation() * Quat.rotation((float)Math.PI / 2f, new Vector3(1f, 0f, 0f));
-                Matrix4 m2 = new Matrix4(new Quat(0f, 0f, 0f, 1f), translation);
-                effectInstance2.GetParticleEffect().GetEmitter(0).SetTransformTo(new Matrix4(quat2, new Vector3(0f, 0f, 0f)));
-                m2 = mat * m2;
-                effectInstance2.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), m2);
+                Quat emitterRotation = GetCarRotation() * Quat.rotation((float)Math.PI / 2f, new Vector3(1f, 0f, 0f));
+                Matrix4 sparkTransform = new Matrix4(new Quat(0f, 0f, 0f, 1f), translation);
+                sparkEffect.GetParticleEffect().GetEmitter(0).SetTransformTo(new Matrix4(emitterRotation, new Vector3(0f, 0f, 0f)));
+                sparkTransform = inverseWorldTransform * sparkTransform;
+                sparkEffect.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), sparkTransform);
             }
             effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/deathsparks3.bin", true);
-            Vector3 translation2 = worldTransform.getTranslation();
-            m = new Matrix4(new Quat(0f, 0f, 0f, 1f), translation2);
-            m = mat * m;
-            effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), m);
+            Vector3 carPosition = worldTransform.getTranslation();
+            effectTransform = new Matrix4(new Quat(0f, 0f, 0f, 1f), carPosition);
+            effectTransform = inverseWorldTransform * effectTransform;
+            effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), effectTransform);
             effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/deathsparks4.bin", true);
-            effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), m);
+            effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), effectTransform);
         }
 
         public void Reset()
@@ -703,10 +703,10 @@ namespace sydaro.car
 
         public override void SetVisibility(bool visible)
         {
-            int num = m_VisibilityFlags & -5 | (visible ? 4 : 0);
-            if (m_VisibilityFlags != num)
+            int visibilityFlags = m_VisibilityFlags & -5 | (visible ? 4 : 0);
+            if (m_VisibilityFlags != visibilityFlags)
             {
-                m_VisibilityFlags = num;
+                m_VisibilityFlags = visibilityFlags;
                 UpdateVisibilty();
                 GetRaycastCarComponent().GetEngineComponent().EnableNitroEffect(visible);
             }
@@ -783,16 +783,16 @@ namespace sydaro.car
                 if (m_DeathSparkTimer < 0f)
                 {
                     Matrix4 worldTransform = m_VehicleActor.GetTransformComponent().GetWorldTransform();
-                    Matrix4 mat = Matrix4.inverse(worldTransform);
+                    Matrix4 inverseWorldTransform = Matrix4.inverse(worldTransform);
                     EffectInstance effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/deathsparks3.bin", true);
                     Vector3 translation = worldTransform.getTranslation();
                     translation.mX += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.8f;
                     translation.mY += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
                     translation.mZ += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 1.3f;
-                    Quat quat = GetCarRotation() * Quat.rotation((float)Math.PI / 2f, new Vector3(1f, 0f, 0f));
-                    Matrix4 m = new Matrix4(quat, translation);
-                    m = mat * m;
-                    effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), m);
+                    Quat effectRotation = GetCarRotation() * Quat.rotation((float)Math.PI / 2f, new Vector3(1f, 0f, 0f));
+                    Matrix4 effectTransform = new Matrix4(effectRotation, translation);
+                    effectTransform = inverseWorldTransform * effectTransform;
+                    effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), effectTransform);
                     m_DeathSparkTimer = (float)Application.GetRandomFast().NextDouble() * 0.1f;
                     m_DeathSparkState--;
                 }
@@ -872,43 +872,43 @@ namespace sydaro.car
             {
                 m_LastCollisionContact = 0;
             }
-            int num = 2;
+            int effectsLeft = 2;
             if (Application.GetApplication().GetTier() == Application.Tier.TIER_LOW)
             {
-                num = 1;
+                effectsLeft = 1;
             }
             else if (Application.GetApplication().GetTier() == Application.Tier.TIER_VERYHIGH)
             {
-                num = 3;
+                effectsLeft = 3;
             }
             Matrix4 worldTransform = m_VehicleActor.GetTransformComponent().GetWorldTransform();
-            Matrix4 mat = Matrix4.inverse(worldTransform);
+            Matrix4 inverseWorldTransform = Matrix4.inverse(worldTransform);
             if ((info.GetOtherRigidBodyComponent().GetCollisionGroup() & 6) != 0)
             {
-                bool flag = initialCarImpact && Application.GetApplication().GetTier() != Application.Tier.TIER_LOW;
+                bool spawnImpactSparks = initialCarImpact && Application.GetApplication().GetTier() != Application.Tier.TIER_LOW;
                 if (!initialCarImpact)
                 {
                     effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/impact_smoke.bin");
-                    Matrix4 m = new Matrix4(new Quat(0f, 0f, 0f, 1f), info.GetWorldPosition());
-                    m = mat * m;
-                    effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), m);
+                    Matrix4 effectTransform = new Matrix4(new Quat(0f, 0f, 0f, 1f), info.GetWorldPosition());
+                    effectTransform = inverseWorldTransform * effectTransform;
+                    effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), effectTransform);
                 }
                 for (int i = m_LastCollisionContact; i < info.GetRawContactCount(); i++)
                 {
-                    if (num-- <= 0)
+                    if (effectsLeft-- <= 0)
                     {
                         break;
                     }
-                    bool flag2 = initialCarImpact;
-                    Vector3 v = info.GetRawContacts()[i] - worldTransform.getTranslation();
-                    if (!(GetSpeed() > 1f && v.mY <= 0.2f) || Math.Abs(Vector3.dot(info.GetRawNormals()[i], RaycastCarComponent.GetForwardDirection(worldTransform))) >= 0.3f)
+                    bool spawnContactSparks = initialCarImpact;
+                    Vector3 contact = info.GetRawContacts()[i] - worldTransform.getTranslation();
+                    if (!(GetSpeed() > 1f && contact.mY <= 0.2f) || Math.Abs(Vector3.dot(info.GetRawNormals()[i], RaycastCarComponent.GetForwardDirection(worldTransform))) >= 0.3f)
                     {
-                        flag2 = initialCarImpact;
+                        spawnContactSparks = initialCarImpact;
                     }
                     else
                     {
-                        bool flag3 = (info.GetOtherRigidBodyComponent().GetCollisionGroup() & 1) != 0;
-                        if (!flag3)
+                        bool hitTrackCollidable = (info.GetOtherRigidBodyComponent().GetCollisionGroup() & 1) != 0;
+                        if (!hitTrackCollidable)
                         {
                             if (Application.GetApplication().GetTier() == Application.Tier.TIER_LOW)
                             {
@@ -918,15 +918,15 @@ namespace sydaro.car
                             {
                                 effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/impact_sparks_low_hightier.bin", true);
                             }
-                            v = FudgeContact(info.GetRawContacts()[i], worldTransform);
-                            v.mX += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.1f;
-                            v.mY += (float)Application.GetRandomFast().NextDouble() * 0.2f;
-                            v.mZ += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.1f;
-                            Quat quat = AlignToVector(new Vector3(0f, -1f, 0f), GetCarVelocity());
-                            Matrix4 m2 = new Matrix4(new Quat(0f, 0f, 0f, 1f), v);
-                            effectInstance.GetParticleEffect().GetEmitter(0).SetTransformTo(new Matrix4(quat, new Vector3(0f, 0f, 0f)));
-                            m2 = mat * m2;
-                            effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), m2);
+                            contact = FudgeContact(info.GetRawContacts()[i], worldTransform);
+                            contact.mX += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.1f;
+                            contact.mY += (float)Application.GetRandomFast().NextDouble() * 0.2f;
+                            contact.mZ += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.1f;
+                            Quat emitterRotation = AlignToVector(new Vector3(0f, -1f, 0f), GetCarVelocity());
+                            Matrix4 effectTransform = new Matrix4(new Quat(0f, 0f, 0f, 1f), contact);
+                            effectInstance.GetParticleEffect().GetEmitter(0).SetTransformTo(new Matrix4(emitterRotation, new Vector3(0f, 0f, 0f)));
+                            effectTransform = inverseWorldTransform * effectTransform;
+                            effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), effectTransform);
                             if ((initialCarImpact || m_ScreechTimer < 0f) && IsPlayer() && Math.Abs(Vector3.dot(info.GetRawNormals()[i], GetCarVelocity())) < 0.1f)
                             {
                                 new Sound("effects/collisions/scrape", default(bullet.btVector3), true);
@@ -934,42 +934,42 @@ namespace sydaro.car
                             }
                         }
                     }
-                    if (flag)
+                    if (spawnImpactSparks)
                     {
                         effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/impact_sparks_low2_hightier.bin");
-                        Quat quat2 = GetCarRotation() * Quat.rotation((float)Math.PI / 2f, new Vector3(1f, 0f, 0f));
-                        Matrix4 m3 = new Matrix4(quat2, FudgeContact(info.GetRawContacts()[i], worldTransform));
-                        m3 = mat * m3;
-                        effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), m3);
-                        flag = false;
+                        Quat effectRotation = GetCarRotation() * Quat.rotation((float)Math.PI / 2f, new Vector3(1f, 0f, 0f));
+                        Matrix4 effectTransform = new Matrix4(effectRotation, FudgeContact(info.GetRawContacts()[i], worldTransform));
+                        effectTransform = inverseWorldTransform * effectTransform;
+                        effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), effectTransform);
+                        spawnImpactSparks = false;
                     }
-                    if (!flag2)
+                    if (!spawnContactSparks)
                     {
                         continue;
                     }
                     if (info.GetCollisionRelativeNormalVelocity() > 5f)
                     {
                         effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/impact_sparks_heavy.bin");
-                        v = FudgeContact(info.GetRawContacts()[i], worldTransform);
-                        v.mX += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
-                        v.mY += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
-                        v.mZ += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
-                        Quat quat3 = AlignToVector(new Vector3(0f, 1f, 0f), info.GetRawNormals()[i]);
-                        Matrix4 m4 = new Matrix4(quat3, v);
-                        m4 = mat * m4;
-                        effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), m4);
+                        contact = FudgeContact(info.GetRawContacts()[i], worldTransform);
+                        contact.mX += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
+                        contact.mY += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
+                        contact.mZ += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
+                        Quat effectRotation = AlignToVector(new Vector3(0f, 1f, 0f), info.GetRawNormals()[i]);
+                        Matrix4 effectTransform = new Matrix4(effectRotation, contact);
+                        effectTransform = inverseWorldTransform * effectTransform;
+                        effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), effectTransform);
                     }
                     else
                     {
                         effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/impact_sparks_high.bin");
-                        v = FudgeContact(info.GetRawContacts()[i], worldTransform);
-                        v.mX += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
-                        v.mY += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
-                        v.mZ += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
-                        Quat quat4 = AlignToVector(new Vector3(0f, 1f, 0f), info.GetRawNormals()[i]);
-                        Matrix4 m5 = new Matrix4(quat4, v);
-                        m5 = mat * m5;
-                        effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), m5);
+                        contact = FudgeContact(info.GetRawContacts()[i], worldTransform);
+                        contact.mX += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
+                        contact.mY += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
+                        contact.mZ += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
+                        Quat effectRotation = AlignToVector(new Vector3(0f, 1f, 0f), info.GetRawNormals()[i]);
+                        Matrix4 effectTransform = new Matrix4(effectRotation, contact);
+                        effectTransform = inverseWorldTransform * effectTransform;
+                        effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), effectTransform);
                     }
                 }
             }
@@ -978,48 +978,48 @@ namespace sydaro.car
                 if (initialCarImpact || info.GetCollisionRelativeNormalVelocity() > 0.4f)
                 {
                     effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/impact_smoke.bin");
-                    Matrix4 m6 = new Matrix4(new Quat(0f, 0f, 0f, 1f), info.GetWorldPosition());
-                    m6 = mat * m6;
-                    effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), m6);
+                    Matrix4 effectTransform = new Matrix4(new Quat(0f, 0f, 0f, 1f), info.GetWorldPosition());
+                    effectTransform = inverseWorldTransform * effectTransform;
+                    effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), effectTransform);
                 }
                 if (!m_Crashed && GetSpeed() > 1.5f && info.GetOtherRigidBodyComponent().GetCollisionGroup() != 8 && info.GetOtherRigidBodyComponent().GetCollisionGroup() != 1)
                 {
                     effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/impact_sparks_low2_hightier.bin");
-                    Quat quat5 = GetCarRotation() * Quat.rotation((float)Math.PI / 2f, new Vector3(1f, 0f, 0f));
-                    Matrix4 m7 = new Matrix4(quat5, info.GetWorldPosition());
-                    m7 = mat * m7;
-                    effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), m7);
+                    Quat effectRotation = GetCarRotation() * Quat.rotation((float)Math.PI / 2f, new Vector3(1f, 0f, 0f));
+                    Matrix4 effectTransform = new Matrix4(effectRotation, info.GetWorldPosition());
+                    effectTransform = inverseWorldTransform * effectTransform;
+                    effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), effectTransform);
                 }
                 for (int j = m_LastCollisionContact; j < info.GetRawContactCount(); j++)
                 {
-                    if (num-- <= 0)
+                    if (effectsLeft-- <= 0)
                     {
                         break;
                     }
-                    Vector3 v2 = FudgeContact(info.GetRawContacts()[j], worldTransform);
+                    Vector3 contact = FudgeContact(info.GetRawContacts()[j], worldTransform);
                     if (info.GetCollisionRelativeNormalVelocity() > 5f || (m_Crashed && initialCarImpact != false))
                     {
                         effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/impact_sparks_heavy.bin");
-                        v2.mX += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
-                        v2.mY += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
-                        v2.mZ += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
-                        Quat quat6 = AlignToVector(new Vector3(0f, 1f, 0f), info.GetRawNormals()[j]);
-                        Matrix4 m8 = new Matrix4(quat6, v2);
-                        m8 = mat * m8;
-                        effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), m8);
+                        contact.mX += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
+                        contact.mY += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
+                        contact.mZ += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
+                        Quat effectRotation = AlignToVector(new Vector3(0f, 1f, 0f), info.GetRawNormals()[j]);
+                        Matrix4 effectTransform = new Matrix4(effectRotation, contact);
+                        effectTransform = inverseWorldTransform * effectTransform;
+                        effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), effectTransform);
                     }
                     else if (!m_Crashed && info.GetOtherRigidBodyComponent().GetCollisionGroup() != 8)
                     {
                         effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/impact_sparks_nfs_hp.bin");
-                        v2.mX += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
-                        v2.mY += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
-                        v2.mZ += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
-                        Quat quat7 = Quat.lerp(0.5f, new Quat(0f, 0f, 0f, 1f), AlignToVector(new Vector3(0f, 1f, 0f), info.GetRawNormals()[j]));
-                        Matrix4 m9 = new Matrix4(quat7, v2);
-                        m9 = mat * m9;
-                        effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), m9);
+                        contact.mX += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
+                        contact.mY += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
+                        contact.mZ += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
+                        Quat effectRotation = Quat.lerp(0.5f, new Quat(0f, 0f, 0f, 1f), AlignToVector(new Vector3(0f, 1f, 0f), info.GetRawNormals()[j]));
+                        Matrix4 effectTransform = new Matrix4(effectRotation, contact);
+                        effectTransform = inverseWorldTransform * effectTransform;
+                        effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), effectTransform);
                     }
-                    if (!m_Crashed && GetSpeed() > 1f && v2.mY <= 0.2f && Math.Abs(Vector3.dot(info.GetRawNormals()[j], RaycastCarComponent.GetForwardDirection(worldTransform))) < 0.3f)
+                    if (!m_Crashed && GetSpeed() > 1f && contact.mY <= 0.2f && Math.Abs(Vector3.dot(info.GetRawNormals()[j], RaycastCarComponent.GetForwardDirection(worldTransform))) < 0.3f)
                     {
                         if (Application.GetApplication().GetTier() == Application.Tier.TIER_LOW)
                         {
@@ -1029,15 +1029,15 @@ namespace sydaro.car
                         {
                             effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/impact_sparks_low_hightier.bin", true);
                         }
-                        v2 = FudgeContact(info.GetRawContacts()[j], worldTransform);
-                        v2.mX += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.1f;
-                        v2.mY += (float)Application.GetRandomFast().NextDouble() * 0.2f;
-                        v2.mZ += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.1f;
-                        Quat quat8 = AlignToVector(new Vector3(0f, -1f, 0f), GetCarVelocity());
-                        Matrix4 m10 = new Matrix4(new Quat(0f, 0f, 0f, 1f), v2);
-                        effectInstance.GetParticleEffect().GetEmitter(0).SetTransformTo(new Matrix4(quat8, new Vector3(0f, 0f, 0f)));
-                        m10 = mat * m10;
-                        effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), m10);
+                        contact = FudgeContact(info.GetRawContacts()[j], worldTransform);
+                        contact.mX += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.1f;
+                        contact.mY += (float)Application.GetRandomFast().NextDouble() * 0.2f;
+                        contact.mZ += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.1f;
+                        Quat emitterRotation = AlignToVector(new Vector3(0f, -1f, 0f), GetCarVelocity());
+                        Matrix4 effectTransform = new Matrix4(new Quat(0f, 0f, 0f, 1f), contact);
+                        effectInstance.GetParticleEffect().GetEmitter(0).SetTransformTo(new Matrix4(emitterRotation, new Vector3(0f, 0f, 0f)));
+                        effectTransform = inverseWorldTransform * effectTransform;
+                        effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), effectTransform);
                     }
                 }
             }
@@ -1055,23 +1055,23 @@ namespace sydaro.car
             {
                 return;
             }
-            float num = MathUtilities.MStoKMH(m_RaycastCarComponent.GetSpeed());
-            if (num < Tweaks.GetCameraShakeMinSpeedKPH())
+            float speedKph = MathUtilities.MStoKMH(m_RaycastCarComponent.GetSpeed());
+            if (speedKph < Tweaks.GetCameraShakeMinSpeedKPH())
             {
                 return;
             }
-            bool flag = collisionInfo.GetOtherRigidBodyComponent().GetCollisionGroup() == 16;
-            float num2 = (!flag) ? Tweaks.GetCameraShakeMinCarCollisionSpeedKPH() : Tweaks.GetCameraShakeMinWallCollisionSpeedKPH();
-            float num3 = (!flag) ? Tweaks.GetCameraShakeMaxCarCollisionSpeedKPH() : Tweaks.GetCameraShakeMaxWallCollisionSpeedKPH();
-            float num4 = Math.Abs(MathUtilities.MStoKMH(collisionInfo.GetCollisionRelativeNormalVelocity()));
-            float num5 = MathUtilities.InverseLerp(num4, num2, num3);
-            num5 = math.clamp(num5, 0f, 1f);
-            if (num5 > 0f)
+            bool hitWall = collisionInfo.GetOtherRigidBodyComponent().GetCollisionGroup() == 16;
+            float minCollisionSpeedKph = (!hitWall) ? Tweaks.GetCameraShakeMinCarCollisionSpeedKPH() : Tweaks.GetCameraShakeMinWallCollisionSpeedKPH();
+            float maxCollisionSpeedKph = (!hitWall) ? Tweaks.GetCameraShakeMaxCarCollisionSpeedKPH() : Tweaks.GetCameraShakeMaxWallCollisionSpeedKPH();
+            float collisionSpeedKph = Math.Abs(MathUtilities.MStoKMH(collisionInfo.GetCollisionRelativeNormalVelocity()));
+            float shakeStrength = MathUtilities.InverseLerp(collisionSpeedKph, minCollisionSpeedKph, maxCollisionSpeedKph);
+            shakeStrength = math.clamp(shakeStrength, 0f, 1f);
+            if (shakeStrength > 0f)
             {
                 CameraControllerManager cameraControllerManager = raceLayer.GetNFSScene().GetCameraControllerManager();
                 if (cameraControllerManager != null)
                 {
-                    cameraControllerManager.ApplyScreenShake(num5 * Tweaks.GetMaxCameraShakeStrength(), Tweaks.GetCameraShakeLength());
+                    cameraControllerManager.ApplyScreenShake(shakeStrength * Tweaks.GetMaxCameraShakeStrength(), Tweaks.GetCameraShakeLength());
                 }
             }
         }
@@ -1080,12 +1080,12 @@ namespace sydaro.car
         {
             TrackSplinePointInfo splinePointInfo = GetTrackPositionComponent().GetSplinePointInfo();
             TrackSplineCoordinate trackSplineCoordinate = new TrackSplineCoordinate(GetTrackPositionComponent().GetSplineCoordinate());
-            float num = splinePointInfo.GetTrackWidthMin() + 0.75f;
-            float num2 = splinePointInfo.GetTrackWidthMax() - 0.75f;
+            float minLateralOffset = splinePointInfo.GetTrackWidthMin() + 0.75f;
+            float maxLateralOffset = splinePointInfo.GetTrackWidthMax() - 0.75f;
             float lateralOffset = trackSplineCoordinate.GetLateralOffset();
-            if (lateralOffset < num || lateralOffset > num2)
+            if (lateralOffset < minLateralOffset || lateralOffset > maxLateralOffset)
             {
-                lateralOffset = math.clamp(lateralOffset, num, num2);
+                lateralOffset = math.clamp(lateralOffset, minLateralOffset, maxLateralOffset);
                 trackSplineCoordinate.SetLateralOffset(lateralOffset);
                 GetTrackPositionComponent().UpdateFromSplineCoordinate(trackSplineCoordinate);
                 Vector3 position = GetTrackPositionComponent().GetSplinePointInfo().GetPosition();
@@ -1107,7 +1107,7 @@ namespace sydaro.car
                 {
                     continue;
                 }
-                float timer = m_HitByPowerUp[i].m_Timer;
+                float previousTimer = m_HitByPowerUp[i].m_Timer;
                 m_HitByPowerUp[i].m_Timer += timestep.GetSeconds();
                 if (m_HitByPowerUp[i].m_Timer < m_HitByPowerUp[i].m_Duration)
                 {
@@ -1115,33 +1115,33 @@ namespace sydaro.car
                     {
                         VehicleInputStateComponent vehicleInputStateComponent = m_RaycastCarComponent.GetVehicleInputStateComponent();
                         vehicleInputStateComponent.SetInput(VehicleInputStateComponent.InputType.SteeringAngle, 0f);
-                        if (TriggerTime(timer, m_HitByPowerUp[i].m_Timer, m_HitByPowerUp[i].m_Duration * 0.5f))
+                        if (TriggerTime(previousTimer, m_HitByPowerUp[i].m_Timer, m_HitByPowerUp[i].m_Duration * 0.5f))
                         {
                             m_AdjustedGripScale.Reset(Tweaks.GetSpikeStripGripLossScale(), 1f, (int)(m_HitByPowerUp[i].m_Duration * 0.5f * 1000f), InterpolationType.INTERP_Linear);
                         }
                     }
                     else if (i == 6)
                     {
-                        VehicleInputStateComponent vehicleInputStateComponent2 = m_RaycastCarComponent.GetVehicleInputStateComponent();
-                        float num = vehicleInputStateComponent2.GetInput(VehicleInputStateComponent.InputType.SteeringAngle);
+                        VehicleInputStateComponent vehicleInputStateComponent = m_RaycastCarComponent.GetVehicleInputStateComponent();
+                        float steeringAngle = vehicleInputStateComponent.GetInput(VehicleInputStateComponent.InputType.SteeringAngle);
                         if (!IsMultiplayerControlled())
                         {
                             if (!IsPlayer())
                             {
-                                float num2 = m_HitByPowerUp[i].m_Severity * (1f - m_HitByPowerUp[i].m_Timer / m_HitByPowerUp[i].m_Duration);
-                                float num3 = (float)(num2 * Math.Cos(3.1415927f * m_HitByPowerUp[i].m_Timer / m_HitByPowerUp[i].m_Frequency));
-                                num += (m_HitByPowerUp[i].m_SkewHandlingLeft ? (0f - num3) : num3);
+                                float wobbleAmplitude = m_HitByPowerUp[i].m_Severity * (1f - m_HitByPowerUp[i].m_Timer / m_HitByPowerUp[i].m_Duration);
+                                float wobble = (float)(wobbleAmplitude * Math.Cos(3.1415927f * m_HitByPowerUp[i].m_Timer / m_HitByPowerUp[i].m_Frequency));
+                                steeringAngle += (m_HitByPowerUp[i].m_SkewHandlingLeft ? (0f - wobble) : wobble);
                             }
                             if (IsPlayer())
                             {
-                                num *= -1f;
+                                steeringAngle *= -1f;
                             }
                         }
-                        vehicleInputStateComponent2.SetInput(VehicleInputStateComponent.InputType.SteeringAngle, num);
+                        vehicleInputStateComponent.SetInput(VehicleInputStateComponent.InputType.SteeringAngle, steeringAngle);
                     }
                     else if (i == 2)
                     {
-                        if (TriggerTime(timer, m_HitByPowerUp[i].m_Timer, Tweaks.GetJammerDisableDelayTime()) && IsCop())
+                        if (TriggerTime(previousTimer, m_HitByPowerUp[i].m_Timer, Tweaks.GetJammerDisableDelayTime()) && IsCop())
                         {
                             if (IsPlayer())
                             {
@@ -1153,12 +1153,12 @@ namespace sydaro.car
                     }
                     else if (i == 0)
                     {
-                        VehicleInputStateComponent vehicleInputStateComponent3 = m_RaycastCarComponent.GetVehicleInputStateComponent();
-                        float num4 = vehicleInputStateComponent3.GetInput(VehicleInputStateComponent.InputType.SteeringAngle);
+                        VehicleInputStateComponent vehicleInputStateComponent = m_RaycastCarComponent.GetVehicleInputStateComponent();
+                        float steeringAngle = vehicleInputStateComponent.GetInput(VehicleInputStateComponent.InputType.SteeringAngle);
                         float overdriveVictimSteeringAngle = Tweaks.GetOverdriveVictimSteeringAngle();
-                        num4 += ((!m_HitByPowerUp[i].m_SkewHandlingLeft) ? overdriveVictimSteeringAngle : (0f - overdriveVictimSteeringAngle));
-                        vehicleInputStateComponent3.SetInput(VehicleInputStateComponent.InputType.SteeringAngle, num4);
-                        if (TriggerTime(timer, m_HitByPowerUp[i].m_Timer, Tweaks.GetOverdriveVictimGripLossDelay()))
+                        steeringAngle += ((!m_HitByPowerUp[i].m_SkewHandlingLeft) ? overdriveVictimSteeringAngle : (0f - overdriveVictimSteeringAngle));
+                        vehicleInputStateComponent.SetInput(VehicleInputStateComponent.InputType.SteeringAngle, steeringAngle);
+                        if (TriggerTime(previousTimer, m_HitByPowerUp[i].m_Timer, Tweaks.GetOverdriveVictimGripLossDelay()))
                         {
                             m_AdjustedGripScale.Reset(Tweaks.GetOverdriveVictimGripLossScale(), 1f, (int)(Tweaks.GetOverdriveVictimGripLossDuration() * 1000f), InterpolationType.INTERP_Linear);
                             PowerUpState powerUpState = GetPowerUpManager().GetPowerUpState(PowerUpID.SpikeStrip);
