@@ -118,7 +118,7 @@ namespace sydaro.car
 
         private bool m_ControllerIsMultiplayer;
 
-        private HitByPowerUpInfo[] m_HitByPowerUp = new HitByPowerUpInfo[7];
+        private HitByPowerUpInfo[] m_HitByPowerUp = new HitByPowerUpInfo[(int)PowerUpID.Count];
 
         private Actor m_Chassis;
 
@@ -156,7 +156,7 @@ namespace sydaro.car
             {
                 usageRules = new RacerPowerUpUsageRules();
             }
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < (int)PowerUpID.Count; i++)
             {
                 m_HitByPowerUp[i].m_WasHit = false;
                 m_HitByPowerUp[i].m_Duration = 0f;
@@ -292,7 +292,7 @@ namespace sydaro.car
             RigidBodyComponent otherRigidBodyComponent = collisionInfo.GetOtherRigidBodyComponent();
             if (m_CarSoundComponent != null)
             {
-                if ((otherRigidBodyComponent.GetCollisionGroup() & 1) != 0)
+                if ((otherRigidBodyComponent.GetCollisionGroup() & (short)CollisionGroup.collisionGroup.CollisionGroup_TrackCollidable) != 0)
                 {
                     if (IsPlayer())
                     {
@@ -306,10 +306,10 @@ namespace sydaro.car
                     m_CarSoundComponent.PlayCollisionSound(collisionRelativeNormalVelocity, isActive);
                 }
             }
-            if (otherRigidBodyComponent.GetCollisionGroup() == 2)
+            if (otherRigidBodyComponent.GetCollisionGroup() == (short)CollisionGroup.collisionGroup.CollisionGroup_Car)
             {
                 m_FullDamageTimer = 0f;
-                if (!m_HitByPowerUp[0].m_WasHit)
+                if (!m_HitByPowerUp[(int)PowerUpID.Overdrive].m_WasHit)
                 {
                     List<Driver> drivers = Application.GetApplication().GetRaceLayer().GetRaceComponent()
                         .GetDrivers();
@@ -328,8 +328,8 @@ namespace sydaro.car
                     }
                 }
             }
-            CreateCollisionEffect(collisionInfo, (collisionInfo.GetOtherRigidBodyComponent().GetCollisionGroup() & 6) != 0);
-            if (collisionInfo.GetOtherRigidBodyComponent().GetCollisionGroup() == 4)
+            CreateCollisionEffect(collisionInfo, (collisionInfo.GetOtherRigidBodyComponent().GetCollisionGroup() & (short)(CollisionGroup.collisionGroup.CollisionGroup_Car | CollisionGroup.collisionGroup.CollisionGroup_Traffic)) != 0);
+            if (collisionInfo.GetOtherRigidBodyComponent().GetCollisionGroup() == (short)CollisionGroup.collisionGroup.CollisionGroup_Traffic)
             {
                 Vector3 linearVelocity = collisionInfo.GetRigidBodyComponent().GetLinearVelocity();
                 float speed = Vector3.length(linearVelocity);
@@ -347,7 +347,7 @@ namespace sydaro.car
                     collisionInfo.GetRigidBodyComponent().SetLinearVelocity(speed * velocityDirection);
                 }
             }
-            else if (collisionInfo.GetOtherRigidBodyComponent().GetCollisionGroup() == 16)
+            else if (collisionInfo.GetOtherRigidBodyComponent().GetCollisionGroup() == (short)CollisionGroup.collisionGroup.CollisionGroup_TrackWall)
             {
                 Vector3 linearVelocity = collisionInfo.GetRigidBodyComponent().GetLinearVelocity();
                 Vector3 normal = collisionInfo.GetNormal();
@@ -355,7 +355,7 @@ namespace sydaro.car
                 Vector3 slidingVelocity = linearVelocity - 1f * normalSpeed * normal;
                 collisionInfo.GetRigidBodyComponent().SetLinearVelocity(slidingVelocity);
             }
-            else if (collisionInfo.GetOtherRigidBodyComponent().GetCollisionGroup() == 1 && IsPlayer())
+            else if (collisionInfo.GetOtherRigidBodyComponent().GetCollisionGroup() == (short)CollisionGroup.collisionGroup.CollisionGroup_TrackCollidable && IsPlayer())
             {
                 TrackCollidableComponent trackCollidable = collisionInfo.GetOtherRigidBodyComponent().GetActorUnsafe().GetComponent<TrackCollidableComponent>(TrackCollidableComponent.Type());
                 if (trackCollidable != null && !trackCollidable.HasBeenHit())
@@ -363,7 +363,7 @@ namespace sydaro.car
                     PostEvent(new DriverDestroyedScenery());
                 }
             }
-            if (Application.GetApplication().GetRaceLayer() != null && !IsPlayer() && collisionInfo.GetOtherRigidBodyComponent().GetCollisionGroup() == 2 && !m_HitByPowerUp[1].m_WasHit && !m_HitByPowerUp[0].m_WasHit)
+            if (Application.GetApplication().GetRaceLayer() != null && !IsPlayer() && collisionInfo.GetOtherRigidBodyComponent().GetCollisionGroup() == (short)CollisionGroup.collisionGroup.CollisionGroup_Car && !m_HitByPowerUp[(int)PowerUpID.OilSlick].m_WasHit && !m_HitByPowerUp[(int)PowerUpID.Overdrive].m_WasHit)
             {
                 RaycastCarComponent otherCar = collisionInfo.GetOtherRigidBodyComponent().GetActorUnsafe().GetComponent<RaycastCarComponent>(RaycastCarComponent.Type());
                 if (!IsCop() && otherCar != null && otherCar.GetDriver() != null && otherCar.GetDriver().IsPlayer())
@@ -502,7 +502,7 @@ namespace sydaro.car
             m_EnableSFX = true;
             m_AdjustedGripScale.SetConstantValue(1f);
             m_RaycastCarComponent.GetEngineComponent().SetEMPActive(false);
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < (int)PowerUpID.Count; i++)
             {
                 m_HitByPowerUp[i].m_WasHit = false;
                 m_HitByPowerUp[i].m_Duration = 0f;
@@ -559,11 +559,11 @@ namespace sydaro.car
             GetVehicleActor().SetEnabled(enabled);
             if (enabled)
             {
-                GetRigidBodyComponent().SetCollisionGroup(2);
+                GetRigidBodyComponent().SetCollisionGroup((short)CollisionGroup.collisionGroup.CollisionGroup_Car);
             }
             else
             {
-                GetRigidBodyComponent().SetCollisionGroup(0);
+                GetRigidBodyComponent().SetCollisionGroup((short)CollisionMaskConstants.CollisionLayer.CollisionLayer_NoCollision);
             }
         }
 
@@ -724,7 +724,7 @@ namespace sydaro.car
                     ClampLateralPositionToTrack();
                 }
                 m_FullDamageTimer += timestep.GetSeconds();
-                for (int i = 0; i < 7; i++)
+                for (int i = 0; i < (int)PowerUpID.Count; i++)
                 {
                     if (m_HitByPowerUp[i].m_WasHit)
                     {
@@ -758,7 +758,7 @@ namespace sydaro.car
                 }
                 m_AdjustedGripScale.OnUpdate(timestep);
                 m_RaycastCarComponent.SetUsableLateralGripScale(m_AdjustedGripScale.GetValue());
-                if (m_HitByPowerUp[1].m_WasHit)
+                if (m_HitByPowerUp[(int)PowerUpID.OilSlick].m_WasHit)
                 {
                     m_RaycastCarComponent.SetUsableLongitudinalGripScale(Math.Max(m_AdjustedGripScale.GetValue(), 0.5f));
                 }
@@ -883,7 +883,7 @@ namespace sydaro.car
             }
             Matrix4 worldTransform = m_VehicleActor.GetTransformComponent().GetWorldTransform();
             Matrix4 inverseWorldTransform = Matrix4.inverse(worldTransform);
-            if ((info.GetOtherRigidBodyComponent().GetCollisionGroup() & 6) != 0)
+            if ((info.GetOtherRigidBodyComponent().GetCollisionGroup() & (short)(CollisionGroup.collisionGroup.CollisionGroup_Car | CollisionGroup.collisionGroup.CollisionGroup_Traffic)) != 0)
             {
                 bool spawnImpactSparks = initialCarImpact && Application.GetApplication().GetTier() != Application.Tier.TIER_LOW;
                 if (!initialCarImpact)
@@ -907,7 +907,7 @@ namespace sydaro.car
                     }
                     else
                     {
-                        bool hitTrackCollidable = (info.GetOtherRigidBodyComponent().GetCollisionGroup() & 1) != 0;
+                        bool hitTrackCollidable = (info.GetOtherRigidBodyComponent().GetCollisionGroup() & (short)CollisionGroup.collisionGroup.CollisionGroup_TrackCollidable) != 0;
                         if (!hitTrackCollidable)
                         {
                             if (Application.GetApplication().GetTier() == Application.Tier.TIER_LOW)
@@ -982,7 +982,7 @@ namespace sydaro.car
                     effectTransform = inverseWorldTransform * effectTransform;
                     effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), effectTransform);
                 }
-                if (!m_Crashed && GetSpeed() > 1.5f && info.GetOtherRigidBodyComponent().GetCollisionGroup() != 8 && info.GetOtherRigidBodyComponent().GetCollisionGroup() != 1)
+                if (!m_Crashed && GetSpeed() > 1.5f && info.GetOtherRigidBodyComponent().GetCollisionGroup() != (short)CollisionGroup.collisionGroup.CollisionGroup_TrackGround && info.GetOtherRigidBodyComponent().GetCollisionGroup() != (short)CollisionGroup.collisionGroup.CollisionGroup_TrackCollidable)
                 {
                     effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/impact_sparks_low2_hightier.bin");
                     Quat effectRotation = GetCarRotation() * Quat.rotation((float)Math.PI / 2f, new Vector3(1f, 0f, 0f));
@@ -1008,7 +1008,7 @@ namespace sydaro.car
                         effectTransform = inverseWorldTransform * effectTransform;
                         effectInstance.SetupRelativeTransform(m_VehicleActor.GetTransformComponent(), effectTransform);
                     }
-                    else if (!m_Crashed && info.GetOtherRigidBodyComponent().GetCollisionGroup() != 8)
+                    else if (!m_Crashed && info.GetOtherRigidBodyComponent().GetCollisionGroup() != (short)CollisionGroup.collisionGroup.CollisionGroup_TrackGround)
                     {
                         effectInstance = m_TrackComponent.GetScene().GetEffectsManager().InstanceEffect("/published/particles/impact_sparks_nfs_hp.bin");
                         contact.mX += ((float)Application.GetRandomFast().NextDouble() - 0.5f) * 0.2f;
@@ -1051,7 +1051,7 @@ namespace sydaro.car
             {
                 return;
             }
-            if (collisionInfo.GetOtherRigidBodyComponent().GetCollisionGroup() == 1)
+            if (collisionInfo.GetOtherRigidBodyComponent().GetCollisionGroup() == (short)CollisionGroup.collisionGroup.CollisionGroup_TrackCollidable)
             {
                 return;
             }
@@ -1060,7 +1060,7 @@ namespace sydaro.car
             {
                 return;
             }
-            bool hitWall = collisionInfo.GetOtherRigidBodyComponent().GetCollisionGroup() == 16;
+            bool hitWall = collisionInfo.GetOtherRigidBodyComponent().GetCollisionGroup() == (short)CollisionGroup.collisionGroup.CollisionGroup_TrackWall;
             float minCollisionSpeedKph = (!hitWall) ? Tweaks.GetCameraShakeMinCarCollisionSpeedKPH() : Tweaks.GetCameraShakeMinWallCollisionSpeedKPH();
             float maxCollisionSpeedKph = (!hitWall) ? Tweaks.GetCameraShakeMaxCarCollisionSpeedKPH() : Tweaks.GetCameraShakeMaxWallCollisionSpeedKPH();
             float collisionSpeedKph = Math.Abs(MathUtilities.MStoKMH(collisionInfo.GetCollisionRelativeNormalVelocity()));
@@ -1101,7 +1101,7 @@ namespace sydaro.car
 
         private void UpdateRuinedHandling(Timestep timestep)
         {
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < (int)PowerUpID.Count; i++)
             {
                 if (!m_HitByPowerUp[i].m_WasHit)
                 {
@@ -1111,7 +1111,7 @@ namespace sydaro.car
                 m_HitByPowerUp[i].m_Timer += timestep.GetSeconds();
                 if (m_HitByPowerUp[i].m_Timer < m_HitByPowerUp[i].m_Duration)
                 {
-                    if (i == 5)
+                    if (i == (int)PowerUpID.SpikeStrip)
                     {
                         VehicleInputStateComponent vehicleInputStateComponent = m_RaycastCarComponent.GetVehicleInputStateComponent();
                         vehicleInputStateComponent.SetInput(VehicleInputStateComponent.InputType.SteeringAngle, 0f);
@@ -1120,7 +1120,7 @@ namespace sydaro.car
                             m_AdjustedGripScale.Reset(Tweaks.GetSpikeStripGripLossScale(), 1f, (int)(m_HitByPowerUp[i].m_Duration * 0.5f * 1000f), InterpolationType.INTERP_Linear);
                         }
                     }
-                    else if (i == 6)
+                    else if (i == (int)PowerUpID.EMP)
                     {
                         VehicleInputStateComponent vehicleInputStateComponent = m_RaycastCarComponent.GetVehicleInputStateComponent();
                         float steeringAngle = vehicleInputStateComponent.GetInput(VehicleInputStateComponent.InputType.SteeringAngle);
@@ -1139,7 +1139,7 @@ namespace sydaro.car
                         }
                         vehicleInputStateComponent.SetInput(VehicleInputStateComponent.InputType.SteeringAngle, steeringAngle);
                     }
-                    else if (i == 2)
+                    else if (i == (int)PowerUpID.Jammer)
                     {
                         if (TriggerTime(previousTimer, m_HitByPowerUp[i].m_Timer, Tweaks.GetJammerDisableDelayTime()) && IsCop())
                         {
@@ -1151,7 +1151,7 @@ namespace sydaro.car
                             GetPowerUpManager().DisablePowerUps(Tweaks.GetJammerDisableTime());
                         }
                     }
-                    else if (i == 0)
+                    else if (i == (int)PowerUpID.Overdrive)
                     {
                         VehicleInputStateComponent vehicleInputStateComponent = m_RaycastCarComponent.GetVehicleInputStateComponent();
                         float steeringAngle = vehicleInputStateComponent.GetInput(VehicleInputStateComponent.InputType.SteeringAngle);
@@ -1175,14 +1175,14 @@ namespace sydaro.car
                     continue;
                 }
                 m_HitByPowerUp[i].m_WasHit = false;
-                if (i == 6)
+                if (i == (int)PowerUpID.EMP)
                 {
                     GetSounds().StopEMPHitSound();
                     GetSounds().PlayVOCareer("emp/ended", CarSoundComponent.VOPriority.Notification);
                     PostEvent(new StoppedBeingPowerUpTargetEvent((PowerUpID)i, IsPlayer()));
                     GetRaycastCarComponent().GetEngineComponent().SetEMPActive(false);
                 }
-                else if (i == 2)
+                else if (i == (int)PowerUpID.Jammer)
                 {
                     GetSounds().StopJammerSound();
                     GetSounds().PlayVOCareer("jammer/ended", CarSoundComponent.VOPriority.Notification);
