@@ -133,7 +133,7 @@ namespace sydaro.car
             m_FlippedTimer = 0f;
             m_IsCop = isCop;
             m_FlipFlags = 0;
-            m_VisibilityFlags = 5;
+            m_VisibilityFlags = (int)Visibility.VISIBILITY_RENDER_CHASSIS;
             m_Name = name;
             m_HealthComponent = null;
             m_FlippedDamageTime = 0f;
@@ -431,21 +431,21 @@ namespace sydaro.car
 
         public void SetVisibilityNone()
         {
-            m_VisibilityFlags &= -4;
+            m_VisibilityFlags &= ~(int)(Visibility.VISIBILITY_CAMERA_CHASSIS | Visibility.VISIBILITY_CAMERA_BONNET);
             UpdateVisibilty();
         }
 
         public void SetVisibilityChassis()
         {
-            m_VisibilityFlags |= 1;
-            m_VisibilityFlags &= -3;
+            m_VisibilityFlags |= (int)Visibility.VISIBILITY_CAMERA_CHASSIS;
+            m_VisibilityFlags &= ~(int)Visibility.VISIBILITY_CAMERA_BONNET;
             UpdateVisibilty();
         }
 
         public void SetVisibilityBonnet()
         {
-            m_VisibilityFlags |= 2;
-            m_VisibilityFlags &= -2;
+            m_VisibilityFlags |= (int)Visibility.VISIBILITY_CAMERA_BONNET;
+            m_VisibilityFlags &= ~(int)Visibility.VISIBILITY_CAMERA_CHASSIS;
             UpdateVisibilty();
         }
 
@@ -514,12 +514,12 @@ namespace sydaro.car
 
         public bool GetDamageOnFlip()
         {
-            return (m_FlipFlags & 1) == 1;
+            return (m_FlipFlags & (int)Flip.FLIP_DAMAGE_MASK) == (int)Flip.FLIP_DAMAGE_MASK;
         }
 
         public bool GetResetOnFlip()
         {
-            return (m_FlipFlags & 6) == 6;
+            return (m_FlipFlags & (int)Flip.FLIP_RESET_MASK) == (int)Flip.FLIP_RESET_MASK;
         }
 
         public void SetFlipFlags(int flipFlags)
@@ -703,7 +703,7 @@ namespace sydaro.car
 
         public override void SetVisibility(bool visible)
         {
-            int visibilityFlags = m_VisibilityFlags & -5 | (visible ? 4 : 0);
+            int visibilityFlags = m_VisibilityFlags & ~(int)Visibility.VISIBILITY_CAR_DRAWN | (visible ? (int)Visibility.VISIBILITY_CAR_DRAWN : 0);
             if (m_VisibilityFlags != visibilityFlags)
             {
                 m_VisibilityFlags = visibilityFlags;
@@ -855,7 +855,7 @@ namespace sydaro.car
 
         private void CreateCollisionEffect(CollisionInfo info, bool initialCarImpact)
         {
-            if (Application.GetApplication().UseReducedPhysics() || !GetEnableSFX() || (m_VisibilityFlags & 4) == 0 || m_EffectTimer > 0f)
+            if (Application.GetApplication().UseReducedPhysics() || !GetEnableSFX() || (m_VisibilityFlags & (int)Visibility.VISIBILITY_CAR_DRAWN) == 0 || m_EffectTimer > 0f)
             {
                 return;
             }
@@ -1200,11 +1200,11 @@ namespace sydaro.car
         {
             if (m_Chassis != null)
             {
-                m_Chassis.GetNodeComponent().SetVisible((m_VisibilityFlags & 5) == 5);
+                m_Chassis.GetNodeComponent().SetVisible((m_VisibilityFlags & (int)Visibility.VISIBILITY_RENDER_CHASSIS) == (int)Visibility.VISIBILITY_RENDER_CHASSIS);
             }
             if (m_Bonnet != null)
             {
-                m_Bonnet.GetNodeComponent().SetVisible((m_VisibilityFlags & 6) == 6);
+                m_Bonnet.GetNodeComponent().SetVisible((m_VisibilityFlags & (int)Visibility.VISIBILITY_RENDER_BONNET) == (int)Visibility.VISIBILITY_RENDER_BONNET);
             }
         }
     }
