@@ -209,7 +209,7 @@ namespace sydaro.physics
 						GroundMaterialType groundMaterialType = GroundMaterialType.Road;
 						GroundMaterial groundMaterial = GroundMaterial.Unknown;
 
-						string str1 = null, str2 = null;
+						string groundTypeName = null, groundMaterialName = null;
 
 						int splitIndex1 = -1, splitIndex2 = -1;
 
@@ -218,41 +218,41 @@ namespace sydaro.physics
 						splitIndex2 = materialName.IndexOf( '_', splitIndex1 + 1 );
 						if( splitIndex1 != -1 && splitIndex2 != -1)
 						{
-							str1 = materialName.Substring( splitIndex1 + 1, splitIndex2 - (splitIndex1 + 1 ) );
-							str2 = materialName.Substring( splitIndex2 + 1 );
+							groundTypeName = materialName.Substring( splitIndex1 + 1, splitIndex2 - (splitIndex1 + 1 ) );
+							groundMaterialName = materialName.Substring( splitIndex2 + 1 );
 
 							// type
-							if( str1 == "road" )
+							if( groundTypeName == "road" )
 							{
 								groundMaterialType = GroundMaterialType.Road;
 							}
-							else if( str1 == "offroad" )
+							else if( groundTypeName == "offroad" )
 							{
 								groundMaterialType = GroundMaterialType.Offroad;
 							}
 
 							// materal
-							if( str2 == "asphalt" )
+							if( groundMaterialName == "asphalt" )
 							{
 								groundMaterial = GroundMaterial.Asphalt;
 							}
-							else if( str2 == "dirt" || str2 == "cobblestone" )
+							else if( groundMaterialName == "dirt" || groundMaterialName == "cobblestone" )
 							{
 								groundMaterial = GroundMaterial.Dirt;
 							}
-							else if( str2 == "grass" )
+							else if( groundMaterialName == "grass" )
 							{
 								groundMaterial = GroundMaterial.Grass;
 							}
-							else if( str2 == "gravel" )
+							else if( groundMaterialName == "gravel" )
 							{
 								groundMaterial = GroundMaterial.Gravel;
 							}
-							else if( str2 == "sand" )
+							else if( groundMaterialName == "sand" )
 							{
 								groundMaterial = GroundMaterial.Sand;
 							}
-							else if( str2 == "cement" )
+							else if( groundMaterialName == "cement" )
 							{
 								groundMaterial = GroundMaterial.Cement;
 							}

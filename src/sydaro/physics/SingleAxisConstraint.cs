@@ -47,8 +47,8 @@ namespace sydaro.physics
             float invDenominator = 1.0f / denominator;
 
             // Compute relative velocity of motors
-            float num = BulletConversion.AosToBullet(axis).dot(body.getVelocityInLocalPoint(localPoint));
-            float impulseMagnitude = (float)(-num * invDenominator);
+            float relativeVelocity = BulletConversion.AosToBullet(axis).dot(body.getVelocityInLocalPoint(localPoint));
+            float impulseMagnitude = (float)(-relativeVelocity * invDenominator);
             return impulseMagnitude;
         }
 
@@ -79,8 +79,8 @@ namespace sydaro.physics
             btVector3 veloA = bodyA.getVelocityInLocalPoint(localPointA);
             btVector3 veloB = bodyB.getVelocityInLocalPoint(localPointB);
             btVector3 veloDiff = veloA - veloB;
-            float num = BulletConversion.AosToBullet(axis).dot(veloDiff);
-            float impulseMagnitude = (float)(-num * invDenominator);
+            float relativeVelocity = BulletConversion.AosToBullet(axis).dot(veloDiff);
+            float impulseMagnitude = (float)(-relativeVelocity * invDenominator);
             return impulseMagnitude;
         }
 
