@@ -429,7 +429,7 @@ namespace sydaro.car
 
                 // Steer towards target
                 float desiredSteeringAngle = m_SteeringAssistController.SteerTowardsCenterLine(timestep.GetSeconds());
-                float currentSteeringAngle = (float)m_RaycastCarComponent.GetMaxTyreForceSteeringAngle();
+                float currentSteeringAngle = m_RaycastCarComponent.GetMaxTyreForceSteeringAngle();
 
                 float speed = Math.Abs(m_RaycastCarComponent.GetSpeed());
                 float minSteerSpeed = 0.5f;

@@ -128,7 +128,7 @@ namespace sydaro.car
 
         public float GetBrakePosition()
         {
-            return (float)m_BrakeTime.GetCurrentValue();
+            return m_BrakeTime.GetCurrentValue();
         }
 
         public bool AllowSuperBraking()

@@ -96,8 +96,8 @@ namespace sydaro.car
                 m_NoiseTimer += speedNormalized * speedScale * timestep.GetSeconds();
 
                 // Calculate pitch and roll
-                float roll = (float)PerlinNoise.Noise1(m_NoiseTimer) * rollScale;
-                float pitch = (float)PerlinNoise.Noise1(m_NoiseTimer + noiseOffset) * pitchScale;
+                float roll = PerlinNoise.Noise1(m_NoiseTimer) * rollScale;
+                float pitch = PerlinNoise.Noise1(m_NoiseTimer + noiseOffset) * pitchScale;
 
                 // Set quaternion
                 Quat q = Quat.rotationZ(roll) * Quat.rotationX(pitch);

@@ -135,7 +135,7 @@ namespace sydaro.car
         {
             float gearRatio = thisGearRatio * finalGearRatio;
             float circumference = 2.0f * (float)System.Math.PI * wheelRadius;
-            float rotationsPerSecond = (float)m_MaxRpm / 60.0f; //60 seconds in a minute
+            float rotationsPerSecond = m_MaxRpm / 60.0f; //60 seconds in a minute
             float maximumSpeed = rotationsPerSecond / gearRatio * circumference;
             AddGear(maximumSpeed, force);
         }
