@@ -48,7 +48,7 @@ namespace sydaro.physics
 
             // Compute relative velocity of motors
             float relativeVelocity = BulletConversion.AosToBullet(axis).dot(body.getVelocityInLocalPoint(localPoint));
-            float impulseMagnitude = (float)(-relativeVelocity * invDenominator);
+            float impulseMagnitude = -relativeVelocity * invDenominator;
             return impulseMagnitude;
         }
 
@@ -80,7 +80,7 @@ namespace sydaro.physics
             btVector3 veloB = bodyB.getVelocityInLocalPoint(localPointB);
             btVector3 veloDiff = veloA - veloB;
             float relativeVelocity = BulletConversion.AosToBullet(axis).dot(veloDiff);
-            float impulseMagnitude = (float)(-relativeVelocity * invDenominator);
+            float impulseMagnitude = -relativeVelocity * invDenominator;
             return impulseMagnitude;
         }
 

@@ -268,7 +268,7 @@ namespace sydaro.physics
             {
                 return begin;
             }
-            return (float) rnd;
+            return rnd;
         }
 
         public static void Deserialize(Component component, Object object_, SceneDeserializer sceneDeserializer)
