@@ -297,7 +297,7 @@ namespace sydaro.car
 		private void ProcessPrefabActor(Actor carActor)
 		{
 			RigidBodyComponent rigidBodyComponent = carActor.GetComponent<RigidBodyComponent>(RigidBodyComponent.Type());
-			rigidBodyComponent.SetCollisionGroup(2);
+			rigidBodyComponent.SetCollisionGroup((short)CollisionGroup.collisionGroup.CollisionGroup_Car);
 			rigidBodyComponent.SetCollisionMask(63);
 			Optimize(carActor, true);
 			
