@@ -44,47 +44,47 @@ public class CareerDescriptionComponent : cynovik.componentsold.Component
 		base.LoadData(lookup, object_);
 		cynovik.m3g.ObjectCache m3GCache = cynovik.app.Application.GetApplication().GetM3GCache();
 		m_IsCopCareer = object_.GetBoolean("IsCopCareer");
-		cynovik.serialization.Array array = object_.GetArray("RankPrefabFilenames");
-		for (int i = 0; i < array.Size(); i++)
+		cynovik.serialization.Array rankFilenames = object_.GetArray("RankPrefabFilenames");
+		for (int i = 0; i < rankFilenames.Size(); i++)
 		{
-			string text = array.GetObject(i).GetString("Filename");
-			string text2 = "/published/ranks/" + text + ".prefabs.sb";
-			cynovik.componentsold.Actor actor = cynovik.componentsold.SceneDeserializer.DeserializePrefab(text2, "root", m3GCache);
-			RankDescriptionComponent component = actor.GetComponent<RankDescriptionComponent>(RankDescriptionComponent.Type());
-			component.SetRankID(text);
-			component.SetIsCopRank(m_IsCopCareer);
-			component.SetParentCareer(this);
-			m_RankDescriptionActors.Add(actor);
-			m_RankDescriptions.Add(component);
-			m_RankIDs.Add(text);
+			string rankID = rankFilenames.GetObject(i).GetString("Filename");
+			string rankPrefabPath = "/published/ranks/" + rankID + ".prefabs.sb";
+			cynovik.componentsold.Actor rankActor = cynovik.componentsold.SceneDeserializer.DeserializePrefab(rankPrefabPath, "root", m3GCache);
+			RankDescriptionComponent rankDescription = rankActor.GetComponent<RankDescriptionComponent>(RankDescriptionComponent.Type());
+			rankDescription.SetRankID(rankID);
+			rankDescription.SetIsCopRank(m_IsCopCareer);
+			rankDescription.SetParentCareer(this);
+			m_RankDescriptionActors.Add(rankActor);
+			m_RankDescriptions.Add(rankDescription);
+			m_RankIDs.Add(rankID);
 		}
-		cynovik.serialization.Array array2 = object_.GetArray("TierPrefabFilenames");
-		for (int j = 0; j < array2.Size(); j++)
+		cynovik.serialization.Array tierFilenames = object_.GetArray("TierPrefabFilenames");
+		for (int j = 0; j < tierFilenames.Size(); j++)
 		{
-			string text3 = array2.GetObject(j).GetString("Filename");
-			string text4 = "/published/tiers/" + text3 + ".prefabs.sb";
-			cynovik.componentsold.Actor actor2 = cynovik.componentsold.SceneDeserializer.DeserializePrefab(text4, "root", m3GCache);
-			TierDescriptionComponent component2 = actor2.GetComponent<TierDescriptionComponent>(TierDescriptionComponent.Type());
-			component2.SetTierID(text3);
-			component2.SetIsCopTier(m_IsCopCareer);
-			component2.SetParentCareer(this);
-			m_TierDescriptionActors.Add(actor2);
-			m_TierDescriptions.Add(component2);
-			m_TierIDs.Add(text3);
+			string tierID = tierFilenames.GetObject(j).GetString("Filename");
+			string tierPrefabPath = "/published/tiers/" + tierID + ".prefabs.sb";
+			cynovik.componentsold.Actor tierActor = cynovik.componentsold.SceneDeserializer.DeserializePrefab(tierPrefabPath, "root", m3GCache);
+			TierDescriptionComponent tierDescription = tierActor.GetComponent<TierDescriptionComponent>(TierDescriptionComponent.Type());
+			tierDescription.SetTierID(tierID);
+			tierDescription.SetIsCopTier(m_IsCopCareer);
+			tierDescription.SetParentCareer(this);
+			m_TierDescriptionActors.Add(tierActor);
+			m_TierDescriptions.Add(tierDescription);
+			m_TierIDs.Add(tierID);
 		}
-		cynovik.serialization.Array array3 = object_.GetArray("CarPrefabFilenames");
-		for (int k = 0; k < array3.Size(); k++)
+		cynovik.serialization.Array carFilenames = object_.GetArray("CarPrefabFilenames");
+		for (int k = 0; k < carFilenames.Size(); k++)
 		{
-			string text5 = array3.GetObject(k).GetString("Filename");
-			string text6 = "/published/cars/" + text5 + ".prefabs.sb";
-			cynovik.componentsold.Actor actor3 = cynovik.componentsold.SceneDeserializer.DeserializePrefab(text6, "root", m3GCache);
-			sydaro.car.CarDescriptionComponent component3 = actor3.GetComponent<sydaro.car.CarDescriptionComponent>(sydaro.car.CarDescriptionComponent.Type());
-			component3.SetID(text5);
-			component3.SetIsCop(m_IsCopCareer);
-			component3.SetParentCareer(this);
-			m_CarDescriptionActors.Add(actor3);
-			m_CarDescriptions.Add(component3);
-			m_CarIDs.Add(text5);
+			string carID = carFilenames.GetObject(k).GetString("Filename");
+			string carPrefabPath = "/published/cars/" + carID + ".prefabs.sb";
+			cynovik.componentsold.Actor carActor = cynovik.componentsold.SceneDeserializer.DeserializePrefab(carPrefabPath, "root", m3GCache);
+			sydaro.car.CarDescriptionComponent carDescription = carActor.GetComponent<sydaro.car.CarDescriptionComponent>(sydaro.car.CarDescriptionComponent.Type());
+			carDescription.SetID(carID);
+			carDescription.SetIsCop(m_IsCopCareer);
+			carDescription.SetParentCareer(this);
+			m_CarDescriptionActors.Add(carActor);
+			m_CarDescriptions.Add(carDescription);
+			m_CarIDs.Add(carID);
 		}
 	}
 
