@@ -180,14 +180,14 @@ namespace sydaro.ui
 					this.m_HueSlider.OnEvent(event_);
 					this.m_ValueSlider.OnEvent(event_);
 					this.m_SatSlider.OnEvent(event_);
-					int num = (int)(this.m_HueSlider.GetNormalisedPosition() * 360f);
-					int num2 = (int)(this.m_SatSlider.GetNormalisedPosition() * 100f);
-					int num3 = (int)(this.m_ValueSlider.GetNormalisedPosition() * 100f);
-					if (num != this.m_Hue || num2 != this.m_Sat || num3 != this.m_Value)
+					int sliderHue = (int)(this.m_HueSlider.GetNormalisedPosition() * 360f);
+					int sliderSat = (int)(this.m_SatSlider.GetNormalisedPosition() * 100f);
+					int sliderValue = (int)(this.m_ValueSlider.GetNormalisedPosition() * 100f);
+					if (sliderHue != this.m_Hue || sliderSat != this.m_Sat || sliderValue != this.m_Value)
 					{
-						this.m_Hue = num;
-						this.m_Sat = num2;
-						this.m_Value = num3;
+						this.m_Hue = sliderHue;
+						this.m_Sat = sliderSat;
+						this.m_Value = sliderValue;
 						this.UpdateSliderToCarColour();
 						LayoutLayerFactory.GetInstance().PostEvent(new RacerCarColourChanged(this.m_CurrentCarColour));
 					}
@@ -346,26 +346,26 @@ namespace sydaro.ui
 				AbstractText textEntity = this.GetCurrentLayout().GetTextEntity("TXT_SPD");
 				if (textEntity != null)
 				{
-					string text = "FONT_SMALL_ITALIC_WHITE";
-					textEntity.SetFontDescriptionId(text);
-					float num = 40f;
-					if (textEntity.GetTextBoundingBox().Width > num)
+					string fontDescriptionId = "FONT_SMALL_ITALIC_WHITE";
+					textEntity.SetFontDescriptionId(fontDescriptionId);
+					float maxTextWidth = 40f;
+					if (textEntity.GetTextBoundingBox().Width > maxTextWidth)
 					{
-						text = "FONT_XSMALL_WHITE";
+						fontDescriptionId = "FONT_XSMALL_WHITE";
 					}
-					textEntity.SetFontDescriptionId(text);
+					textEntity.SetFontDescriptionId(fontDescriptionId);
 				}
 				LayoutLayerFactory.GetInstance().PostEvent(new TransitionToCarSelectEvent());
 				return;
 			}
 			if (this.GetCurrentScreen() == 37 && LayoutLayerFactory.GetInstance().GetPreviousScreen() != 37)
 			{
-				int[] array = new int[3];
+				int[] hsv = new int[3];
 				this.m_InitialCarColour = cynovik.app.Application.GetApplication().GetProgressionManager().GetCarColor(this.GetCurrentCarDescription().GetID());
-				cynovik.app.Application.GetApplication().GetProgressionManager().GetCarColorHSV(this.GetCurrentCarDescription().GetID(), array);
-				this.m_Hue = array[0];
-				this.m_Sat = array[1];
-				this.m_Value = array[2];
+				cynovik.app.Application.GetApplication().GetProgressionManager().GetCarColorHSV(this.GetCurrentCarDescription().GetID(), hsv);
+				this.m_Hue = hsv[0];
+				this.m_Sat = hsv[1];
+				this.m_Value = hsv[2];
 				this.m_CurrentCarColour = this.m_InitialCarColour;
 				int width = cynovik.app.Application.GetApplication().GetM3GView().GetWidth();
 				this.m_HueSlider.SetHelperRectEntity(this.GetCurrentLayout().GetSubLayout("UI_COLOUR_SLIDER").GetLayout().GetEntity("HLP_H"));
@@ -446,9 +446,9 @@ namespace sydaro.ui
 		protected override void CreateAnimations()
 		{
 			base.CreateAnimations();
-			float num = (float)cynovik.app.Application.GetApplication().GetM3GView().GetWidth();
-			float num2 = (float)cynovik.app.Application.GetApplication().GetM3GView().GetHeight();
-			FloatRectangle rect = new FloatRectangle(0f, 0f, num, num2);
+			float width = (float)cynovik.app.Application.GetApplication().GetM3GView().GetWidth();
+			float height = (float)cynovik.app.Application.GetApplication().GetM3GView().GetHeight();
+			FloatRectangle rect = new FloatRectangle(0f, 0f, width, height);
 			foreach (KeyValuePair<int, LayoutContainer> current in this.m_Layouts)
 			{
 				Layout layout = current.Value.GetLayout();
@@ -910,25 +910,25 @@ namespace sydaro.ui
 		private bool OnNextCarPressed()
 		{
 			this.m_NextCarPressed = false;
-			int num = this.m_CurrentCarDescriptionIndex;
-			num++;
-			num %= this.m_MaximumCarDescriptionIndex;
-			this.PlayerCarChanged(num);
-			this.m_CurrentCarDescriptionIndex = num;
+			int newCarDescriptionIndex = this.m_CurrentCarDescriptionIndex;
+			newCarDescriptionIndex++;
+			newCarDescriptionIndex %= this.m_MaximumCarDescriptionIndex;
+			this.PlayerCarChanged(newCarDescriptionIndex);
+			this.m_CurrentCarDescriptionIndex = newCarDescriptionIndex;
 			return true;
 		}
 
 		private bool OnPreviousCarPressed()
 		{
 			this.m_NextCarPressed = true;
-			int num = this.m_CurrentCarDescriptionIndex;
-			num--;
-			if (num < 0)
+			int newCarDescriptionIndex = this.m_CurrentCarDescriptionIndex;
+			newCarDescriptionIndex--;
+			if (newCarDescriptionIndex < 0)
 			{
-				num = this.m_MaximumCarDescriptionIndex - 1;
+				newCarDescriptionIndex = this.m_MaximumCarDescriptionIndex - 1;
 			}
-			this.PlayerCarChanged(num);
-			this.m_CurrentCarDescriptionIndex = num;
+			this.PlayerCarChanged(newCarDescriptionIndex);
+			this.m_CurrentCarDescriptionIndex = newCarDescriptionIndex;
 			return true;
 		}
 

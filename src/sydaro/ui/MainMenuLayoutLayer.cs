@@ -313,19 +313,19 @@ namespace sydaro.ui
 			base.InitializeAnimations();
 			this.InitializeCommonAnimations(true, (ScreenState)this.GetCurrentScreenState());
 			float minInitialDelay = this.GetMinInitialDelay();
-			float num = minInitialDelay + 0.3f;
-			float num2 = num + 0.3f;
+			float secondDelay = minInitialDelay + 0.3f;
+			float thirdDelay = secondDelay + 0.3f;
 			Layout currentLayout = this.GetCurrentLayout();
 			TransitionType transitionType = TransitionType.TRANSITIONTYPE_NONE;
 			TransitionFlags type = TransitionFlags.TRANSITIONFLAG_NONE;
 			float delay = 0f;
-			float delay2 = 0f;
+			float eaDelay = 0f;
 			if (this.GetCurrentScreenState() == 1)
 			{
 				transitionType = TransitionType.FROM_RIGHT;
 				type = TransitionFlags.ALPHA_FADEIN;
-				delay = num;
-				delay2 = num2;
+				delay = secondDelay;
+				eaDelay = thirdDelay;
 			}
 			else
 			{
@@ -333,16 +333,16 @@ namespace sydaro.ui
 				{
 					transitionType = TransitionType.TO_RIGHT;
 					type = TransitionFlags.ALPHA_FADEOUT;
-					delay = num;
-					delay2 = minInitialDelay;
+					delay = secondDelay;
+					eaDelay = minInitialDelay;
 				}
 			}
 			if (SYDARO.TrialMode)
 			{
 				this.AnimateEntity(currentLayout.GetEntity("BUY_NOW"), transitionType, type, delay);
 			}
-			this.AnimateEntity(currentLayout.GetEntity("BTN_EA"), transitionType, type, delay2);
-			this.AnimateEntity(currentLayout.GetEntity("STRING_EA"), transitionType, type, delay2);
+			this.AnimateEntity(currentLayout.GetEntity("BTN_EA"), transitionType, type, eaDelay);
+			this.AnimateEntity(currentLayout.GetEntity("STRING_EA"), transitionType, type, eaDelay);
 			this.AnimateTicker(this.GetCurrentScreenState() == 1, minInitialDelay, this.m_TickerIndex == -1);
 		}
 		protected override void UpdateCurrentScreen(global::cynovik.Timestep timestep)
@@ -475,14 +475,14 @@ namespace sydaro.ui
 			else
 			{
 				entity.SetVisible(true);
-				float num = -0.1f;
+				float hiddenOffsetY = -0.1f;
 				if (transitionIn)
 				{
-					animatedEntity.SetTargetPosition(0f, num, 0f, 0f, InterpolationType.INTERP_Smooth);
+					animatedEntity.SetTargetPosition(0f, hiddenOffsetY, 0f, 0f, InterpolationType.INTERP_Smooth);
 				}
 				else
 				{
-					animatedEntity.SetTargetPosition(0f, 0f, 0f, num, InterpolationType.INTERP_Smooth);
+					animatedEntity.SetTargetPosition(0f, 0f, 0f, hiddenOffsetY, InterpolationType.INTERP_Smooth);
 				}
 				TransitionFlags type = (!transitionIn) ? TransitionFlags.TO_BOTTOM : TransitionFlags.TO_TOP;
 				this.AnimateEntity(entity, TransitionType.TO_POSITION, type, initialDelay);
