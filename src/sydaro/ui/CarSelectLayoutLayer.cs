@@ -1049,8 +1049,7 @@ namespace sydaro.ui
 			sg.PushAppearance();
 			if (sliderType == 2)
 			{
-				float num = (float)System.Math.Ceiling((double)(height / 6f));
-				height = num;
+				height = (float)System.Math.Ceiling((double)(height / 6f));
 				list.Add(cynovik.Color.RED);
 				list.Add(cynovik.Color.YELLOW);
 				list.Add(cynovik.Color.YELLOW);
@@ -1058,8 +1057,7 @@ namespace sydaro.ui
 			}
 			else
 			{
-				float num2 = (float)System.Math.Ceiling((double)(width / 6f));
-				width = num2;
+				width = (float)System.Math.Ceiling((double)(width / 6f));
 				list.Add(cynovik.Color.RED);
 				list.Add(cynovik.Color.RED);
 				list.Add(cynovik.Color.YELLOW);
