@@ -140,9 +140,9 @@ namespace sydaro.event_{
 			this.m_SpawnOpponentState = base.CreatePlaceholderState<CinematicStateComponent>();
 			SpawnCrackdownOpponentCinematicComponent component = new SpawnCrackdownOpponentCinematicComponent();
 			this.m_SpawnOpponentState.GetActorUnsafe().AddComponent(component);
-			TimedCallbackComponent timedCallbackComponent2 = base.CreatePlaceholderState<TimedCallbackComponent>(this.m_SpawnOpponentState.GetActorUnsafe());
-			timedCallbackComponent2.SetOnCompleteCallback(new CompleteCallback(this.PlaySpawnOpponentVO));
-			timedCallbackComponent2.SetTriggerTime(0.4f);
+			TimedCallbackComponent spawnVOCallback = base.CreatePlaceholderState<TimedCallbackComponent>(this.m_SpawnOpponentState.GetActorUnsafe());
+			spawnVOCallback.SetOnCompleteCallback(new CompleteCallback(this.PlaySpawnOpponentVO));
+			spawnVOCallback.SetTriggerTime(0.4f);
 			this.m_ResultState = base.CreatePlaceholderState<ResultStateComponent>();
 		}
 		public static void Deserialize(Component component, cynovik.serialization.Object object_, SceneDeserializer sceneDeserializer)
@@ -253,7 +253,7 @@ namespace sydaro.event_{
 		}
 		protected void DefeatOpponent()
 		{
-			int num = 0;
+			int defeatedCount = 0;
 			using (List<CrackdownComponent.CrackdownOpponent>.Enumerator enumerator = this.m_Opponents.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
@@ -276,23 +276,23 @@ namespace sydaro.event_{
 						}
 						current.m_Racer.GetRaycastCarComponent().GetActorUnsafe().GetComponent<EngineComponent>(EngineComponent.Type()).DisableNitro();
 						base.SetEventResult(current.m_Racer, new RatedEventResult(EventResultType.EventResultType.FAILURE, Rating.Rating.UNRATED));
-						PowerUpManager powerUpManager2 = this.m_Cop.GetPowerUpManager();
-						if (powerUpManager2 != null)
+						PowerUpManager copPowerUpManager = this.m_Cop.GetPowerUpManager();
+						if (copPowerUpManager != null)
 						{
-							powerUpManager2.CancelPowerUpsTargettingDriver(this.m_ActiveOpponent);
+							copPowerUpManager.CancelPowerUpsTargettingDriver(this.m_ActiveOpponent);
 						}
 					}
 					if (current.m_Defeated)
 					{
-						num++;
+						defeatedCount++;
 					}
 				}
 			}
-			if (num == this.m_Opponents.Count - 1)
+			if (defeatedCount == this.m_Opponents.Count - 1)
 			{
 				this.m_PostOneEnemyLeftEvent = true;
 			}
-			Rating.Rating rating = this.CalculateRating(num);
+			Rating.Rating rating = this.CalculateRating(defeatedCount);
 			if (rating != Rating.Rating.UNRATED)
 			{
 				base.SetEventResult(this.m_Cop, new RatedEventResult(EventResultType.EventResultType.SUCCESS, rating));
@@ -341,7 +341,7 @@ namespace sydaro.event_{
 		}
 		public int GetNumTakedowns()
 		{
-			int num = 0;
+			int numTakedowns = 0;
 			using (List<CrackdownComponent.CrackdownOpponent>.Enumerator enumerator = this.m_Opponents.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
@@ -349,11 +349,11 @@ namespace sydaro.event_{
 					CrackdownComponent.CrackdownOpponent current = enumerator.Current;
 					if (current.m_Defeated)
 					{
-						num++;
+						numTakedowns++;
 					}
 				}
 			}
-			return num;
+			return numTakedowns;
 		}
 		public float GetOpponentTakedownTime(int index)
 		{
@@ -431,13 +431,13 @@ namespace sydaro.event_{
 			}
 			else
 			{
-				foreach (Driver current2 in base.GetDrivers())
+				foreach (Driver current in base.GetDrivers())
 				{
-					PowerUpManager powerUpManager2 = current2.GetPowerUpManager();
-					if (powerUpManager2 != null)
+					PowerUpManager powerUpManager = current.GetPowerUpManager();
+					if (powerUpManager != null)
 					{
-						powerUpManager2.KeepGraphicAfterDeactivatedAllPowerUps();
-						powerUpManager2.CancelAllPowerUps();
+						powerUpManager.KeepGraphicAfterDeactivatedAllPowerUps();
+						powerUpManager.CancelAllPowerUps();
 					}
 				}
 			}
@@ -568,20 +568,20 @@ namespace sydaro.event_{
 			{
 				this.m_CopHealth.SetMaxHealth(Tweaks.GetCrackdownCopHealth());
 			}
-			OpponentsComponent component = loader.GetRaceDescription().GetActor().GetComponent<OpponentsComponent>(OpponentsComponent.Type());
-			List<OpponentsComponent.OpponentDescription> opponentList = component.GetOpponentList();
+			OpponentsComponent opponentsComponent = loader.GetRaceDescription().GetActor().GetComponent<OpponentsComponent>(OpponentsComponent.Type());
+			List<OpponentsComponent.OpponentDescription> opponentList = opponentsComponent.GetOpponentList();
 			string objectName = "/published/cars/";
 			ObjectCache m3GCache = Application.GetApplication().GetM3GCache();
 			for (int i = 0; i < opponentList.Count; i++)
 			{
 				Actor actor = SceneDeserializer.DeserializePrefab(objectName + opponentList[i].m_PrefabName, "root", m3GCache);
-				CarDescriptionComponent component2 = actor.GetComponent<CarDescriptionComponent>(CarDescriptionComponent.Type());
+				CarDescriptionComponent opponentCarDescription = actor.GetComponent<CarDescriptionComponent>(CarDescriptionComponent.Type());
 				CrackdownComponent.CrackdownOpponent crackdownOpponent = new CrackdownComponent.CrackdownOpponent();
-				component2.SetIsCop(false);
+				opponentCarDescription.SetIsCop(false);
 				string name = Format_.Format("Opp{0}", i);
-				crackdownOpponent.m_Racer = base.LoadCar(loader, name, component2, base.CreateRacerAIController(loader, opponentList[i]), false, opponentList[i].m_Color);
+				crackdownOpponent.m_Racer = base.LoadCar(loader, name, opponentCarDescription, base.CreateRacerAIController(loader, opponentList[i]), false, opponentList[i].m_Color);
 				crackdownOpponent.m_Health = crackdownOpponent.m_Racer.GetVehicleActor().GetComponent<HealthComponent>(HealthComponent.Type());
-				crackdownOpponent.m_IntroVO = component2.GetSoundBaseName();
+				crackdownOpponent.m_IntroVO = opponentCarDescription.GetSoundBaseName();
 				if (crackdownOpponent.m_Health != null)
 				{
 					crackdownOpponent.m_Health.SetMaxHealth((float)opponentList[i].m_Health);
@@ -643,7 +643,7 @@ namespace sydaro.event_{
 			racer.SetEnabled(true);
 			racer.SetVisibility(true);
 			opponent.m_Enabled = true;
-			float num = 0f;
+			float lateralOffset = 0f;
 			Controller introOutroController = racer.GetIntroOutroController();
 			if (introOutroController != null)
 			{
@@ -651,7 +651,7 @@ namespace sydaro.event_{
 				AICarController aICarController = introOutroController as AICarController;
 				if (aICarController != null)
 				{
-					num = aICarController.GetSteeringAssistController().GetLateralOffset();
+					lateralOffset = aICarController.GetSteeringAssistController().GetLateralOffset();
 				}
 			}
 			racer.GetController().SetActive(true);
@@ -660,22 +660,22 @@ namespace sydaro.event_{
 			{
 				base.GetChopperComponent().SetTargetDriver(racer);
 			}
-			TrackSplineCoordinate distance = new TrackSplineCoordinate(this.CalculateRandomSpawnDistance(), num);
+			TrackSplineCoordinate distance = new TrackSplineCoordinate(this.CalculateRandomSpawnDistance(), lateralOffset);
 			racer.GetTrackPositionComponent().SetPath(this.m_Cop.GetTrackPositionComponent().GetPath());
 			racer.GetTrackPositionComponent().UpdateFromSplineCoordinate(distance);
 			TrackSplinePointInfo splinePointInfo = racer.GetTrackPositionComponent().GetSplinePointInfo();
-			Vector3 vector = new Vector3(splinePointInfo.GetPosition());
-			vector.mY += racer.GetRaycastCarComponent().GetChassisRestHeight();
-			racer.GetRigidBodyComponent().SetPosition(vector);
-			racer.SetCarPosition(vector);
+			Vector3 position = new Vector3(splinePointInfo.GetPosition());
+			position.mY += racer.GetRaycastCarComponent().GetChassisRestHeight();
+			racer.GetRigidBodyComponent().SetPosition(position);
+			racer.SetCarPosition(position);
 			TrackCarDirection.CarDirection direction = this.m_Cop.GetTrackPositionComponent().GetDirection();
-			Vector3 vector2 = splinePointInfo.GetTangent();
+			Vector3 heading = splinePointInfo.GetTangent();
 			if (direction == TrackCarDirection.CarDirection.DIRECTION_BACKWARD)
 			{
-				vector2 = -splinePointInfo.GetTangent();
+				heading = -splinePointInfo.GetTangent();
 			}
-			racer.SetCarToFaceDown(vector2);
-			racer.SetCarVelocity(vector2 * Math.Max(20f, this.m_Cop.GetSpeed()));
+			racer.SetCarToFaceDown(heading);
+			racer.SetCarVelocity(heading * Math.Max(20f, this.m_Cop.GetSpeed()));
 			racer.GetRigidBodyComponent().SetInitialPhysicsStepTransform(racer.GetVehicleActor().GetTransformComponent().GetWorldTransform());
 			this.m_PlayedLowHealthVO = false;
 			this.m_PlayedCriticalHealthVO = false;
@@ -708,22 +708,22 @@ namespace sydaro.event_{
 			float mainPathDistance = trackPositionComponent.GetPath().MapCurrentPathToMainPath(trackPositionComponent.GetSplineCoordinate().GetDistance());
 			TrackCarDirection.CarDirection direction = trackPositionComponent.GetDirection();
 			PathComponent mainPath = trackPositionComponent.GetPath().GetMainPath();
-			float num = (float)(this.m_Random.NextDouble() * (Tweaks.GetCrackdownMaxSpawnDistance() - Tweaks.GetCrackdownMinSpawnDistance())) + Tweaks.GetCrackdownMinSpawnDistance();
+			float spawnDistance = (float)(this.m_Random.NextDouble() * (Tweaks.GetCrackdownMaxSpawnDistance() - Tweaks.GetCrackdownMinSpawnDistance())) + Tweaks.GetCrackdownMinSpawnDistance();
 			if (direction == TrackCarDirection.CarDirection.DIRECTION_BACKWARD)
 			{
-				num = -num;
+				spawnDistance = -spawnDistance;
 			}
-			num = mainPath.GetNormalisedDistance(num + mainPathDistance);
-			float num2 = (direction == TrackCarDirection.CarDirection.DIRECTION_BACKWARD) ? -10f : 10f;
+			spawnDistance = mainPath.GetNormalisedDistance(spawnDistance + mainPathDistance);
+			float searchStep = (direction == TrackCarDirection.CarDirection.DIRECTION_BACKWARD) ? -10f : 10f;
 			for (int i = 0; i < 10; i++)
 			{
-				if (this.GetNFSScene().IsSpawnPointClear(num - 10f, num + 10f))
+				if (this.GetNFSScene().IsSpawnPointClear(spawnDistance - 10f, spawnDistance + 10f))
 				{
 					break;
 				}
-				num = mainPath.GetNormalisedDistance(num + num2);
+				spawnDistance = mainPath.GetNormalisedDistance(spawnDistance + searchStep);
 			}
-			return trackPositionComponent.GetPath().MapMainPathToCurrentPath(num);
+			return trackPositionComponent.GetPath().MapMainPathToCurrentPath(spawnDistance);
 		}
 		public void CheckDisableDefeatedOpponents()
 		{
@@ -734,38 +734,38 @@ namespace sydaro.event_{
 			}
 			PathComponent mainPath = trackPositionComponent.GetPath().GetMainPath();
 			float mainPathDistance = trackPositionComponent.GetMainPathDistance();
-			List<RaycastDriver> list = new List<RaycastDriver>();
-			bool flag = false;
+			List<RaycastDriver> remainingOpponents = new List<RaycastDriver>();
+			bool disabledAny = false;
 			foreach (RaycastDriver current in this.m_DefeatedActiveOpponentList)
 			{
-				TrackPositionComponent trackPositionComponent2 = current.GetTrackPositionComponent();
-				if (trackPositionComponent2.IsOnTrack())
+				TrackPositionComponent opponentTrackPosition = current.GetTrackPositionComponent();
+				if (opponentTrackPosition.IsOnTrack())
 				{
-					float mainPathDistance2 = current.GetTrackPositionComponent().GetMainPathDistance();
-					float num = Math.Abs(mainPathDistance - mainPathDistance2);
-					if (300f < num && num < mainPath.GetLength() - 300f)
+					float opponentMainPathDistance = current.GetTrackPositionComponent().GetMainPathDistance();
+					float distanceApart = Math.Abs(mainPathDistance - opponentMainPathDistance);
+					if (300f < distanceApart && distanceApart < mainPath.GetLength() - 300f)
 					{
 						current.SetEnabled(false);
-						flag = true;
+						disabledAny = true;
 					}
 					else
 					{
-						list.Add(current);
+						remainingOpponents.Add(current);
 					}
 				}
 				else
 				{
 					current.SetEnabled(false);
-					flag = true;
+					disabledAny = true;
 				}
 			}
-			if (flag)
+			if (disabledAny)
 			{
 				this.m_DefeatedActiveOpponentList.Clear();
-				this.m_DefeatedActiveOpponentList = list;
+				this.m_DefeatedActiveOpponentList = remainingOpponents;
 				return;
 			}
-			list.Clear();
+			remainingOpponents.Clear();
 		}
 		static CrackdownComponent()
 		{
