@@ -43,8 +43,8 @@ namespace sydaro.minimap
 
 			cynovik.m3g.ObjectCache cache = Application.GetApplication().GetM3GCache();
 			List< Object3D > imageObjects = cache.GetObjects( iconFilename );
-			Object3D obj1 = imageObjects[ 0 ];
-			Image2D img = Image2D.m3g_cast( obj1 );
+			Object3D iconObject = imageObjects[ 0 ];
+			Image2D img = Image2D.m3g_cast( iconObject );
 			img.LoadTexture();
 			m_TextureImage = new Texture2D( img );
 			m_TextureImage.SetFiltering( m_TextureImage.GetLevelFilter(), Texture2D.FILTER_LINEAR );
@@ -52,11 +52,11 @@ namespace sydaro.minimap
 
 			if( createIndicator )
 			{
-				List< Object3D > imageObjects2 = cache.GetObjects( "/published/ui/texture_hud_minimap_arrow_follow.m3g" );
-				Object3D obj2 = imageObjects2[ 0 ];
-				Image2D img2 = Image2D.m3g_cast( obj2 );
-				img2.LoadTexture();
-				m_IndicatorTextureImage = new Texture2D( img2 );
+				List< Object3D > indicatorImageObjects = cache.GetObjects( "/published/ui/texture_hud_minimap_arrow_follow.m3g" );
+				Object3D indicatorObject = indicatorImageObjects[ 0 ];
+				Image2D indicatorImage = Image2D.m3g_cast( indicatorObject );
+				indicatorImage.LoadTexture();
+				m_IndicatorTextureImage = new Texture2D( indicatorImage );
 				m_IndicatorTextureImage.SetFiltering( m_IndicatorTextureImage.GetLevelFilter(), Texture2D.FILTER_LINEAR );
 				m_IndicatorTextureImage.SetWrapping( Texture2D.WRAP_CLAMP, Texture2D.WRAP_CLAMP );
 			}
@@ -345,18 +345,18 @@ namespace sydaro.minimap
 			if( m_IndicatorTextureImage != null )
 			{
 				// create appearance
-				Appearance app2 = new Appearance();
-				app2.SetPolygonMode( new PolygonMode() );
-				app2.GetPolygonMode().SetCulling( PolygonMode.CULL_NONE );
-				CompositingMode compositingMode2 = new CompositingMode();
-				compositingMode2.SetDepthWriteEnable( false );
-				compositingMode2.SetDepthTestEnable( false );
-				app2.SetCompositingMode( compositingMode2 );
-				app2.GetCompositingMode().SetBlending( CompositingMode.ALPHA );
-				app2.SetTexture( 0, m_IndicatorTextureImage );
-				app2.SetLayer( m_Layer );
+				Appearance indicatorApp = new Appearance();
+				indicatorApp.SetPolygonMode( new PolygonMode() );
+				indicatorApp.GetPolygonMode().SetCulling( PolygonMode.CULL_NONE );
+				CompositingMode indicatorCompositingMode = new CompositingMode();
+				indicatorCompositingMode.SetDepthWriteEnable( false );
+				indicatorCompositingMode.SetDepthTestEnable( false );
+				indicatorApp.SetCompositingMode( indicatorCompositingMode );
+				indicatorApp.GetCompositingMode().SetBlending( CompositingMode.ALPHA );
+				indicatorApp.SetTexture( 0, m_IndicatorTextureImage );
+				indicatorApp.SetLayer( m_Layer );
 				// mesh
-				m_IndicatorIconMesh = new Mesh( vertexBuffer, indexBuffer, app2 );
+				m_IndicatorIconMesh = new Mesh( vertexBuffer, indexBuffer, indicatorApp );
 				m_IndicatorIconMesh.SetColor( (uint)m_Color.GetValue().GetARGB() );
 			}
 		}
