@@ -43,15 +43,15 @@ public class SpeedTrapInfo
 
 	public int GetNumCheckLinesCrossed()
 	{
-		int num = 0;
+		int numCrossed = 0;
 		foreach (CheckLineInfo checkLineInfo in m_CheckLineInfos)
 		{
 			if (checkLineInfo.crossed)
 			{
-				num++;
+				numCrossed++;
 			}
 		}
-		return num;
+		return numCrossed;
 	}
 
 	public CheckLineInfo GetNextCheckLineInfo()

@@ -25,10 +25,10 @@ public class TopSpeedAchievement : FloatingPointAchievementFloat
 		RaycastDriver driver = m_Driver;
 		if (driver != null && m_RaceComponent.IsInRace() && driver.GetRaycastCarComponent().IsOneWheelGrounded())
 		{
-			float num = general.math.MathUtilities.MStoKMH(driver.GetSpeed() / Tweaks.GetCarSpeedScale());
-			if (num > m_Value)
+			float speedKmh = general.math.MathUtilities.MStoKMH(driver.GetSpeed() / Tweaks.GetCarSpeedScale());
+			if (speedKmh > m_Value)
 			{
-				m_Value = num;
+				m_Value = speedKmh;
 			}
 		}
 	}
