@@ -257,34 +257,34 @@ namespace sydaro.ui
 			this.m_DiscAngle.OnUpdate(timestep);
 			Screen screen = (Screen)this.GetCurrentScreen();
 			Layout layout = base.GetLayout((int)screen);
-			SubLayout subLayout = layout.GetSubLayout("DISC_COP");
-			if (subLayout != null)
+			SubLayout copDisc = layout.GetSubLayout("DISC_COP");
+			if (copDisc != null)
 			{
-				Layout layout2 = subLayout.GetLayout();
-				AnimatedEntity animatedEntity = this.m_Layouts[this.GetCurrentScreen()].GetAnimatedEntity(layout2.GetEntity("DISC_STARS"));
-				if (animatedEntity != null)
+				Layout copDiscLayout = copDisc.GetLayout();
+				AnimatedEntity copDiscEntity = this.m_Layouts[this.GetCurrentScreen()].GetAnimatedEntity(copDiscLayout.GetEntity("DISC_STARS"));
+				if (copDiscEntity != null)
 				{
-					animatedEntity.SetAngle(this.m_DiscAngle.GetValue() * this.m_DiscStarsMultiplier);
+					copDiscEntity.SetAngle(this.m_DiscAngle.GetValue() * this.m_DiscStarsMultiplier);
 				}
-				animatedEntity = this.m_Layouts[this.GetCurrentScreen()].GetAnimatedEntity(layout2.GetEntity("DISC_BG"));
-				if (animatedEntity != null)
+				copDiscEntity = this.m_Layouts[this.GetCurrentScreen()].GetAnimatedEntity(copDiscLayout.GetEntity("DISC_BG"));
+				if (copDiscEntity != null)
 				{
-					animatedEntity.SetAngle(this.m_DiscAngle.GetValue());
+					copDiscEntity.SetAngle(this.m_DiscAngle.GetValue());
 				}
 			}
-			SubLayout subLayout2 = layout.GetSubLayout("DISC_RACER");
-			if (subLayout2 != null)
+			SubLayout racerDisc = layout.GetSubLayout("DISC_RACER");
+			if (racerDisc != null)
 			{
-				Layout layout3 = subLayout2.GetLayout();
-				AnimatedEntity animatedEntity2 = this.m_Layouts[this.GetCurrentScreen()].GetAnimatedEntity(layout3.GetEntity("DISC_NUMBERS"));
-				if (animatedEntity2 != null)
+				Layout racerDiscLayout = racerDisc.GetLayout();
+				AnimatedEntity racerDiscEntity = this.m_Layouts[this.GetCurrentScreen()].GetAnimatedEntity(racerDiscLayout.GetEntity("DISC_NUMBERS"));
+				if (racerDiscEntity != null)
 				{
-					animatedEntity2.SetAngle(this.m_DiscAngle.GetValue() * this.m_DiscNumbersMultiplier);
+					racerDiscEntity.SetAngle(this.m_DiscAngle.GetValue() * this.m_DiscNumbersMultiplier);
 				}
-				animatedEntity2 = this.m_Layouts[this.GetCurrentScreen()].GetAnimatedEntity(layout3.GetEntity("DISC_BG"));
-				if (animatedEntity2 != null)
+				racerDiscEntity = this.m_Layouts[this.GetCurrentScreen()].GetAnimatedEntity(racerDiscLayout.GetEntity("DISC_BG"));
+				if (racerDiscEntity != null)
 				{
-					animatedEntity2.SetAngle(this.m_DiscAngle.GetValue());
+					racerDiscEntity.SetAngle(this.m_DiscAngle.GetValue());
 				}
 			}
 			if (this.m_CarSwitchState == CarSelectLayoutLayer.CarSwitchState.CAR_SWITCH_RELOAD)
@@ -413,10 +413,10 @@ namespace sydaro.ui
 			}
 			if (layout.GetSubLayout("UI_BUTTON_CAR_SELECT_RACER") != null)
 			{
-				string layoutName2 = "UI_BUTTON_CAR_SELECT_RACER";
-				this.AddBottomRightPageButton(layoutName2, "BTN_CAR_COLOUR", rect, itKey);
-				this.AddBottomRightPageButton(layoutName2, "BTN_FREELOOK", rect, itKey);
-				this.AddBottomRightPageButton(layoutName2, "BTN_OK", rect, itKey);
+				string layoutName = "UI_BUTTON_CAR_SELECT_RACER";
+				this.AddBottomRightPageButton(layoutName, "BTN_CAR_COLOUR", rect, itKey);
+				this.AddBottomRightPageButton(layoutName, "BTN_FREELOOK", rect, itKey);
+				this.AddBottomRightPageButton(layoutName, "BTN_OK", rect, itKey);
 			}
 			this.CreateAnimatedEntity(layout.GetEntity("BAR_ACC"), rect, itKey);
 			this.CreateAnimatedEntity(layout.GetEntity("BAR_HDL"), rect, itKey);
@@ -480,11 +480,11 @@ namespace sydaro.ui
 					}
 					this.CreateAnimatedEntity(layout.GetEntity("UI_COLOUR_SLIDER"), rect, current.Key);
 					this.CreateAnimatedEntity(layout.GetEntity("DISC_RACER"), rect, current.Key);
-					SubLayout subLayout2 = layout.GetSubLayout("DISC_RACER");
-					this.CreateAnimatedEntity(subLayout2.GetLayout().GetEntity("DISC_NUMBERS"), rect, current.Key);
-					this.CreateAnimatedEntity(subLayout2.GetLayout().GetEntity("DISC_LOGO"), rect, current.Key);
-					this.CreateAnimatedEntity(subLayout2.GetLayout().GetEntity("DISC_BG"), rect, current.Key);
-					this.CreateAnimatedEntity(subLayout2.GetLayout().GetEntity("UI_DISC_BG"), rect, current.Key);
+					SubLayout racerDisc = layout.GetSubLayout("DISC_RACER");
+					this.CreateAnimatedEntity(racerDisc.GetLayout().GetEntity("DISC_NUMBERS"), rect, current.Key);
+					this.CreateAnimatedEntity(racerDisc.GetLayout().GetEntity("DISC_LOGO"), rect, current.Key);
+					this.CreateAnimatedEntity(racerDisc.GetLayout().GetEntity("DISC_BG"), rect, current.Key);
+					this.CreateAnimatedEntity(racerDisc.GetLayout().GetEntity("UI_DISC_BG"), rect, current.Key);
 					break;
 				}
 				}
@@ -648,14 +648,14 @@ namespace sydaro.ui
 			if (subLayout != null)
 			{
 				subLayout.CloneReferencedLayout();
-				LayoutButton layoutButton2 = new LayoutButton(subLayout.GetLayout(), "BTN_OK", new LayoutButtonTapCallback(this.OnAcceptPressed), sydaro.sound.SoundLoader.GetUISoundSelect());
+				LayoutButton layoutButton = new LayoutButton(subLayout.GetLayout(), "BTN_OK", new LayoutButtonTapCallback(this.OnAcceptPressed), sydaro.sound.SoundLoader.GetUISoundSelect());
 				if (this.m_IsCop)
 				{
-					this.m_AcceptButton = layoutButton2;
+					this.m_AcceptButton = layoutButton;
 					this.m_StoreIcon = subLayout.GetLayout().GetSubLayout("BTN_OK").GetLayout().GetEntity("ICON_STORE");
 					this.m_TickIcon = subLayout.GetLayout().GetSubLayout("BTN_OK").GetLayout().GetEntity("ICON_OK");
 				}
-				this.AddButton(layoutButton2);
+				this.AddButton(layoutButton);
 				this.AddButton(new LayoutButton(subLayout.GetLayout(), "BTN_FREELOOK", new LayoutButtonTapCallback(this.OnFreelookPressed), sydaro.sound.SoundLoader.GetUISoundCamera()));
 			}
 			this.AddButton(new LayoutButton(this.GetLayout(25), "HLP_LEFT", new LayoutButtonTapCallback(this.OnPreviousCarPressed), "ui/unique/car_selection"));
@@ -794,10 +794,10 @@ namespace sydaro.ui
 					{
 						if (this.m_CurrentCarColour.GetARGB() != this.m_InitialCarColour.GetARGB())
 						{
-							DialogOptions optionsIn2 = new DialogOptions(TextManager.GetInstance().GetString("UI_UNSAVED_COLOR_PROMPT"));
-							optionsIn2.SetConfirmCallback(new DialogCallback(this.OnCarColorBackConfirm));
-							optionsIn2.SetDeclineCallback(new DialogCallback(this.OnBackDecline));
-							this.TransitionToDialog(optionsIn2);
+							DialogOptions optionsIn = new DialogOptions(TextManager.GetInstance().GetString("UI_UNSAVED_COLOR_PROMPT"));
+							optionsIn.SetConfirmCallback(new DialogCallback(this.OnCarColorBackConfirm));
+							optionsIn.SetDeclineCallback(new DialogCallback(this.OnBackDecline));
+							this.TransitionToDialog(optionsIn);
 						}
 						else
 						{
