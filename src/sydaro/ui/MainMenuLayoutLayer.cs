@@ -118,24 +118,24 @@ namespace sydaro.ui
 			int num4;
 			switch (previousScreen)
 			{
-				case 17:
+				case (int)Screen.SCREEN_CAREER_SELECT:
 					this.m_RadialMenu.SetCurrentItemIndex(0);
 					break;
-				case 18:
-				case 19:
-				case 20:
-				case 25:
-				case 26:
-				case 27:
+				case (int)Screen.SCREEN_CAREER_COP_SELECT:
+				case (int)Screen.SCREEN_CAREER_COP_LOBBY:
+				case (int)Screen.SCREEN_CAREER_RACER_LOBBY:
+				case (int)Screen.SCREEN_CAR_SELECT_COP:
+				case (int)Screen.SCREEN_CAR_SELECT_RACER:
+				case (int)Screen.SCREEN_CAR_SHOWROOM:
 					break;
-				case 21:
-				case 22:
-				case 23:
-				case 24:
+				case (int)Screen.SCREEN_CAREER_STATS_COP:
+				case (int)Screen.SCREEN_CAREER_ACHIEVEMENTS_COP:
+				case (int)Screen.SCREEN_CAREER_STATS_RACER:
+				case (int)Screen.SCREEN_CAREER_ACHIEVEMENTS_RACER:
 					this.m_RadialMenu.SetCurrentItemIndex(2);
 					break;
-				case 28:
-				case 29:
+				case (int)Screen.SCREEN_OPTIONS_PAGE1:
+				case (int)Screen.SCREEN_OPTIONS_PAGE2:
 					num2 = 3;
 					if (SYDARO.TrialMode)
 					{
@@ -143,7 +143,7 @@ namespace sydaro.ui
 					}
 					this.m_RadialMenu.SetCurrentItemIndex(num2);
 					break;
-				case 30:
+				case ScreenID.HELPLEGAL:
 					num3 = 4;
 					if (SYDARO.TrialMode)
 					{
@@ -154,21 +154,21 @@ namespace sydaro.ui
 				default:
 					switch (previousScreen)
 					{
-						case 35:
+						case (int)Screen.SCREEN_QUICK_RACE:
 							this.m_RadialMenu.SetCurrentItemIndex(1);
 							break;
 						default:
 							switch (previousScreen)
 							{
-								case 38:
+								case (int)Screen.SCREEN_MULTI_HOSTJOIN:
 									this.m_RadialMenu.SetCurrentItemIndex(5);
 									break;
-								case 39:
+								case (int)Screen.SCREEN_MULTI_JOINLIST:
 									break;
 								default:
 									switch (previousScreen)
 									{
-										case 69:
+										case (int)Screen.SCREEN_LB_SELECT_COP_OR_RACER:
 											num = 5;
 											if (SYDARO.TrialMode)
 											{
@@ -176,13 +176,13 @@ namespace sydaro.ui
 											}
 											this.m_RadialMenu.SetCurrentItemIndex(num);
 											break;
-										case 70:
+										case (int)Screen.SCREEN_LB_COP_SELECT:
 											break;
 										default:
 											switch (previousScreen)
 											{
-												case 76:
-												case 77:
+												case (int)Screen.SCREEN_LB_CAREER_ACHIEVEMENTS_COP:
+												case (int)Screen.SCREEN_LB_CAREER_ACHIEVEMENTS_RACER:
 													num4 = 6;
 													if (SYDARO.TrialMode)
 													{
@@ -494,7 +494,7 @@ namespace sydaro.ui
 			switch (MainMenuLayoutLayer.m_TutorialCalledFromWhere)
 			{
 				case 1:
-					this.TransitionToScreen(17);
+					this.TransitionToScreen((int)Screen.SCREEN_CAREER_SELECT);
 					break;
 				case 2:
 					{
@@ -503,7 +503,7 @@ namespace sydaro.ui
 						application.GetProgressionManager().SetSelectedCareer(careerType);
 						application.GetProgressionManager().SetSelectedTierID(raceDescriptions[0].GetParentTier().GetTierID(), careerType);
 						application.GetProgressionManager().SetSelectedEventID(raceDescriptions[0].GetRaceID());
-						this.TransitionToScreen(35);
+						this.TransitionToScreen((int)Screen.SCREEN_QUICK_RACE);
 						break;
 					}
 			}
@@ -545,12 +545,12 @@ namespace sydaro.ui
 			{
 				return true;
 			}
-			TransitionToScreen(17);
+			TransitionToScreen((int)Screen.SCREEN_CAREER_SELECT);
 			return true;
 		}
 		private bool OnMultiplayerPressed()
 		{
-			this.TransitionToScreen(38);
+			this.TransitionToScreen((int)Screen.SCREEN_MULTI_HOSTJOIN);
 			return true;
 		}
 		private bool OnAutologPressed()
@@ -577,7 +577,7 @@ namespace sydaro.ui
 			}
 			else
 			{
-				this.TransitionToScreen(69);
+				this.TransitionToScreen((int)Screen.SCREEN_LB_SELECT_COP_OR_RACER);
 			}
 			return true;
 		}
@@ -589,18 +589,18 @@ namespace sydaro.ui
 			}
 			else
 			{
-				this.TransitionToScreen(76);
+				this.TransitionToScreen((int)Screen.SCREEN_LB_CAREER_ACHIEVEMENTS_COP);
 			}
 			return true;
 		}
 		private bool OnOptionsPressed()
 		{
-			this.TransitionToScreen(28);
+			this.TransitionToScreen((int)Screen.SCREEN_OPTIONS_PAGE1);
 			return true;
 		}
 		private bool OnHelpPressed()
 		{
-			this.TransitionToScreen(30);
+			this.TransitionToScreen(ScreenID.HELPLEGAL);
 			return true;
 		}
 		private bool OnQuickRacePressed()
@@ -609,12 +609,12 @@ namespace sydaro.ui
 			{
 				return true;
 			}
-			this.TransitionToScreen(35);
+			this.TransitionToScreen((int)Screen.SCREEN_QUICK_RACE);
 			return true;
 		}
 		private bool OnStatsPressed()
 		{
-			this.TransitionToScreen(21);
+			this.TransitionToScreen((int)Screen.SCREEN_CAREER_STATS_COP);
 			return true;
 		}
 		private void OnUpsellPressed()
