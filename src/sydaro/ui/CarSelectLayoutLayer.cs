@@ -175,7 +175,7 @@ namespace sydaro.ui
 			base.OnLayoutEvent(event_);
 			if (this.GetEnabled())
 			{
-				if (this.GetCurrentScreen() == 37 && event_.GetType() != 1110)
+				if (this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_COLOUR && event_.GetType() != 1110)
 				{
 					this.m_HueSlider.OnEvent(event_);
 					this.m_ValueSlider.OnEvent(event_);
@@ -226,7 +226,7 @@ namespace sydaro.ui
 				}
 				if (this.GetCurrentScreenState() == 2)
 				{
-					if (this.GetCurrentScreen() == 26 || this.GetCurrentScreen() == 25)
+					if (this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_SELECT_RACER || this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_SELECT_COP)
 					{
 						if (event_.GetType() == 1116)
 						{
@@ -297,7 +297,7 @@ namespace sydaro.ui
 
 		public override void OnDraw(SpriteGraphics sg)
 		{
-			if (this.GetEnabled() && this.GetCurrentScreen() == 37)
+			if (this.GetEnabled() && this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_COLOUR)
 			{
 				int width = cynovik.app.Application.GetApplication().GetM3GView().GetWidth();
 				int height = cynovik.app.Application.GetApplication().GetM3GView().GetHeight();
@@ -316,7 +316,7 @@ namespace sydaro.ui
 		protected override void OnTransitionIn()
 		{
 			this.m_ShowUI = (!this.IsDialogTransition() || !this.m_BackButtonPressed);
-			if (this.GetCurrentScreen() == 26 || this.GetCurrentScreen() == 25)
+			if (this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_SELECT_RACER || this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_SELECT_COP)
 			{
 				if (this.m_SwapToUnlockedCar)
 				{
@@ -339,7 +339,7 @@ namespace sydaro.ui
 				this.GetCurrentLayout().GetColoredEntity("TEXT_LOCKED").SetAlphaFactor(alphaFactor);
 			}
 			base.OnTransitionIn();
-			if (this.GetCurrentScreen() == 26 || this.GetCurrentScreen() == 25)
+			if (this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_SELECT_RACER || this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_SELECT_COP)
 			{
 				this.UpdateCarStats(this.m_CurrentCarDescriptionIndex);
 				this.UpdateTitle("UI_TITLE_SELECT_CAR");
@@ -358,7 +358,7 @@ namespace sydaro.ui
 				LayoutLayerFactory.GetInstance().PostEvent(new TransitionToCarSelectEvent());
 				return;
 			}
-			if (this.GetCurrentScreen() == 37 && LayoutLayerFactory.GetInstance().GetPreviousScreen() != 37)
+			if (this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_COLOUR && LayoutLayerFactory.GetInstance().GetPreviousScreen() != (int)Screen.SCREEN_CAR_COLOUR)
 			{
 				int[] hsv = new int[3];
 				this.m_InitialCarColour = cynovik.app.Application.GetApplication().GetProgressionManager().GetCarColor(this.GetCurrentCarDescription().GetID());
@@ -387,7 +387,7 @@ namespace sydaro.ui
 				LayoutLayerFactory.GetInstance().PostEvent(new TransitionToFreelookEvent());
 				return;
 			}
-			if (this.GetCurrentScreen() == 36)
+			if (this.GetCurrentScreen() == (int)Screen.SCREEN_FREELOOK)
 			{
 				this.UpdateColourForCareer(this.m_IsCop);
 				LayoutLayerFactory.GetInstance().PostEvent(new TransitionToFreelookEvent());
@@ -397,7 +397,7 @@ namespace sydaro.ui
 		protected override void OnTransitionOut()
 		{
 			base.OnTransitionOut();
-			if (this.GetCurrentScreen() == 36)
+			if (this.GetCurrentScreen() == (int)Screen.SCREEN_FREELOOK)
 			{
 				LayoutLayerFactory.GetInstance().PostEvent(new TransitionFromFreelookEvent());
 			}
@@ -432,7 +432,7 @@ namespace sydaro.ui
 			this.CreateAnimatedEntity(layout.GetEntity("LOCKED"), rect, itKey);
 			this.CreateAnimatedEntity(layout.GetEntity("LOCKED_BG"), rect, itKey);
 			this.CreateAnimatedEntity(layout.GetEntity("TEXT_LOCKED"), rect, itKey);
-			if (itKey == 26)
+			if (itKey == (int)Screen.SCREEN_CAR_SELECT_RACER)
 			{
 				this.CreateAnimatedEntity(layout.GetEntity("DISC_RACER"), rect, itKey);
 				SubLayout subLayout = layout.GetSubLayout("DISC_RACER");
@@ -454,7 +454,7 @@ namespace sydaro.ui
 				Layout layout = current.Value.GetLayout();
 				switch (current.Key)
 				{
-				case 25:
+				case (int)Screen.SCREEN_CAR_SELECT_COP:
 				{
 					this.CreateAnimatedEntity(layout.GetEntity("DISC_COP"), rect, current.Key);
 					SubLayout subLayout = layout.GetSubLayout("DISC_COP");
@@ -465,12 +465,12 @@ namespace sydaro.ui
 					this.CreateAnimationsForScreenCarSelectRacer(layout, current.Key, ref rect);
 					break;
 				}
-				case 26:
+				case (int)Screen.SCREEN_CAR_SELECT_RACER:
 					this.CreateAnimationsForScreenCarSelectRacer(layout, current.Key, ref rect);
 					break;
-				case 36:
+				case (int)Screen.SCREEN_FREELOOK:
 					break;
-				case 37:
+				case (int)Screen.SCREEN_CAR_COLOUR:
 				{
 					if (layout.GetSubLayout("UI_BUTTON_CAR_COLOUR") != null)
 					{
@@ -510,7 +510,7 @@ namespace sydaro.ui
 				}
 				switch (this.GetCurrentScreen())
 				{
-				case 25:
+				case (int)Screen.SCREEN_CAR_SELECT_COP:
 					if (screenState == ScreenState.SCREENSTATE_TRANSITIONIN)
 					{
 						this.AnimateEntity(currentLayout.GetEntity("DISC_COP"), TransitionType.FROM_LEFT, TransitionFlags.ALPHA_FADEIN, 0f);
@@ -548,7 +548,7 @@ namespace sydaro.ui
 					}
 					this.AnimateEntity(currentLayout.GetEntity("UI_CAR_TXT_BRANDS_MODEL"), transitionType, transitionFlags, 0f);
 					break;
-				case 26:
+				case (int)Screen.SCREEN_CAR_SELECT_RACER:
 					this.AnimateEntity(currentLayout.GetEntity("BAR_ACC"), transitionType, transitionFlags, 0f);
 					this.AnimateEntity(currentLayout.GetEntity("BAR_HDL"), transitionType, transitionFlags, 0f);
 					this.AnimateEntity(currentLayout.GetEntity("BAR_SPD"), transitionType, transitionFlags, 0f);
@@ -574,7 +574,7 @@ namespace sydaro.ui
 						this.m_SpdBarValue.SetTargetValue(0f, 500, InterpolationType.INTERP_Smooth);
 					}
 					this.AnimateEntity(currentLayout.GetEntity("UI_CAR_TXT_BRANDS_MODEL"), transitionType, transitionFlags, 0f);
-					if (this.GetCurrentScreen() == 26)
+					if (this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_SELECT_RACER)
 					{
 						if (screenState == ScreenState.SCREENSTATE_TRANSITIONIN)
 						{
@@ -589,7 +589,7 @@ namespace sydaro.ui
 						}
 					}
 					break;
-				case 37:
+				case (int)Screen.SCREEN_CAR_COLOUR:
 					transitionType = TransitionType.FROM_BOTTOM;
 					if (screenState == ScreenState.SCREENSTATE_TRANSITIONOUT)
 					{
@@ -614,13 +614,13 @@ namespace sydaro.ui
 
 		protected override void InitializeInputCallbacksOnLayouts()
 		{
-			SubLayout subLayout = this.GetLayout(26).GetSubLayout("UI_BUTTON_BACK");
+			SubLayout subLayout = this.GetLayout((int)Screen.SCREEN_CAR_SELECT_RACER).GetSubLayout("UI_BUTTON_BACK");
 			if (subLayout != null)
 			{
 				subLayout.CloneReferencedLayout();
 				this.AddButton(new LayoutButton(subLayout.GetLayout(), "BTN_BACK", new LayoutButtonTapCallback(this.OnBackPressed), sydaro.sound.SoundLoader.GetUISoundBack()));
 			}
-			subLayout = this.GetLayout(26).GetSubLayout("UI_BUTTON_CAR_SELECT_RACER");
+			subLayout = this.GetLayout((int)Screen.SCREEN_CAR_SELECT_RACER).GetSubLayout("UI_BUTTON_CAR_SELECT_RACER");
 			if (subLayout != null)
 			{
 				subLayout.CloneReferencedLayout();
@@ -636,15 +636,15 @@ namespace sydaro.ui
 				this.AddButton(this.m_CarColourButton);
 				this.AddButton(new LayoutButton(subLayout.GetLayout(), "BTN_FREELOOK", new LayoutButtonTapCallback(this.OnFreelookPressed), sydaro.sound.SoundLoader.GetUISoundCamera()));
 			}
-			this.AddButton(new LayoutButton(this.GetLayout(26), "HLP_LEFT", new LayoutButtonTapCallback(this.OnPreviousCarPressed), "ui/unique/car_selection"));
-			this.AddButton(new LayoutButton(this.GetLayout(26), "HLP_RIGHT", new LayoutButtonTapCallback(this.OnNextCarPressed), "ui/unique/car_selection"));
-			subLayout = this.GetLayout(25).GetSubLayout("UI_BUTTON_BACK");
+			this.AddButton(new LayoutButton(this.GetLayout((int)Screen.SCREEN_CAR_SELECT_RACER), "HLP_LEFT", new LayoutButtonTapCallback(this.OnPreviousCarPressed), "ui/unique/car_selection"));
+			this.AddButton(new LayoutButton(this.GetLayout((int)Screen.SCREEN_CAR_SELECT_RACER), "HLP_RIGHT", new LayoutButtonTapCallback(this.OnNextCarPressed), "ui/unique/car_selection"));
+			subLayout = this.GetLayout((int)Screen.SCREEN_CAR_SELECT_COP).GetSubLayout("UI_BUTTON_BACK");
 			if (subLayout != null)
 			{
 				subLayout.CloneReferencedLayout();
 				this.AddButton(new LayoutButton(subLayout.GetLayout(), "BTN_BACK", new LayoutButtonTapCallback(this.OnBackPressed), sydaro.sound.SoundLoader.GetUISoundBack()));
 			}
-			subLayout = this.GetLayout(25).GetSubLayout("UI_BUTTON_CAR_SELECT_COP");
+			subLayout = this.GetLayout((int)Screen.SCREEN_CAR_SELECT_COP).GetSubLayout("UI_BUTTON_CAR_SELECT_COP");
 			if (subLayout != null)
 			{
 				subLayout.CloneReferencedLayout();
@@ -658,22 +658,22 @@ namespace sydaro.ui
 				this.AddButton(layoutButton);
 				this.AddButton(new LayoutButton(subLayout.GetLayout(), "BTN_FREELOOK", new LayoutButtonTapCallback(this.OnFreelookPressed), sydaro.sound.SoundLoader.GetUISoundCamera()));
 			}
-			this.AddButton(new LayoutButton(this.GetLayout(25), "HLP_LEFT", new LayoutButtonTapCallback(this.OnPreviousCarPressed), "ui/unique/car_selection"));
-			this.AddButton(new LayoutButton(this.GetLayout(25), "HLP_RIGHT", new LayoutButtonTapCallback(this.OnNextCarPressed), "ui/unique/car_selection"));
-			subLayout = this.GetLayout(37).GetSubLayout("UI_BUTTON_BACK");
+			this.AddButton(new LayoutButton(this.GetLayout((int)Screen.SCREEN_CAR_SELECT_COP), "HLP_LEFT", new LayoutButtonTapCallback(this.OnPreviousCarPressed), "ui/unique/car_selection"));
+			this.AddButton(new LayoutButton(this.GetLayout((int)Screen.SCREEN_CAR_SELECT_COP), "HLP_RIGHT", new LayoutButtonTapCallback(this.OnNextCarPressed), "ui/unique/car_selection"));
+			subLayout = this.GetLayout((int)Screen.SCREEN_CAR_COLOUR).GetSubLayout("UI_BUTTON_BACK");
 			if (subLayout != null)
 			{
 				subLayout.CloneReferencedLayout();
 				this.AddButton(new LayoutButton(subLayout.GetLayout(), "BTN_BACK", new LayoutButtonTapCallback(this.OnBackPressed), sydaro.sound.SoundLoader.GetUISoundPopup()));
 			}
-			subLayout = this.GetLayout(37).GetSubLayout("UI_BUTTON_CAR_COLOUR");
+			subLayout = this.GetLayout((int)Screen.SCREEN_CAR_COLOUR).GetSubLayout("UI_BUTTON_CAR_COLOUR");
 			if (subLayout != null)
 			{
 				subLayout.CloneReferencedLayout();
 				this.AddButton(new LayoutButton(subLayout.GetLayout(), "BTN_RANDOM", new LayoutButtonTapCallback(this.OnRandomColourPressed), sydaro.sound.SoundLoader.GetUISoundToggle()));
 				this.AddButton(new LayoutButton(subLayout.GetLayout(), "BTN_OK", new LayoutButtonTapCallback(this.OnAcceptPressed), sydaro.sound.SoundLoader.GetUISoundSelect()));
 			}
-			subLayout = this.GetLayout(36).GetSubLayout("UI_BUTTON_BACK");
+			subLayout = this.GetLayout((int)Screen.SCREEN_FREELOOK).GetSubLayout("UI_BUTTON_BACK");
 			if (subLayout != null)
 			{
 				subLayout.CloneReferencedLayout();
@@ -687,7 +687,7 @@ namespace sydaro.ui
 			this.m_AccBarValue.OnUpdate(timestep);
 			this.m_HdlBarValue.OnUpdate(timestep);
 			this.m_SpdBarValue.OnUpdate(timestep);
-			if (this.GetCurrentScreen() == 25 || this.GetCurrentScreen() == 26)
+			if (this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_SELECT_COP || this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_SELECT_RACER)
 			{
 				this.UpdateCarStatBars();
 			}
@@ -745,14 +745,14 @@ namespace sydaro.ui
 			int currentScreen = this.GetCurrentScreen();
 			switch (currentScreen)
 			{
-			case 25:
+			case (int)Screen.SCREEN_CAR_SELECT_COP:
 				if (sydaro.tips.PopUpTipManager.GetInstance().carSelectScreen.ShouldCheck())
 				{
 					sydaro.tips.PopUpTipManager.GetInstance().carSelectScreen.Enqueue();
 					return;
 				}
 				break;
-			case 26:
+			case (int)Screen.SCREEN_CAR_SELECT_RACER:
 				if (sydaro.tips.PopUpTipManager.GetInstance().carSelectScreen.ShouldCheck())
 				{
 					sydaro.tips.PopUpTipManager.GetInstance().carSelectScreen.Enqueue();
@@ -772,7 +772,7 @@ namespace sydaro.ui
 		{
 			if (this.m_CarSwitchState == CarSelectLayoutLayer.CarSwitchState.CAR_SWITCH_NONE && !this.m_BackButtonPressed)
 			{
-				if (this.GetCurrentScreen() == 26 || this.GetCurrentScreen() == 25)
+				if (this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_SELECT_RACER || this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_SELECT_COP)
 				{
 					cynovik.app.Application.GetApplication().SetVisibleCarIndex(-1);
 					if (this.m_InitialCarDescriptionIndex != this.m_CurrentCarDescriptionIndex)
@@ -790,7 +790,7 @@ namespace sydaro.ui
 				}
 				else
 				{
-					if (this.GetCurrentScreen() == 37)
+					if (this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_COLOUR)
 					{
 						if (this.m_CurrentCarColour.GetARGB() != this.m_InitialCarColour.GetARGB())
 						{
@@ -807,7 +807,7 @@ namespace sydaro.ui
 					}
 					else
 					{
-						if (this.GetCurrentScreen() == 36)
+						if (this.GetCurrentScreen() == (int)Screen.SCREEN_FREELOOK)
 						{
 							this.m_BackButtonPressed = true;
 						}
@@ -825,7 +825,7 @@ namespace sydaro.ui
 				cynovik.app.Application.GetApplication().SetVisibleCarIndex(-1);
 				this.PlayerCarChanged(this.m_InitialCarDescriptionIndex);
 				cynovik.app.Application.GetApplication().GetProgressionManager().SetHasUnfinishedEvent(false);
-				this.TransitionToScreen(16);
+				this.TransitionToScreen((int)Screen.SCREEN_MAINMENU);
 				return true;
 			}
 			return false;
@@ -837,7 +837,7 @@ namespace sydaro.ui
 			{
 				if (!this.m_CurrentCarLocked || Cheats.EverythingUnlocked())
 				{
-					if (this.GetCurrentScreen() == 26 || this.GetCurrentScreen() == 25)
+					if (this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_SELECT_RACER || this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_SELECT_COP)
 					{
 						if (this.m_CurrentCarDescriptionIndex >= 0 && this.m_CurrentCarDescriptionIndex < this.m_CarDescriptions.Count)
 						{
@@ -856,7 +856,7 @@ namespace sydaro.ui
 					}
 					else
 					{
-						if (this.GetCurrentScreen() == 37)
+						if (this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_COLOUR)
 						{
 							string iD = this.GetCurrentCarDescription().GetID();
 							ProgressionManager progressionManager = cynovik.app.Application.GetApplication().GetProgressionManager();
@@ -936,7 +936,7 @@ namespace sydaro.ui
 		{
 			if (this.m_CarSwitchState == CarSelectLayoutLayer.CarSwitchState.CAR_SWITCH_NONE && (!this.m_CurrentCarLocked || Cheats.EverythingUnlocked()))
 			{
-				this.TransitionToScreen(37);
+				this.TransitionToScreen((int)Screen.SCREEN_CAR_COLOUR);
 				return true;
 			}
 			return false;
@@ -963,7 +963,7 @@ namespace sydaro.ui
 				{
 					cynovik.ipsp.IPSP.GetIPSP().LogEAServer(50014, 15, "Car Select Menu", 15, "Freelook");
 				}
-				this.TransitionToScreen(36);
+				this.TransitionToScreen((int)Screen.SCREEN_FREELOOK);
 				return true;
 			}
 			return false;
