@@ -448,7 +448,7 @@ namespace sydaro.ui
                 AddButton(buttonOk);
             }
 
-            for (int screen = 6; screen <= LayoutLayerFactory.EVENT_SELECT_2_INTERACEPTOR_GR_EXPERT_SCREEN; ++screen)
+            for (int screen = (int)Screen.SCREEN_EVENT_SELECT; screen <= LayoutLayerFactory.EVENT_SELECT_2_INTERACEPTOR_GR_EXPERT_SCREEN; ++screen)
             {
                 Layout layout = GetLayout(screen);
                 if (layout != null)
@@ -1192,7 +1192,7 @@ namespace sydaro.ui
                 Application.GetApplication().GetProgressionManager().SetHasUnfinishedEvent(false);
                 Application.GetApplication().GetSaveGame().Save();
 
-                TransitionToScreen(17);
+                TransitionToScreen(LayoutLayerFactory.MM_1_CAREER_MENU_SCREEN);
             }
             else
             {
@@ -2054,11 +2054,11 @@ namespace sydaro.ui
             CareerType careerType = Application.GetApplication().GetProgressionManager().GetSelectedCareer();
             if (careerType == CareerType.CareerType_Cop)
             {
-                TransitionToScreen(25);
+                TransitionToScreen((int)Screen.SCREEN_CAR_SELECT_COP);
             }
             else if (careerType == CareerType.CareerType_Racer)
             {
-                TransitionToScreen(26);
+                TransitionToScreen((int)Screen.SCREEN_CAR_SELECT_RACER);
             }
             return true;
         }

@@ -545,60 +545,60 @@ namespace sydaro.ui
         /*! Callback for when this layer is constructed. */
         public override void OnConstruction()
         {
-            if (ContainsScreen(70))
+            if (ContainsScreen((int)Screens.SCREEN_NFS_COP_LEADERBOARD))
             {
                 //bind the tab buttons to the callback
-                if (GetLayout(70).GetSubLayout("BTN_MONEY") != null)
+                if (GetLayout((int)Screens.SCREEN_NFS_COP_LEADERBOARD).GetSubLayout("BTN_MONEY") != null)
                 {
-                    GetLayout(70).GetSubLayout("BTN_MONEY").CloneReferencedLayout();
-                    m_MoneyButton.SetSubLayout(GetLayout(70).GetSubLayout("BTN_MONEY"));
+                    GetLayout((int)Screens.SCREEN_NFS_COP_LEADERBOARD).GetSubLayout("BTN_MONEY").CloneReferencedLayout();
+                    m_MoneyButton.SetSubLayout(GetLayout((int)Screens.SCREEN_NFS_COP_LEADERBOARD).GetSubLayout("BTN_MONEY"));
                     m_MoneyButton.SetupDefaultEntities();
                     m_MoneyButton.SetDownEntity("BTN_TEXT");
                     m_MoneyButton.SetSelected(false);
                     m_MoneyButton.SetClickedCallback(new Button.ButtonCallback(OnMyMoneyPressed));
                     m_MoneyButton.SetSoundEventID(SoundLoader.GetUISoundSelect());
 
-                    GetLayout(70).GetSubLayout("BTN_MONEY").GetLayout().SetMutableText("BTN_TEXT", TextManager.GetInstance().GetString("UI_MONEY"));
+                    GetLayout((int)Screens.SCREEN_NFS_COP_LEADERBOARD).GetSubLayout("BTN_MONEY").GetLayout().SetMutableText("BTN_TEXT", TextManager.GetInstance().GetString("UI_MONEY"));
                 }
-                if (GetLayout(70).GetSubLayout("BTN_STARS") != null)
+                if (GetLayout((int)Screens.SCREEN_NFS_COP_LEADERBOARD).GetSubLayout("BTN_STARS") != null)
                 {
-                    GetLayout(70).GetSubLayout("BTN_STARS").CloneReferencedLayout();
-                    m_StarsButton.SetSubLayout(GetLayout(70).GetSubLayout("BTN_STARS"));
+                    GetLayout((int)Screens.SCREEN_NFS_COP_LEADERBOARD).GetSubLayout("BTN_STARS").CloneReferencedLayout();
+                    m_StarsButton.SetSubLayout(GetLayout((int)Screens.SCREEN_NFS_COP_LEADERBOARD).GetSubLayout("BTN_STARS"));
                     m_StarsButton.SetupDefaultEntities();
                     m_StarsButton.SetDownEntity("BTN_TEXT");
                     m_StarsButton.SetSelected(false);
                     m_StarsButton.SetClickedCallback(new Button.ButtonCallback(OnMyStarsPressed));
                     m_StarsButton.SetSoundEventID(SoundLoader.GetUISoundSelect());
 
-                    GetLayout(70).GetSubLayout("BTN_STARS").GetLayout().SetMutableText("BTN_TEXT", TextManager.GetInstance().GetString("UI_STARS"));
+                    GetLayout((int)Screens.SCREEN_NFS_COP_LEADERBOARD).GetSubLayout("BTN_STARS").GetLayout().SetMutableText("BTN_TEXT", TextManager.GetInstance().GetString("UI_STARS"));
                 }
             }
-            if (ContainsScreen(71))
+            if (ContainsScreen((int)Screens.SCREEN_NFS_RACER_LEADERBOARD))
             {
                 //bind the tab buttons to the callback
-                if (GetLayout(71).GetSubLayout("BTN_MONEY") != null)
+                if (GetLayout((int)Screens.SCREEN_NFS_RACER_LEADERBOARD).GetSubLayout("BTN_MONEY") != null)
                 {
-                    GetLayout(71).GetSubLayout("BTN_MONEY").CloneReferencedLayout();
-                    m_MoneyButton.SetSubLayout(GetLayout(71).GetSubLayout("BTN_MONEY"));
+                    GetLayout((int)Screens.SCREEN_NFS_RACER_LEADERBOARD).GetSubLayout("BTN_MONEY").CloneReferencedLayout();
+                    m_MoneyButton.SetSubLayout(GetLayout((int)Screens.SCREEN_NFS_RACER_LEADERBOARD).GetSubLayout("BTN_MONEY"));
                     m_MoneyButton.SetupDefaultEntities();
                     m_MoneyButton.SetDownEntity("BTN_TEXT");
                     m_MoneyButton.SetSelected(false);
                     m_MoneyButton.SetClickedCallback(new Button.ButtonCallback(OnMyMoneyPressed));
                     m_MoneyButton.SetSoundEventID(SoundLoader.GetUISoundSelect());
 
-                    GetLayout(71).GetSubLayout("BTN_MONEY").GetLayout().SetMutableText("BTN_TEXT", TextManager.GetInstance().GetString("UI_MONEY"));
+                    GetLayout((int)Screens.SCREEN_NFS_RACER_LEADERBOARD).GetSubLayout("BTN_MONEY").GetLayout().SetMutableText("BTN_TEXT", TextManager.GetInstance().GetString("UI_MONEY"));
                 }
-                if (GetLayout(71).GetSubLayout("BTN_STARS") != null)
+                if (GetLayout((int)Screens.SCREEN_NFS_RACER_LEADERBOARD).GetSubLayout("BTN_STARS") != null)
                 {
-                    GetLayout(71).GetSubLayout("BTN_STARS").CloneReferencedLayout();
-                    m_StarsButton.SetSubLayout(GetLayout(71).GetSubLayout("BTN_STARS"));
+                    GetLayout((int)Screens.SCREEN_NFS_RACER_LEADERBOARD).GetSubLayout("BTN_STARS").CloneReferencedLayout();
+                    m_StarsButton.SetSubLayout(GetLayout((int)Screens.SCREEN_NFS_RACER_LEADERBOARD).GetSubLayout("BTN_STARS"));
                     m_StarsButton.SetupDefaultEntities();
                     m_StarsButton.SetDownEntity("BTN_TEXT");
                     m_StarsButton.SetSelected(false);
                     m_StarsButton.SetClickedCallback(new Button.ButtonCallback(OnMyStarsPressed));
                     m_StarsButton.SetSoundEventID(SoundLoader.GetUISoundSelect());
 
-                    GetLayout(71).GetSubLayout("BTN_STARS").GetLayout().SetMutableText("BTN_TEXT", TextManager.GetInstance().GetString("UI_STARS"));
+                    GetLayout((int)Screens.SCREEN_NFS_RACER_LEADERBOARD).GetSubLayout("BTN_STARS").GetLayout().SetMutableText("BTN_TEXT", TextManager.GetInstance().GetString("UI_STARS"));
                 }
             }
             base.OnConstruction();

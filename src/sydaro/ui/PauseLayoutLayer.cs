@@ -484,7 +484,7 @@ namespace sydaro.ui
 
             // update what parts of the main menu are available
             if ((Application.GetApplication().GetQuickRaceEventsDescription().IsActive() && !tallavo.SYDARO.TrialMode)){
-                factory.ChangedToScreen(35);
+                factory.ChangedToScreen((int)Screen.SCREEN_QUICK_RACE);
             }
             else
             {

@@ -75,14 +75,14 @@ public class ShowroomLayoutLayer : LayoutLayer
     
 	protected override void InitializeInputCallbacksOnLayouts()
 	{
-		Layout layout = GetLayout(27);
+		Layout layout = GetLayout((int)Screen.SCREEN_CAR_SHOWROOM);
 		if(layout != null)
 		{
-			if(GetLayout(27).GetSubLayout("BTN_CANCEL") != null)
+			if(GetLayout((int)Screen.SCREEN_CAR_SHOWROOM).GetSubLayout("BTN_CANCEL") != null)
 			{
 				AddButton(new LayoutButton(layout, "BTN_CANCEL", new LayoutButtonTapCallback(OnDeclinePressed), SoundLoader.GetUISoundPopupNo()));
 			}	
-			if(GetLayout(27).GetSubLayout("BTN_OK_GREEN") != null)
+			if(GetLayout((int)Screen.SCREEN_CAR_SHOWROOM).GetSubLayout("BTN_OK_GREEN") != null)
 			{
 				AddButton(new LayoutButton(layout, "BTN_OK_GREEN", new LayoutButtonTapCallback(OnConfirmPressed), SoundLoader.GetUISoundPopupYes()));
 			}
@@ -97,11 +97,11 @@ public class ShowroomLayoutLayer : LayoutLayer
         float screenHeight = Application.GetApplication().GetM3GView().GetHeight();
         FloatRectangle viewRect = new FloatRectangle(0.0f, 0.0f, screenWidth, screenHeight);
 
-        Layout layout = GetLayout(27);
-        CreateAnimatedEntity(layout.GetEntity("BTN_OK_GREEN"), viewRect, 27);
-        CreateAnimatedEntity(layout.GetEntity("BTN_CANCEL"), viewRect, 27);
-        CreateAnimatedEntity(layout.GetEntity("NOTIFICATION"), viewRect, 27);
-        CreateAnimatedEntity(layout.GetEntity("UI_CAR_TXT_BRANDS_MODEL"), viewRect, 27);
+        Layout layout = GetLayout((int)Screen.SCREEN_CAR_SHOWROOM);
+        CreateAnimatedEntity(layout.GetEntity("BTN_OK_GREEN"), viewRect, (int)Screen.SCREEN_CAR_SHOWROOM);
+        CreateAnimatedEntity(layout.GetEntity("BTN_CANCEL"), viewRect, (int)Screen.SCREEN_CAR_SHOWROOM);
+        CreateAnimatedEntity(layout.GetEntity("NOTIFICATION"), viewRect, (int)Screen.SCREEN_CAR_SHOWROOM);
+        CreateAnimatedEntity(layout.GetEntity("UI_CAR_TXT_BRANDS_MODEL"), viewRect, (int)Screen.SCREEN_CAR_SHOWROOM);
     }
 	
 	protected override void InitializeAnimations()
