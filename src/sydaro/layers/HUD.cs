@@ -1368,9 +1368,9 @@ namespace sydaro.layers
 
         private void OnPauseTapped() {
             if (Application.GetApplication().GetNFSMultiplayer() != null) {
-                GetLayerStack().Push(LayoutLayerFactory.GetInstance().CreateLayoutLayer(42));
+                GetLayerStack().Push(LayoutLayerFactory.GetInstance().CreateLayoutLayer((int)Screen.SCREEN_MULTI_PAUSE));
             } else {
-                GetLayerStack().Push(LayoutLayerFactory.GetInstance().CreateLayoutLayer(43));
+                GetLayerStack().Push(LayoutLayerFactory.GetInstance().CreateLayoutLayer((int)Screen.SCREEN_INGAME_PAUSE));
             }
 
             new Sound(SoundLoader.GetUISoundToggle(), new bullet.btVector3(), true);

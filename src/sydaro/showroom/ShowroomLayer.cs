@@ -110,7 +110,7 @@ namespace sydaro.showroom
         {
             if (event_.GetType() == 9)
             {
-                sydaro.ui.ShowroomLayoutLayer showroomMenu = sydaro.ui.LayoutLayerFactory.GetInstance().CreateLayoutLayer(27) as sydaro.ui.ShowroomLayoutLayer;
+                sydaro.ui.ShowroomLayoutLayer showroomMenu = sydaro.ui.LayoutLayerFactory.GetInstance().CreateLayoutLayer((int)sydaro.ui.Screen.SCREEN_CAR_SHOWROOM) as sydaro.ui.ShowroomLayoutLayer;
                 showroomMenu.SetCarDescription(m_CarDescription);
                 GetLayerStack().Push(showroomMenu);
                 m_FreelookCameraController.SetShowroomLayer(this);
