@@ -600,7 +600,7 @@ namespace sydaro.mainmenu
 
 					if (screenStateTransitionEvent != null && EventSelectLayoutLayer.IsEventSelectScreen(screenStateTransitionEvent.m_CurrentScreen))
 					{
-						if (screenStateTransitionEvent.m_ScreenState == 2)
+						if (screenStateTransitionEvent.m_ScreenState == (int)ScreenState.SCREENSTATE_DISPLAY)
 						{
 							m_RenderScene = true;
 						}

@@ -224,7 +224,7 @@ namespace sydaro.ui
 						this.m_CarSwitchState = CarSelectLayoutLayer.CarSwitchState.CAR_SWITCH_NONE;
 					}
 				}
-				if (this.GetCurrentScreenState() == 2)
+				if (this.GetCurrentScreenState() == (int)ScreenState.SCREENSTATE_DISPLAY)
 				{
 					if (this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_SELECT_RACER || this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_SELECT_COP)
 					{
@@ -691,16 +691,16 @@ namespace sydaro.ui
 			{
 				this.UpdateCarStatBars();
 			}
-			if (currentScreenState == 1)
+			if (currentScreenState == (int)ScreenState.SCREENSTATE_TRANSITIONIN)
 			{
 				if (!this.IsTransitioning())
 				{
-					this.TransitionToScreenState(2);
+					this.TransitionToScreenState((int)ScreenState.SCREENSTATE_DISPLAY);
 				}
 			}
 			else
 			{
-				if (currentScreenState == 2)
+				if (currentScreenState == (int)ScreenState.SCREENSTATE_DISPLAY)
 				{
 					if (this.m_CarSwitchState == CarSelectLayoutLayer.CarSwitchState.CAR_SWITCH_NONE && this.m_BackButtonPressed)
 					{
@@ -710,7 +710,7 @@ namespace sydaro.ui
 				}
 				else
 				{
-					if (currentScreenState == 3 && this.m_CarSwitchState == CarSelectLayoutLayer.CarSwitchState.CAR_SWITCH_NONE && !this.IsTransitioning())
+					if (currentScreenState == (int)ScreenState.SCREENSTATE_TRANSITIONOUT && this.m_CarSwitchState == CarSelectLayoutLayer.CarSwitchState.CAR_SWITCH_NONE && !this.IsTransitioning())
 					{
 						this.ScreenTransition();
 					}

@@ -53,7 +53,7 @@ namespace sydaro.ui
 		public override bool OnLayoutEvent(global::cynovik.Event event_)
 		{
 			base.OnLayoutEvent(event_);
-			if (this.GetCurrentScreenState() == 2)
+			if (this.GetCurrentScreenState() == (int)ScreenState.SCREENSTATE_DISPLAY)
 			{
 				this.m_RadialMenu.OnEvent(event_);
 				if (SYDARO.TrialMode)
@@ -320,7 +320,7 @@ namespace sydaro.ui
 			TransitionFlags type = TransitionFlags.TRANSITIONFLAG_NONE;
 			float delay = 0f;
 			float eaDelay = 0f;
-			if (this.GetCurrentScreenState() == 1)
+			if (this.GetCurrentScreenState() == (int)ScreenState.SCREENSTATE_TRANSITIONIN)
 			{
 				transitionType = TransitionType.FROM_RIGHT;
 				type = TransitionFlags.ALPHA_FADEIN;
@@ -329,7 +329,7 @@ namespace sydaro.ui
 			}
 			else
 			{
-				if (this.GetCurrentScreenState() == 3)
+				if (this.GetCurrentScreenState() == (int)ScreenState.SCREENSTATE_TRANSITIONOUT)
 				{
 					transitionType = TransitionType.TO_RIGHT;
 					type = TransitionFlags.ALPHA_FADEOUT;
@@ -343,13 +343,13 @@ namespace sydaro.ui
 			}
 			this.AnimateEntity(currentLayout.GetEntity("BTN_EA"), transitionType, type, eaDelay);
 			this.AnimateEntity(currentLayout.GetEntity("STRING_EA"), transitionType, type, eaDelay);
-			this.AnimateTicker(this.GetCurrentScreenState() == 1, minInitialDelay, this.m_TickerIndex == -1);
+			this.AnimateTicker(this.GetCurrentScreenState() == (int)ScreenState.SCREENSTATE_TRANSITIONIN, minInitialDelay, this.m_TickerIndex == -1);
 		}
 		protected override void UpdateCurrentScreen(global::cynovik.Timestep timestep)
 		{
 			base.UpdateCurrentScreen(timestep);
 			this.UpdateTickers(timestep);
-			if (this.GetCurrentScreenState() == 2 && !LayoutLayerFactory.GetInstance().IsUICameraAnimating() && !LayoutLayerFactory.GetInstance().IsUICameraLooping())
+			if (this.GetCurrentScreenState() == (int)ScreenState.SCREENSTATE_DISPLAY && !LayoutLayerFactory.GetInstance().IsUICameraAnimating() && !LayoutLayerFactory.GetInstance().IsUICameraLooping())
 			{
 				LayoutLayerFactory.GetInstance().PostEvent(new TransitionToMainMenuEvent());
 			}
@@ -365,7 +365,7 @@ namespace sydaro.ui
 		}
 		protected override void OnPointerRelease(global::cynovik.PointerReleaseEvent e)
 		{
-			if (this.m_Banner != null && this.GetCurrentScreenState() == 2 && this.m_BannerX.IsFinished() && this.m_BannerRect.ContainsPoint(e.GetX(), e.GetY()))
+			if (this.m_Banner != null && this.GetCurrentScreenState() == (int)ScreenState.SCREENSTATE_DISPLAY && this.m_BannerX.IsFinished() && this.m_BannerRect.ContainsPoint(e.GetX(), e.GetY()))
 			{
 				this.OnBannerTapped();
 			}
@@ -428,7 +428,7 @@ namespace sydaro.ui
 		}
 		private void OnGetBanner(List<Banner> banners)
 		{
-			if (banners.Count > 0 && this.GetCurrentScreenState() != 3)
+			if (banners.Count > 0 && this.GetCurrentScreenState() != (int)ScreenState.SCREENSTATE_TRANSITIONOUT)
 			{
 				float width = (float)Application.GetApplication().GetM3GView().GetWidth();
 				float height = (float)Application.GetApplication().GetM3GView().GetHeight();
