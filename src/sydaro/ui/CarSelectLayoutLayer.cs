@@ -175,7 +175,7 @@ namespace sydaro.ui
 			base.OnLayoutEvent(event_);
 			if (this.GetEnabled())
 			{
-				if (this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_COLOUR && event_.GetType() != 1110)
+				if (this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_COLOUR && event_.GetType() != (int)sydaro.GameEvent.GameEvent.UI_RACER_CAR_COLOR_CHANGED)
 				{
 					this.m_HueSlider.OnEvent(event_);
 					this.m_ValueSlider.OnEvent(event_);
@@ -191,7 +191,7 @@ namespace sydaro.ui
 						this.UpdateSliderToCarColour();
 						LayoutLayerFactory.GetInstance().PostEvent(new RacerCarColourChanged(this.m_CurrentCarColour));
 					}
-					if (event_.GetType() == 1)
+					if (event_.GetType() == (int)Event.CoreEventType.POINTER_PRESS)
 					{
 						PointerPressEvent pointerPressEvent = event_ as PointerPressEvent;
 						if (pointerPressEvent != null)
@@ -206,7 +206,7 @@ namespace sydaro.ui
 						}
 					}
 				}
-				if (event_.GetType() == 1108 || event_.GetType() == 1109)
+				if (event_.GetType() == (int)sydaro.GameEvent.GameEvent.UI_PLAYER_COP_CAR_LOADED || event_.GetType() == (int)sydaro.GameEvent.GameEvent.UI_PLAYER_RACER_CAR_LOADED)
 				{
 					if (this.m_CarSwitchState == CarSelectLayoutLayer.CarSwitchState.CAR_SWITCH_AUTO_NEXT)
 					{
@@ -228,14 +228,14 @@ namespace sydaro.ui
 				{
 					if (this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_SELECT_RACER || this.GetCurrentScreen() == (int)Screen.SCREEN_CAR_SELECT_COP)
 					{
-						if (event_.GetType() == 1116)
+						if (event_.GetType() == (int)sydaro.GameEvent.GameEvent.SWIPE_LEFT_FINISHED)
 						{
 							this.OnNextCarPressed();
 							new sydaro.sound.Sound("ui/unique/car_selection", default(btVector3), true);
 						}
 						else
 						{
-							if (event_.GetType() == 1117)
+							if (event_.GetType() == (int)sydaro.GameEvent.GameEvent.SWIPE_RIGHT_FINISHED)
 							{
 								this.OnPreviousCarPressed();
 								new sydaro.sound.Sound("ui/unique/car_selection", default(btVector3), true);

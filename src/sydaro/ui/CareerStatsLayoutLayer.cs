@@ -340,12 +340,12 @@ namespace sydaro.ui
             {
                 switch (event_.GetType())
                 {
-                    case 1116: // Next Achievements Screen
+                    case (int)sydaro.GameEvent.GameEvent.SWIPE_LEFT_FINISHED: // Next Achievements Screen
                         {
                             OnNextScreenPressed();
                         }
                         break;
-                    case 1117: // Previous Achievements Screen
+                    case (int)sydaro.GameEvent.GameEvent.SWIPE_RIGHT_FINISHED: // Previous Achievements Screen
                         {
                             OnPrevScreenPressed();
                         }

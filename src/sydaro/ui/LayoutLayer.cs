@@ -116,7 +116,7 @@ namespace sydaro.ui
 
         public override bool OnEvent( Event event_ )
         {
-            if ( event_.GetType() == 1102 && !IsDialogScreen( GetCurrentScreen() ) )
+            if ( event_.GetType() == (int)sydaro.GameEvent.GameEvent.UI_DIALOG_OPENED && !IsDialogScreen( GetCurrentScreen() ) )
             {
                 if ( GetCurrentScreenState() == (int) ScreenState.SCREENSTATE_DISPLAY )
                 {
@@ -124,7 +124,7 @@ namespace sydaro.ui
                 }
             }
             
-             if ( event_.GetType() == 10 )
+             if ( event_.GetType() == (int)Event.CoreEventType.LAYER_REMOVE )
              {
                  ClearAnimatedEntities();
              }

@@ -112,7 +112,7 @@ namespace sydaro.ui
 
         public override bool OnEvent(Event event_)
         {
-            if (event_.GetType() == 1143)
+            if (event_.GetType() == (int)sydaro.GameEvent.GameEvent.APP_RESUMED_GAME)
             {
                 if(!SoundManager.GetSoundManager().IsMusicEnabled())
                 {
@@ -130,7 +130,7 @@ namespace sydaro.ui
             int lScreen1 = (int)Screen.SCREEN_OPTIONS_PAGE1;
             int lScreen2 = (int)Screen.SCREEN_OPTIONS_PAGE2;
 
-            if(event_.GetType() == 9)
+            if(event_.GetType() == (int)Event.CoreEventType.LAYER_INSERT)
             {
                 GetLayerStack().Push(m_FadeLayer);
                 m_FadeLayer.NoFade();
@@ -165,7 +165,7 @@ namespace sydaro.ui
                     lSwitcherScreen = lScreen1;
                 }
 
-                if(event_.GetType() == 1116)
+                if(event_.GetType() == (int)sydaro.GameEvent.GameEvent.SWIPE_LEFT_FINISHED)
                 {
                     if(m_PointerPressedNotOnBG)
                     {
@@ -174,7 +174,7 @@ namespace sydaro.ui
                         m_PointerPressedNotOnBG = false;
                     }
                 }
-                else if(event_.GetType() == 1117)
+                else if(event_.GetType() == (int)sydaro.GameEvent.GameEvent.SWIPE_RIGHT_FINISHED)
                 {
                     if(m_PointerPressedNotOnBG)
                     {

@@ -172,7 +172,7 @@ namespace sydaro.ui
 			float posX = m_HelperRectEntity != null ? m_HelperRectEntity.GetVertex(0).GetScreenX(0.0f, width) : 0.0f;
 			float posY = m_HelperRectEntity != null ? m_HelperRectEntity.GetVertex(0).GetScreenY(0.0f, height) : 0.0f;
 
-			if (event_.GetType() == 1)
+			if (event_.GetType() == (int)Event.CoreEventType.POINTER_PRESS)
 			{
 				PointerPressEvent ppe = event_ as PointerPressEvent;
 				if (ppe != null)
@@ -194,7 +194,7 @@ namespace sydaro.ui
 					}
 				}
 			}
-			else if (event_.GetType() == 2)
+			else if (event_.GetType() == (int)Event.CoreEventType.POINTER_MOVE)
 			{
 				PointerMoveEvent pme = event_ as PointerMoveEvent;
 				if (pme != null)
@@ -212,7 +212,7 @@ namespace sydaro.ui
 					}
 				}
 			}
-			else if (event_.GetType() == 3)
+			else if (event_.GetType() == (int)Event.CoreEventType.POINTER_RELEASE)
 			{
 				PointerReleaseEvent pme = event_ as PointerReleaseEvent;
 				if (pme != null)
@@ -231,7 +231,7 @@ namespace sydaro.ui
 					}
 				}
 			}
-			else if (event_.GetType() == 4)
+			else if (event_.GetType() == (int)Event.CoreEventType.POINTER_CANCEL)
 			{
 				m_Pressed = false;
 			}
