@@ -302,7 +302,7 @@ public class IntroSplashLayer : SpriteGraphicsLayer
 	{
 		int eventTypeId = event_.GetType();
 
-		if (eventTypeId == 1143)
+		if (eventTypeId == (int)sydaro.GameEvent.GameEvent.APP_RESUMED_GAME)
 		{
 			if ( this.m_State == IntroSplashLayer.State.StateLoadVideo )
 			{

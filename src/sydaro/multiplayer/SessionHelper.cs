@@ -136,7 +136,7 @@ namespace sydaro.multiplayer
                 }
             }
             // sync failed
-            else if (event_.GetType() == 1062)
+            else if (event_.GetType() == (int)sydaro.GameEvent.GameEvent.MULTIPLAYER_SYNC_FAILED)
             {
                 if (m_OnSyncFailed != null)
                     m_OnSyncFailed();

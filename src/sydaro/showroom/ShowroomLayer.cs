@@ -108,7 +108,7 @@ namespace sydaro.showroom
 
         public override bool OnEvent(cynovik.Event event_)
         {
-            if (event_.GetType() == 9)
+            if (event_.GetType() == (int)cynovik.Event.CoreEventType.LAYER_INSERT)
             {
                 sydaro.ui.ShowroomLayoutLayer showroomMenu = sydaro.ui.LayoutLayerFactory.GetInstance().CreateLayoutLayer((int)sydaro.ui.Screen.SCREEN_CAR_SHOWROOM) as sydaro.ui.ShowroomLayoutLayer;
                 showroomMenu.SetCarDescription(m_CarDescription);

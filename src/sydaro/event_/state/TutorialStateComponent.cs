@@ -99,7 +99,7 @@ namespace sydaro.event_.state
 
 		public override bool OnEvent( Event event_)
 		{
-			if (this.m_CurrentSubState == TutorialStateComponent.SubState.SUBSTATE_HANDBRAKE_TURN && event_.GetType() == 1071 && !Application.GetApplication().GetRaceLayer().GetHUDLayer().GetTutorialHUD().IsTutorialTextAnimating())
+			if (this.m_CurrentSubState == TutorialStateComponent.SubState.SUBSTATE_HANDBRAKE_TURN && event_.GetType() == (int)sydaro.GameEvent.GameEvent.DRIVERACTION_Handbrake && !Application.GetApplication().GetRaceLayer().GetHUDLayer().GetTutorialHUD().IsTutorialTextAnimating())
 			{
 				this.m_HandbrakeTurnObjectiveComplete = true;
 				Application.GetApplication().GetRaceLayer().GetHUDLayer().GetTutorialHUD().HideAllTutorialAnimations();

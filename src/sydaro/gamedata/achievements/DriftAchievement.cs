@@ -26,11 +26,11 @@ public class DriftAchievement : FloatingPointAchievementFloat
 
 	public override bool OnEvent(cynovik.Event event_)
 	{
-		if (event_.GetType() == 1066)
+		if (event_.GetType() == (int)sydaro.GameEvent.GameEvent.DRIVERACTION_DriftStart)
 		{
 			m_ActionActive = true;
 		}
-		else if (event_.GetType() == 1067)
+		else if (event_.GetType() == (int)sydaro.GameEvent.GameEvent.DRIVERACTION_DriftStop)
 		{
 			m_ActionActive = false;
 		}
