@@ -1047,7 +1047,7 @@ namespace sydaro.ui
 		{
 			List<cynovik.Color> list = new System.Collections.Generic.List<cynovik.Color>();
 			sg.PushAppearance();
-			if (sliderType == 2)
+			if (sliderType == (int)Slider.SliderType.SLIDERTYPE_VERTICAL)
 			{
 				height = (float)System.Math.Ceiling((double)(height / 6f));
 				list.Add(cynovik.Color.RED);
@@ -1066,7 +1066,7 @@ namespace sydaro.ui
 			sg.SetColorArray(list);
 			sg.FillRect(new Rectangle((int)x, (int)y, (int)width, (int)height));
 			list.Clear();
-			if (sliderType == 2)
+			if (sliderType == (int)Slider.SliderType.SLIDERTYPE_VERTICAL)
 			{
 				list.Add(cynovik.Color.YELLOW);
 				list.Add(cynovik.Color.GREEN);
@@ -1085,7 +1085,7 @@ namespace sydaro.ui
 			sg.SetColorArray(list);
 			sg.FillRect(new Rectangle((int)x, (int)y, (int)width, (int)height));
 			list.Clear();
-			if (sliderType == 2)
+			if (sliderType == (int)Slider.SliderType.SLIDERTYPE_VERTICAL)
 			{
 				list.Add(cynovik.Color.GREEN);
 				list.Add(cynovik.Color.CYAN);
@@ -1104,7 +1104,7 @@ namespace sydaro.ui
 			sg.SetColorArray(list);
 			sg.FillRect(new Rectangle((int)x, (int)y, (int)width, (int)height));
 			list.Clear();
-			if (sliderType == 2)
+			if (sliderType == (int)Slider.SliderType.SLIDERTYPE_VERTICAL)
 			{
 				list.Add(cynovik.Color.CYAN);
 				list.Add(cynovik.Color.BLUE);
@@ -1123,7 +1123,7 @@ namespace sydaro.ui
 			sg.SetColorArray(list);
 			sg.FillRect(new Rectangle((int)x, (int)y, (int)width, (int)height));
 			list.Clear();
-			if (sliderType == 2)
+			if (sliderType == (int)Slider.SliderType.SLIDERTYPE_VERTICAL)
 			{
 				list.Add(cynovik.Color.BLUE);
 				list.Add(cynovik.Color.MAGENTA);
@@ -1142,7 +1142,7 @@ namespace sydaro.ui
 			sg.SetColorArray(list);
 			sg.FillRect(new Rectangle((int)x, (int)y, (int)width, (int)height));
 			list.Clear();
-			if (sliderType == 2)
+			if (sliderType == (int)Slider.SliderType.SLIDERTYPE_VERTICAL)
 			{
 				list.Add(cynovik.Color.MAGENTA);
 				list.Add(cynovik.Color.RED);
@@ -1169,7 +1169,7 @@ namespace sydaro.ui
 			sg.PushAppearance();
 			int[] result = new int[3];
 			MathUtilities.ConvertHSVtoRGB(result, this.m_Hue, 100, 100);
-			if (sliderType == 2)
+			if (sliderType == (int)Slider.SliderType.SLIDERTYPE_VERTICAL)
 			{
 				list.Add(cynovik.Color.WHITE);
 				list.Add(new cynovik.Color((byte)255, (byte)result[0], (byte)result[1], (byte)result[2]));
@@ -1192,7 +1192,7 @@ namespace sydaro.ui
 		{
 			List<cynovik.Color> list = new System.Collections.Generic.List<cynovik.Color>();
 			sg.PushAppearance();
-			if (sliderType == 2)
+			if (sliderType == (int)Slider.SliderType.SLIDERTYPE_VERTICAL)
 			{
 				list.Add(cynovik.Color.BLACK);
 				list.Add(cynovik.Color.WHITE);
