@@ -69,7 +69,7 @@ namespace sydaro.cameras
 
         public void SetCarActor( Actor carActor )
         {
-            m_TargetTransformComponent = (TransformComponent)carActor.GetTransformComponent();
+            m_TargetTransformComponent = carActor.GetTransformComponent();
 
             m_RigidBodyComponent = carActor.GetComponent<sydaro.physics.RigidBodyComponent>( sydaro.physics.RigidBodyComponent.Type() );
             m_RaycastCarComponent = carActor.GetComponent<RaycastCarComponent>( RaycastCarComponent.Type() );

@@ -137,7 +137,7 @@ namespace sydaro.cameras
 		public void SetCarActor(Actor carActor)
 		{
 			if(carActor != null){
-				m_TargetTransformComponent = (TransformComponent)carActor.GetTransformComponent();
+				m_TargetTransformComponent = carActor.GetTransformComponent();
 			}else{
 				m_TargetTransformComponent = null;
 			}

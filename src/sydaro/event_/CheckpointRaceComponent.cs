@@ -61,7 +61,7 @@ namespace sydaro.event_
             SetInRaceState(placeholderState);
 
             // Intro State
-            CinematicStateComponent introState = (CinematicStateComponent)this.GetRaceStateFromDatabase<CinematicStateComponent>(
+            CinematicStateComponent introState = this.GetRaceStateFromDatabase<CinematicStateComponent>(
                 object_.GetObject("IntroState"),
                 sceneDeserializer,
                 CinematicStateComponent.Type());
@@ -76,7 +76,7 @@ namespace sydaro.event_
 
 
             // Winning Outro State
-            m_WinOutroState = (CinematicStateComponent)this.GetRaceStateFromDatabase<CinematicStateComponent>(
+            m_WinOutroState = this.GetRaceStateFromDatabase<CinematicStateComponent>(
                 object_.GetObject("PlayerWinOutroState"),
                 sceneDeserializer,
                 CinematicStateComponent.Type());
@@ -89,7 +89,7 @@ namespace sydaro.event_
 
 
             // Losing Outro State
-            m_LoseOutroState = (CinematicStateComponent)this.GetRaceStateFromDatabase<CinematicStateComponent>(
+            m_LoseOutroState = this.GetRaceStateFromDatabase<CinematicStateComponent>(
                      object_.GetObject("PlayerLoseOutroState"),
                      sceneDeserializer,
                      CinematicStateComponent.Type());
@@ -101,7 +101,7 @@ namespace sydaro.event_
             }
 
             // Result State
-            m_ResultState = (ResultStateComponent)this.CreatePlaceholderState<ResultStateComponent>();
+            m_ResultState = this.CreatePlaceholderState<ResultStateComponent>();
         }
 
         public static void Deserialize(
@@ -156,15 +156,15 @@ namespace sydaro.event_
             m_StartPointInfo = new TrackSplinePointInfo(m_StartLine.GetTrackFixedPositionComponent().GetSplinePointInfo());
             if (IsReversed())
             {
-                (driver as RaycastDriver).SetCarToFaceDown(-m_StartPointInfo.GetTangent());
+                driver.SetCarToFaceDown(-m_StartPointInfo.GetTangent());
             }
             else
             {
-                (driver as RaycastDriver).SetCarToFaceDown(m_StartPointInfo.GetTangent());
+                driver.SetCarToFaceDown(m_StartPointInfo.GetTangent());
             }
 
-            (driver as RaycastDriver).SetCarPosition(m_StartPointInfo.GetPosition());
-            (driver as RaycastDriver).SetCarVelocity(new Vectormath.Aos.Vector3(0.0f, 0.0f, 0.0f));
+            driver.SetCarPosition(m_StartPointInfo.GetPosition());
+            driver.SetCarVelocity(new Vectormath.Aos.Vector3(0.0f, 0.0f, 0.0f));
             driver.GetTrackPositionComponent().UpdateFromTransformComponent();
         }
 
@@ -340,7 +340,7 @@ namespace sydaro.event_
 
         protected override void OnReset()
         {
-            this.ResetDriver(this.GetLocalDriver() as RaycastDriver);
+            this.ResetDriver(this.GetLocalDriver());
             this.SetNextState(this.GetIntroState());
             m_WinOutroState.Reset();
             m_LoseOutroState.Reset();
@@ -354,7 +354,7 @@ namespace sydaro.event_
         protected override void OnStartRace()
         {
             base.StartSounds();
-            if ((GetLocalDriver() as RaycastDriver).IsCop())
+            if (GetLocalDriver().IsCop())
             {
                 GetLocalDriver().GetSounds().StartSirenSound();
             }
@@ -379,7 +379,7 @@ namespace sydaro.event_
             }
 
             GetLocalDriver().GetSounds().StopEngineSound();
-            if ((GetLocalDriver() as RaycastDriver).IsCop())
+            if (GetLocalDriver().IsCop())
             {
                 GetLocalDriver().GetSounds().StopSirenSound();
             }

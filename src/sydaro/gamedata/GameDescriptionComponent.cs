@@ -42,7 +42,7 @@ namespace sydaro.gamedata
 
         public override void LoadData( ISceneLookup lookup, Object object_ )
         {         
-            base.LoadData( (ISceneLookup)lookup, object_ );
+            base.LoadData( lookup, object_ );
 
             ObjectCache objCache = Application.GetApplication().GetM3GCache();
 

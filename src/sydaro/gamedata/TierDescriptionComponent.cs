@@ -50,7 +50,7 @@ namespace sydaro.gamedata
 
         public override void LoadData( ISceneLookup lookup, Object object_ )
         {
-            base.LoadData( (ISceneLookup)lookup, object_ );
+            base.LoadData( lookup, object_ );
 
             m_TierName      = object_.GetString( "TierName" );
             m_EventsRequiredToUnlock = object_.GetInt( "EventsRequiredToUnlock" );

@@ -1379,7 +1379,7 @@ namespace sydaro.layers
         private void SetCurrentCameraType(CameraType cameraType) {
             Application.GetApplication().GetOptions().cameraMode.SetValue((int)cameraType);
             m_CurrentCameraType = cameraType;
-            NFSScene scene = m_NfsScene as NFSScene;
+            NFSScene scene = m_NfsScene;
             scene.SwitchInGameCamera(m_CurrentCameraType);
         }
 

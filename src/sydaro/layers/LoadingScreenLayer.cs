@@ -250,7 +250,7 @@ namespace sydaro.layers
 			m_IsInDialog = false;
 
 			Application app = Application.GetApplication();
-			RaceLayer raceLayer = (RaceLayer)app.GetRaceLayer();
+			RaceLayer raceLayer = app.GetRaceLayer();
 
 			app.GetSpecialObjectManager().Clear();
 			app.GetAchievements().Reset();
@@ -283,7 +283,7 @@ namespace sydaro.layers
 			if (IsLoadingFinished() && !m_IsInDialog)
 			{
 				Application app = Application.GetApplication();
-				RaceLayer raceLayer = (RaceLayer)app.GetRaceLayer();
+				RaceLayer raceLayer = app.GetRaceLayer();
 
 				if (raceLayer != null)
 				{

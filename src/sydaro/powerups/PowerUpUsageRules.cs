@@ -83,7 +83,7 @@ namespace sydaro.powerups
             switch (id)
             {
                 case PowerUpID.Nitro:
-                    return ((NitroPowerUp)((PowerUpState)manager.GetPowerUpState(PowerUpID.Nitro)).GetPowerUp()).GetNitroCharge() > sydaro.debug.Tweaks.GetNitroActivationThresholdCop();
+                    return ((NitroPowerUp)manager.GetPowerUpState(PowerUpID.Nitro).GetPowerUp()).GetNitroCharge() > sydaro.debug.Tweaks.GetNitroActivationThresholdCop();
                 case PowerUpID.Roadblock:
                     return true;
                 case PowerUpID.SpikeStrip:
