@@ -150,7 +150,7 @@ namespace sydaro.cameras
                 // We use 40% of the acceleration zoom value (the offset's z component will be negative in our case)
                 offset = offset + new Vector3( 0.0f, 0.0f, -( m_AccelerationZoom.GetFilteredValue() * 0.4f + m_SpikeStripDeploymentZoom.GetFilteredValue() ) );
                 
-                float clampedSpeedRatio = (float)Math.Min( carVelocityRatio, 1.0f );
+                float clampedSpeedRatio = Math.Min( carVelocityRatio, 1.0f );
 
                 // Add some offset scale based on speed
                 m_SmoothedOffsetScale.SetTargetValue( clampedSpeedRatio * 0.1f + 1.0f );

@@ -45,12 +45,12 @@ namespace sydaro.cameras
             if (this.m_TargetTransformComponent != null)
             {
                 float velocity = Vector3.length(this.m_RigidBodyComponent.GetLinearVelocity());
-                float velocityParameter = (float)System.Math.Min(1.0f, velocity / m_CarMaxVelocity);
+                float velocityParameter = System.Math.Min(1.0f, velocity / m_CarMaxVelocity);
 
                 float FovMax = this.m_FovSpring.GetMaxValue();
                 float FovMin = this.m_FovSpring.GetMinValue();
 
-                float fov = (float)System.Math.Min(FovMax, (FovMin) + (velocityParameter * (FovMax - FovMin)));
+                float fov = System.Math.Min(FovMax, (FovMin) + (velocityParameter * (FovMax - FovMin)));
 
                 this.m_FovSpring.SetTargetValue(fov);
                 this.m_FovSpring.Update(timestep);

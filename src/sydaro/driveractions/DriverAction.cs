@@ -177,7 +177,7 @@ namespace sydaro.driveractions
 
             GetManager().ResetComboTimer();
 
-            GetManager().AddPoints((int)GetPointsToAward());
+            GetManager().AddPoints(GetPointsToAward());
 
             m_IsActionActive = true;
             m_TimeSinceActivation = 0.0f;

@@ -45,10 +45,10 @@ namespace sydaro.driveractions {
 
             Vector2 velocityDirection = velocity2d / speed;
             float slipAngle = MathUtilities.GetSignedAngle(carForward2d, velocityDirection);
-            float slipAngleAbs = (float)Math.Abs(slipAngle);
+            float slipAngleAbs = Math.Abs(slipAngle);
 
             float angularVelocity = Vector3.dot(raycastCarComponent.GetRigidBodyComponent().GetAngularVelocity(), carRight);
-            float angularVelocityAbs = (float)Math.Abs(angularVelocity);
+            float angularVelocityAbs = Math.Abs(angularVelocity);
 
             if (m_WaitingToReset)
             {
@@ -67,7 +67,7 @@ namespace sydaro.driveractions {
             }
 
             float angle = MathUtilities.GetSignedAngle(m_StartingDirection2d, carForward2d);
-            float angleAbs = (float)Math.Abs(angle);
+            float angleAbs = Math.Abs(angle);
 
             bool haveHandbrake = raycastCarComponent.GetVehicleInputStateComponent().GetInput(sydaro.car.VehicleInputStateComponent.InputType.Handbrake) > 0.0f;
 

@@ -231,7 +231,7 @@ namespace sydaro.driveractions
 
                 TrackObjectQuery trackObjectQuery = GetTrackObjectQuery(otherRBComponent.GetActor());
                 QueryObject queryObject = trackObjectQuery.GetQueriedObject1();
-                float relativeVelocity = (float)System.Math.Abs(Vector3.dot(queryObject.GetRelativeVelocityWorld(), normal));
+                float relativeVelocity = System.Math.Abs(Vector3.dot(queryObject.GetRelativeVelocityWorld(), normal));
 
                 if (relativeVelocity >= Tweaks.GetNudgeCollisionMin())
                 {

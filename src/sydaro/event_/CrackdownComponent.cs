@@ -584,7 +584,7 @@ namespace sydaro.event_{
 				crackdownOpponent.m_IntroVO = opponentCarDescription.GetSoundBaseName();
 				if (crackdownOpponent.m_Health != null)
 				{
-					crackdownOpponent.m_Health.SetMaxHealth((float)opponentList[i].m_Health);
+					crackdownOpponent.m_Health.SetMaxHealth(opponentList[i].m_Health);
 				}
 				this.m_Opponents.Add(crackdownOpponent);
 			}

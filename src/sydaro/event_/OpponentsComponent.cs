@@ -70,9 +70,9 @@ namespace sydaro.event_
                 m_CannotNitro = node.GetBoolean("CannotNitro", false);
                 
                 Object colorData = node.GetObject("Color");
-                byte R = (byte)colorData.GetUnsignedChar("Red");
-                byte G = (byte)colorData.GetUnsignedChar("Green");
-                byte B = (byte)colorData.GetUnsignedChar("Blue");
+                byte R = colorData.GetUnsignedChar("Red");
+                byte G = colorData.GetUnsignedChar("Green");
+                byte B = colorData.GetUnsignedChar("Blue");
                 m_Color = new cynovik.Color((byte)255, R, G, B);
 
                 m_Health = node.Get<float>("Health", 50.0f);

@@ -333,13 +333,13 @@ namespace sydaro.event_
 								Application.GetApplication().GetRaceLayer().GetHUDLayer().PostEventMessage(options);
 						
 								float remainingTime = Tweaks.GetEventHUDMessageDisplayTime() + 0.5f;
-								if ((int)total == (int)completed + 3)
+								if (total == completed + 3)
 								{
-									m_Post3RemainingTime = (float)timeAttackInfo.GetTimer().GetSeconds() - remainingTime;
+									m_Post3RemainingTime = timeAttackInfo.GetTimer().GetSeconds() - remainingTime;
 								}
-								else if ((int)total == (int)completed + 1)
+								else if (total == completed + 1)
 								{
-									m_Post1RemainingTime = (float)timeAttackInfo.GetTimer().GetSeconds() - remainingTime;
+									m_Post1RemainingTime = timeAttackInfo.GetTimer().GetSeconds() - remainingTime;
 								}
 							
 							}

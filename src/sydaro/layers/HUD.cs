@@ -697,7 +697,7 @@ namespace sydaro.layers
                     m_SpikeStripHUDAlpha.Reset(1.0f, 0.0f, fadeTimeMillis, InterpolationType.INTERP_Linear);
 
                     if (m_SpikeStripHUDGreen) {
-                        m_BehindCarMarkerAnimation.Reset(0.0f, 1.0f, (int)(2 * fadeTimeMillis), InterpolationType.INTERP_Linear);
+                        m_BehindCarMarkerAnimation.Reset(0.0f, 1.0f, 2 * fadeTimeMillis, InterpolationType.INTERP_Linear);
                         m_BehindCarMarkerRotationTime.Reset(0.0f, 1.0f, fadeTimeMillis, InterpolationType.INTERP_Linear);
                         m_BehindCarMarkerAlphaFactor.SetConstantValue(1.0f);
                         m_BehindCarMarkerAngle = 0;
@@ -1159,7 +1159,7 @@ namespace sydaro.layers
 
         protected virtual void DrawTimer(Layout layout) {
             if (m_RaceComponent.GetRaceTimer() != null) {
-                m_TempString = LocaleUtilities.GetTimeString((float)System.Math.Max(0.0f, m_RaceComponent.GetRaceTimer().GetSeconds()));
+                m_TempString = LocaleUtilities.GetTimeString(System.Math.Max(0.0f, m_RaceComponent.GetRaceTimer().GetSeconds()));
                 m_TimerGetawayEntity.SetText(m_TempString);
             }
         }
@@ -1412,7 +1412,7 @@ namespace sydaro.layers
             if (m_RaceComponent.ShouldDrawHUD()) {
                 if (m_ProfileActionMessageSublayout != null && !m_ProfileActionMessageQueue.IsEmpty()) {
                     Layout messageLayout = m_ProfileActionMessageSublayout.GetLayout();
-                    FloatRectangle backgroundRect = m_ProfileActionMessageSublayout.GetRect(0, 0, (int)GetWidth(), (int)GetHeight());
+                    FloatRectangle backgroundRect = m_ProfileActionMessageSublayout.GetRect(0, 0, GetWidth(), GetHeight());
                     HUDMessageOptions message = m_ProfileActionMessageQueue.GetActiveMessage().GetMessage();
                     messageLayout.SetAlphaFactor(comboTimerFraction);
 
@@ -1670,7 +1670,7 @@ namespace sydaro.layers
             float timeSeconds = timestep.GetSeconds();
             float oldEffectsFactor = m_JammerOrEMPEffectFactor * SHAKE_MAG;
             m_JammerOrEMPEffectFactor += m_IsJammerOrEMPTarget ? (timeSeconds / mainTransitionTimeSecs) : -(timeSeconds / mainTransitionTimeSecs);
-            m_JammerOrEMPEffectFactor = (float)System.Math.Max(System.Math.Min(1.0f, m_JammerOrEMPEffectFactor), 0);
+            m_JammerOrEMPEffectFactor = System.Math.Max(System.Math.Min(1.0f, m_JammerOrEMPEffectFactor), 0);
 
             m_ShakeTimer += SHAKE_FREQ * timestep.GetSeconds();
 
@@ -1770,7 +1770,7 @@ namespace sydaro.layers
 
 
                 float timeFraction = cynovik.math.math.clamp((float)spikeStripPowerUp.RemainingTimeUntilDeployment() / (float)spikeStripPowerUp.MaximumTimeUntilDeployment(), 0.0f, 1.0f);
-                int divisor = (int)System.Math.Max((int)(64 * timeFraction) - 1, 0);
+                int divisor = System.Math.Max((int)(64 * timeFraction) - 1, 0);
 
                 bool isGoodDivisor = false;
                 if ((NextPowerOfTwo.nextPowerOfTwo((uint)(divisor))) == (divisor)) {

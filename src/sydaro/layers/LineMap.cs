@@ -137,7 +137,7 @@ namespace sydaro.layers
             }
             else if (m_RoadRaceComponent != null)
             {
-                return math.clamp((((float)(m_RoadRaceComponent.GetPercentCompleteForCurrentLap(m_RoadRaceComponent.GetLocalDriver()) / 100.0f) + (float)m_RoadRaceComponent.GetLapsCompleted(m_RoadRaceComponent.GetLocalDriver())) / m_RoadRaceComponent.GetNumLapsRequired()), 0.0f, 1.0f);
+                return math.clamp((((m_RoadRaceComponent.GetPercentCompleteForCurrentLap(m_RoadRaceComponent.GetLocalDriver()) / 100.0f) + (float)m_RoadRaceComponent.GetLapsCompleted(m_RoadRaceComponent.GetLocalDriver())) / m_RoadRaceComponent.GetNumLapsRequired()), 0.0f, 1.0f);
             }
             return 0.0f;
         }

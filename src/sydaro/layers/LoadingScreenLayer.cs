@@ -211,7 +211,7 @@ namespace sydaro.layers
 
 				if (m_LoadingTips.Count > 0)
 				{
-					m_CurrentLoadingTipIndex = (int)(Application.GetRandomFast().Next() % m_LoadingTips.Count);
+					m_CurrentLoadingTipIndex = Application.GetRandomFast().Next() % m_LoadingTips.Count;
 				}
 					
 				UpdateLoadingTip();
@@ -656,7 +656,7 @@ namespace sydaro.layers
 				m_LoadingScreenTipTimer = 0.0f;
 				if (m_LoadingTips.Count > 0)
 				{
-					m_CurrentLoadingTipIndex = (int)(Application.GetRandomFast().Next() % m_LoadingTips.Count);
+					m_CurrentLoadingTipIndex = Application.GetRandomFast().Next() % m_LoadingTips.Count;
 				}
 
 				UpdateLoadingTip();

@@ -171,9 +171,9 @@ namespace sydaro.layers
 
         private bool IsAnyPowerUpActive()
         {
-            PowerUpID overdrivePowerUpID = (PowerUpID)(m_PlayerIsCop ? PowerUpID.EMP : PowerUpID.Overdrive);
-            PowerUpID jammerPowerUpID = (PowerUpID)(m_PlayerIsCop ? PowerUpID.Roadblock : PowerUpID.Jammer);
-            PowerUpID oilSlickPowerUpID = (PowerUpID)(m_PlayerIsCop ? PowerUpID.SpikeStrip : PowerUpID.OilSlick);
+            PowerUpID overdrivePowerUpID = m_PlayerIsCop ? PowerUpID.EMP : PowerUpID.Overdrive;
+            PowerUpID jammerPowerUpID = m_PlayerIsCop ? PowerUpID.Roadblock : PowerUpID.Jammer;
+            PowerUpID oilSlickPowerUpID = m_PlayerIsCop ? PowerUpID.SpikeStrip : PowerUpID.OilSlick;
 
             bool anyDischarging = IsPowerupDischarging(overdrivePowerUpID) || IsPowerupDischarging(jammerPowerUpID) || IsPowerupDischarging(oilSlickPowerUpID);
             return anyDischarging;

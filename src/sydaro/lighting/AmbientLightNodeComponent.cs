@@ -30,9 +30,9 @@ namespace sydaro.lighting
             m_TrackFixedPosition = GetComponent<TrackFixedPositionComponent>(TrackFixedPositionComponent.Type());
 
             cynovik.serialization.Object colour = object_.GetObject("Colour");
-            byte red = (byte)colour.GetUnsignedChar("Red");
-            byte green = (byte)colour.GetUnsignedChar("Green");
-            byte blue = (byte)colour.GetUnsignedChar("Blue");
+            byte red = colour.GetUnsignedChar("Red");
+            byte green = colour.GetUnsignedChar("Green");
+            byte blue = colour.GetUnsignedChar("Blue");
             m_Colour = new Color((byte)255, red, green, blue);
 
             m_NoEnvironmentTint = object_.GetBoolean("NoEnvironmentTint");

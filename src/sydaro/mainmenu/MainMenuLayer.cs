@@ -1276,8 +1276,8 @@ namespace sydaro.mainmenu
 
 			Vector3 noise = new Vector3(0, 0, 0);
 
-			noise.mX = PerlinNoise.Noise1((float)m_NoiseTimer + copMutator)*m_NoiseSizeXFilter.GetValue();
-			noise.mZ = PerlinNoise.Noise1((float)m_NoiseTimer + copMutator2)*m_NoiseSizeZFilter.GetValue();
+			noise.mX = PerlinNoise.Noise1(m_NoiseTimer + copMutator)*m_NoiseSizeXFilter.GetValue();
+			noise.mZ = PerlinNoise.Noise1(m_NoiseTimer + copMutator2)*m_NoiseSizeZFilter.GetValue();
 
 			return noise;
 		}

@@ -160,7 +160,7 @@ namespace sydaro.powerups
 
       powerupUpdate.extraState.emp_effectTimer = m_EmpMeshLoopTimer;
       powerupUpdate.extraState.emp_lockOnCount = (int)m_LockOnStep;
-      powerupUpdate.extraState.emp_lockOnTimer = (uint)m_LockOnStepTimer;
+      powerupUpdate.extraState.emp_lockOnTimer = m_LockOnStepTimer;
     }
 
     public override void ApplyUpdate( PowerupUpdate powerupUpdate )
@@ -217,7 +217,7 @@ namespace sydaro.powerups
       float length_to_complete_point = Vector3.length(completion_point - frame_rect_start_pos);
 
       Vector3 frame_rect_pos = frame_rect_start_pos + dir_to_opponent * ((float)m_LockOnStep * length_to_complete_point / (float)m_LockOnStepCount);
-      Vector3 fill_rect_pos = Vector3.lerp((float)completion, frame_rect_pos, opponent_pos);
+      Vector3 fill_rect_pos = Vector3.lerp(completion, frame_rect_pos, opponent_pos);
 
       if (completion > frame_rect_start_interp_time)
       {
@@ -288,7 +288,7 @@ namespace sydaro.powerups
         // Check if the player will continue to close on the driver
         m_IsTargetEscaping = true;
 
-        float distance = (float)System.Math.Abs(GetOpponentDistance(m_Target) - GetOpponentDistance(GetDriver()));
+        float distance = System.Math.Abs(GetOpponentDistance(m_Target) - GetOpponentDistance(GetDriver()));
         if (distance > 0.0f && distance < m_LockOnRange)
         {
           // Check if we're close enough - this also prevents the driver from being hit if it's too far outside the lock on

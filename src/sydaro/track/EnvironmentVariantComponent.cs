@@ -86,9 +86,9 @@ public class EnvironmentVariantComponent : cynovik.componentsold.Component
         m_FogReplacement = lookup.FindComponent<FogComponent>(object_.GetObject("FogReplacement"));
         
         cynovik.serialization.Object ambientLightColour = object_.GetObject("AmbientLightColour");
-        byte r = (byte)ambientLightColour.GetUnsignedChar("Red");
-        byte g = (byte)ambientLightColour.GetUnsignedChar("Green");
-        byte b = (byte)ambientLightColour.GetUnsignedChar("Blue");
+        byte r = ambientLightColour.GetUnsignedChar("Red");
+        byte g = ambientLightColour.GetUnsignedChar("Green");
+        byte b = ambientLightColour.GetUnsignedChar("Blue");
         m_AmbientLightColour = new cynovik.Color((byte)255, r, g, b);
     }
     

@@ -56,8 +56,8 @@ namespace sydaro.track
 
 		public override void LoadData(ISceneLookup lookup, Object object_)
 		{
-			m_Offset = (float)object_.GetFloat("Offset");
-			m_Distance = (float)object_.GetFloat("Distance");
+			m_Offset = object_.GetFloat("Offset");
+			m_Distance = object_.GetFloat("Distance");
 
 			// Need to get the Path component and set it as the Path component.
 			Object pathComponentObj = object_.GetObject("PathComponent");
