@@ -1020,9 +1020,9 @@ namespace sydaro.ui
 			{
 				CarDescriptionComponent carDescriptionComponent = this.m_CarDescriptions[newCarDescriptionIndex];
 				this.GetCurrentLayout().SetMutableText("UI_CAR_TXT_BRANDS_MODEL", TextManager.GetInstance().GetString(carDescriptionComponent.GetManufacturer()) + " " + TextManager.GetInstance().GetString(carDescriptionComponent.GetModel()));
-				this.m_HdlBarValue.SetTargetValue((float)carDescriptionComponent.GetHandling() / 10f, 500, InterpolationType.INTERP_Smooth);
-				this.m_AccBarValue.SetTargetValue((float)carDescriptionComponent.GetAcceleration() / 10f, 500, InterpolationType.INTERP_Smooth);
-				this.m_SpdBarValue.SetTargetValue((float)carDescriptionComponent.GetSpeed() / 10f, 500, InterpolationType.INTERP_Smooth);
+				this.m_HdlBarValue.SetTargetValue(carDescriptionComponent.GetHandling() / 10f, 500, InterpolationType.INTERP_Smooth);
+				this.m_AccBarValue.SetTargetValue(carDescriptionComponent.GetAcceleration() / 10f, 500, InterpolationType.INTERP_Smooth);
+				this.m_SpdBarValue.SetTargetValue(carDescriptionComponent.GetSpeed() / 10f, 500, InterpolationType.INTERP_Smooth);
 			}
 		}
 

@@ -691,7 +691,7 @@ namespace sydaro.ui
             m_AchievementSoundTime += timestep.GetSeconds();
             foreach (float time in m_AchievementSounds)
             {
-                if ((float)time <= m_AchievementSoundTime)
+                if (time <= m_AchievementSoundTime)
                 {
                     new Sound("ui/unique/achieved", default(bullet.btVector3), true);
                 }

@@ -310,7 +310,7 @@ namespace sydaro.ui
 			}
 			if(raceDescription != null)
 			{
-				LayoutLayerFactory.GetInstance().ChangedToScreen((int)sydaro.mainmenu.MainMenuLayer.GetEventSelectScreen(Application.GetApplication().GetProgressionManager().GetTierIndexInCareer(raceDescription.GetParentTier().GetTierID()), careerType));
+				LayoutLayerFactory.GetInstance().ChangedToScreen(sydaro.mainmenu.MainMenuLayer.GetEventSelectScreen(Application.GetApplication().GetProgressionManager().GetTierIndexInCareer(raceDescription.GetParentTier().GetTierID()), careerType));
 			}
 			lf.ChangedToScreen((int)Screen.SCREEN_SHOWROOM);
 

@@ -1717,11 +1717,11 @@ namespace sydaro.ui
                 float normalAnchorOffsetY = mapRegion.GetAnchorOffsetY();
 
                 mapRegion.SetAnchorOffset(0.0f, 0.0f);
-                float pixelOffset = (float)mapRegion.GetHeight(0, windowHeight) - windowHeight;
+                float pixelOffset = mapRegion.GetHeight(0, windowHeight) - windowHeight;
 
                 mapRegion.SetAnchorOffset(normalAnchorOffsetX, normalAnchorOffsetY);
 
-                float pixelsPerTier = (float)(pixelOffset / 3);
+                float pixelsPerTier = pixelOffset / 3;
                 eventMapAnchorYOffset = -((float)tierIndex * pixelsPerTier / windowHeight);
 
                 if (eventMapAnchorYOffset != 0)

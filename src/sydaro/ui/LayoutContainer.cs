@@ -39,7 +39,7 @@ namespace sydaro.ui
 				{
 					if (m_Layout != null)
 					{
-						m_Layout.OnPointerReleased(m_X, m_Y, m_Width, m_Height, pointerReleaseEvent.GetX(), (int)pointerReleaseEvent.GetY(), pointerReleaseEvent.GetPointer());
+						m_Layout.OnPointerReleased(m_X, m_Y, m_Width, m_Height, pointerReleaseEvent.GetX(), pointerReleaseEvent.GetY(), pointerReleaseEvent.GetPointer());
 					}
 				}
 			}
@@ -51,7 +51,7 @@ namespace sydaro.ui
 				{
 					if (m_Layout != null)
 					{
-						m_Layout.OnPointerPressed(m_X, m_Y, m_Width, m_Height, pointerPressEvent.GetX(), (int)pointerPressEvent.GetY(), pointerPressEvent.GetPointer());
+						m_Layout.OnPointerPressed(m_X, m_Y, m_Width, m_Height, pointerPressEvent.GetX(), pointerPressEvent.GetY(), pointerPressEvent.GetPointer());
 					}
 				}
 			}

@@ -253,7 +253,7 @@ namespace sydaro.ui
 
         public static void UpdateSubLayoutBar( SubLayout sublayout, float normalisedPosition, FloatRectangle parentRect ) 
         {
-            FloatRectangle subLayoutRect = sublayout.GetRect( (float) parentRect.Left, (float) parentRect.Top, (float) parentRect.Width, (float) parentRect.Height );
+            FloatRectangle subLayoutRect = sublayout.GetRect( parentRect.Left, parentRect.Top, parentRect.Width, parentRect.Height );
             float indent = (subLayoutRect.Height / 7.0f) * 2.1f;
             float offset = 0.0f;
             if ( subLayoutRect.Height > 30.0f )
@@ -966,7 +966,7 @@ namespace sydaro.ui
                     bgEntity.SetTransitionType( (TransitionType)( transitionType ) );
                     bgEntity.SetTransitionFlags( (TransitionFlags)( transitionFlag | (int)TransitionFlags.SCALE ), InterpolationType.INTERP_SmoothOut );
                     bgEntity.SetInitialDelay( initialDelay );
-                    bgEntity.SetTargetScale( fromScale, toScale, fromAlpha, toAlpha, (InterpolationType)( interpType ) );
+                    bgEntity.SetTargetScale( fromScale, toScale, fromAlpha, toAlpha, interpType );
                 }
             }
             

@@ -230,7 +230,7 @@ namespace sydaro.ui
 			}
 			if (this.m_Banner != null)
 			{
-				this.m_BannerX.SetConstantValue((float)this.m_BannerRect.Width);
+				this.m_BannerX.SetConstantValue(this.m_BannerRect.Width);
 				this.m_BannerX.SetTargetValue(0f, 500, InterpolationType.INTERP_Smooth);
 			}
 		}
@@ -437,7 +437,7 @@ namespace sydaro.ui
 				this.m_BannerTexture.SetWrapping(240, 240);
 				this.m_BannerTexture.SetFiltering(208, 209);
 				this.m_BannerRect = this.GetCurrentLayout().GetEntityRect("BANNER", 0f, 0f, width, height);
-				this.m_BannerX.SetConstantValue((float)this.m_BannerRect.Width);
+				this.m_BannerX.SetConstantValue(this.m_BannerRect.Width);
 				this.m_BannerX.SetTargetValue(0f, 500, InterpolationType.INTERP_Smooth);
 			}
 		}
@@ -629,7 +629,7 @@ namespace sydaro.ui
 			if (this.m_Banner != null)
 			{
 				sg.SetIdentity();
-				sg.DrawTextureRegion((float)this.m_BannerRect.Left + this.m_BannerX.GetValue(), (float)this.m_BannerRect.Top, (float)this.m_BannerRect.Right() + this.m_BannerX.GetValue(), (float)this.m_BannerRect.Bottom(), this.m_BannerTexture, 0f, 0f, (float)this.m_Banner.GetImageWidth() / (float)this.m_BannerTexture.GetImage().GetWidth(), (float)this.m_Banner.GetImageHeight() / (float)this.m_Banner.GetImage().GetHeight());
+				sg.DrawTextureRegion(this.m_BannerRect.Left + this.m_BannerX.GetValue(), this.m_BannerRect.Top, this.m_BannerRect.Right() + this.m_BannerX.GetValue(), this.m_BannerRect.Bottom(), this.m_BannerTexture, 0f, 0f, (float)this.m_Banner.GetImageWidth() / (float)this.m_BannerTexture.GetImage().GetWidth(), (float)this.m_Banner.GetImageHeight() / (float)this.m_Banner.GetImage().GetHeight());
 			}
 		}
 	}

@@ -588,7 +588,7 @@ namespace sydaro.ui
 			}
 			
 			float amplitudeConstant = 0.5f;
-			return (float)System.Math.Max(0.0f, 1.0f - amplitudeConstant * s);
+			return System.Math.Max(0.0f, 1.0f - amplitudeConstant * s);
 		}
 		
 		Vector2 MenuAngleToScreenPosition(float angle)
