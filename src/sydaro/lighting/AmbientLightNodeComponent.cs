@@ -92,8 +92,7 @@ namespace sydaro.lighting
 
         public string ToDebugString()
         {
-            string str = new AmbientLightingPointInfo(this).ToDebugString() + " MPD " + GetMainPathDistance();
-            return str;
+            return new AmbientLightingPointInfo(this).ToDebugString() + " MPD " + GetMainPathDistance();
         }
 
         private void DuplicateFrom(AmbientLightingNodeComponent other)

@@ -82,8 +82,7 @@ namespace sydaro.rendering
 			int maxParticles = emitter.GetMaxParticleCount();
 			ParticleMode mode = emitter.GetParticleMode();
 			EmissionMode emissionMode = emitter.GetEmissionMode();
-			Emitter emitter2 = Emitter.CreateEmitter(type, maxParticles, mode, emissionMode);
-			return emitter2;
+			return Emitter.CreateEmitter(type, maxParticles, mode, emissionMode);
 		}
 
 		
