@@ -51,7 +51,7 @@ namespace cynovik.app
 
         private static Application myApp = null;
 
-        private static System.Random GetRandomFast_ptr = new System.Random();
+        private static System.Random s_RandomFast = new System.Random();
 
         private GameTimer m_TimerApp = new GameTimer();
 
@@ -137,7 +137,7 @@ namespace cynovik.app
 
         public static System.Random GetRandomFast()
         {
-            return GetRandomFast_ptr;
+            return s_RandomFast;
         }
 
         public override void OnCreate()
@@ -148,7 +148,7 @@ namespace cynovik.app
             this.GetLayerStack().Push(new SYDAROBackgroundLayer(Color.BLACK));
         }
 
-        private bool OnActivate_s_Activated;
+        private bool m_HasBeenActivated;
 
         public override void OnActivate()
         {
@@ -171,7 +171,7 @@ namespace cynovik.app
                 Platform.GetPlatform().GetView().ClearInput();
                 IPSP.GetIPSP().Resume();
                 SoundManager soundManager = SoundManager.GetSoundManager();
-                if (this.OnActivate_s_Activated)
+                if (this.m_HasBeenActivated)
                 {
                     if (Platform.GetPlatform().CompareDeviceVersion("4.2") == 0 || Platform.GetPlatform().CompareDeviceVersion("4.0") == 0 || Platform.GetPlatform().CompareDeviceVersion("4.0.1") == 0 || Platform.GetPlatform().CompareDeviceVersion("4.0.2") == 0)
                     {
@@ -180,11 +180,11 @@ namespace cynovik.app
                 }
                 soundManager.SetCategoryMute("master", false);
                 this.OnEvent(new ResumedGameEvent());
-                if (!this.OnActivate_s_Activated)
+                if (!this.m_HasBeenActivated)
                 {
                     IntroSplashLayer introLayer = new IntroSplashLayer();
                     this.GetLayerStack().Push(introLayer);
-                    this.OnActivate_s_Activated = true;
+                    this.m_HasBeenActivated = true;
                 }
             }
         }
