@@ -406,13 +406,13 @@ namespace general.math
             }
             else if (green == maxRGB)
             {
-                int unconvertedHue2 = blue - red;
-                hue = (60 * unconvertedHue2) + (30720 * delta);
+                int unconvertedHue = blue - red;
+                hue = (60 * unconvertedHue) + (30720 * delta);
             }
             else
             {
-                int unconvertedHue3 = red - green;
-                hue = (60 * unconvertedHue3) + (61440 * delta);
+                int unconvertedHue = red - green;
+                hue = (60 * unconvertedHue) + (61440 * delta);
             }
             hsvArray[0] = (hue / delta) % 360;
             hsvArray[1] = 100 - ((100 * minRGB) / maxRGB);
@@ -460,16 +460,16 @@ namespace general.math
 
         public static float RadiusSquaredToContain(Vector3 centre, BoundingBox box)
         {
-            Vector3 max_centre = box.GetMin() - centre;
-            Vector3 min_centre = box.GetMax() - centre;
+            Vector3 min_centre = box.GetMin() - centre;
+            Vector3 max_centre = box.GetMax() - centre;
 
             float longest_squared = 0;
 
             for (int i = 0; i < 8; i++)
             {
-                Vector3 corner = new Vector3((i & 1) != 0 ? max_centre.mX : min_centre.mX,
-                                             (i & 2) != 0 ? max_centre.mY : min_centre.mY,
-                                             (i & 4) != 0 ? max_centre.mZ : min_centre.mZ);
+                Vector3 corner = new Vector3((i & 1) != 0 ? min_centre.mX : max_centre.mX,
+                                             (i & 2) != 0 ? min_centre.mY : max_centre.mY,
+                                             (i & 4) != 0 ? min_centre.mZ : max_centre.mZ);
                 float len = Vector3.lengthSqr(corner);
                 if (len > longest_squared)
                 {
