@@ -66,9 +66,9 @@ namespace cynovik.m3g {
         do {} while (LoadSection(in_));
 
         List<microedition.m3g.Object3D> objects = new List<microedition.m3g.Object3D>();
-        foreach (FileObject foo in m_Objects)
-            if (foo.root && foo.object_ != null)
-                objects.Add(foo.object_);
+        foreach (FileObject fileObject in m_Objects)
+            if (fileObject.root && fileObject.object_ != null)
+                objects.Add(fileObject.object_);
 
         return objects;
     }
@@ -228,7 +228,7 @@ namespace cynovik.m3g {
         }
     }
 
-      private static microedition.m3g.TriangleStripArray object_ = new microedition.m3g.TriangleStripArray();
+      private static microedition.m3g.TriangleStripArray s_TriangleStripArray = new microedition.m3g.TriangleStripArray();
 
     private void LoadNode(microedition.m3g.Node object_, BinaryReader in_)
       {
@@ -714,11 +714,11 @@ namespace cynovik.m3g {
 
     private microedition.m3g.IndexBuffer LoadTriangleStripArray(BinaryReader in_)
     {
-        LoadIndexBuffer(object_, in_);
+        LoadIndexBuffer(s_TriangleStripArray, in_);
 
-        object_.SetStripLengths(in_);
+        s_TriangleStripArray.SetStripLengths(in_);
 
-        return object_.CommitDuplicate();
+        return s_TriangleStripArray.CommitDuplicate();
     }
 
     private microedition.m3g.VertexArray LoadVertexArray(BinaryReader in_)
