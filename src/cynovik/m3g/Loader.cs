@@ -883,16 +883,16 @@ namespace cynovik.m3g {
         {
             case (byte)Object3DSubtype.M3G_OBJECT3D:
                 {
-                    byte unused1 = in_.ReadByte();
-                    byte unused2 = in_.ReadByte();
-                    byte unused3 = in_.ReadByte();
-                    int unused4 = in_.ReadInt32();
-                    int unused5 = in_.ReadInt32();
-                    string name = "";
+                    byte versionMajor = in_.ReadByte();
+                    byte versionMinor = in_.ReadByte();
+                    byte hasExternalReferences = in_.ReadByte();
+                    int totalFileSize = in_.ReadInt32();
+                    int approximateContentSize = in_.ReadInt32();
+                    string authoringField = "";
                     char ch;
                     do {
                         ch = (char)in_.ReadSByte();
-                        name += new string(ch, 1);
+                        authoringField += new string(ch, 1);
                     } while (ch != 0);
                 }
                 break;
