@@ -100,41 +100,41 @@ namespace cynovik {
 					IFFChunk.Type typeParent = parent.GetChunkType();
 				}
 			}
-			IFFChunk chunk2 = new IFFChunk(parent);
+			IFFChunk newChunk = new IFFChunk(parent);
 			char[] charName = new char[4] { (char) buf[0], (char) buf[1], (char) buf[2], (char) buf[3] };
-			chunk2.m_Name = new String(charName);
-			chunk2.m_Type = type;
-			chunk2.m_DataSize = (type == IFFChunk.Type.DATA) ? size : 0;
+			newChunk.m_Name = new String(charName);
+			newChunk.m_Type = type;
+			newChunk.m_DataSize = (type == IFFChunk.Type.DATA) ? size : 0;
 			if ( type != IFFChunk.Type.DATA ) {
-				int b = (int)size;
-				while (b >= 8) {
-					IFFChunk child = IFFChunk.Load(stream, chunk2, ref errorstate);
+				int bytesLeft = (int)size;
+				while (bytesLeft >= 8) {
+					IFFChunk child = IFFChunk.Load(stream, newChunk, ref errorstate);
 					if ( child == null || errorstate ) {
-						chunk2 = null;
+						newChunk = null;
 						return null;
 					}
-					b -= (int)child.GetSize();
+					bytesLeft -= (int)child.GetSize();
 					if ( child.GetChunkType() == IFFChunk.Type.FILLER ) {
-						chunk2.m_DataSize += child.GetSize();
+						newChunk.m_DataSize += child.GetSize();
 						child = null;
 					}
 					else {
-						chunk2.m_Children.Add(child);
+						newChunk.m_Children.Add(child);
 					}
 				}
 			}
 			else {
-				chunk2.m_Data = new byte[(uint) chunk2.m_DataSize];
-				if (stream.Read(chunk2.m_Data, (int)chunk2.m_DataSize) != (int) chunk2.m_DataSize) {
-					chunk2 = null;
+				newChunk.m_Data = new byte[(uint) newChunk.m_DataSize];
+				if (stream.Read(newChunk.m_Data, (int)newChunk.m_DataSize) != (int) newChunk.m_DataSize) {
+					newChunk = null;
 					errorstate = true;
 					return null;
 				}
-				if ((chunk2.m_DataSize & 1) != 0) {
+				if ((newChunk.m_DataSize & 1) != 0) {
 					stream.SetPosition(1, SeekOffset.CURRENT);
 				}
 			}
-			return chunk2;
+			return newChunk;
 		}
 		
 		
