@@ -348,12 +348,12 @@ namespace particles
 			position[3] = 1;
 
 			if (m_EmissionRadius > 0) {
-				float rand1 = (float)random.NextDouble()*2*(float)System.Math.PI;
-				float rand2 = ((float)random.NextDouble() - 0.5f) * (float)System.Math.PI;
-				float rand3 = (float)random.NextDouble() * m_EmissionRadius;
-				position[0] = rand3 * (float)System.Math.Cos(rand2) * (float)System.Math.Cos(rand1);
-				position[1] = rand3 * (float)System.Math.Cos(rand2) * (float)System.Math.Sin(rand1);
-				position[2] = rand3 * (float)(System.Math.Sin(rand2));
+				float azimuth = (float)random.NextDouble()*2*(float)System.Math.PI;
+				float elevation = ((float)random.NextDouble() - 0.5f) * (float)System.Math.PI;
+				float distance = (float)random.NextDouble() * m_EmissionRadius;
+				position[0] = distance * (float)System.Math.Cos(elevation) * (float)System.Math.Cos(azimuth);
+				position[1] = distance * (float)System.Math.Cos(elevation) * (float)System.Math.Sin(azimuth);
+				position[2] = distance * (float)(System.Math.Sin(elevation));
 			}
 		}
 		
