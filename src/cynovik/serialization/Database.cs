@@ -1333,23 +1333,23 @@ namespace cynovik.serialization
 			{
 				binary.FieldDefinition fieldDefinition = GetFieldDefinition(structDefinition, i);
 				byte[] data = location;
-				int index2 = index + fieldDefinition.GetOffset();
+				int fieldIndex = index + fieldDefinition.GetOffset();
 				if (fieldDefinition.GetType().primitiveType == PrimitiveType.PrimitiveTypeReference || fieldDefinition.GetType().primitiveType == PrimitiveType.PrimitiveTypeArray)
 				{
 					for (int j = 0; j < 4; ++j)
 					{
-						data[index2 + j] = 0xFF;
+						data[fieldIndex + j] = 0xFF;
 					}
 				}
 				else if (fieldDefinition.GetType().primitiveType == PrimitiveType.PrimitiveTypeInlineStruct)
 				{
-					InitializeStruct(GetStructDefinition(fieldDefinition.GetType().param), data, index2);
+					InitializeStruct(GetStructDefinition(fieldDefinition.GetType().param), data, fieldIndex);
 				}
 				else
 				{
 					for (int j = 0; j < GetFieldSize(fieldDefinition.GetType()); ++j)
 					{
-						data[index2 + j] = 0;
+						data[fieldIndex + j] = 0;
 					}
 				}
 			}

@@ -405,17 +405,17 @@ namespace cynovik
 
 				foreach( BoundField field in m_BoundFields ) {
 
-					int address2 = address + field.structOffset;
+					int fieldAddress = address + field.structOffset;
 
 					if( field.structType.primitiveType == PrimitiveType.PrimitiveTypePOD ) {
 
-						dest.SetValue( field.layoutOffset, buffer, address2 );
+						dest.SetValue( field.layoutOffset, buffer, fieldAddress );
 
 					} else if( field.structType.primitiveType == PrimitiveType.PrimitiveTypeString ) {
 
 						string temp = "";
 
-						success &= cynovik.serialization.internal_.TypeConversion.Read( db, -1, -1, buffer, address2, field.structType, ref temp );
+						success &= cynovik.serialization.internal_.TypeConversion.Read( db, -1, -1, buffer, fieldAddress, field.structType, ref temp );
 
 						dest.SetValue( field.layoutOffset, temp );
 
@@ -423,13 +423,13 @@ namespace cynovik
 
 						Symbol temp = new Symbol();
 
-						success &= cynovik.serialization.internal_.TypeConversion.Read< Symbol >( db, -1, -1, buffer, address2, field.structType, ref temp );
+						success &= cynovik.serialization.internal_.TypeConversion.Read< Symbol >( db, -1, -1, buffer, fieldAddress, field.structType, ref temp );
 
 						dest.SetValue( field.layoutOffset, temp );
 
 					} else {
 
-						success &= cynovik.serialization.internal_.TypeConversion.ConvertNumeric( temp, 0, field.layoutType, buffer, address2, field.structType );
+						success &= cynovik.serialization.internal_.TypeConversion.ConvertNumeric( temp, 0, field.layoutType, buffer, fieldAddress, field.structType );
 
 						dest.SetValue( field.layoutOffset, temp, 0 );
 
@@ -458,11 +458,11 @@ namespace cynovik
 
 				foreach( BoundField field in m_BoundFields ) {
 
-					int address2 = address + field.structOffset;
+					int fieldAddress = address + field.structOffset;
 
 					if( field.structType.primitiveType == PrimitiveType.PrimitiveTypePOD ) {
 
-						src.GetValue( field.layoutOffset, ref buffer, address2 );
+						src.GetValue( field.layoutOffset, ref buffer, fieldAddress );
 
 					} else if( field.structType.primitiveType == PrimitiveType.PrimitiveTypeString ) {
 
@@ -470,7 +470,7 @@ namespace cynovik
 
 						src.GetValue( field.layoutOffset, ref temp );
 
-						success &= internal_.TypeConversion.Write< string >( db, buffer, address2, field.structType, temp );
+						success &= internal_.TypeConversion.Write< string >( db, buffer, fieldAddress, field.structType, temp );
 
 					} else if( field.structType.primitiveType == PrimitiveType.PrimitiveTypeSymbol ) {
 
@@ -478,13 +478,13 @@ namespace cynovik
 
 						src.GetValue( field.layoutOffset, ref temp );
 
-						success &= internal_.TypeConversion.Write< Symbol >( db, buffer, address2, field.structType, temp );
+						success &= internal_.TypeConversion.Write< Symbol >( db, buffer, fieldAddress, field.structType, temp );
 
 					} else {
 
 						src.GetValue( field.layoutOffset, ref temp, 0 );
 
-						success &= internal_.TypeConversion.ConvertNumeric( buffer, address2, field.structType, temp, 0, field.layoutType );
+						success &= internal_.TypeConversion.ConvertNumeric( buffer, fieldAddress, field.structType, temp, 0, field.layoutType );
 
 					}
 
