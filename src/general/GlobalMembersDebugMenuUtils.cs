@@ -4,17 +4,17 @@ namespace general
 	{
 		public static string CombineDebugMenuItemNames(string base_, string value)
 		{
-			string temp = "";
+			string combinedName = "";
 			if(base_.Length > 0 && base_[base_.Length - 1] != '/')
 			{
-				temp = base_ + "/" + value;
+				combinedName = base_ + "/" + value;
 			}
 			else
 			{
-				temp = base_ + value;
+				combinedName = base_ + value;
 			}
 
-			return temp;
+			return combinedName;
 		}
 	}
 }

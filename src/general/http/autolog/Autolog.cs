@@ -136,8 +136,8 @@ namespace general.http.autolog
 			for (int i = 0; i < eventStatsArray.Size(); ++i)
 			{
 				Object eventDetails = eventStatsArray.GetObject(i);
-				int temp = (int)eventDetails.GetInt(DATABASE_EVENT_ID);
-				if (eventDetails.IsValid() && temp == (int)autologEventID)
+				int storedEventID = (int)eventDetails.GetInt(DATABASE_EVENT_ID);
+				if (eventDetails.IsValid() && storedEventID == (int)autologEventID)
 				{
 					return eventDetails;
 				}
