@@ -12,8 +12,8 @@ namespace cynovik.serialization.internal_
         private static MemoryStream m_src = new MemoryStream(buffer);
         private static BinaryReader br = new BinaryReader(m_src);
 
-        private static byte[] buffer2 = new byte[8];
-        private static MemoryStream m_dest = new MemoryStream(buffer2);
+        private static byte[] destBuffer = new byte[8];
+        private static MemoryStream m_dest = new MemoryStream(destBuffer);
         private static BinaryWriter bw = new BinaryWriter(m_dest);
 
         /// <summary>
@@ -1377,7 +1377,7 @@ namespace cynovik.serialization.internal_
                 else
                     return false;
 
-                System.Array.Copy(buffer2, 0, data, ind, (int)m_dest.Position);
+                System.Array.Copy(destBuffer, 0, data, ind, (int)m_dest.Position);
                 return true;
             }
         }
@@ -1443,7 +1443,7 @@ namespace cynovik.serialization.internal_
                                     return false;
                             }
                             bw.Write(val);
-                            System.Array.Copy(buffer2, 0, dest, dest_ind, 1);
+                            System.Array.Copy(destBuffer, 0, dest, dest_ind, 1);
                             return true;
                         }
 
@@ -1471,7 +1471,7 @@ namespace cynovik.serialization.internal_
                                     return false;
                             }
                             bw.Write(val);
-                            System.Array.Copy(buffer2, 0, dest, dest_ind, 1);
+                            System.Array.Copy(destBuffer, 0, dest, dest_ind, 1);
                             return true;
                         }
 
@@ -1500,7 +1500,7 @@ namespace cynovik.serialization.internal_
                                     return false;
                             }
                             bw.Write(val);
-                            System.Array.Copy(buffer2, 0, dest, dest_ind, 2);
+                            System.Array.Copy(destBuffer, 0, dest, dest_ind, 2);
                             return true;
                         }
 
@@ -1529,7 +1529,7 @@ namespace cynovik.serialization.internal_
                                     return false;
                             }
                             bw.Write(val);
-                            System.Array.Copy(buffer2, 0, dest, dest_ind, 2);
+                            System.Array.Copy(destBuffer, 0, dest, dest_ind, 2);
                             return true;
                         }
 
@@ -1560,7 +1560,7 @@ namespace cynovik.serialization.internal_
                                     return false;
                             }
                             bw.Write(val);
-                            System.Array.Copy(buffer2, 0, dest, dest_ind, 4);
+                            System.Array.Copy(destBuffer, 0, dest, dest_ind, 4);
                             return true;
                         }
 
@@ -1588,7 +1588,7 @@ namespace cynovik.serialization.internal_
                                     return false;
                             }
                             bw.Write(val);
-                            System.Array.Copy(buffer2, 0, dest, dest_ind, 4);
+                            System.Array.Copy(destBuffer, 0, dest, dest_ind, 4);
                             return true;
                         }
 
@@ -1616,7 +1616,7 @@ namespace cynovik.serialization.internal_
                                     return false;
                             }
                             bw.Write(val);
-                            System.Array.Copy(buffer2, 0, dest, dest_ind, 8);
+                            System.Array.Copy(destBuffer, 0, dest, dest_ind, 8);
                             return true;
                         }
 
@@ -1645,7 +1645,7 @@ namespace cynovik.serialization.internal_
                                     return false;
                             }
                             bw.Write(val);
-                            System.Array.Copy(buffer2, 0, dest, dest_ind, 8);
+                            System.Array.Copy(destBuffer, 0, dest, dest_ind, 8);
                             return true;
                         }
 
@@ -1673,7 +1673,7 @@ namespace cynovik.serialization.internal_
                                     return false;
                             }
                             bw.Write(val);
-                            System.Array.Copy(buffer2, 0, dest, dest_ind, 1);
+                            System.Array.Copy(destBuffer, 0, dest, dest_ind, 1);
                             return true;
                         }
                     case PrimitiveType.PrimitiveTypeChar:
@@ -1700,7 +1700,7 @@ namespace cynovik.serialization.internal_
                                     return false;
                             }
                             bw.Write((ushort)val);
-                            System.Array.Copy(buffer2, 0, dest, dest_ind, 2);
+                            System.Array.Copy(destBuffer, 0, dest, dest_ind, 2);
                             return true;
                         }
                     case PrimitiveType.PrimitiveTypeFloat:
@@ -1727,7 +1727,7 @@ namespace cynovik.serialization.internal_
                                     return false;
                             }
                             bw.Write(val);
-                            System.Array.Copy(buffer2, 0, dest, dest_ind, 4);
+                            System.Array.Copy(destBuffer, 0, dest, dest_ind, 4);
                             return true;
                         }
 
@@ -1755,7 +1755,7 @@ namespace cynovik.serialization.internal_
                                     return false;
                             }
                             bw.Write(val);
-                            System.Array.Copy(buffer2, 0, dest, dest_ind, 8);
+                            System.Array.Copy(destBuffer, 0, dest, dest_ind, 8);
                             return true;
                         }
 
