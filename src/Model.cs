@@ -1060,9 +1060,9 @@ public class Model
         vertexPositions.Get(0, vertexCount, ref (list));
         for (int i = 0; i < vertexCount; ++i)
         {
-            float x = +scale * (float)(list[i * vertexPositionsCompCount]) + biasx;
-            float y = +scale * (float)(list[i * vertexPositionsCompCount+1]) + biasy;
-            float z = +scale * (float)(list[i * vertexPositionsCompCount+2]) + biasz;
+            float x = +scale * list[i * vertexPositionsCompCount] + biasx;
+            float y = +scale * list[i * vertexPositionsCompCount+1] + biasy;
+            float z = +scale * list[i * vertexPositionsCompCount+2] + biasz;
             
             if (i == 0)
             {
@@ -1233,7 +1233,7 @@ public class Model
 	            positions.Get(0, positions.GetVertexCount(), ref (q));
 	            int j = 0;
 	
-	            for (int i = 0;  i < (int)positions.GetVertexCount(); ++i)
+	            for (int i = 0;  i < positions.GetVertexCount(); ++i)
 	            {
 	                q[j+0] = q[j+0] * bias[0] + bias[1]; 
 	                q[j+1] = q[j+1] * bias[0] + bias[2]; 

@@ -124,7 +124,7 @@ namespace cynovik {
 				}
 			}
 			else {
-				newChunk.m_Data = new byte[(uint) newChunk.m_DataSize];
+				newChunk.m_Data = new byte[newChunk.m_DataSize];
 				if (stream.Read(newChunk.m_Data, (int)newChunk.m_DataSize) != (int) newChunk.m_DataSize) {
 					newChunk = null;
 					errorstate = true;

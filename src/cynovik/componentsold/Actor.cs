@@ -497,7 +497,7 @@ namespace cynovik.componentsold
                 return null;
             }
             
-            Component requiredComponent = (Component)GetComponent( createdComponentToAdd.GetType() );
+            Component requiredComponent = GetComponent( createdComponentToAdd.GetType() );
 
             // If there's no component, then add the given one.
             if (requiredComponent == null)

@@ -36,7 +36,7 @@ namespace cynovik.layout
                                   float layoutWidth, float layoutHeight,
                                   int renderPass)
         {
-            if ((renderPass & (int)RenderPass.RenderPassColorBuffer) == 0)
+            if ((renderPass & RenderPass.RenderPassColorBuffer) == 0)
             {
                 return;
             }

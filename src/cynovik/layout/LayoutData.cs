@@ -123,7 +123,7 @@ namespace cynovik.layout
                     int achFile = 1;
                     for (int y = 105; y < 240; y += 74)
                     {
-                        for (int x = (int)8; x < 330; x += 66)
+                        for (int x = 8; x < 330; x += 66)
                         {
                             String entityId = "ICON_ACHIEVEMENTS_" + ((achFile < 10) ? "0" : "") + achFile;
                             String file = "stats_screens/ui_achievement_" + ((achFile < 10) ? "0" : "") + achFile + ".tif";

@@ -845,7 +845,7 @@ namespace cynovik.m3g {
             return false;
         }
 
-        sbyte id = (sbyte)in_.ReadSByte();
+        sbyte id = in_.ReadSByte();
         if (id != 0x00) {
             return false;
         }

@@ -22,14 +22,14 @@ namespace cynovik.m3g
 
         public int GetWidth()
         {
-            int res = (int)SYDARO.graphics.PreferredBackBufferWidth;
+            int res = SYDARO.graphics.PreferredBackBufferWidth;
 
             return res;
         }
 
         public int GetHeight()
         {
-            int res = (int)SYDARO.graphics.PreferredBackBufferHeight;
+            int res = SYDARO.graphics.PreferredBackBufferHeight;
 
             return res;
         }

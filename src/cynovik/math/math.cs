@@ -308,7 +308,7 @@ namespace cynovik.math
             }
             else
             {
-                angle2 = (float) Math.Atan2((float) a.mY, a.mX);
+                angle2 = (float) Math.Atan2(a.mY, a.mX);
             }
 
             return angle1 - angle2;

@@ -1216,8 +1216,8 @@ namespace cynovik.serialization
 			unstructuredObjectDefinition.Init(objectData, index);
 			int originObjectIndex = (int)objectHeaderDefinition.GetOffset();
 			int originObjectSize = unstructuredObjectDefinition.GetObjectSize();
-			int headerPadding = (int)math.math.align(originObjectIndex + originObjectSize, 2) - originObjectIndex;
-			int newFieldIndex = (int)math.math.align(originObjectIndex + headerPadding + fieldDefinition.GetBufferSize(), GetFieldAlign(fieldType)) - originObjectIndex;
+			int headerPadding = math.math.align(originObjectIndex + originObjectSize, 2) - originObjectIndex;
+			int newFieldIndex = math.math.align(originObjectIndex + headerPadding + fieldDefinition.GetBufferSize(), GetFieldAlign(fieldType)) - originObjectIndex;
 			int increaseSize = newFieldIndex + GetFieldSize(fieldType) - originObjectSize;
 			objectHeaderDefinition.SetOffset((uint)m_Objects.Realloc(originObjectIndex, originObjectSize, originObjectSize + increaseSize, 2));
 			index = (int)objectHeaderDefinition.GetOffset();

@@ -315,7 +315,7 @@ namespace microedition.m3g
             
             for( int i = 0; i < GetSubmeshCount(); i++ )
             {
-                Submesh submesh = (Submesh)m_Submeshes[ i ];
+                Submesh submesh = m_Submeshes[ i ];
                 if( submesh != null )
                 {
                     finder.Find( submesh );
@@ -332,7 +332,7 @@ namespace microedition.m3g
             
             for( int i = 0; i < GetSubmeshCount(); i++ )
             {
-                Submesh submesh = (Submesh)m_Submeshes[ i ];
+                Submesh submesh = m_Submeshes[ i ];
                 if( submesh != null )
                 {
                     ret = Math.Min( submesh.Animate( time ), ret );

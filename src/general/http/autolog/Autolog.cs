@@ -136,7 +136,7 @@ namespace general.http.autolog
 			for (int i = 0; i < eventStatsArray.Size(); ++i)
 			{
 				Object eventDetails = eventStatsArray.GetObject(i);
-				int storedEventID = (int)eventDetails.GetInt(DATABASE_EVENT_ID);
+				int storedEventID = eventDetails.GetInt(DATABASE_EVENT_ID);
 				if (eventDetails.IsValid() && storedEventID == (int)autologEventID)
 				{
 					return eventDetails;
