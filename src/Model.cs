@@ -518,8 +518,7 @@ public class Model
             Node assemblyNode = FindLocatorNode(submeshName, mastrer, false);
             if (assemblyNode != null)
             {
-                Node result = assemblyNode.Duplicate() as Node;
-                return result;
+                return assemblyNode.Duplicate() as Node;
             }
         }
         
@@ -600,8 +599,7 @@ public class Model
 
     public Node GetLocator(string name, bool visitSkeletons)
     {
-        Node node = Model.FindLocatorNode(name, m_Group, visitSkeletons);
-        return node;
+        return Model.FindLocatorNode(name, m_Group, visitSkeletons);
     }
 
     public Node GetLocator(int userId)
@@ -610,8 +608,7 @@ public class Model
 
         if (object3d != null)
         {
-            Node node = Node.m3g_cast(object3d);
-            return node;
+            return Node.m3g_cast(object3d);
         }
 
         return null;

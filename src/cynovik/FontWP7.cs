@@ -35,8 +35,7 @@ namespace cynovik {
 
 		public static FontWP7Font Load(String stream, int size) 
 		{
-			FontWP7Font font = new FontWP7Font(stream, size);
-			return font;
+			return new FontWP7Font(stream, size);
 		}
 
 		public override int GetID() 
@@ -92,8 +91,7 @@ namespace cynovik {
 			Vector2 size = m_UIFont.MeasureString(sb);
 			int width = 2;
 			int height = 0;
-			Rectangle r = new Rectangle(-width, height, (int)((size.X * scale) + 2 * width), (int)(size.Y * scale));
-			return r;
+			return new Rectangle(-width, height, (int)((size.X * scale) + 2 * width), (int)(size.Y * scale));
 		}
 
 		public override Rectangle MeasureStringBoundingBox(String s) 
@@ -112,8 +110,7 @@ namespace cynovik {
 
 			}
 			int wd = 2;
-			Rectangle r = new Rectangle(-wd, 0, (int)((width*scale) + (2 * wd)), (int)(height*scale));
-            return r;
+			return new Rectangle(-wd, 0, (int)((width*scale) + (2 * wd)), (int)(height*scale));
 		}
 
 		public override float GetAscent() 

@@ -55,8 +55,7 @@ public class LevelFilter {
 	}
 	
 	public bool AtTarget() {
-		bool res = (m_Value == m_TargetValue);
-		return res;
+		return (m_Value == m_TargetValue);
 	}
 	
 	public void SnapToTarget() {

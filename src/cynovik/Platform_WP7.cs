@@ -189,8 +189,7 @@ namespace cynovik
 		
 		private IPlatformDelegate GetPlatformDelegate(){
 			IApplication app = globalApplicationMembers.thisApp;
-			IPlatformDelegate plat = app.GetPlatformDelegate();
-			return plat;
+			return app.GetPlatformDelegate();
 		}
 		
 		private static Platform platform = new Platform();

@@ -23,8 +23,7 @@ namespace cynovik
         public override String ToString()
         {
             String o = base.ToString();
-            String t = Format_.Format("{0}(x={1}, y={2}, pointer={3})", o, GetX(), GetY(), GetPointer());
-            return t;
+            return Format_.Format("{0}(x={1}, y={2}, pointer={3})", o, GetX(), GetY(), GetPointer());
         }
 
         public override Event Clone()

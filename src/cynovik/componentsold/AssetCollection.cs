@@ -21,9 +21,7 @@ namespace cynovik.componentsold {
 			if (fileName.IndexOf("/") == 0) {
 				fileName = fileName.Substring(1, fileName.Length - 1);
 			}
-			Object3D o = GetM3GObject(Path.Join("/", fileName), path);
-			
-			return o;
+			return GetM3GObject(Path.Join("/", fileName), path);
 		}
 		public List<Object3D> GetM3GObjectArray(cynovik.serialization.Array references) {
 			List<Object3D> Object3dArray = new List<Object3D>(references.Size());

@@ -1065,8 +1065,7 @@ namespace cynovik.layout
         {
             if (m_ColorsByID.ContainsKey(id))
             {
-                Color c = m_ColorsByID[id];
-                return c;
+                return m_ColorsByID[id];
             }
             else
             {

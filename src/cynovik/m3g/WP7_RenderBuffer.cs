@@ -22,16 +22,12 @@ namespace cynovik.m3g
 
         public int GetWidth()
         {
-            int res = SYDARO.graphics.PreferredBackBufferWidth;
-
-            return res;
+            return SYDARO.graphics.PreferredBackBufferWidth;
         }
 
         public int GetHeight()
         {
-            int res = SYDARO.graphics.PreferredBackBufferHeight;
-
-            return res;
+            return SYDARO.graphics.PreferredBackBufferHeight;
         }
 
         /**
