@@ -129,14 +129,14 @@ namespace cynovik
 			m_VertexBuffer.SetTexCoords(1, m_TexCoord1Array, 1.0F, null);
 
 			m_Appearance.SetPolygonMode(new PolygonMode());
-			m_Appearance.GetPolygonMode().SetCulling(162);
+			m_Appearance.GetPolygonMode().SetCulling(PolygonMode.CULL_NONE);
 			m_Appearance.SetCompositingMode(new CompositingMode());
 			m_Appearance.GetCompositingMode().SetAlphaWriteEnable(true);
 			m_Appearance.GetCompositingMode().SetColorWriteEnable(true);
 			m_Appearance.GetCompositingMode().SetDepthWriteEnable(false);
 			m_Appearance.GetCompositingMode().SetDepthTestEnable(false);
 			Fog fog = new Fog();
-			fog.SetMode(-1);
+			fog.SetMode(Fog.NONE);
 			m_Appearance.SetFog(fog);
 
 			m_AttributePtr = 0;

@@ -207,7 +207,7 @@ class ParticleLoader
 		appearance.GetCompositingMode().SetDepthOffset(0.0f, depthOffset*scale);
 		appearance.SetLayer(layer);
 		Fog fog = new Fog();
-		fog.SetMode(-1);
+		fog.SetMode(Fog.NONE);
 		appearance.SetFog(fog);
 		if (textureFile.Length != 0)
 		{
