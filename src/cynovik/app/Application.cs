@@ -767,8 +767,8 @@ namespace cynovik.app
                 // We need to preload these too. Normally they don't matter but 
                 // these menu screens show up behind the game pause menu and will
                 // flicker smoke in and out as they initialise.
-                LayoutLayerFactory.GetInstance().ChangedToScreen(16);
-                LayoutLayerFactory.GetInstance().ChangedToScreen(17);
+                LayoutLayerFactory.GetInstance().ChangedToScreen((int)Screen.SCREEN_MAIN_MENU);
+                LayoutLayerFactory.GetInstance().ChangedToScreen((int)Screen.SCREEN_CAREER_SELECT);
                 LayoutLayerFactory.GetInstance().ChangedToScreen(6);
 
                 GetProgressionManager().SetSelectedCareer(careerType);
