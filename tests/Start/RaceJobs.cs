@@ -327,10 +327,12 @@ namespace Tests.Start
             {
                 sydaro.gamedata.ProgressionManager progression = Application.GetApplication().GetProgressionManager();
                 bool saved = false;
+                // from a level grid the opponent finishes close behind, or just ahead: the rating is the place won
+                string achieved = progression.GetEventRating(RaceID()) == sydaro.event_.Rating.Rating.GOLD ? "EventGoldRatingAchieved" : "EventSilverRatingAchieved";
                 cynovik.serialization.Array events = new sydaro.save.SaveGame().GetDatabase().GetRoot().GetArray("Events");
                 for (int i = 0; i < events.Size(); i++)
                 {
-                    saved |= events.GetObject(i).GetString("EventID") == RaceID() && events.GetObject(i).GetBoolean("EventGoldRatingAchieved");
+                    saved |= events.GetObject(i).GetString("EventID") == RaceID() && events.GetObject(i).GetBoolean(achieved);
                 }
                 Console.WriteLine("rating " + progression.GetEventRating(RaceID()) + " points " + progression.GetCareerPoints(sydaro.gamedata.CareerType.CareerType.CareerType_Racer) + " saved " + saved);
                 Console.WriteLine("selected " + progression.GetSelectedCar(sydaro.gamedata.CareerType.CareerType.CareerType_Racer));
@@ -501,7 +503,8 @@ namespace Tests.Start
         }
 
         // Back in the racer career, its event select opens on the first tier and stays there: the won event's place
-        // shows its name and its gold stars, and the event its win unlocked (the tier's second) plays its unlock on its
+        // shows its name and the stars of its rating (gold or silver, as the race was won), and the event its win
+        // unlocked (the tier's second) plays its unlock on its
         // place, then shows its name, unlocked and not yet won; tapped, it is the selected event, whose OK opens its
         // details; home leads to the main menu. The cop career's event select then opens on its own first tier and
         // stays there, its first event opens its details, whose back returns to it, and the phone's back button leads
@@ -527,7 +530,9 @@ namespace Tests.Start
             {
                 string won = P.OnScreenText(layout, "EVENT_01", "EVENT_NAME");
                 string unlocked = P.OnScreenText(layout, "EVENT_02", "EVENT_NAME");
-                if (won != TextManager.GetInstance().GetString(race(racer, 0).GetRaceName()) || !P.OnScreen(layout, "EVENT_01", "STAR_FULL_3").IsVisible()
+                bool gold = Application.GetApplication().GetProgressionManager().GetEventRating(race(racer, 0).GetRaceID()) == sydaro.event_.Rating.Rating.GOLD;
+                if (won != TextManager.GetInstance().GetString(race(racer, 0).GetRaceName()) || !P.OnScreen(layout, "EVENT_01", "STAR_FULL_2").IsVisible()
+                    || P.OnScreen(layout, "EVENT_01", "STAR_FULL_3").IsVisible() != gold
                     || unlocked != TextManager.GetInstance().GetString(race(racer, 1).GetRaceName()) || P.OnScreen(layout, "EVENT_02", "ICON_LOCKED").IsVisible()
                     || P.OnScreen(layout, "EVENT_02", "STAR_FULL_1").IsVisible())
                 {
@@ -664,7 +669,7 @@ namespace Tests.Start
             }
             Assert.Contains("music 0.45\n", output);
             Assert.Contains("result SUCCESS", output);
-            Assert.Contains("rating GOLD", output);
+            Assert.Matches("rating (GOLD|SILVER) ", output);
             Assert.Contains("saved True", output);
             Assert.Contains("showroom racer_car3\n", output);
             Assert.Contains("selected racer_car3\n", output);
