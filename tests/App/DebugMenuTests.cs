@@ -4,6 +4,7 @@ using Xunit;
 
 namespace Tests.App
 {
+    [Collection("Application")]
     public class DebugMenuTests
     {
         [Fact]
@@ -33,6 +34,28 @@ namespace Tests.App
             invulnerable.OnAction();
             Assert.True(((ValueAction<bool>)invulnerable).GetValue());
             Assert.Equal("3", list.GetAction("Tests/Cheats/Laps").GetAnnotation());
+        }
+
+        [Fact]
+        public void TweaksAndOptionsChangedInTheDebugMenuAreTheValuesTheGameReads()
+        {
+            sydaro.debug.Tweaks.InitializeDebugMenu("Tests/Tweaks");
+            sydaro.debug.DebugOptions.InitializeDebugMenu("Tests/Options");
+            ActionList list = ActionList.GetActionList();
+            ValueAction<float> displayTime = (ValueAction<float>)list.GetAction("Tests/Tweaks/Popup Tips/Display Time");
+            float before = sydaro.debug.Tweaks.GetPopupTipDisplayTime();
+
+            displayTime.SetValue(4.0f);
+            list.GetAction("Tests/Options/Log Car Colour").OnAction();
+            Assert.Equal(4.0f, sydaro.debug.Tweaks.GetPopupTipDisplayTime());
+            Assert.True(sydaro.debug.DebugOptions.LogCarColour());
+
+            // the tweaks' reset leaves entries that still reach the values the game reads
+            list.GetAction("Tests/Tweaks/reset").OnAction();
+            displayTime.SetValue(3.0f);
+            Assert.Equal(3.0f, sydaro.debug.Tweaks.GetPopupTipDisplayTime());
+            displayTime.SetValue(before);
+            list.GetAction("Tests/Options/Log Car Colour").OnAction();
         }
 
         [Fact]

@@ -55,51 +55,51 @@ namespace sydaro.debug
         {
             DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "reset"), new VoidCallerFunction(Reset));
 
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Screen Lighting/Alpha"), m_ScreenLightAlpha, 0, 255);
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Screen Lighting/R"), m_ScreenLightR, 0, 255);
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Screen Lighting/G"), m_ScreenLightG, 0, 255);
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Screen Lighting/B"), m_ScreenLightB, 0, 255);
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Screen Lighting/Alpha"), new IntGetterFunction(() => GetInstance().m_ScreenLightAlpha), new IntSetterFunction(v => GetInstance().m_ScreenLightAlpha = v), 0, 255);
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Screen Lighting/R"), new IntGetterFunction(() => GetInstance().m_ScreenLightR), new IntSetterFunction(v => GetInstance().m_ScreenLightR = v), 0, 255);
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Screen Lighting/G"), new IntGetterFunction(() => GetInstance().m_ScreenLightG), new IntSetterFunction(v => GetInstance().m_ScreenLightG = v), 0, 255);
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Screen Lighting/B"), new IntGetterFunction(() => GetInstance().m_ScreenLightB), new IntSetterFunction(v => GetInstance().m_ScreenLightB = v), 0, 255);
 
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Ambient Light/Environment/Override"), m_OverrideEnvironmentAmbientLight);
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Ambient Light/Environment/R"), m_EnvironmentAmbientLightR, 0, 255);
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Ambient Light/Environment/G"), m_EnvironmentAmbientLightG, 0, 255);
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Ambient Light/Environment/B"), m_EnvironmentAmbientLightB, 0, 255);
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Ambient Light/Environment/Override"), new BoolGetterFunction(() => GetInstance().m_OverrideEnvironmentAmbientLight), new BoolSetterFunction(v => GetInstance().m_OverrideEnvironmentAmbientLight = v));
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Ambient Light/Environment/R"), new IntGetterFunction(() => GetInstance().m_EnvironmentAmbientLightR), new IntSetterFunction(v => GetInstance().m_EnvironmentAmbientLightR = v), 0, 255);
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Ambient Light/Environment/G"), new IntGetterFunction(() => GetInstance().m_EnvironmentAmbientLightG), new IntSetterFunction(v => GetInstance().m_EnvironmentAmbientLightG = v), 0, 255);
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Ambient Light/Environment/B"), new IntGetterFunction(() => GetInstance().m_EnvironmentAmbientLightB), new IntSetterFunction(v => GetInstance().m_EnvironmentAmbientLightB = v), 0, 255);
 
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Ambient Light/Positional/Override"), m_OverridePositionalAmbientLight);
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Ambient Light/Positional/R"), m_PositionalAmbientLightR, 0, 255);
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Ambient Light/Positional/G"), m_PositionalAmbientLightG, 0, 255);
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Ambient Light/Positional/B"), m_PositionalAmbientLightB, 0, 255);
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Ambient Light/Positional/Override"), new BoolGetterFunction(() => GetInstance().m_OverridePositionalAmbientLight), new BoolSetterFunction(v => GetInstance().m_OverridePositionalAmbientLight = v));
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Ambient Light/Positional/R"), new IntGetterFunction(() => GetInstance().m_PositionalAmbientLightR), new IntSetterFunction(v => GetInstance().m_PositionalAmbientLightR = v), 0, 255);
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Ambient Light/Positional/G"), new IntGetterFunction(() => GetInstance().m_PositionalAmbientLightG), new IntSetterFunction(v => GetInstance().m_PositionalAmbientLightG = v), 0, 255);
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Ambient Light/Positional/B"), new IntGetterFunction(() => GetInstance().m_PositionalAmbientLightB), new IntSetterFunction(v => GetInstance().m_PositionalAmbientLightB = v), 0, 255);
 
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Slow Motion/Global"), m_GlobalSlowMotionScale, 0.0f, 1.0f);
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Slow Motion/In Event"), m_InEventSlowMotionScale, 0.0f, 1.0f);
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Slow Motion/Global"), new FloatGetterFunction(() => GetInstance().m_GlobalSlowMotionScale), new FloatSetterFunction(v => GetInstance().m_GlobalSlowMotionScale = v), 0.0f, 1.0f);
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Slow Motion/In Event"), new FloatGetterFunction(() => GetInstance().m_InEventSlowMotionScale), new FloatSetterFunction(v => GetInstance().m_InEventSlowMotionScale = v), 0.0f, 1.0f);
 
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Driver Actions/Near Miss/Floaty Messages"), m_ShowNearMissFloatyMessage);
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Driver Actions/Pursuit/Floaty Messages"), m_ShowPursuitFloatyMessage);
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Driver Actions/Evade/Floaty Messages"), m_ShowEvadeFloatyMessage);
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Driver Actions/Air Time/Floaty Messages"), m_ShowAirTimeFloatyMessage);
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Driver Actions/Nudge/Floaty Messages"), m_ShowNudgeFloatyMessage);
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Driver Actions/Nitro/Floaty Messages"), m_ShowNitroFloatyMessage);
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Driver Actions/Grind/Floaty Messages"), m_ShowGrindFloatyMessage);
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Driver Actions/Near Miss/Floaty Messages"), new BoolGetterFunction(() => GetInstance().m_ShowNearMissFloatyMessage), new BoolSetterFunction(v => GetInstance().m_ShowNearMissFloatyMessage = v));
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Driver Actions/Pursuit/Floaty Messages"), new BoolGetterFunction(() => GetInstance().m_ShowPursuitFloatyMessage), new BoolSetterFunction(v => GetInstance().m_ShowPursuitFloatyMessage = v));
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Driver Actions/Evade/Floaty Messages"), new BoolGetterFunction(() => GetInstance().m_ShowEvadeFloatyMessage), new BoolSetterFunction(v => GetInstance().m_ShowEvadeFloatyMessage = v));
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Driver Actions/Air Time/Floaty Messages"), new BoolGetterFunction(() => GetInstance().m_ShowAirTimeFloatyMessage), new BoolSetterFunction(v => GetInstance().m_ShowAirTimeFloatyMessage = v));
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Driver Actions/Nudge/Floaty Messages"), new BoolGetterFunction(() => GetInstance().m_ShowNudgeFloatyMessage), new BoolSetterFunction(v => GetInstance().m_ShowNudgeFloatyMessage = v));
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Driver Actions/Nitro/Floaty Messages"), new BoolGetterFunction(() => GetInstance().m_ShowNitroFloatyMessage), new BoolSetterFunction(v => GetInstance().m_ShowNitroFloatyMessage = v));
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Driver Actions/Grind/Floaty Messages"), new BoolGetterFunction(() => GetInstance().m_ShowGrindFloatyMessage), new BoolSetterFunction(v => GetInstance().m_ShowGrindFloatyMessage = v));
 
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "HUD/Hide race hud"), m_HideRaceHUD);
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "HUD/Car Markers"), m_ShowCarMarkers);
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "HUD/Hide race hud"), new BoolGetterFunction(() => GetInstance().m_HideRaceHUD), new BoolSetterFunction(v => GetInstance().m_HideRaceHUD = v));
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "HUD/Car Markers"), new BoolGetterFunction(() => GetInstance().m_ShowCarMarkers), new BoolSetterFunction(v => GetInstance().m_ShowCarMarkers = v));
 			
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "AI/Use simple AI only"), m_UseSimpleAiOnly);
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "AI/Draw steering target"), m_DrawSteeringTarget);           
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "AI/Use simple AI only"), new BoolGetterFunction(() => GetInstance().m_UseSimpleAiOnly), new BoolSetterFunction(v => GetInstance().m_UseSimpleAiOnly = v));
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "AI/Draw steering target"), new BoolGetterFunction(() => GetInstance().m_DrawSteeringTarget), new BoolSetterFunction(v => GetInstance().m_DrawSteeringTarget = v));           
             
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Interceptor/Display Opponent Info"), m_DisplayInterceptorOpponentInfo);
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Interceptor/Ground Racer"), m_GroundRacer);
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Interceptor/Display Opponent Info"), new BoolGetterFunction(() => GetInstance().m_DisplayInterceptorOpponentInfo), new BoolSetterFunction(v => GetInstance().m_DisplayInterceptorOpponentInfo = v));
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Interceptor/Ground Racer"), new BoolGetterFunction(() => GetInstance().m_GroundRacer), new BoolSetterFunction(v => GetInstance().m_GroundRacer = v));
 
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Tutorial/Enabled"), m_TutorialEnabled);
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Tutorial/Show Tips"), m_TutorialShowTipsEnabled);
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Tutorial/Enabled"), new BoolGetterFunction(() => GetInstance().m_TutorialEnabled), new BoolSetterFunction(v => GetInstance().m_TutorialEnabled = v));
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Tutorial/Show Tips"), new BoolGetterFunction(() => GetInstance().m_TutorialShowTipsEnabled), new BoolSetterFunction(v => GetInstance().m_TutorialShowTipsEnabled = v));
 
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "UI/Show Debug Swiping"), m_UiSwiping);
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "UI/Show Debug Swiping"), new BoolGetterFunction(() => GetInstance().m_UiSwiping), new BoolSetterFunction(v => GetInstance().m_UiSwiping = v));
             
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Log Car Colour"), m_LogCarColour);
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Log Car Colour"), new BoolGetterFunction(() => GetInstance().m_LogCarColour), new BoolSetterFunction(v => GetInstance().m_LogCarColour = v));
 
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Disable Antialiasing"), m_DisableAntialiasing);
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Disable Antialiasing"), new BoolGetterFunction(() => GetInstance().m_DisableAntialiasing), new BoolSetterFunction(v => GetInstance().m_DisableAntialiasing = v));
             
-            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Infinite Mode"), m_InfiniteMode);
+            DebugMenu.Add(GlobalMembersDebugMenuUtils.CombineDebugMenuItemNames(name, "Infinite Mode"), new BoolGetterFunction(() => GetInstance().m_InfiniteMode), new BoolSetterFunction(v => GetInstance().m_InfiniteMode = v));
         }
         
         public static void Reset()
