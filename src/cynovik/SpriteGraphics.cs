@@ -216,7 +216,7 @@ namespace cynovik
 		public void Translate(Single tx, Single ty, Single tz)
 		{
 			m_TransformStack[m_TransformPtr] *= Matrix.translation(new Vector3(tx, ty, tz));
-			m_Translation2DStack[m_TransformPtr] *= XnaMatrix.CreateTranslation(-tx, -ty, -tz);
+			m_Translation2DStack[m_TransformPtr] = XnaMatrix.CreateTranslation(tx, ty, tz) * m_Translation2DStack[m_TransformPtr];
 		}
 		public void Translate(Single tx, Single ty)
 		{
@@ -225,7 +225,7 @@ namespace cynovik
 		public void Scale(Single sx, Single sy, Single sz)
 		{
 			m_TransformStack[m_TransformPtr] *= Matrix.scale(new Vector3(sx, sy, sz));
-			m_Translation2DStack[m_TransformPtr] *= XnaMatrix.CreateScale(sx, sy, sz);
+			m_Translation2DStack[m_TransformPtr] = XnaMatrix.CreateScale(sx, sy, sz) * m_Translation2DStack[m_TransformPtr];
 		}
 		public void Scale(Single sx, Single sy)
 		{
@@ -234,7 +234,7 @@ namespace cynovik
 		public void Rotate(Single radians)
 		{
 			m_TransformStack[m_TransformPtr] *= Matrix.rotation(-radians, Vector3.zAxis());
-			m_Translation2DStack[m_TransformPtr] *= XnaMatrix.CreateRotationZ(-radians);
+			m_Translation2DStack[m_TransformPtr] = XnaMatrix.CreateRotationZ(-radians) * m_Translation2DStack[m_TransformPtr];
 		}
 		public void RotateAlongPoint(Single radians, Single tx, Single ty, Single tz)
 		{

@@ -74,6 +74,50 @@ namespace Tests.M3G
             Assert.Equal(Color.Black, pixels[400 * 800 + 100]);
         }
 
+        // A sprite drawn after a translation moves the way the translation points, as fills do.
+        [Fact]
+        public void ATranslatedSpriteMovesTheWayItsTranslationPoints()
+        {
+            GraphicsDevice device = GameDevice.Device();
+            tallavo.SYDARO.spriteBatch = tallavo.SYDARO.spriteBatch ?? new SpriteBatch(device);
+            RendererXNA renderer = new RendererXNA(device);
+            cynovik.Orientation landscape = new cynovik.Orientation(320, 533, 90);
+            SpriteLayer layer = new SpriteLayer();
+            layer.SetOrientation(landscape);
+            renderer.SetOrientation(landscape);
+            Image2D red = new Image2D(Image2D.RGBA, 2, 2);
+            red.texture2d = new Microsoft.Xna.Framework.Graphics.Texture2D(device, 2, 2);
+            red.texture2d.SetData(new[] { Color.Red, Color.Red, Color.Red, Color.Red });
+            layer.texture = new M3GTexture2D(red);
+
+            Image2D target = new Image2D(Image2D.RGBA, 800, 480);
+            target.CreateColorTargetBitmap(0);
+            WP7_FrameBuffer frameBuffer = new WP7_FrameBuffer();
+            frameBuffer.SetColorTexture2D(new M3GTexture2D(target));
+            renderer.Bind(frameBuffer);
+            renderer.Clear(null);
+            layer.OnDraw(renderer);
+            renderer.Release();
+
+            // 100 to the right of the layout's (0, 0), 1.5 times as far in the back buffer
+            Color[] pixels = new Color[800 * 480];
+            target.texture2d.GetData(pixels);
+            Assert.Equal(Color.Red, pixels[15 * 800 + 165]);
+            Assert.Equal(Color.Black, pixels[15 * 800 + 15]);
+        }
+
+        class SpriteLayer : cynovik.SpriteGraphicsLayer
+        {
+            public M3GTexture2D texture;
+
+            public override void OnDraw(cynovik.SpriteGraphics sg)
+            {
+                sg.Translate(100, 0);
+                sg.DrawTexture(0, 0, 20, 20, texture);
+                sg.Translate(-100, 0);
+            }
+        }
+
         class FillLayer : cynovik.SpriteGraphicsLayer
         {
             public override void OnDraw(cynovik.SpriteGraphics sg)
