@@ -212,9 +212,9 @@ namespace sydaro.car
 					MeshComponent badges = GetMeshComponent(carActor, "Chassis/MESH_badging/mesh");
 					if (badges != null)
 					{
-						app.GetCompositingMode().SetAlphaThreshold(badges.GetMesh().GetAppearance(0).GetCompositingMode().GetAlphaThreshold());
 						if (badges.GetMesh() != null)
 						{
+							app.GetCompositingMode().SetAlphaThreshold(badges.GetMesh().GetAppearance(0).GetCompositingMode().GetAlphaThreshold());
 							ScaleNormals(badges.GetMesh(), 0.5f);
 							CombineMesh(metalMesh, badges.GetMesh());
 						}
