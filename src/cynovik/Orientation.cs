@@ -116,7 +116,7 @@ namespace cynovik
 			}
 		}		
 
-		public Matrix4 CreatePerspectiveTransform(float fovY, float aspect, float near, float far, Matrix4 inverse)
+		public Matrix4 CreatePerspectiveTransform(float fovY, float aspect, float near, float far, out Matrix4 inverse)
 		{
 			transform.SetIdentity();			
 			transform.PostPerspective(fovY, aspect, near, far);
