@@ -71,9 +71,9 @@ namespace general.math
             return v1 + ((v2 - v1) * t);
         }
 
-        public static byte InverseLerp(float value, byte v1, byte v2)
+        public static float InverseLerp(float value, byte v1, byte v2)
         {
-            return (byte)((value - v1) / (v2 - v1));
+            return (value - v1) / (v2 - v1);
         }
 
         public static float InverseLerp(float value, float v1, float v2)
