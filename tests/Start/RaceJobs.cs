@@ -261,13 +261,15 @@ namespace Tests.Start
 
             Panel(p);
             Event(p, "pause quit");
-            // the trial's race opens with the event's star requirements in the tutorial's popup, slid in to its place
+            // the trial's race opens with the event's star requirements in the tutorial's popup, slid in to its place;
+            // a road race's are its finishing places
             p.Step("pause quit: stars", () =>
             {
                 RaceDescriptionComponent race = Application.GetApplication().GetGameDescription().GetRaceDescriptions(sydaro.gamedata.CareerType.CareerType.CareerType_Racer)[0];
                 string bronze = EventSelectLayoutLayer.GetStarRequirementsString(race, sydaro.gamedata.CareerType.CareerType.CareerType_Racer, sydaro.event_.Rating.Rating.BRONZE);
                 return MenuJobs.PopupIn(LayoutData.GetInstance().GetLayout("HUD_TUTORIAL_POPUP_LITE").GetEntity("STAR_UNLOCK_1"))
-                    && P.Text("HUD_TUTORIAL_POPUP_LITE", "STAR_UNLOCK_1").EndsWith(" - " + bronze);
+                    && P.Text("HUD_TUTORIAL_POPUP_LITE", "STAR_UNLOCK_1").EndsWith(" - " + bronze)
+                    && bronze == TextManager.GetInstance().GetString("UI_RACER_ROAD_RACE_NEXT_STAR").Replace("{0}", TextManager.GetInstance().GetString("UI_3RD"));
             });
             Hud(p);
             Pause(p, "pause quit", 3);

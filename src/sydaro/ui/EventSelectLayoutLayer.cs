@@ -178,24 +178,6 @@ namespace sydaro.ui
                     if (rating == sydaro.event_.Rating.Rating.BRONZE)
                     {
                         string P3 = TextManager.GetInstance().GetString("UI_3RD");
-                        starString = Format_.Format(TextManager.GetInstance().GetString("UI_RACER_ROAD_RACE_NEXT_STAR"), P3);
-                    }
-                    else if (rating == sydaro.event_.Rating.Rating.SILVER)
-                    {
-                        string P2 = TextManager.GetInstance().GetString("UI_2ND");
-                        starString = Format_.Format(TextManager.GetInstance().GetString("UI_RACER_ROAD_RACE_NEXT_STAR"), P2);
-                    }
-                    else if (rating == sydaro.event_.Rating.Rating.GOLD)
-                    {
-                        string P1 = TextManager.GetInstance().GetString("UI_1ST");
-                        starString = Format_.Format(TextManager.GetInstance().GetString("UI_RACER_ROAD_RACE_NEXT_STAR"), P1);
-                    }
-                    break;
-
-                case EventStringDescription.EventType.EVENTTYPE_ROADRACE:
-                    if (rating == sydaro.event_.Rating.Rating.BRONZE)
-                    {
-                        string P3 = TextManager.GetInstance().GetString("UI_3RD");
                         starString = Format_.Format(TextManager.GetInstance().GetString("UI_COP_APB_NEXT_STAR"), P3);
                     }
                     else if (rating == sydaro.event_.Rating.Rating.SILVER)
@@ -207,6 +189,24 @@ namespace sydaro.ui
                     {
                         string P1 = TextManager.GetInstance().GetString("UI_1ST");
                         starString = Format_.Format(TextManager.GetInstance().GetString("UI_COP_APB_NEXT_STAR"), P1);
+                    }
+                    break;
+
+                case EventStringDescription.EventType.EVENTTYPE_ROADRACE:
+                    if (rating == sydaro.event_.Rating.Rating.BRONZE)
+                    {
+                        string P3 = TextManager.GetInstance().GetString("UI_3RD");
+                        starString = Format_.Format(TextManager.GetInstance().GetString("UI_RACER_ROAD_RACE_NEXT_STAR"), P3);
+                    }
+                    else if (rating == sydaro.event_.Rating.Rating.SILVER)
+                    {
+                        string P2 = TextManager.GetInstance().GetString("UI_2ND");
+                        starString = Format_.Format(TextManager.GetInstance().GetString("UI_RACER_ROAD_RACE_NEXT_STAR"), P2);
+                    }
+                    else if (rating == sydaro.event_.Rating.Rating.GOLD)
+                    {
+                        string P1 = TextManager.GetInstance().GetString("UI_1ST");
+                        starString = Format_.Format(TextManager.GetInstance().GetString("UI_RACER_ROAD_RACE_NEXT_STAR"), P1);
                     }
                     break;
 
