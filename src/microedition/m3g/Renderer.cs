@@ -220,6 +220,9 @@ namespace microedition.m3g
             int oldVertexCount = newverts.Count;
             int newVertexCount = (hiIndex - loIndex) + 1;
             newverts.Capacity = oldVertexCount + newVertexCount;
+            for (int i = 0; i < newVertexCount; ++i) {
+                newverts.Add(new VBO.Vertex());
+            }
 
             // Structures used for transforming position data packed into shorts using
             // a base value and a scale factor.
