@@ -127,6 +127,11 @@ namespace Tests.App
             Assert.Equal(new FloatRectangle(140, 20, 200, 40), area);
             // The same rules on a layout placed at (100, 50) in a 200x100 box.
             Assert.Equal(new FloatRectangle(110, 110, 50, 30), hud.GetEntityRect("BACK", 100, 50, 200, 100));
+            // A copy (as a list makes its items) slides on its own.
+            Layout copy = hud.Duplicate();
+            copy.GetEntity("AREA").SetAnchorOffset(0.5f, 0.0f);
+            Assert.Equal(new FloatRectangle(380, 20, 200, 40), copy.GetEntityRect("AREA", 0, 0, 480, 320));
+            Assert.Equal(area, hud.GetEntityRect("AREA", 0, 0, 480, 320));
 
             ImageRegion image = hud.GetImageRegion("BACK");
             Assert.Equal(255, image.GetColor().GetRed());

@@ -120,7 +120,10 @@ namespace cynovik.layout
             target.m_Vertices.Clear();
             foreach (Vertex v in m_Vertices)
             {
-                target.m_Vertices.Add(v);
+                Vertex copy = new Vertex(v.GetX(), v.GetY(), v.GetInitialAnchorX(), v.GetInitialAnchorY());
+                copy.SetAnchorOffsetX(v.GetAnchorOffsetX());
+                copy.SetAnchorOffsetY(v.GetAnchorOffsetY());
+                target.m_Vertices.Add(copy);
             }
 
             target.m_RelPivotX = m_RelPivotX;
