@@ -767,12 +767,12 @@ public class AnimPlayer3D
 			while((m_AnimEndTime>m_AnimStartTime)&&(stepTime>(IsReverse()?(m_AnimTime-m_AnimStartTime):(m_AnimEndTime-m_AnimTime))))
 			{
 				stepTime-=(int)(IsReverse()?(m_AnimTime-m_AnimStartTime):(m_AnimEndTime-m_AnimTime));
-				UpdateAnim(IsReverse()?(m_AnimTime-m_AnimStartTime):(m_AnimEndTime-m_AnimTime));
+				UpdateAnim((IsReverse()?(m_AnimTime-m_AnimStartTime):(m_AnimEndTime-m_AnimTime))/m_PlaybackSpeed);
 				SetAnim(GetAnimID(),ANIMFLAG_RESTART);
 			}
 		}
 
-		UpdateAnim(stepTime);
+		UpdateAnim(stepTime/m_PlaybackSpeed);
 	}
 
 	/// <summary>
