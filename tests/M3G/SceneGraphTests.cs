@@ -54,6 +54,25 @@ namespace Tests.M3G
             Assert.False(hand.GetTransformTo(new Group(), t));
         }
 
+        // A copy of a skinned mesh has its own skeleton, and its bones are that skeleton's nodes.
+        [Fact]
+        public void ACopiedSkinnedMeshFollowsItsOwnSkeleton()
+        {
+            SkinnedMesh mesh = new SkinnedMesh();
+            Group skeleton = new Group();
+            Group bone = new Group();
+            skeleton.AddChild(new Group());
+            skeleton.AddChild(bone);
+            mesh.SetSkeleton(skeleton);
+            mesh.SetBonePaletteSize(1);
+            mesh.SetBonePaletteEntry(0, bone);
+
+            SkinnedMesh copy = (SkinnedMesh)mesh.Duplicate();
+            Assert.NotSame(skeleton, copy.GetSkeleton());
+            Assert.Same(copy.GetSkeleton().GetChild(1), copy.GetBones()[0].GetNode());
+            Assert.Same(bone, mesh.GetBones()[0].GetNode());
+        }
+
         [Fact]
         public void MergeGroupsJoinsNamedGroupsAndCopiesTheRest()
         {

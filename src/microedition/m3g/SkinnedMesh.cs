@@ -112,7 +112,24 @@ namespace microedition.m3g
             SkinnedMesh mesh = (SkinnedMesh)ret;
             if( m_Skeleton != null )
                 mesh.SetSkeleton( (Group)m_Skeleton.Duplicate() );
-            mesh.m_Bones = new List<Bone>( m_Bones );
+            mesh.m_Bones = new List<Bone>( m_Bones.Count );
+            foreach( Bone bone in m_Bones )
+                mesh.m_Bones.Add( bone != null ? new Bone( Counterpart( bone.GetNode(), m_Skeleton, mesh.m_Skeleton ), bone.GetAtRestInverse() ) : null );
+        }
+
+        // The node that stands in the copy of the skeleton where node stands in the skeleton; a node outside it is kept.
+        private static Node Counterpart( Node node, Group skeleton, Group copy )
+        {
+            if( node == skeleton )
+                return copy;
+            Group parent = node != null ? node.GetParent() as Group : null;
+            Group parentCopy = parent != null ? Counterpart( parent, skeleton, copy ) as Group : null;
+            if( parentCopy == null || parentCopy == parent )
+                return node;
+            for( int i = 0; i < parent.GetChildCount(); i++ )
+                if( parent.GetChild( i ) == node )
+                    return parentCopy.GetChild( i );
+            return node;
         }
 
         protected override void FindReferences( ref Object3DFinder finder )
