@@ -51,23 +51,7 @@ namespace Tests.M3G
         [Fact]
         public void FillsStandTheRightWayUpInTheLandscapeBackBuffer()
         {
-            RendererXNA renderer = new RendererXNA(GameDevice.Device());
-            cynovik.Orientation landscape = new cynovik.Orientation(320, 533, 90);
-            FillLayer layer = new FillLayer();
-            layer.SetOrientation(landscape);
-            renderer.SetOrientation(landscape);
-
-            Image2D target = new Image2D(Image2D.RGBA, 800, 480);
-            target.CreateColorTargetBitmap(0);
-            WP7_FrameBuffer frameBuffer = new WP7_FrameBuffer();
-            frameBuffer.SetColorTexture2D(new M3GTexture2D(target));
-            renderer.Bind(frameBuffer);
-            renderer.Clear(null);
-            layer.OnDraw(renderer);
-            renderer.Release();
-
-            Color[] pixels = new Color[800 * 480];
-            target.texture2d.GetData(pixels);
+            Color[] pixels = DrawInLandscape(new FillLayer());
             Assert.Equal(Color.Red, pixels[100 * 800 + 100]);
             Assert.Equal(Color.Red, pixels[230 * 800 + 390]);
             Assert.Equal(Color.Black, pixels[100 * 800 + 600]);
@@ -80,15 +64,26 @@ namespace Tests.M3G
         {
             GraphicsDevice device = GameDevice.Device();
             tallavo.SYDARO.spriteBatch = tallavo.SYDARO.spriteBatch ?? new SpriteBatch(device);
-            RendererXNA renderer = new RendererXNA(device);
-            cynovik.Orientation landscape = new cynovik.Orientation(320, 533, 90);
             SpriteLayer layer = new SpriteLayer();
-            layer.SetOrientation(landscape);
-            renderer.SetOrientation(landscape);
             Image2D red = new Image2D(Image2D.RGBA, 2, 2);
             red.texture2d = new Microsoft.Xna.Framework.Graphics.Texture2D(device, 2, 2);
             red.texture2d.SetData(new[] { Color.Red, Color.Red, Color.Red, Color.Red });
             layer.texture = new M3GTexture2D(red);
+
+            // 100 to the right of the layout's (0, 0), 1.5 times as far in the back buffer
+            Color[] pixels = DrawInLandscape(layer);
+            Assert.Equal(Color.Red, pixels[15 * 800 + 165]);
+            Assert.Equal(Color.Black, pixels[15 * 800 + 15]);
+        }
+
+        // Draws the layer's sprites as the game does, the 320x533 layout turned into the 800x480 landscape back buffer,
+        // and answers the back buffer's pixels.
+        static Color[] DrawInLandscape(cynovik.SpriteGraphicsLayer layer)
+        {
+            RendererXNA renderer = new RendererXNA(GameDevice.Device());
+            cynovik.Orientation landscape = new cynovik.Orientation(320, 533, 90);
+            layer.SetOrientation(landscape);
+            renderer.SetOrientation(landscape);
 
             Image2D target = new Image2D(Image2D.RGBA, 800, 480);
             target.CreateColorTargetBitmap(0);
@@ -99,11 +94,9 @@ namespace Tests.M3G
             layer.OnDraw(renderer);
             renderer.Release();
 
-            // 100 to the right of the layout's (0, 0), 1.5 times as far in the back buffer
             Color[] pixels = new Color[800 * 480];
             target.texture2d.GetData(pixels);
-            Assert.Equal(Color.Red, pixels[15 * 800 + 165]);
-            Assert.Equal(Color.Black, pixels[15 * 800 + 15]);
+            return pixels;
         }
 
         class SpriteLayer : cynovik.SpriteGraphicsLayer
